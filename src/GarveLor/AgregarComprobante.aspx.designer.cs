@@ -1,0 +1,7 @@
+namespace GarveLor
+{
+    public partial class AgregarComprobante
+    {
+        protected global::System.Web.UI.WebControls.FileUpload archivo;
+    }
+}

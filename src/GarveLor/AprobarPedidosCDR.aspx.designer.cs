@@ -1,0 +1,9 @@
+namespace GarveLor
+{
+    public partial class AprobarPedidosCDR
+    {
+        protected global::System.Web.UI.WebControls.Button btnFiltrar;
+
+        protected global::System.Web.UI.WebControls.TextBox txtCDRDetalle;
+    }
+}

@@ -1,0 +1,18 @@
+using Modelos;
+using Negocios;
+using System;
+using System.Web;
+using System.Web.UI;
+using System.Web.UI.WebControls;
+
+namespace GarveLor
+{
+    public partial class GestionarArchivosRecaudo : System.Web.UI.Page
+    {
+
+        protected void Page_Load(object sender, EventArgs e)
+        {
+
+        }
+    }
+}

@@ -1,0 +1,130 @@
+using Modelos.ArchivosPDF;
+using Negocios;
+using TorbeNex.funciones;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Web;
+using System.Web.Services;
+using System.Web.UI;
+using System.Web.UI.WebControls;
+
+using Exception = System.Exception;
+
+namespace GarveLor
+{
+    public partial class GestionarDocumentosMarketing : System.Web.UI.Page
+    {
+        protected void Page_Load(object sender, EventArgs e)
+        {
+            if (!IsPostBack)
+            {
+                if (!HttpContext.Current.Request.IsAuthenticated)
+                {
+                    Response.Redirect("Login.aspx");
+                }
+                if (Convert.ToString(Session["TipoCliente"]) != "10")
+                {
+                    Response.Redirect("Index.aspx");
+                }
+                if (Convert.ToString(Session["TipoCliente"]) == "07")
+                {
+                    Response.Redirect("Principal.aspx");
+                }
+                if (Convert.ToString(Session["NumDocCliente"]) != "10000001" && Convert.ToString(Session["NumDocCliente"]) != "10000002")
+                {
+                    Response.Redirect("Principal.aspx");
+                }
+            }
+        }
+
+        [WebMethod]
+        public static List<DocumentosMarketing> ListarDocumentosMarketing()
+        {
+            List<DocumentosMarketing> Titulo = Negocios.ArchivosLN.getInstance().ListarDocumentosMarketing();
+            var lis = Titulo.Select(item => item);
+
+            return lis.ToList();
+        }
+
+        [WebMethod]
+        public static List<DocumentosMarketing> ListarDetallesDocumentosMarketing(int idDatos)
+        {
+            List<DocumentosMarketing> Titulo = Negocios.ArchivosLN.getInstance().ListarDetallesDocumentosMarketing(idDatos);
+            var lis = Titulo.Select(item => item);
+
+            return lis.ToList();
+        }
+
+        [WebMethod]
+        public static bool RegistroDocumentosMarketing(DocumentosMarketing objDatos)
+        {
+            try
+            {
+                Negocios.ArchivosLN.getInstance().RegistroDocumentosMarketing(objDatos);
+                return true;
+            }
+            catch (Exception ex)
+            {
+                return false;
+            }
+        }
+
+        [WebMethod]
+        public static bool EliminarArchivo(String archivo)
+        {
+            String path = RutaDentroDeCarpeta("~/marketing/", archivo);
+            if (path != null && System.IO.File.Exists(path))
+            {
+                System.IO.File.Delete(path);
+                return true;
+            }
+            return false;
+        }
+
+        private static string RutaDentroDeCarpeta(string carpetaVirtual, string archivo)
+        {
+            string carpeta = System.IO.Path.GetFullPath(HttpContext.Current.Server.MapPath(carpetaVirtual)).TrimEnd(System.IO.Path.DirectorySeparatorChar, System.IO.Path.AltDirectorySeparatorChar) + System.IO.Path.DirectorySeparatorChar;
+            string ruta = System.IO.Path.GetFullPath(System.IO.Path.Combine(carpeta, archivo ?? String.Empty));
+            return ruta.StartsWith(carpeta, StringComparison.OrdinalIgnoreCase) ? ruta : null;
+        }
+
+
+        [WebMethod]
+        public static bool ActualizarDocumentosMarketing(DocumentosMarketing objDatos)
+        {
+            try
+            {
+                Negocios.ArchivosLN.getInstance().ActualizarDocumentosMarketing(objDatos);
+                return true;
+            }
+            catch (Exception ex)
+            {
+                return false;
+            }
+        }
+
+
+        [WebMethod]
+        public static bool EliminarDocumentosMarketing(int idS, string archivoS)
+        {
+            try
+            {                
+                String path = RutaDentroDeCarpeta("~/documentos/", archivoS);
+                if (path != null && System.IO.File.Exists(path))
+                {
+                    System.IO.File.Delete(path);
+                }
+
+                Negocios.ArchivosLN.getInstance().EliminarDocumentosMarketing(idS);
+
+                return true;
+            }
+            catch (Exception ex)
+            {
+                return false;
+            }
+        }
+       
+    }    
+}

@@ -1,0 +1,120 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Web;
+using System.Web.UI;
+using System.Web.UI.WebControls;
+using Modelos;
+using Negocios;
+using System.Web.UI.HtmlControls;
+using System.Web.Services;
+using System.Web.Caching;
+using System.IO;
+using System.Data;
+using System.Web.Services.Protocols;
+using Modelos.ArchivosPDF;
+using Modelos.Compra;
+using Modelos.Usuario.LogWebVisitas;
+using TorbeNex.funciones;
+using TorbeNex.seguridad;
+using System.Security.Cryptography;
+using TorbeNex.login;
+using Modelos.Usuario;
+using Modelos.Newsletter;
+using System.Net.Mail;
+using Modelos.Usuario.Debitos_Creditos;
+using iTextSharp.text;
+using iTextSharp.text.pdf;
+using Exception = System.Exception;
+using NPOI.XWPF.UserModel;
+using NPOI.HSSF.UserModel;
+using NPOI.HSSF.Util;
+using NPOI.SS.UserModel;
+using Modelos.Usuario.Clinica;
+
+namespace GarveLor
+{
+    public partial class GestionarPromociones : System.Web.UI.Page
+    {
+        protected void Page_Load(object sender, EventArgs e)
+        {
+            if (!IsPostBack)
+            {
+                if (!HttpContext.Current.Request.IsAuthenticated)
+                {
+                    Response.Redirect("Login.aspx");
+                }
+                if (Convert.ToString(Session["TipoCliente"]) != "10")
+                {
+                    Response.Redirect("Index.aspx");
+                }
+                if (Convert.ToString(Session["TipoCliente"]) == "07")
+                {
+                    Response.Redirect("Principal.aspx");
+                }
+                if (Convert.ToString(Session["NumDocCliente"]) != "10000001" && Convert.ToString(Session["NumDocCliente"]) != "10000002")
+                {
+                    Response.Redirect("Principal.aspx");
+                }
+            }
+        }
+
+        [WebMethod]
+        public static List<Modelos.ArchivosPDF> ListarPromocionesPDF()
+        {
+            List<Modelos.ArchivosPDF> Titulo = Negocios.ArchivosLN.getInstance().ListarPromocionesPDF();
+            var lis = Titulo.Select(item => item);
+
+            return lis.ToList();
+        }
+
+
+        [WebMethod]
+        public static bool RegistroPromocionPDF(string nombreS, string vigenciaS, string archivoS, string paisS)
+        {
+            try
+            {               
+                Negocios.ArchivosLN.getInstance().RegistroPromocionPDF(nombreS, vigenciaS, archivoS, paisS);
+                return true;
+            }
+            catch (Exception ex)
+            {
+                return false;
+            }
+        }
+
+        [WebMethod]
+        public static bool EliminarArchivo(String archivo)
+        {
+            String path = RutaDentroDeCarpeta("~/promociones/", archivo);
+            if (path != null && System.IO.File.Exists(path))
+            {
+                System.IO.File.Delete(path);
+                return true;
+            }
+            return false;
+        }
+
+        private static string RutaDentroDeCarpeta(string carpetaVirtual, string archivo)
+        {
+            string carpeta = System.IO.Path.GetFullPath(HttpContext.Current.Server.MapPath(carpetaVirtual)).TrimEnd(System.IO.Path.DirectorySeparatorChar, System.IO.Path.AltDirectorySeparatorChar) + System.IO.Path.DirectorySeparatorChar;
+            string ruta = System.IO.Path.GetFullPath(System.IO.Path.Combine(carpeta, archivo ?? String.Empty));
+            return ruta.StartsWith(carpeta, StringComparison.OrdinalIgnoreCase) ? ruta : null;
+        }
+
+
+        [WebMethod]
+        public static bool ActualizarPromocionPDF(string nombreS, string vigenciaS, string archivoS, int idS, string paisS)
+        {
+            try
+            {
+                Negocios.ArchivosLN.getInstance().ActualizarPromocionPDF(nombreS, vigenciaS, archivoS, idS, paisS);
+                return true;
+            }
+            catch (Exception ex)
+            {
+                return false;
+            }
+        }
+    }
+}

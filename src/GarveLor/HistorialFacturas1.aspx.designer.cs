@@ -1,0 +1,9 @@
+namespace GarveLor
+{
+    public partial class HistorialFacturas1
+    {
+        protected global::System.Web.UI.WebControls.DropDownList cboPais;
+
+        protected global::System.Web.UI.WebControls.DropDownList cboPeriodo;
+    }
+}

@@ -1,0 +1,7 @@
+namespace GarveLor
+{
+    public partial class PeriodoCDR
+    {
+        protected global::System.Web.UI.WebControls.TextBox txtNombrePeriodo;
+    }
+}

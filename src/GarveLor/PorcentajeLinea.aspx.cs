@@ -1,0 +1,106 @@
+using Modelos.Cliente;
+using Modelos.Cliente.CDR;
+using Negocios;
+using System;
+using System.Collections.Generic;
+using System.Web.UI.WebControls;
+using System.Web;
+using System.Web.Services;
+
+namespace GarveLor
+{
+    public class PorcentajeLinea : System.Web.UI.Page
+    {
+        protected void Page_Load(object sender, EventArgs e)
+        {
+            if (!IsPostBack)
+            {
+                if (!System.Web.HttpContext.Current.Request.IsAuthenticated) Response.Redirect("Login.aspx");
+                if (Convert.ToString(Session["TipoCliente"]) != "10") Response.Redirect("Index.aspx");
+                if (Convert.ToString(Session["TipoCliente"]) == "07") Response.Redirect("Principal.aspx");
+                if (
+                    Convert.ToString(Session["NumDocCliente"]) != "40000001" &&
+                    Convert.ToString(Session["NumDocCliente"]) != "700000002" &&
+                    Convert.ToString(Session["NumDocCliente"]) != "00000003"
+                    ) Response.Redirect("Principal.aspx");     
+            }
+        }
+
+
+        [WebMethod]
+        public static bool InicioPorcentajeLineaCDR()
+        {
+            try
+            {
+                var CDRstock = StockLN.getInstance().ListarCDR();
+                var List_Linea = ProductoLN.getInstance().ListadoLinea_Comision_CDR();
+            }
+
+            catch (Exception ex)
+            {
+                
+                throw ex;
+            }
+
+            return true;
+        }
+
+
+        [WebMethod]
+        public static List<Modelos.Cliente.CDR> ListaCDRPorcentaje()
+        {           
+            var lista = CdrLN.getInstance().ListaCDRPorcentaje();
+            return lista;
+       }
+
+        [WebMethod]
+        public static List<Modelos.Cliente.CDR> ListaPorcentajeLineaXCDR(string DNICDR)
+        {
+            var lista = CdrLN.getInstance().ListaPorcentajeLineaXCDR(DNICDR);
+            return lista;
+        }
+
+        /*ACTUALIZAR PorcentajeLinea */
+
+        [WebMethod]
+        public static bool ActualizarPorcentajeLineaCDR(int idPorcentaje, double porcentaje)
+        {
+            try
+            {
+                Modelos.Cliente.CDR porcentajeLinea = new Modelos.Cliente.CDR
+                {
+                    IdLineaCDR = idPorcentaje,
+                    Porcentaje = porcentaje
+                };
+                bool actualizar = CdrLN.getInstance().ActualizarPorcentajeLineaCDR(porcentajeLinea);
+                return true;
+            }
+            catch (Exception e)
+            {
+
+                throw e;
+            }      
+            
+        }
+
+        [WebMethod]
+        public static string ObtenerFecha()
+        {
+            string fecha = "";
+            try
+            {
+                 fecha = DateTime.Now.ToString();
+            }
+            catch (Exception e)
+            {
+                fecha = "";
+                throw e;
+            }
+
+            return fecha;
+            
+            
+        }
+
+    }
+}

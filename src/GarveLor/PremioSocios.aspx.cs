@@ -1,0 +1,92 @@
+using Modelos;
+using Negocios;
+using System;
+using System.Collections.Generic;
+using System.Web;
+using System.Web.UI.WebControls;
+using System.Web.Services;
+
+namespace GarveLor
+{
+    public partial class PremioSocios : System.Web.UI.Page
+    {
+        protected void Page_Load(object sender, EventArgs e)
+        {
+            Session["mostrarCompraTerminada"] = 0;
+
+            if (!this.Page.IsPostBack)
+            {
+                if (Session["IdCliente"] == null)
+                {
+                    Response.Redirect("Login.aspx");
+                }
+
+                if (Convert.ToString(Session["TipoCliente"]) == "" |
+                    Convert.ToString(Session["TipoCliente"]) == "03" |
+                    Convert.ToString(Session["TipoCliente"]) == "05"
+                   )
+                {
+                    Response.Redirect("Index.aspx");
+                }
+                if (Convert.ToString(Session["TipoCliente"]) == "10")
+                {
+                    Response.Redirect("Principal.aspx");
+                }                
+            }            
+        }
+         
+
+        [WebMethod]
+
+        public static List<PuntosComisiones> ListaGanadoresPremio()
+        {
+            int periodo = Convert.ToInt32(PeriodoLN.getInstance().ListarCodigoPeriodoActivaComision());
+            string dni = System.Convert.ToString(System.Web.HttpContext.Current.Session["NumDocCliente"]);
+            var L = new List<PuntosComisiones>();
+            try
+            {
+                L = PuntosNegocios.getInstance().ListaGanadoresPremio(dni.Trim(), periodo);
+            }
+            catch (System.Exception e)
+            {
+                throw e;
+            }
+            return L;
+        }
+
+
+        [System.Web.Services.WebMethod]
+        public static List<PuntosComisiones> ListaSociosCompresion()
+        {
+            int periodo = Convert.ToInt32(PeriodoLN.getInstance().ListarCodigoPeriodoActivaComision());
+            string dni = System.Convert.ToString(System.Web.HttpContext.Current.Session["NumDocCliente"]);
+            var L = new List<PuntosComisiones>();
+            try
+            {
+                L = PuntosNegocios.getInstance().ListaSociosComprimir(dni.Trim(), periodo);
+            }
+            catch (System.Exception e)
+            {
+                throw e;
+            }
+            return L;
+        }
+
+        [System.Web.Services.WebMethod]    
+        public static List<PuntosComisiones> ListaGanadoresPremioFiltro(int IDPPuntos)
+        {          
+           string dni = System.Convert.ToString(System.Web.HttpContext.Current.Session["NumDocCliente"]);
+            var L = new List<PuntosComisiones>();
+            try
+            {
+                L = PuntosNegocios.getInstance().ListaGanadoresPremio(dni.Trim(), IDPPuntos);
+            }
+            catch (System.Exception e)
+            {
+                throw e;
+            }
+           
+            return L;
+        }
+    }
+}

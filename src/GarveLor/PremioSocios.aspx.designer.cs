@@ -1,0 +1,7 @@
+namespace GarveLor
+{
+    public partial class PremioSocios
+    {
+        protected global::System.Web.UI.WebControls.DropDownList ddlPeriodo;
+    }
+}

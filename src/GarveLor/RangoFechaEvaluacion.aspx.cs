@@ -1,0 +1,59 @@
+using Modelos.Cliente.CDR;
+using Negocios;
+using System;
+using System.Collections.Generic;
+using System.Web;
+using System.Web.UI;
+using System.Web.UI.WebControls;
+using System.Web.Services;
+
+namespace GarveLor
+{
+    public class RangoFechaEvaluacionPedidos : System.Web.UI.Page
+    {
+        protected void Page_Load(object sender, EventArgs e)
+        {
+            if (!IsPostBack)
+            {
+                if (!System.Web.HttpContext.Current.Request.IsAuthenticated) Response.Redirect("Login.aspx");
+                if (Convert.ToString(Session["TipoCliente"]) != "10") Response.Redirect("Index.aspx");
+                if (Convert.ToString(Session["TipoCliente"]) == "07") Response.Redirect("Principal.aspx");
+                if (
+                    Convert.ToString(Session["NumDocCliente"]) != "40000001" &&
+                    Convert.ToString(Session["NumDocCliente"]) != "700000002" &&
+                    Convert.ToString(Session["NumDocCliente"]) != "00000003"
+                    ) Response.Redirect("Principal.aspx");
+            }
+        }
+
+        [WebMethod]
+        public static List<Modelos.Cliente.CDR.FechaPedidoComisionCDR> ListaFechasEvaluacionPedidoCDR()
+        {
+            var lista = CdrLN.getInstance().ListaFechasEvaluacionPedidoCDR();            
+            return lista;
+        }
+
+        //// Actualizar FechaEvaluacionPedido /////
+
+        [WebMethod]
+        public static bool ActualizarFechasEvaluacionPedidoCDR(int idPedidoS, string fechaInicioS, string fechaFinS)
+        {
+            try
+            {
+                var fechaEvaluacion = new FechaPedidoComisionCDR { 
+
+                    ID_Pedido = idPedidoS,
+                    FechaInicio = fechaInicioS,
+                    FechaFin = fechaFinS
+                   
+                };
+                var actualizar = CdrLN.getInstance().ActualizarFechasEvaluacionPedidoCDR(fechaEvaluacion);
+                return true;
+            }
+            catch (Exception e)
+            {
+                throw e;
+            }
+        }
+    }
+}

@@ -1,0 +1,11 @@
+namespace GarveLor
+{
+    public partial class atc
+    {
+        protected global::System.Web.UI.HtmlControls.HtmlInputGenericControl txtEmail;
+
+        protected global::System.Web.UI.HtmlControls.HtmlTextArea Detalle;
+
+        protected global::System.Web.UI.HtmlControls.HtmlButton btnSend2;
+    }
+}

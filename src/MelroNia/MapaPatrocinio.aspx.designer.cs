@@ -1,0 +1,7 @@
+namespace MelroNia
+{
+    public partial class MapaDePatrocinio
+    {
+        protected global::System.Web.UI.WebControls.DropDownList cboPeriodo;
+    }
+}
