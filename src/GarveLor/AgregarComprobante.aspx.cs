@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using System.Web.Services;
 using MelroNia.Custom;
 using Newtonsoft.Json;
-using Modelos.Cliente.CDR;
+using static Modelos.Cliente.CDR;
 
 namespace GarveLor
 {

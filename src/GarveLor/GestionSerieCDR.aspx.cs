@@ -1,5 +1,5 @@
 using Modelos;
-using Modelos.Cliente.CDR;
+using static Modelos.Cliente.CDR;
 using Negocios;
 using System;
 using System.Collections.Generic;

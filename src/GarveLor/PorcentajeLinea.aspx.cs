@@ -1,5 +1,5 @@
-using Modelos.Cliente;
-using Modelos.Cliente.CDR;
+using static Modelos.Cliente;
+using static Modelos.Cliente.CDR;
 using Negocios;
 using System;
 using System.Collections.Generic;

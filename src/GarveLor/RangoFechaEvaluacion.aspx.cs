@@ -1,4 +1,4 @@
-using Modelos.Cliente.CDR;
+using static Modelos.Cliente.CDR;
 using Negocios;
 using System;
 using System.Collections.Generic;

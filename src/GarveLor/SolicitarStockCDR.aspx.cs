@@ -1,6 +1,6 @@
 using Modelos;
 using Modelos.Authenticate;
-using Modelos.Cliente.CDR;
+using static Modelos.Cliente.CDR;
 using Modelos.TokenPE;
 using Modelos.TupayInfo;
 using Negocios;

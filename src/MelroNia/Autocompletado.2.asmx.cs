@@ -9,7 +9,7 @@ namespace MelroNia
     using System.Web.Services;
     using System.Web.Http.Cors;
     using Modelos;
-    using Modelos.Cliente.CDR;
+    using static Modelos.Cliente.CDR;
     using Modelos.kushkiV1;
     using Modelos.TokenPE.Anulacion;
     using iTextSharp.text;

@@ -1,6 +1,6 @@
 using Modelos;
 using Modelos.Base;
-using Modelos.Cliente;
+using static Modelos.Cliente;
 using NPOI.SS.Formula.Functions;
 using NPOI.XSSF.UserModel;
 using Negocios;

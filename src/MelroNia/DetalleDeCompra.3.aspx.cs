@@ -6,7 +6,7 @@ using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using Modelos;
-using Modelos.Cliente;
+using static Modelos.Cliente;
 using System.Data;
 using Newtonsoft.Json;
 using Modelos.ProductoV2;

@@ -1,6 +1,6 @@
 using Modelos;
-using Modelos.Cliente;
-using Modelos.Cliente.CDR;
+using static Modelos.Cliente;
+using static Modelos.Cliente.CDR;
 using Modelos.Compra;
 using Modelos.ProductoV2;
 using Negocios;

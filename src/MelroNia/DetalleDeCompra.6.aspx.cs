@@ -1,6 +1,6 @@
 using Modelos;
 using Modelos.Authenticate;
-using Modelos.Cliente;
+using static Modelos.Cliente;
 using Modelos.ProductoV2;
 using Negocios;
 using System;

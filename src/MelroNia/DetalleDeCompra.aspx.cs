@@ -1,6 +1,6 @@
 using Modelos;
 using Modelos.ArchivosPDF;
-using Modelos.Cliente;
+using static Modelos.Cliente;
 using Negocios;
 using System;
 using System.Collections.Generic;

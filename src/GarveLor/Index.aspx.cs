@@ -1,0 +1,11 @@
+using System;
+
+namespace GarveLor
+{
+    public partial class Index : System.Web.UI.Page
+    {
+        protected void Page_Load(object sender, EventArgs e)
+        {
+        }
+    }
+}

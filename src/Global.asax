@@ -1,0 +1,1 @@
+<%@ Application Inherits="GarveLor.Global" Language="C#" %>

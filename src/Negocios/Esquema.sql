@@ -1,0 +1,69 @@
+CREATE TABLE IF NOT EXISTS TipoCliente (
+    idTipoCliente TEXT PRIMARY KEY,
+    descripcion TEXT
+);
+
+CREATE TABLE IF NOT EXISTS Cliente (
+    idCliente TEXT PRIMARY KEY,
+    numeroDoc TEXT UNIQUE,
+    usuario TEXT UNIQUE,
+    clave TEXT,
+    nombre TEXT,
+    apellidoPat TEXT,
+    apellidoMat TEXT,
+    apodo TEXT,
+    fechaNac TEXT,
+    sexo TEXT,
+    tipoDoc TEXT,
+    correo TEXT,
+    telefono TEXT,
+    celular TEXT,
+    pais TEXT,
+    departamento TEXT,
+    provincia TEXT,
+    ditrito TEXT,
+    direccion TEXT,
+    referencia TEXT,
+    nroCtaDetraccion TEXT,
+    ruc TEXT,
+    nombreBanco TEXT,
+    nroCtaDeposito TEXT,
+    nroCtaInterbancaria TEXT,
+    tipoCliente TEXT,
+    patrocinador TEXT,
+    upline TEXT,
+    tipoEstablecimiento TEXT,
+    imagen TEXT,
+    FechaRegistro TEXT,
+    IdPeruShop TEXT,
+    IdPackete INTEGER,
+    Packete TEXT,
+    FechaPackete TEXT,
+    factorComision TEXT,
+    paisTienda TEXT,
+    Ubigeo TEXT
+);
+
+CREATE TABLE IF NOT EXISTS PERIODOCDR (
+    IdPeriodo INTEGER PRIMARY KEY AUTOINCREMENT,
+    Descripcion TEXT,
+    FechaInicio TEXT,
+    FechaFin TEXT
+);
+
+CREATE TABLE IF NOT EXISTS ComisionLineaCDR (
+    IDPeriodoCDR INTEGER,
+    DniCDR TEXT,
+    Comision REAL,
+    LineaCredito REAL
+);
+
+INSERT OR IGNORE INTO TipoCliente (idTipoCliente, descripcion) VALUES
+    ('03', 'ELITE'), ('05', 'CONSULTOR'), ('06', 'SOCIO EMPRESARIAL'), ('07', 'CDR'),
+    ('08', 'CONSULTOR INDEPENDIENTE'), ('09', 'CDR EMPRESARIAL'), ('10', 'ADMINISTRADOR');
+
+INSERT OR IGNORE INTO Cliente (idCliente, numeroDoc, usuario, clave, nombre, apellidoPat, apellidoMat, apodo, tipoDoc, correo, pais, paisTienda, tipoCliente, FechaRegistro) VALUES
+    ('1', '10000001', 'ADMIN1', 'Admin2027', 'ADMINISTRADOR', 'UNO', '', 'ADMIN1', '1', 'admin1@localhost', '01', '01', '10', '01/01/2027'),
+    ('2', '40000001', 'ADMIN2', 'Admin2027', 'ADMINISTRADOR', 'DOS', '', 'ADMIN2', '1', 'admin2@localhost', '01', '01', '10', '01/01/2027'),
+    ('3', '00000001', 'ADMIN3', 'Admin2027', 'ADMINISTRADOR', 'TRES', '', 'ADMIN3', '1', 'admin3@localhost', '01', '01', '10', '01/01/2027'),
+    ('4', '45750970', 'ADMIN4', 'Admin2027', 'ADMINISTRADOR', 'CUATRO', '', 'ADMIN4', '1', 'admin4@localhost', '02', '02', '10', '01/01/2027');

@@ -1,0 +1,26 @@
+#!/usr/bin/env bash
+# Builds the site and starts it on 127.0.0.1:8085: fastcgi-mono-server4 behind nginx (nginx.conf).
+# The database (src/App_Data/GarveLor.db) is created on the first start. "./start.sh stop" stops it.
+set -e
+cd "$(dirname "$0")"
+mkdir -p .run src/App_Data
+
+stop() {
+    [ -f .run/nginx.pid ] && kill "$(cat .run/nginx.pid)" 2>/dev/null || true
+    [ -f .run/mono.pid ] && kill "$(cat .run/mono.pid)" 2>/dev/null || true
+    rm -f .run/nginx.pid .run/mono.pid
+    sleep 1
+}
+stop
+[ "${1:-}" = "stop" ] && exit 0
+
+dotnet build src/GarveLor.csproj -nologo -v q
+export MONO_IOMAP=all
+nohup fastcgi-mono-server4 /applications=/:"$PWD/src" /socket=tcp:127.0.0.1:9005 > .run/mono.log 2>&1 &
+echo $! > .run/mono.pid
+nginx -p "$PWD/" -c nginx.conf
+for i in $(seq 1 60); do
+    curl -s -o /dev/null -w '%{http_code}' http://127.0.0.1:8085/Login.aspx | grep -q 200 && break
+    sleep 2
+done
+echo "Site: http://127.0.0.1:8085/Login.aspx"

@@ -1,0 +1,34 @@
+using Newtonsoft.Json.Linq;
+using System;
+using System.Linq;
+using Xunit;
+
+namespace Tests
+{
+    [Collection("Sitio")]
+    public class PeriodoCDRTests
+    {
+        [Fact]
+        public void RegistraListaYActualizaPeriodosConSuFilaInicialPorCDRDePeru()
+        {
+            Sitio.Sql("INSERT OR IGNORE INTO Cliente (idCliente, numeroDoc, usuario, clave, apodo, tipoCliente, paisTienda) VALUES " +
+                "('901', '70000901', 'CDRPERU', 'x', 'CDR PERU', '07', '01'), ('902', '70000902', 'CDRBOLIVIA', 'x', 'CDR BOLIVIA', '07', '02')");
+            var admin = Sitio.Administrador("admin2");
+
+            Assert.True((bool)Sitio.Metodo(admin, "PeriodoCDR.aspx/RegistrarPeriodoCDR",
+                new { nom_periodoSend = "Enero 2027", fecInicioSend = "01/01/2027", fecFinSend = "31/01/2027" }));
+            var periodo = Sitio.Metodo(admin, "PeriodoCDR.aspx/ListaPeriodoCDR", new { }).Last();
+            Assert.Equal("Enero 2027", (string)periodo["Descripcion"]);
+            Assert.Equal("31/01/2027", (string)periodo["FechaFin"]);
+            int id = (int)periodo["IdPeriodo"];
+            Assert.Equal(1L, Sitio.Sql("SELECT COUNT(*) FROM ComisionLineaCDR WHERE IDPeriodoCDR = " + id + " AND DniCDR = '70000901'"));
+            Assert.Equal(0L, Sitio.Sql("SELECT COUNT(*) FROM ComisionLineaCDR WHERE IDPeriodoCDR = " + id + " AND DniCDR = '70000902'"));
+
+            Assert.True((bool)Sitio.Metodo(admin, "PeriodoCDR.aspx/ActualizarPeriodoCDR",
+                new { id_periodoSend = id.ToString(), nom_periodoSend = "Enero 2027 bis", fecInicioSend = "02/01/2027", fecFinSend = "30/01/2027" }));
+            var actualizado = Sitio.Metodo(admin, "PeriodoCDR.aspx/ListaPeriodoCDR", new { }).Single(p => (int)p["IdPeriodo"] == id);
+            Assert.Equal("Enero 2027 bis", (string)actualizado["Descripcion"]);
+            Assert.Equal("02/01/2027", (string)actualizado["FechaInicio"]);
+        }
+    }
+}
