@@ -19,7 +19,7 @@ namespace Tests
     /// </summary>
     public class Sitio : IDisposable
     {
-        public const string Base = "http://127.0.0.1:8095/";
+        public static string Base;
         public const string ClaveAdmin = "Admin2027";
         private static string raiz;
         private readonly Process mono;
@@ -28,6 +28,8 @@ namespace Tests
         {
             string repo = AppDomain.CurrentDomain.BaseDirectory;
             while (!File.Exists(Path.Combine(repo, "nginx.conf"))) repo = Path.GetDirectoryName(repo.TrimEnd('/'));
+            int puerto = PuertoLibre(), puertoMono = PuertoLibre();
+            Base = "http://127.0.0.1:" + puerto + "/";
             raiz = Path.Combine(Path.GetTempPath(), "garvelor-tests-" + Process.GetCurrentProcess().Id);
             string sitio = Path.Combine(raiz, "site");
             Directory.CreateDirectory(Path.Combine(raiz, ".run"));
@@ -41,9 +43,9 @@ namespace Tests
             string config = Path.Combine(sitio, "Web.config");
             File.WriteAllText(config, File.ReadAllText(config).Replace("|DataDirectory|/GarveLor.db", Path.Combine(raiz, "pruebas.db")));
             File.WriteAllText(Path.Combine(raiz, "nginx.conf"), File.ReadAllText(Path.Combine(repo, "nginx.conf"))
-                .Replace("127.0.0.1:8085", "127.0.0.1:8095").Replace("127.0.0.1:9005", "127.0.0.1:9015").Replace("root src;", "root site;"));
+                .Replace("127.0.0.1:8085", "127.0.0.1:" + puerto).Replace("127.0.0.1:9005", "127.0.0.1:" + puertoMono).Replace("root src;", "root site;"));
 
-            var inicio = new ProcessStartInfo("fastcgi-mono-server4", "/applications=/:" + sitio + " /socket=tcp:127.0.0.1:9015")
+            var inicio = new ProcessStartInfo("fastcgi-mono-server4", "/applications=/:" + sitio + " /socket=tcp:127.0.0.1:" + puertoMono)
             {
                 UseShellExecute = false,
                 RedirectStandardOutput = true,
@@ -68,6 +70,15 @@ namespace Tests
                 }
             }
             throw new InvalidOperationException("the site did not start");
+        }
+
+        private static int PuertoLibre()
+        {
+            var escucha = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
+            escucha.Start();
+            int puerto = ((IPEndPoint)escucha.LocalEndpoint).Port;
+            escucha.Stop();
+            return puerto;
         }
 
         /// <summary>A client that keeps cookies and does not follow redirects.</summary>

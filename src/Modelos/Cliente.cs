@@ -43,12 +43,27 @@ namespace Modelos
 
         public partial class CDR
         {
+            public int IdLineaCDR { get; set; }
+            public string IdLinea { get; set; }
+            public string CDRPS { get; set; }
+            public double Porcentaje { get; set; }
+
             public class PERIODOCDR
             {
                 public int IdPeriodo { get; set; }
                 public string Descripcion { get; set; }
                 public string FechaInicio { get; set; }
                 public string FechaFin { get; set; }
+            }
+
+            public class InversionCDR
+            {
+                public int IdInversion { get; set; }
+                public System.DateTime Fecha { get; set; }
+                public decimal Monto { get; set; }
+                public string DNICDR { get; set; }
+                public string IdInicial { get; set; }
+                public int TipoCompra { get; set; }
             }
         }
     }

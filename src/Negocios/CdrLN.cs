@@ -50,5 +50,29 @@ namespace Negocios
                 return cn.Execute("INSERT INTO ComisionLineaCDR (IDPeriodoCDR, DniCDR, Comision, LineaCredito) VALUES (@idPeriodo, @dniCDR, 0, 0)", new { idPeriodo, dniCDR }) > 0;
             }
         }
+
+        public bool RegistroInversionCDR(InversionCDR inversion)
+        {
+            using (var cn = Conexion.getInstance().Conectar())
+            {
+                return cn.Execute("INSERT INTO InversionCDR (Fecha, Monto, DNICDR, IdInicial, TipoCompra) VALUES (@Fecha, @Monto, @DNICDR, @IdInicial, @TipoCompra)", inversion) > 0;
+            }
+        }
+
+        public bool RegistroSeriePuntoVenta(string dniCDR, string serie)
+        {
+            using (var cn = Conexion.getInstance().Conectar())
+            {
+                return cn.Execute("INSERT INTO SerieCDR (DNICDR, Serie) VALUES (@dniCDR, @serie)", new { dniCDR, serie }) > 0;
+            }
+        }
+
+        public bool RegistroPorcentajeLineaCDR(Modelos.Cliente.CDR porcentaje)
+        {
+            using (var cn = Conexion.getInstance().Conectar())
+            {
+                return cn.Execute("INSERT INTO PorcentajeLineaCDR (IdLinea, CDRPS, Porcentaje) VALUES (@IdLinea, @CDRPS, @Porcentaje)", porcentaje) > 0;
+            }
+        }
     }
 }

@@ -1,5 +1,6 @@
 using Dapper;
 using Modelos;
+using System;
 using System.Linq;
 
 namespace Negocios
@@ -24,6 +25,15 @@ namespace Negocios
             {
                 return cn.Query<Cliente>("SELECT * FROM Cliente WHERE usuario = @usuario AND clave = @clave",
                     new { usuario = usuario.Trim().ToUpper(), clave }).FirstOrDefault();
+            }
+        }
+
+        public bool RegistroModificaciones(string usuario, DateTime fecha, string accion, string detalle)
+        {
+            using (var cn = Conexion.getInstance().Conectar())
+            {
+                return cn.Execute("INSERT INTO Modificaciones (Usuario, Fecha, Accion, Detalle) VALUES (@usuario, @fecha, @accion, @detalle)",
+                    new { usuario, fecha, accion, detalle }) > 0;
             }
         }
     }

@@ -58,6 +58,50 @@ CREATE TABLE IF NOT EXISTS ComisionLineaCDR (
     LineaCredito REAL
 );
 
+CREATE TABLE IF NOT EXISTS Modificaciones (
+    IdModificacion INTEGER PRIMARY KEY AUTOINCREMENT,
+    Usuario TEXT,
+    Fecha DATETIME,
+    Accion TEXT,
+    Detalle TEXT
+);
+
+CREATE TABLE IF NOT EXISTS Pais (
+    Codigo TEXT PRIMARY KEY,
+    Nombre TEXT
+);
+
+CREATE TABLE IF NOT EXISTS LineaCDR (
+    idLinea TEXT PRIMARY KEY,
+    nombreLinea TEXT
+);
+
+CREATE TABLE IF NOT EXISTS InversionCDR (
+    IdInversion INTEGER PRIMARY KEY AUTOINCREMENT,
+    Fecha DATETIME,
+    Monto DECIMAL,
+    DNICDR TEXT,
+    IdInicial TEXT,
+    TipoCompra INTEGER
+);
+
+CREATE TABLE IF NOT EXISTS SerieCDR (
+    IdSerie INTEGER PRIMARY KEY AUTOINCREMENT,
+    DNICDR TEXT,
+    Serie TEXT
+);
+
+CREATE TABLE IF NOT EXISTS PorcentajeLineaCDR (
+    IdLineaCDR INTEGER PRIMARY KEY AUTOINCREMENT,
+    IdLinea TEXT,
+    CDRPS TEXT,
+    Porcentaje REAL
+);
+
+INSERT OR IGNORE INTO Pais (Codigo, Nombre) VALUES ('01', 'PERU'), ('02', 'BOLIVIA');
+
+INSERT OR IGNORE INTO LineaCDR (idLinea, nombreLinea) VALUES ('01', 'NUTRICION'), ('02', 'CUIDADO PERSONAL'), ('03', 'BEBIDAS');
+
 INSERT OR IGNORE INTO TipoCliente (idTipoCliente, descripcion) VALUES
     ('03', 'ELITE'), ('05', 'CONSULTOR'), ('06', 'SOCIO EMPRESARIAL'), ('07', 'CDR'),
     ('08', 'CONSULTOR INDEPENDIENTE'), ('09', 'CDR EMPRESARIAL'), ('10', 'ADMINISTRADOR');
@@ -67,3 +111,9 @@ INSERT OR IGNORE INTO Cliente (idCliente, numeroDoc, usuario, clave, nombre, ape
     ('2', '40000001', 'ADMIN2', 'Admin2027', 'ADMINISTRADOR', 'DOS', '', 'ADMIN2', '1', 'admin2@localhost', '01', '01', '10', '01/01/2027'),
     ('3', '00000001', 'ADMIN3', 'Admin2027', 'ADMINISTRADOR', 'TRES', '', 'ADMIN3', '1', 'admin3@localhost', '01', '01', '10', '01/01/2027'),
     ('4', '45750970', 'ADMIN4', 'Admin2027', 'ADMINISTRADOR', 'CUATRO', '', 'ADMIN4', '1', 'admin4@localhost', '02', '02', '10', '01/01/2027');
+
+-- Socios: administración de socios y CDR, pre-registro, perfil
+
+-- Productos y promociones
+
+-- Configuración de los CDR

@@ -21,6 +21,11 @@ namespace Negocios
 
         public List<StockCDR> ListarCDRStock()
         {
+            return ListarCDR();
+        }
+
+        public List<StockCDR> ListarCDR()
+        {
             using (var cn = Conexion.getInstance().Conectar())
             {
                 return cn.Query<StockCDR>("SELECT numeroDoc AS DNICDR, apodo AS CDRPS, paisTienda AS Pais FROM Cliente WHERE tipoCliente = '07' ORDER BY apodo").ToList();
