@@ -6,10 +6,14 @@ cd "$(dirname "$0")"
 mkdir -p .run src/App_Data
 
 stop() {
-    [ -f .run/nginx.pid ] && kill "$(cat .run/nginx.pid)" 2>/dev/null || true
-    [ -f .run/mono.pid ] && kill "$(cat .run/mono.pid)" 2>/dev/null || true
-    rm -f .run/nginx.pid .run/mono.pid
-    sleep 1
+    for f in .run/nginx.pid .run/mono.pid; do
+        if [ -f $f ]; then
+            pid=$(cat $f)
+            kill "$pid" 2>/dev/null || true
+            while kill -0 "$pid" 2>/dev/null; do sleep 0.2; done
+            rm -f $f
+        fi
+    done
 }
 stop
 [ "${1:-}" = "stop" ] && exit 0
