@@ -117,3 +117,30 @@ INSERT OR IGNORE INTO Cliente (idCliente, numeroDoc, usuario, clave, nombre, ape
 -- Productos y promociones
 
 -- Configuración de los CDR
+
+CREATE TABLE IF NOT EXISTS FechaPedidoComisionCDR (
+    ID_Pedido INTEGER PRIMARY KEY,
+    FechaInicio TEXT,
+    FechaFin TEXT
+);
+
+CREATE TABLE IF NOT EXISTS SustraccionInversion (
+    ID_sustraccion INTEGER PRIMARY KEY AUTOINCREMENT,
+    DNI_CDR TEXT,
+    Sustraccion REAL,
+    Observacion TEXT
+);
+
+CREATE TABLE IF NOT EXISTS Horas_Limite_YW (
+    Id INTEGER PRIMARY KEY AUTOINCREMENT,
+    NombreYW TEXT,
+    Horas INTEGER
+);
+
+CREATE TABLE IF NOT EXISTS MontosValidacion (
+    Id INTEGER PRIMARY KEY AUTOINCREMENT,
+    Monto REAL,
+    Descripcion TEXT
+);
+
+INSERT OR IGNORE INTO FechaPedidoComisionCDR (ID_Pedido, FechaInicio, FechaFin) VALUES (1, '', '');
