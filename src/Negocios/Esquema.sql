@@ -115,5 +115,131 @@ INSERT OR IGNORE INTO Cliente (idCliente, numeroDoc, usuario, clave, nombre, ape
 -- Socios: administración de socios y CDR, pre-registro, perfil
 
 -- Productos y promociones
+CREATE TABLE IF NOT EXISTS Producto (
+    IdProducto TEXT PRIMARY KEY,
+    Linea TEXT,
+    UnidadMedida TEXT,
+    Contenido TEXT,
+    Descripcion TEXT,
+    UnidadPresentacion INTEGER,
+    IdPresentacion TEXT,
+    PrecioUnitario DECIMAL,
+    Puntos DECIMAL,
+    Paquete TEXT,
+    precioCDR DECIMAL,
+    Promocion INTEGER,
+    PuntosPromocion DECIMAL,
+    LineaCDR TEXT,
+    Corazones DECIMAL,
+    Canal TEXT,
+    Pais TEXT
+);
+
+CREATE TABLE IF NOT EXISTS ProductoPais (
+    IdProductoxPais TEXT PRIMARY KEY,
+    IdProducto TEXT,
+    Nombre TEXT,
+    IdProductoPeruShop TEXT,
+    Foto TEXT,
+    Pais TEXT,
+    Prod_Promo INTEGER
+);
+
+CREATE TABLE IF NOT EXISTS StockCDR (
+    IdStock INTEGER PRIMARY KEY AUTOINCREMENT,
+    DNICDR TEXT,
+    IDProducto TEXT,
+    IDPS TEXT,
+    Imagen TEXT,
+    Cantidad INTEGER,
+    IDProductoXPais TEXT,
+    ControlStock INTEGER,
+    ProdPromo INTEGER,
+    Pais TEXT
+);
+
+CREATE TABLE IF NOT EXISTS LineaProducto (
+    idLinea TEXT PRIMARY KEY,
+    nombreLinea TEXT
+);
+
+CREATE TABLE IF NOT EXISTS Presentacion (
+    idPresentacion TEXT PRIMARY KEY,
+    nombrePresentacion TEXT
+);
+
+CREATE TABLE IF NOT EXISTS PaqueteNatura (
+    idPaquete TEXT PRIMARY KEY,
+    nombrePaquete TEXT
+);
+
+CREATE TABLE IF NOT EXISTS PeriodoComision (
+    idPeriodoComision INTEGER PRIMARY KEY AUTOINCREMENT,
+    nombre TEXT,
+    fechaInicio TEXT,
+    fechaFin TEXT
+);
+
+CREATE TABLE IF NOT EXISTS ReglasProductoVD (
+    IdRegla INTEGER PRIMARY KEY AUTOINCREMENT,
+    Pais TEXT,
+    UnidadesConsultor INTEGER,
+    PeriodoConsultor INTEGER,
+    AntiguedadConsultor INTEGER,
+    UnidadesPatrocinador INTEGER,
+    PeriodoPatrocinador INTEGER,
+    AntiguedadPatrocinador INTEGER
+);
+
+CREATE TABLE IF NOT EXISTS Regla_X_Producto (
+    IdRegla INTEGER,
+    IdProductoXPais TEXT
+);
+
+CREATE TABLE IF NOT EXISTS PromocionUnica (
+    IdPromo INTEGER PRIMARY KEY AUTOINCREMENT,
+    ProductoPais TEXT,
+    FechaInicio TEXT,
+    FechaFin TEXT,
+    Estado INTEGER,
+    Cantidad INTEGER
+);
+
+CREATE TABLE IF NOT EXISTS PromoUnica_TC (
+    IdPromo INTEGER PRIMARY KEY AUTOINCREMENT,
+    Pais TEXT,
+    Maximo_uni INTEGER,
+    Estado INTEGER
+);
+
+CREATE TABLE IF NOT EXISTS PromoUnica_TC_X_Producto (
+    IdPromo INTEGER,
+    IdProductoXPais TEXT
+);
+
+CREATE TABLE IF NOT EXISTS PromoUnica_Paquete (
+    IdPromoU INTEGER PRIMARY KEY AUTOINCREMENT,
+    IdProductoXPais TEXT,
+    Pais TEXT,
+    Maximo_uni INTEGER,
+    Obligatorio INTEGER,
+    Estado INTEGER
+);
+
+CREATE TABLE IF NOT EXISTS PromoUnica_by_TCliente (
+    IdPromoU INTEGER,
+    TipoCliente TEXT
+);
+
+CREATE TABLE IF NOT EXISTS PromoUnica_by_TCompra (
+    IdPromoU INTEGER,
+    TipoCompra TEXT
+);
+
+INSERT OR IGNORE INTO LineaProducto (idLinea, nombreLinea) VALUES ('01', 'NUTRICION'), ('02', 'CUIDADO PERSONAL'), ('03', 'BEBIDAS'), ('04', 'BEAUTY PLUS');
+
+INSERT OR IGNORE INTO Presentacion (idPresentacion, nombrePresentacion) VALUES ('01', 'UNIDAD'), ('02', 'CAJA'), ('03', 'FRASCO'), ('04', 'SOBRE');
+
+INSERT OR IGNORE INTO PaqueteNatura (idPaquete, nombrePaquete) VALUES ('00', 'SIN PAQUETE'), ('01', 'PAQUETE BASICO'), ('02', 'PAQUETE EMPRESARIAL');
 
 -- Configuración de los CDR
