@@ -8,13 +8,18 @@ mkdir -p .run src/App_Data
 stop() {
     [ -f .run/nginx.pid ] && kill "$(cat .run/nginx.pid)" 2>/dev/null || true
     [ -f .run/mono.pid ] && kill "$(cat .run/mono.pid)" 2>/dev/null || true
-    rm -f .run/nginx.pid .run/mono.pid
+    [ -f .run/servicios.pid ] && kill "$(cat .run/servicios.pid)" 2>/dev/null || true
+    rm -f .run/nginx.pid .run/mono.pid .run/servicios.pid
     sleep 1
 }
 stop
 [ "${1:-}" = "stop" ] && exit 0
 
 dotnet build src/GarveLor.csproj -nologo -v q
+dotnet build stubs/Servicios/Servicios.csproj -nologo -v q
+# The stand-ins for outside services (stubs/Servicios); what they receive is kept under .run/ (mail in .run/correo/).
+nohup mono stubs/Servicios/bin/Servicios.exe carpeta=.run smtp=2525 > .run/servicios.log 2>&1 &
+echo $! > .run/servicios.pid
 export MONO_IOMAP=all
 nohup fastcgi-mono-server4 /applications=/:"$PWD/src" /socket=tcp:127.0.0.1:9005 > .run/mono.log 2>&1 &
 echo $! > .run/mono.pid

@@ -103,8 +103,8 @@ namespace GarveLor
       );
             correo.BodyEncoding = System.Text.Encoding.UTF8;//Codificacion del Cuerpo
             correo.IsBodyHtml = false;
-            SmtpClient envio = new SmtpClient("correo.example", 25);
-            envio.Credentials = new System.Net.NetworkCredential("atc@correo.example", "<SMTP_PASSWORD>");
+            SmtpClient envio = new SmtpClient(System.Configuration.ConfigurationManager.AppSettings["SmtpAtcHost"], Convert.ToInt32(System.Configuration.ConfigurationManager.AppSettings["SmtpAtcPuerto"]));
+            envio.Credentials = new System.Net.NetworkCredential(System.Configuration.ConfigurationManager.AppSettings["SmtpAtcUsuario"], System.Configuration.ConfigurationManager.AppSettings["SmtpAtcClave"]);
             envio.DeliveryMethod = SmtpDeliveryMethod.Network;
             //Envio del mensaje
             try

@@ -2,7 +2,7 @@ namespace GarveLor
 {
     public partial class atc
     {
-        protected global::System.Web.UI.HtmlControls.HtmlInputGenericControl txtEmail;
+        protected global::System.Web.UI.HtmlControls.HtmlInputText txtEmail;
 
         protected global::System.Web.UI.HtmlControls.HtmlTextArea Detalle;
 

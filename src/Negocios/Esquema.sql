@@ -1,6 +1,6 @@
 CREATE TABLE IF NOT EXISTS TipoCliente (
-    idTipoCliente TEXT PRIMARY KEY,
-    descripcion TEXT
+    IdTipo TEXT PRIMARY KEY,
+    tipo TEXT
 );
 
 CREATE TABLE IF NOT EXISTS Cliente (
@@ -41,7 +41,13 @@ CREATE TABLE IF NOT EXISTS Cliente (
     FechaPackete TEXT,
     factorComision TEXT,
     paisTienda TEXT,
-    Ubigeo TEXT
+    Ubigeo TEXT,
+    CDRPremio TEXT,
+    CodigoPostal TEXT,
+    PreRegistro INTEGER,
+    archivo_DNI TEXT,
+    archivo_Direccion TEXT,
+    FechaClave DATETIME
 );
 
 CREATE TABLE IF NOT EXISTS PERIODOCDR (
@@ -102,7 +108,7 @@ INSERT OR IGNORE INTO Pais (Codigo, Nombre) VALUES ('01', 'PERU'), ('02', 'BOLIV
 
 INSERT OR IGNORE INTO LineaCDR (idLinea, nombreLinea) VALUES ('01', 'NUTRICION'), ('02', 'CUIDADO PERSONAL'), ('03', 'BEBIDAS');
 
-INSERT OR IGNORE INTO TipoCliente (idTipoCliente, descripcion) VALUES
+INSERT OR IGNORE INTO TipoCliente (IdTipo, tipo) VALUES
     ('03', 'ELITE'), ('05', 'CONSULTOR'), ('06', 'SOCIO EMPRESARIAL'), ('07', 'CDR'),
     ('08', 'CONSULTOR INDEPENDIENTE'), ('09', 'CDR EMPRESARIAL'), ('10', 'ADMINISTRADOR');
 
@@ -113,6 +119,123 @@ INSERT OR IGNORE INTO Cliente (idCliente, numeroDoc, usuario, clave, nombre, ape
     ('4', '45750970', 'ADMIN4', 'Admin2027', 'ADMINISTRADOR', 'CUATRO', '', 'ADMIN4', '1', 'admin4@localhost', '02', '02', '10', '01/01/2027');
 
 -- Socios: administración de socios y CDR, pre-registro, perfil
+-- Cliente.FechaClave: when the partner last chose its password on EditarPerfil (NULL: given by someone else).
+CREATE TABLE IF NOT EXISTS PreguntaSeguridad (
+    idCliente TEXT PRIMARY KEY,
+    Pregunta TEXT,
+    Respuesta TEXT
+);
+
+CREATE TABLE IF NOT EXISTS Packete (
+    IdPackete INTEGER PRIMARY KEY,
+    Codigo TEXT UNIQUE,
+    _Packete TEXT
+);
+
+-- The stores (establecimientos); numeroDoc is the DNI of the CDR that runs it.
+CREATE TABLE IF NOT EXISTS Establecimiento (
+    IdPeruShop TEXT PRIMARY KEY,
+    apodo TEXT,
+    numeroDoc TEXT,
+    ruc TEXT,
+    Premio INTEGER
+);
+
+CREATE TABLE IF NOT EXISTS Departamento (
+    Codigo TEXT PRIMARY KEY,
+    Nombre TEXT,
+    CodigoPais TEXT
+);
+
+CREATE TABLE IF NOT EXISTS Provincia (
+    Codigo TEXT PRIMARY KEY,
+    Nombre TEXT,
+    CodigoDepartamento TEXT
+);
+
+CREATE TABLE IF NOT EXISTS Distrito (
+    Codigo TEXT PRIMARY KEY,
+    Nombre TEXT,
+    CodigoProvincia TEXT
+);
+
+CREATE TABLE IF NOT EXISTS Periodo (
+    idPeriodo INTEGER PRIMARY KEY AUTOINCREMENT,
+    nombre TEXT,
+    fechaInicio TEXT,
+    fechaFin TEXT
+);
+
+CREATE TABLE IF NOT EXISTS PeriodoComision (
+    idPeriodoComision INTEGER PRIMARY KEY AUTOINCREMENT,
+    nombre TEXT,
+    fechaInicio TEXT,
+    fechaFin TEXT
+);
+
+-- A partner's row in each points period.
+CREATE TABLE IF NOT EXISTS PeriodoCliente (
+    idPeriodo INTEGER,
+    idCliente TEXT,
+    numeroDoc TEXT,
+    factorComision TEXT,
+    tipoCliente TEXT,
+    patrocinador TEXT
+);
+
+-- A partner's rows in each commission period: Pais '01' general, '02' Bolivia, '08' EEUU.
+CREATE TABLE IF NOT EXISTS PeriodoComisionCliente (
+    idPeriodoComision INTEGER,
+    Pais TEXT,
+    idCliente TEXT,
+    numeroDoc TEXT,
+    factorComision TEXT,
+    patrocinador TEXT,
+    tipoCliente TEXT
+);
+
+CREATE TABLE IF NOT EXISTS RetencionSocio (
+    idPeriodoComision INTEGER,
+    idCliente TEXT,
+    numeroDoc TEXT,
+    Retencion REAL
+);
+
+CREATE TABLE IF NOT EXISTS Compra (
+    Ticket TEXT PRIMARY KEY,
+    IdCliente TEXT
+);
+
+CREATE TABLE IF NOT EXISTS DatosPersonalesCDR (
+    DniCDR TEXT,
+    Nombres TEXT,
+    ApellidoPat TEXT,
+    ApellidoMat TEXT,
+    Documento TEXT
+);
+
+CREATE TABLE IF NOT EXISTS LimiteSD (
+    DNICDR TEXT,
+    Limite REAL,
+    Estado INTEGER
+);
+
+INSERT OR IGNORE INTO TipoCliente (IdTipo, tipo) VALUES ('01', 'SOCIO');
+
+INSERT OR IGNORE INTO Packete (IdPackete, Codigo, _Packete) VALUES (1, '01', 'BASICO'), (2, '05', 'CONSULTOR'), (3, '06', 'ELITE');
+
+INSERT OR IGNORE INTO Establecimiento (IdPeruShop, apodo, numeroDoc, ruc, Premio) VALUES
+    ('PS01', 'TIENDA LIMA', '', '20100000001', 1), ('PS02', 'TIENDA LA PAZ', '', '1000000001', 0);
+
+INSERT OR IGNORE INTO Departamento (Codigo, Nombre, CodigoPais) VALUES
+    ('0115', 'LIMA', '01'), ('0104', 'AREQUIPA', '01'), ('0202', 'LA PAZ', '02'), ('0207', 'SANTA CRUZ', '02');
+
+INSERT OR IGNORE INTO Provincia (Codigo, Nombre, CodigoDepartamento) VALUES
+    ('011501', 'LIMA', '0115'), ('010401', 'AREQUIPA', '0104'), ('020201', 'MURILLO', '0202'), ('020701', 'ANDRES IBANEZ', '0207');
+
+INSERT OR IGNORE INTO Distrito (Codigo, Nombre, CodigoProvincia) VALUES
+    ('01150101', 'LIMA', '011501'), ('01150122', 'MIRAFLORES', '011501'), ('01040101', 'AREQUIPA', '010401'),
+    ('02020101', 'LA PAZ', '020201'), ('02070101', 'SANTA CRUZ DE LA SIERRA', '020701');
 
 -- Productos y promociones
 

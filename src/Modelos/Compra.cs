@@ -1,0 +1,7 @@
+namespace Modelos
+{
+    public partial class Compra
+    {
+        public string Ticket { get; set; }
+    }
+}

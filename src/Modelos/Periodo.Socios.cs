@@ -1,0 +1,8 @@
+namespace Modelos
+{
+    public partial class Periodo
+    {
+        public int idPeriodo { get; set; }
+        public int idPeriodoComision { get; set; }
+    }
+}

@@ -1,0 +1,6 @@
+namespace Modelos
+{
+    public partial class Periodo
+    {
+    }
+}
