@@ -21,14 +21,14 @@ namespace Tests
     {
         public static string Base;
         public const string ClaveAdmin = "Admin2027";
-        private static string raiz;
-        private readonly Process mono;
+        public static string raiz;
+        private readonly Process mono, servicios;
 
         public Sitio()
         {
             string repo = AppDomain.CurrentDomain.BaseDirectory;
             while (!File.Exists(Path.Combine(repo, "nginx.conf"))) repo = Path.GetDirectoryName(repo.TrimEnd('/'));
-            int puerto = PuertoLibre(), puertoMono = PuertoLibre();
+            int puerto = PuertoLibre(), puertoMono = PuertoLibre(), puertoSmtp = PuertoLibre();
             Base = "http://127.0.0.1:" + puerto + "/";
             raiz = Path.Combine(Path.GetTempPath(), "garvelor-tests-" + Process.GetCurrentProcess().Id);
             string sitio = Path.Combine(raiz, "site");
@@ -41,7 +41,10 @@ namespace Tests
             foreach (string archivo in Directory.GetFiles(Path.Combine(src, "bin")))
                 File.Copy(archivo, Path.Combine(sitio, "bin", Path.GetFileName(archivo)));
             string config = Path.Combine(sitio, "Web.config");
-            File.WriteAllText(config, File.ReadAllText(config).Replace("|DataDirectory|/GarveLor.db", Path.Combine(raiz, "pruebas.db")));
+            File.WriteAllText(config, File.ReadAllText(config).Replace("|DataDirectory|/GarveLor.db", Path.Combine(raiz, "pruebas.db"))
+                .Replace("value=\"2525\"", "value=\"" + puertoSmtp + "\""));
+            // The stand-ins for outside services keep what they receive under raiz (mail in raiz/correo).
+            servicios = Process.Start(new ProcessStartInfo("mono", Path.Combine(repo, "stubs", "Servicios", "bin", "Servicios.exe") + " carpeta=" + raiz + " smtp=" + puertoSmtp) { UseShellExecute = false });
             File.WriteAllText(Path.Combine(raiz, "nginx.conf"), File.ReadAllText(Path.Combine(repo, "nginx.conf"))
                 .Replace("127.0.0.1:8085", "127.0.0.1:" + puerto).Replace("127.0.0.1:9005", "127.0.0.1:" + puertoMono).Replace("root src;", "root site;"));
 
@@ -133,6 +136,7 @@ namespace Tests
             Process.Start("nginx", "-p " + raiz + "/ -c nginx.conf -s stop").WaitForExit();
             if (!mono.HasExited) mono.Kill();
             mono.WaitForExit();
+            if (!servicios.HasExited) servicios.Kill();
             Directory.Delete(raiz, true);
         }
     }
