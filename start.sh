@@ -6,7 +6,7 @@ cd "$(dirname "$0")"
 mkdir -p .run src/App_Data
 
 stop() {
-    for f in .run/nginx.pid .run/mono.pid; do
+    for f in .run/nginx.pid .run/mono.pid .run/servicios.pid; do
         if [ -f $f ]; then
             pid=$(cat $f)
             kill "$pid" 2>/dev/null || true
@@ -19,6 +19,10 @@ stop
 [ "${1:-}" = "stop" ] && exit 0
 
 dotnet build src/GarveLor.csproj -nologo -v q
+dotnet build stubs/Servicios/Servicios.csproj -nologo -v q
+# The stand-ins for outside services (stubs/Servicios); what they receive is kept under .run/ (mail in .run/correo/).
+nohup mono stubs/Servicios/bin/Servicios.exe carpeta=.run smtp=2525 > .run/servicios.log 2>&1 &
+echo $! > .run/servicios.pid
 export MONO_IOMAP=all
 nohup fastcgi-mono-server4 /applications=/:"$PWD/src" /socket=tcp:127.0.0.1:9005 > .run/mono.log 2>&1 &
 echo $! > .run/mono.pid

@@ -1,0 +1,7 @@
+namespace Modelos
+{
+    public partial class Periodo
+    {
+        public int idPeriodo { get; set; }
+    }
+}
