@@ -39,8 +39,9 @@ namespace Tests
 
             Assert.True((bool)Sitio.Metodo(admin, "GestionSerieCDR.aspx/RegistrarSerieDR", new { dniCDRSend = "70005001", serieSend = " B001 " }));
             Assert.True((bool)Sitio.Metodo(admin, "GestionSerieCDR.aspx/ActualizarSerieCDR", new { idSerieSend = (int)series[1]["IdSerie"], serieSend = " B002 " }));
+            Assert.True((bool)Sitio.Metodo(admin, "GestionSerieCDR.aspx/InicioSerieCDR", new { }));
             var lista = Sitio.Metodo(admin, "GestionSerieCDR.aspx/ListaSerieCDR", new { });
-            Assert.Contains(lista, s => (string)s["DNICDR"] == "70005001" && (string)s["Serie"] == "B001");
+            Assert.Equal("B001", (string)lista.Single(s => (string)s["DNICDR"] == "70005001")["Serie"]);
             Assert.Equal("B002", (string)lista.Single(s => (int)s["IdSerie"] == (int)series[1]["IdSerie"])["Serie"]);
         }
 
@@ -67,7 +68,8 @@ namespace Tests
             int id = (int)inversion["IdInversion"];
 
             Assert.True((bool)Sitio.Metodo(admin, "InversionInicialCDR.aspx/ActualizarInversionInicialCDR", new { montoS = 1500.5m, idInversionS = id }));
-            Assert.Equal(1500.5m, (decimal)Sitio.Metodo(admin, "InversionInicialCDR.aspx/ListaInversionInicialCDR", new { }).Single(i => (int)i["IdInversion"] == id)["Monto"]);
+            Assert.True((bool)Sitio.Metodo(admin, "InversionInicialCDR.aspx/InicioInversionInicialCDR", new { }));
+            Assert.Equal(1500.5m, (decimal)Sitio.Metodo(admin, "InversionInicialCDR.aspx/ListaInversionInicialCDR", new { }).Single(i => (string)i["DNICDR"] == "70005011")["Monto"]);
             Assert.Equal(1L, Auditoria("Actualizar Inversion", "IdInversion: " + id + " Monto: 1500,5"));
         }
 

@@ -55,7 +55,9 @@ namespace Negocios
         {
             using (var cn = Conexion.getInstance().Conectar())
             {
-                return cn.Execute("INSERT INTO InversionCDR (Fecha, Monto, DNICDR, IdInicial, TipoCompra) VALUES (@Fecha, @Monto, @DNICDR, @IdInicial, @TipoCompra)", inversion) > 0;
+                // La inversión inicial ("01") es una por CDR; las compras ("0") se suman.
+                return cn.Execute("INSERT INTO InversionCDR (Fecha, Monto, DNICDR, IdInicial, TipoCompra) SELECT @Fecha, @Monto, @DNICDR, @IdInicial, @TipoCompra " +
+                    "WHERE @IdInicial <> '01' OR NOT EXISTS (SELECT 1 FROM InversionCDR WHERE DNICDR = @DNICDR AND IdInicial = '01')", inversion) > 0;
             }
         }
 
@@ -63,7 +65,8 @@ namespace Negocios
         {
             using (var cn = Conexion.getInstance().Conectar())
             {
-                return cn.Execute("INSERT INTO SerieCDR (DNICDR, Serie) VALUES (@dniCDR, @serie)", new { dniCDR, serie }) > 0;
+                // Una serie por CDR: la vacía solo la crea; una serie dada la guarda.
+                return cn.Execute("INSERT INTO SerieCDR (DNICDR, Serie) VALUES (@dniCDR, @serie) ON CONFLICT (DNICDR) DO UPDATE SET Serie = excluded.Serie WHERE excluded.Serie <> ''", new { dniCDR, serie }) > 0;
             }
         }
 
