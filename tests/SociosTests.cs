@@ -161,6 +161,23 @@ namespace Tests
         }
 
         [Fact]
+        public void SocioEliteRegistradoPasaPorEditarPerfilAntesDeVerLosTerminosDeSuPais()
+        {
+            Sitio.Sql("INSERT INTO PromocionPDF (Nombre, Vigencia, Archivo, Pais) VALUES ('Promo Peru 351', 'Enero', 'p351.pdf', '01'), ('Promo Bolivia 351', 'Enero', 'b351.pdf', '02');" +
+                "INSERT INTO PremioPDF (Nombre, Vigencia, Archivo, Pais) VALUES ('Premio Peru 351', 'Enero', 'r351.pdf', '01')");
+            Assert.True((bool)Sitio.Metodo(Sitio.Administrador("admin1"), "SociosRed1.aspx/RegistrarCliente", Socio("72000351", "ELITE351", "03", "71000300")));
+            var socio = Sitio.Cliente();
+            Sitio.IniciarSesion(socio, "elite351", "Clave72000351");
+            Assert.EndsWith("EditarPerfil.aspx", socio.GetAsync("Terminos.aspx").Result.Headers.Location.ToString());
+            Enviar(socio, "EditarPerfil.aspx", new Dictionary<string, string> { ["txtClave"] = "Nueva351", ["txtPregunta"] = "Mascota", ["txtRespuesta"] = "Toby", ["btnGuardar"] = "Guardar" });
+
+            string terminos = socio.GetStringAsync("Terminos.aspx").Result;
+            Assert.Contains("promociones/p351.pdf\">Promo Peru 351", terminos);
+            Assert.Contains("premios/r351.pdf\">Premio Peru 351", terminos);
+            Assert.DoesNotContain("Promo Bolivia 351", terminos);
+        }
+
+        [Fact]
         public void AtcEnviaElCorreoAlServidorSmtp()
         {
             Sitio.Sql("INSERT INTO Cliente (idCliente, numeroDoc, usuario, clave, nombre, tipoCliente) VALUES ('331', '74000331', 'SOCIO331', 'c331', 'ANA', '01')");

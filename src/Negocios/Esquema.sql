@@ -104,6 +104,22 @@ CREATE TABLE IF NOT EXISTS PorcentajeLineaCDR (
     Porcentaje REAL
 );
 
+CREATE TABLE IF NOT EXISTS PromocionPDF (
+    Id INTEGER PRIMARY KEY AUTOINCREMENT,
+    Nombre TEXT,
+    Vigencia TEXT,
+    Archivo TEXT,
+    Pais TEXT
+);
+
+CREATE TABLE IF NOT EXISTS PremioPDF (
+    Id INTEGER PRIMARY KEY AUTOINCREMENT,
+    Nombre TEXT,
+    Vigencia TEXT,
+    Archivo TEXT,
+    Pais TEXT
+);
+
 INSERT OR IGNORE INTO Pais (Codigo, Nombre) VALUES ('01', 'PERU'), ('02', 'BOLIVIA');
 
 INSERT OR IGNORE INTO LineaCDR (idLinea, nombreLinea) VALUES ('01', 'NUTRICION'), ('02', 'CUIDADO PERSONAL'), ('03', 'BEBIDAS');
