@@ -141,6 +141,7 @@ namespace Tests
             foreach (var k in new[] { "cdrPremioUd", "establecimientoUd" }) nuevo[k] = "0";
             nuevo["uplineUd"] = "0"; nuevo["paqueteUd"] = "05"; nuevo["CodigoPostalUd"] = ""; nuevo["archivoDNIUd"] = ""; nuevo["archivoDireccionUd"] = ""; nuevo["Ubigeo"] = "150122";
             Assert.Equal("", (string)Sitio.Metodo(socio, "PreRegistroSocio.aspx/PreRegistro", nuevo));
+            Assert.Equal(HttpStatusCode.Found, Sitio.IniciarSesion(Sitio.Cliente(), "nuevo321", "Clave75000321").StatusCode);
             Assert.Equal("1,3,0", Filas("75000321"));
             nuevo["numeroDocUd"] = "74000321";
             Assert.StartsWith("El registro ha sido incorrecto", (string)Sitio.Metodo(socio, "PreRegistroSocio.aspx/PreRegistro", nuevo));

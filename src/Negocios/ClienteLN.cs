@@ -23,7 +23,7 @@ namespace Negocios
         {
             using (var cn = Conexion.getInstance().Conectar())
             {
-                return cn.Query<Cliente>("SELECT * FROM Cliente WHERE usuario = @usuario AND clave = @clave",
+                return cn.Query<Cliente>("SELECT * FROM Cliente WHERE UPPER(usuario) = @usuario AND clave = @clave",
                     new { usuario = usuario.Trim().ToUpper(), clave }).FirstOrDefault();
             }
         }
