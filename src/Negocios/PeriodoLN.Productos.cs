@@ -14,7 +14,7 @@ namespace Negocios
         {
             using (var cn = Conexion.getInstance().Conectar())
             {
-                DateTime hoy = DateTime.Today;
+                DateTime hoy = DateTime.Now.AddHours(-2).Date;
                 return cn.Query<Periodo>("SELECT idPeriodoComision, nombre, fechaInicio, fechaFin FROM PeriodoComision ORDER BY idPeriodoComision")
                     .Where(p => DateTime.ParseExact(p.fechaFin, "d/M/yyyy", CultureInfo.InvariantCulture) >= hoy).ToList();
             }

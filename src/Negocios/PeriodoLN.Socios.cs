@@ -28,7 +28,7 @@ namespace Negocios
 
         public List<Periodo> ListarIdPeriodoComision()
         {
-            return PeriodosAbiertos("SELECT idPeriodoComision, fechaFin FROM PeriodoComision ORDER BY idPeriodoComision").Select(id => new Periodo { idPeriodoComision = id }).ToList();
+            return ListarPeriodoComisionMayorIgualActual();
         }
 
         public bool RegistroClientePeriodoMultiple(string documento, string factorComision, int idPeriodo, string tipoCliente, string patrocinador)
