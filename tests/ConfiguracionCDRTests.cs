@@ -16,12 +16,6 @@ namespace Tests
             return admin;
         }
 
-        private static void CDR(string dni)
-        {
-            Sitio.Sql("INSERT OR IGNORE INTO Cliente (idCliente, numeroDoc, usuario, clave, apodo, tipoCliente, paisTienda) VALUES " +
-                "('" + dni + "', '" + dni + "', 'CDR" + dni + "', 'x', 'CDR " + dni + "', '07', '01')");
-        }
-
         private static long Auditoria(string accion, string detalle)
         {
             return (long)Sitio.Sql("SELECT COUNT(*) FROM Modificaciones WHERE Usuario = '10000001' AND Accion = '" + accion + "' AND Detalle = '" + detalle + "'");
@@ -30,7 +24,7 @@ namespace Tests
         [Fact]
         public void GestionSerieCDR_IniciaUnaSeriePorCDRRegistraYActualiza()
         {
-            CDR("70005001"); CDR("70005002");
+            Sitio.CDR("70005001"); Sitio.CDR("70005002");
             var admin = Pagina("admin1", "GestionSerieCDR.aspx");
             Assert.True((bool)Sitio.Metodo(admin, "GestionSerieCDR.aspx/InicioSerieCDR", new { }));
             var series = Sitio.Metodo(admin, "GestionSerieCDR.aspx/ListaSerieCDR", new { }).Where(s => ((string)s["DNICDR"]).StartsWith("7000500")).ToList();
@@ -59,7 +53,7 @@ namespace Tests
         [Fact]
         public void InversionInicialCDR_IniciaEnCeroYActualizaConAuditoria()
         {
-            CDR("70005011");
+            Sitio.CDR("70005011");
             Sitio.Sql("INSERT INTO InversionCDR (Fecha, Monto, DNICDR, IdInicial, TipoCompra) VALUES ('2027-01-01', 300, '70005011', '0', 1)");
             var admin = Pagina("admin1", "InversionInicialCDR.aspx");
             Assert.True((bool)Sitio.Metodo(admin, "InversionInicialCDR.aspx/InicioInversionInicialCDR", new { }));

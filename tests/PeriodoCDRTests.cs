@@ -11,8 +11,8 @@ namespace Tests
         [Fact]
         public void RegistraListaYActualizaPeriodosConSuFilaInicialPorCDRDePeru()
         {
-            Sitio.Sql("INSERT OR IGNORE INTO Cliente (idCliente, numeroDoc, usuario, clave, apodo, tipoCliente, paisTienda) VALUES " +
-                "('901', '70000901', 'CDRPERU', 'x', 'CDR PERU', '07', '01'), ('902', '70000902', 'CDRBOLIVIA', 'x', 'CDR BOLIVIA', '07', '02')");
+            Sitio.CDR("70000901");
+            Sitio.CDR("70000902", "02");
             var admin = Sitio.Administrador("admin2");
 
             Assert.True((bool)Sitio.Metodo(admin, "PeriodoCDR.aspx/RegistrarPeriodoCDR",

@@ -26,7 +26,7 @@ namespace Tests
         [Fact]
         public void RegistraProductoConStockCeroPorCDRActualizaYSoloBorranLosDocumentosNombrados()
         {
-            Sitio.Sql("INSERT OR IGNORE INTO Cliente (idCliente, numeroDoc, usuario, clave, apodo, tipoCliente, paisTienda) VALUES ('941', '70000941', 'CDRPRODUCTOS', 'x', 'CDR PRODUCTOS', '07', '01')");
+            Sitio.CDR("70000941");
             var admin = Sitio.Administrador("admin1");
             Assert.Contains(Sitio.Metodo(admin, Productos + "GetLinea", new { }), l => (string)l["idLinea"] == "04");
             Assert.NotEmpty(Sitio.Metodo(admin, Productos + "GetPresentacion", new { }));
@@ -69,7 +69,7 @@ namespace Tests
         [Fact]
         public void LaLineaBeautyPlusNoEntraAlStock()
         {
-            Sitio.Sql("INSERT OR IGNORE INTO Cliente (idCliente, numeroDoc, usuario, clave, apodo, tipoCliente, paisTienda) VALUES ('941', '70000941', 'CDRPRODUCTOS', 'x', 'CDR PRODUCTOS', '07', '01')");
+            Sitio.CDR("70000941");
             string[] p = CrearProducto("Crema Beauty Test", "04");
             Assert.Equal(0L, Sitio.Sql("SELECT COUNT(*) FROM StockCDR WHERE IDProducto = '" + p[0] + "'"));
         }

@@ -131,6 +131,13 @@ namespace Tests
             }
         }
 
+        /// <summary>A CDR (a client of type "07") of the given country, inserted as a test's own setup.</summary>
+        public static void CDR(string dni, string pais = "01")
+        {
+            Sql("INSERT OR IGNORE INTO Cliente (idCliente, numeroDoc, usuario, clave, apodo, tipoCliente, paisTienda) VALUES " +
+                "('" + dni + "', '" + dni + "', 'CDR" + dni + "', 'x', 'CDR " + dni + "', '07', '" + pais + "')");
+        }
+
         public void Dispose()
         {
             Process.Start("nginx", "-p " + raiz + "/ -c nginx.conf -s stop").WaitForExit();
