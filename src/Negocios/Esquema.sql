@@ -189,6 +189,15 @@ CREATE TABLE IF NOT EXISTS PeriodoComision (
     fechaFin TEXT
 );
 
+-- Points and commission periods, which no page creates: one a month, from a year before the database is created to two years after.
+WITH RECURSIVE Mes(i, inicio) AS (SELECT 0, date('now', 'start of month', '-12 months') UNION ALL SELECT i + 1, date(inicio, '+1 month') FROM Mes WHERE i < 36),
+Datos AS (SELECT trim(substr('Enero     Febrero   Marzo     Abril     Mayo      Junio     Julio     Agosto    SeptiembreOctubre   Noviembre Diciembre ', strftime('%m', inicio) * 10 - 9, 10)) || ' ' || strftime('%Y', inicio) AS nombre,
+    '1/' || (strftime('%m', inicio) + 0) || '/' || strftime('%Y', inicio) AS fechaInicio,
+    (strftime('%d', date(inicio, '+1 month', '-1 day')) + 0) || '/' || (strftime('%m', inicio) + 0) || '/' || strftime('%Y', inicio) AS fechaFin FROM Mes)
+INSERT INTO Periodo (nombre, fechaInicio, fechaFin) SELECT nombre, fechaInicio, fechaFin FROM Datos WHERE NOT EXISTS (SELECT 1 FROM Periodo);
+
+INSERT INTO PeriodoComision (nombre, fechaInicio, fechaFin) SELECT nombre, fechaInicio, fechaFin FROM Periodo WHERE NOT EXISTS (SELECT 1 FROM PeriodoComision) ORDER BY idPeriodo;
+
 -- A partner's row in each points period.
 CREATE TABLE IF NOT EXISTS PeriodoCliente (
     idPeriodo INTEGER,
