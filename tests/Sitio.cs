@@ -24,11 +24,17 @@ namespace Tests
         public static string raiz;
         private readonly Process mono, servicios;
 
+        /// <summary>The stand-ins of stubs/Servicios: their option and the port start.sh gives them.</summary>
+        private static readonly System.Collections.Generic.Dictionary<string, int> Servicios = new System.Collections.Generic.Dictionary<string, int>
+        {
+            ["smtp"] = 2525,
+        };
+
         public Sitio()
         {
             string repo = AppDomain.CurrentDomain.BaseDirectory;
             while (!File.Exists(Path.Combine(repo, "nginx.conf"))) repo = Path.GetDirectoryName(repo.TrimEnd('/'));
-            int puerto = PuertoLibre(), puertoMono = PuertoLibre(), puertoSmtp = PuertoLibre();
+            int puerto = PuertoLibre(), puertoMono = PuertoLibre();
             Base = "http://127.0.0.1:" + puerto + "/";
             raiz = Path.Combine(Path.GetTempPath(), "garvelor-tests-" + Process.GetCurrentProcess().Id);
             string sitio = Path.Combine(raiz, "site");
@@ -41,10 +47,19 @@ namespace Tests
             foreach (string archivo in Directory.GetFiles(Path.Combine(src, "bin")))
                 File.Copy(archivo, Path.Combine(sitio, "bin", Path.GetFileName(archivo)));
             string config = Path.Combine(sitio, "Web.config");
-            File.WriteAllText(config, File.ReadAllText(config).Replace("|DataDirectory|/GarveLor.db", Path.Combine(raiz, "pruebas.db"))
-                .Replace("value=\"2525\"", "value=\"" + puertoSmtp + "\""));
-            // The stand-ins for outside services keep what they receive under raiz (mail in raiz/correo).
-            servicios = Process.Start(new ProcessStartInfo("mono", Path.Combine(repo, "stubs", "Servicios", "bin", "Servicios.exe") + " carpeta=" + raiz + " smtp=" + puertoSmtp) { UseShellExecute = false });
+            string ajustes = File.ReadAllText(config).Replace("|DataDirectory|/GarveLor.db", Path.Combine(raiz, "pruebas.db"))
+                .Replace("127.0.0.1:8085", "127.0.0.1:" + puerto);
+            // The stand-ins for outside services, on ports of their own (Web.config names each by start.sh's port);
+            // they keep what they receive under raiz (mail in raiz/correo).
+            string opciones = " carpeta=" + raiz;
+            foreach (var servicio in Servicios)
+            {
+                int libre = PuertoLibre();
+                ajustes = ajustes.Replace("value=\"" + servicio.Value + "\"", "value=\"" + libre + "\"").Replace("127.0.0.1:" + servicio.Value, "127.0.0.1:" + libre);
+                opciones += " " + servicio.Key + "=" + libre;
+            }
+            File.WriteAllText(config, ajustes);
+            servicios = Process.Start(new ProcessStartInfo("mono", Path.Combine(repo, "stubs", "Servicios", "bin", "Servicios.exe") + opciones) { UseShellExecute = false });
             File.WriteAllText(Path.Combine(raiz, "nginx.conf"), File.ReadAllText(Path.Combine(repo, "nginx.conf"))
                 .Replace("127.0.0.1:8085", "127.0.0.1:" + puerto).Replace("127.0.0.1:9005", "127.0.0.1:" + puertoMono).Replace("root src;", "root site;"));
 

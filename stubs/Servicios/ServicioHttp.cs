@@ -1,0 +1,61 @@
+// The common part of the HTTP stand-ins of this program: listens on http://127.0.0.1:<port>/ and hands each request
+// to the service; what a service keeps goes under its own folder.
+using System;
+using System.IO;
+using System.Net;
+using System.Text;
+using System.Threading;
+
+namespace Servicios
+{
+    public abstract class ServicioHttp
+    {
+        private readonly HttpListener escucha = new HttpListener();
+        protected readonly string carpeta;
+
+        protected ServicioHttp(int puerto, string carpeta)
+        {
+            this.carpeta = carpeta;
+            Directory.CreateDirectory(carpeta);
+            escucha.Prefixes.Add("http://127.0.0.1:" + puerto + "/");
+        }
+
+        public void Iniciar()
+        {
+            escucha.Start();
+            new Thread(() =>
+            {
+                while (true)
+                {
+                    HttpListenerContext contexto = escucha.GetContext();
+                    new Thread(() => Atender(contexto)) { IsBackground = true }.Start();
+                }
+            }) { IsBackground = true }.Start();
+        }
+
+        private void Atender(HttpListenerContext contexto)
+        {
+            string cuerpo;
+            using (var lector = new StreamReader(contexto.Request.InputStream, Encoding.UTF8)) cuerpo = lector.ReadToEnd();
+            int estado = 200;
+            string respuesta;
+            try
+            {
+                lock (this) respuesta = Responder(contexto.Request, cuerpo, ref estado);
+            }
+            catch (Exception ex)
+            {
+                estado = 500;
+                respuesta = ex.Message;
+            }
+            byte[] datos = Encoding.UTF8.GetBytes(respuesta ?? "");
+            contexto.Response.StatusCode = estado;
+            contexto.Response.ContentType = respuesta != null && respuesta.StartsWith("<") ? "text/xml; charset=utf-8" : "application/json; charset=utf-8";
+            contexto.Response.OutputStream.Write(datos, 0, datos.Length);
+            contexto.Response.Close();
+        }
+
+        /// <summary>Answers one request (its body already read); sets estado for anything but 200.</summary>
+        protected abstract string Responder(HttpListenerRequest peticion, string cuerpo, ref int estado);
+    }
+}
