@@ -71,10 +71,10 @@ namespace Tests
         public void SustraccionInversion_RegistraConAuditoriaYActualiza()
         {
             var admin = Pagina("admin1", "SustraccionInversion.aspx");
-            Assert.True((bool)Sitio.Metodo(admin, "SustraccionInversion.aspx/RegistroSustraccionInversion", new { dniCDR = "70005021", Monto = 120.75, observacion = "Devolucion " }));
+            Assert.True((bool)Sitio.Metodo(admin, "SustraccionInversion.aspx/RegistroSustraccionInversion", new { dniCDR = "70005021", Monto = 310.4, observacion = "Devolucion " }));
             var sustraccion = Sitio.Metodo(admin, "SustraccionInversion.aspx/ListaSustraccionInversion", new { }).Single(s => (string)s["DNI_CDR"] == "70005021");
-            Assert.Equal(120.75, (double)sustraccion["Sustraccion"]);
-            Assert.Equal(1L, Auditoria("Sustraccion Inversion", "CDR: 70005021 Monto: 120,75 Observacion: Devolucion"));
+            Assert.Equal(310.4, (double)sustraccion["Sustraccion"]);
+            Assert.Equal(1L, Auditoria("Sustraccion Inversion", "CDR: 70005021 Monto: 310,4 Observacion: Devolucion"));
 
             Assert.True((bool)Sitio.Metodo(admin, "SustraccionInversion.aspx/ActualizarSustraccionInversion", new { idSus = (int)sustraccion["ID_sustraccion"], Monto = 99.5, observacion = "Corregido" }));
             sustraccion = Sitio.Metodo(admin, "SustraccionInversion.aspx/ListaSustraccionInversion", new { }).Single(s => (string)s["DNI_CDR"] == "70005021");

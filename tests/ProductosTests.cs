@@ -67,6 +67,18 @@ namespace Tests
         }
 
         [Fact]
+        public void ElProductoBorradoSeLlevaSuStockYElSiguienteTieneUnaFilaPorCDR()
+        {
+            Sitio.CDR("70000942");
+            var admin = Sitio.Administrador("admin1");
+            string[] p = CrearProducto("Producto Borrado Test");
+            Assert.True((bool)Sitio.Metodo(admin, Productos + "EliminarFilaProducto", new { idProducto = p[0], productoPais = p[1] }));
+            Assert.Equal(0L, Sitio.Sql("SELECT COUNT(*) FROM StockCDR WHERE IDProductoXPais = '" + p[1] + "'"));
+            string[] nuevo = CrearProducto("Producto Nuevo Test");
+            Assert.Equal(1L, Sitio.Sql("SELECT COUNT(*) FROM StockCDR WHERE DNICDR = '70000942' AND IDProductoXPais = '" + nuevo[1] + "'"));
+        }
+
+        [Fact]
         public void LaLineaBeautyPlusNoEntraAlStock()
         {
             Sitio.CDR("70000941");

@@ -60,8 +60,8 @@ CREATE TABLE IF NOT EXISTS PERIODOCDR (
 CREATE TABLE IF NOT EXISTS ComisionLineaCDR (
     IDPeriodoCDR INTEGER,
     DniCDR TEXT,
-    Comision REAL,
-    LineaCredito REAL
+    Comision DOUBLE,
+    LineaCredito DOUBLE
 );
 
 CREATE TABLE IF NOT EXISTS Modificaciones (
@@ -101,7 +101,7 @@ CREATE TABLE IF NOT EXISTS PorcentajeLineaCDR (
     IdLineaCDR INTEGER PRIMARY KEY AUTOINCREMENT,
     IdLinea TEXT,
     CDRPS TEXT,
-    Porcentaje REAL
+    Porcentaje DOUBLE
 );
 
 CREATE TABLE IF NOT EXISTS PromocionPDF (
@@ -223,7 +223,7 @@ CREATE TABLE IF NOT EXISTS RetencionSocio (
     idPeriodoComision INTEGER,
     idCliente TEXT,
     numeroDoc TEXT,
-    Retencion REAL
+    Retencion DOUBLE
 );
 
 CREATE TABLE IF NOT EXISTS Compra (
@@ -241,7 +241,7 @@ CREATE TABLE IF NOT EXISTS DatosPersonalesCDR (
 
 CREATE TABLE IF NOT EXISTS LimiteSD (
     DNICDR TEXT,
-    Limite REAL,
+    Limite DOUBLE,
     Estado INTEGER
 );
 
@@ -394,7 +394,7 @@ CREATE TABLE IF NOT EXISTS FechaPedidoComisionCDR (
 CREATE TABLE IF NOT EXISTS SustraccionInversion (
     ID_sustraccion INTEGER PRIMARY KEY AUTOINCREMENT,
     DNI_CDR TEXT,
-    Sustraccion REAL,
+    Sustraccion DOUBLE,
     Observacion TEXT
 );
 
@@ -406,7 +406,7 @@ CREATE TABLE IF NOT EXISTS Horas_Limite_YW (
 
 CREATE TABLE IF NOT EXISTS MontosValidacion (
     Id INTEGER PRIMARY KEY AUTOINCREMENT,
-    Monto REAL,
+    Monto DOUBLE,
     Descripcion TEXT
 );
 

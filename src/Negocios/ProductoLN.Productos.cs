@@ -124,12 +124,13 @@ namespace Negocios
             }
         }
 
-        // Quita la fila del producto en ese país; el producto se va con su última fila.
+        // Quita la fila del producto en ese país con el stock de los CDR para ese código; el producto se va con su última fila.
         public bool EliminarProducto(string idProducto, string productoPais)
         {
             using (var cn = Conexion.getInstance().Conectar())
             {
                 int filas = cn.Execute("DELETE FROM ProductoPais WHERE IdProducto = @idProducto AND IdProductoxPais = @productoPais", new { idProducto, productoPais = productoPais.Trim() });
+                cn.Execute("DELETE FROM StockCDR WHERE IDProducto = @idProducto AND IDProductoXPais = @productoPais", new { idProducto, productoPais = productoPais.Trim() });
                 cn.Execute("DELETE FROM Producto WHERE IdProducto = @idProducto AND NOT EXISTS (SELECT 1 FROM ProductoPais WHERE IdProducto = @idProducto)", new { idProducto });
                 return filas > 0;
             }
