@@ -411,3 +411,132 @@ CREATE TABLE IF NOT EXISTS MontosValidacion (
 );
 
 INSERT OR IGNORE INTO FechaPedidoComisionCDR (ID_Pedido, FechaInicio, FechaFin) VALUES (1, '', '');
+
+-- Pedidos y stock de los CDR: orders (solicitudes) with their products, payments by PagoEfectivo and Tupay
+-- A CDR that accepted the Yachai Wasi terms.
+CREATE TABLE IF NOT EXISTS AprobacionTerminosCDR (
+    IdCliente TEXT PRIMARY KEY,
+    Fecha DATETIME
+);
+
+-- An order of a CDR: Fecha yyyy-MM-dd; Estado PENDIENTE until approved (APROBADO, with the order service's IDOP).
+CREATE TABLE IF NOT EXISTS SolicitudCDR (
+    IdSolicitud INTEGER PRIMARY KEY AUTOINCREMENT,
+    DNICDR TEXT,
+    Fecha TEXT,
+    TipoPago TEXT,
+    Monto DOUBLE,
+    Estado TEXT DEFAULT 'PENDIENTE',
+    IDOP TEXT,
+    SaldoLC TEXT,
+    FechaAprobacion TEXT,
+    PDF TEXT,
+    Voucher TEXT
+);
+
+CREATE TABLE IF NOT EXISTS SolicitudProductoCDR (
+    IdSolicitud INTEGER,
+    DNICDR TEXT,
+    IDProducto TEXT,
+    IDPS TEXT,
+    Cantidad INTEGER,
+    IDProductoXPais TEXT
+);
+
+CREATE TABLE IF NOT EXISTS SustraccionComisionesLC (
+    IdSustraccion INTEGER PRIMARY KEY AUTOINCREMENT,
+    IdPeriodo INTEGER,
+    IdPedido INTEGER,
+    DniCDR TEXT,
+    Fecha DATETIME,
+    Monto_General DOUBLE,
+    Concepto TEXT,
+    Descripcion TEXT
+);
+
+-- IdDatos is the order's IdSolicitud; Pagado stays 0 until PagoEfectivo reports the CIP paid.
+CREATE TABLE IF NOT EXISTS DatosPagoEfectivoCDR (
+    IdDatos INTEGER PRIMARY KEY,
+    DniCDR TEXT,
+    FechaCreacion DATETIME,
+    FechaExpiracion DATETIME,
+    CIP TEXT,
+    Monto DOUBLE,
+    CodeStatus TEXT,
+    Pagado INTEGER DEFAULT 0
+);
+
+-- Tupay deposits: of CDR orders (DatosTupay_CDR) and of shop purchases (DatosTupay). Estado 1 until COMPLETED.
+CREATE TABLE IF NOT EXISTS DatosTupay_CDR (
+    IdSolicitud_CDR TEXT,
+    DNI_CDR TEXT,
+    DepositID INTEGER,
+    FechaCreacion DATETIME,
+    FechaExpiracion DATETIME,
+    Monto DECIMAL,
+    Status TEXT,
+    Reference TEXT,
+    URL TEXT,
+    FechaNotificacion TEXT,
+    Estado INTEGER DEFAULT 1,
+    PaymentMethod TEXT,
+    PaymentType TEXT
+);
+
+CREATE TABLE IF NOT EXISTS DatosTupay (
+    Ticket TEXT,
+    IdCliente TEXT,
+    DepositID INTEGER,
+    FechaCreacion DATETIME,
+    FechaExpiracion DATETIME,
+    Monto DECIMAL,
+    Status TEXT,
+    Reference TEXT,
+    URL TEXT,
+    FechaNotificacion TEXT,
+    Estado INTEGER DEFAULT 1,
+    PaymentMethod TEXT,
+    PaymentType TEXT
+);
+
+-- Time limits by id (numeroDias, in hours): 4 a CDR's PagoEfectivo CIP, 10 a CDR's Tupay deposit.
+CREATE TABLE IF NOT EXISTS LimiteDias (
+    IdLimite INTEGER PRIMARY KEY,
+    Descripcion TEXT,
+    numeroDias INTEGER
+);
+
+-- The purchase types a CDR may choose, by country (DNICDR set: only for that CDR); the week days (1 Monday .. 7 Sunday)
+-- on which line-of-credit/additional (Tipo LC) and emergency (Tipo EMERGENCIA) purchases are open.
+CREATE TABLE IF NOT EXISTS TipoCompraCDR (
+    IDTipoCompra INTEGER,
+    Descripcion TEXT,
+    Pais TEXT,
+    DNICDR TEXT,
+    UNIQUE (IDTipoCompra, Pais, DNICDR)
+);
+
+CREATE TABLE IF NOT EXISTS DiasActivosCDR (
+    IDDias INTEGER,
+    Tipo TEXT,
+    UNIQUE (IDDias, Tipo)
+);
+
+INSERT OR IGNORE INTO LimiteDias (IdLimite, Descripcion, numeroDias) VALUES (4, 'PAGOEFECTIVO CDR', 48), (10, 'TUPAY CDR', 48);
+
+INSERT OR IGNORE INTO TipoCompraCDR (IDTipoCompra, Descripcion, Pais) SELECT t.id, t.nombre, p.Codigo FROM
+    (SELECT 1 AS id, 'PAGOEFECTIVO' AS nombre UNION ALL SELECT 2, 'PAGOEFECTIVO ADICIONAL' UNION ALL SELECT 3, 'LINEA DE CREDITO'
+     UNION ALL SELECT 9, 'PAGOEFECTIVO OTRO CDR' UNION ALL SELECT 10, 'ADICIONAL DEPOSITO' UNION ALL SELECT 11, 'EMERGENCIA DEPOSITO'
+     UNION ALL SELECT 13, 'ADICIONAL CANJE' UNION ALL SELECT 14, 'EMERGENCIA CANJE' UNION ALL SELECT 16, 'ADICIONAL TUPAY'
+     UNION ALL SELECT 17, 'EMERGENCIA TUPAY' UNION ALL SELECT 18, 'TUPAY OTRO CDR') t, Pais p
+    WHERE NOT EXISTS (SELECT 1 FROM TipoCompraCDR);
+
+INSERT OR IGNORE INTO DiasActivosCDR (IDDias, Tipo) VALUES (1, 'LC'), (2, 'LC'), (3, 'LC'), (4, 'LC'), (5, 'LC'), (6, 'LC'), (7, 'LC'),
+    (1, 'EMERGENCIA'), (2, 'EMERGENCIA'), (3, 'EMERGENCIA'), (4, 'EMERGENCIA'), (5, 'EMERGENCIA'), (6, 'EMERGENCIA'), (7, 'EMERGENCIA');
+
+-- The stock holders the order code names: the Peru (99966698) and Bolivia (00005874) warehouses and 00003, where
+-- rejected orders return their stock; clients of type 07 so that GestionarStock lists them.
+INSERT OR IGNORE INTO Cliente (idCliente, numeroDoc, usuario, clave, nombre, apodo, tipoDoc, pais, paisTienda, tipoCliente, IdPeruShop) VALUES
+    ('99966698', '99966698', 'ALMACENPE', NULL, 'ALMACEN PERU', 'ALMACEN PERU', '1', '01', '01', '07', 'RedCovina'),
+    ('00005874', '00005874', 'ALMACENBO', NULL, 'ALMACEN BOLIVIA', 'ALMACEN BOLIVIA', '1', '02', '02', '07', 'RedAndina'),
+    ('00003', '00003', 'ALMACEN3', NULL, 'ALMACEN DEVOLUCIONES', 'ALMACEN DEVOLUCIONES', '1', '01', '01', '07', 'RedCovina');
