@@ -28,6 +28,9 @@ namespace Tests
         private static readonly System.Collections.Generic.Dictionary<string, int> Servicios = new System.Collections.Generic.Dictionary<string, int>
         {
             ["smtp"] = 2525,
+            ["pedidos"] = 8091,
+            ["pagoefectivo"] = 8092,
+            ["tupay"] = 8093,
         };
 
         public Sitio()

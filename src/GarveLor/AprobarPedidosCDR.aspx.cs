@@ -305,7 +305,7 @@ namespace GarveLor
 
                 string s = JsonConvert.SerializeObject(ListaProductos);
                 string productos = s;
-                string urlFinal = "https://pedidos.example/webservices/pedidos.php";
+                string urlFinal = System.Configuration.ConfigurationManager.AppSettings["UrlPedidos"];
                 using (var webClient = new WebClient())
                 {
                     var pars = new NameValueCollection();
@@ -389,7 +389,7 @@ namespace GarveLor
 
                 string s = JsonConvert.SerializeObject(ListaProductos);
                 string productos = s;
-                string urlFinal = "https://pedidos.example/webservices/pedidos.php";
+                string urlFinal = System.Configuration.ConfigurationManager.AppSettings["UrlPedidos"];
                 using (var webClient = new WebClient())
                 {
                     var pars = new NameValueCollection();

@@ -289,7 +289,7 @@ namespace GarveLor
 
                 string result = JsonConvert.SerializeObject(list);
                 string data = result;
-                string uri = "https://pedidos.example/webservices/pedidos.php";
+                string uri = System.Configuration.ConfigurationManager.AppSettings["UrlPedidos"];
 
                 using (WebClient wb = new WebClient())
                 {
@@ -369,7 +369,7 @@ namespace GarveLor
 
                 string result = JsonConvert.SerializeObject(list);
                 string data = result;
-                string uri = "https://pedidos.example/webservices/pedidos.php";
+                string uri = System.Configuration.ConfigurationManager.AppSettings["UrlPedidos"];
 
                 using (WebClient wb = new WebClient())
                 {

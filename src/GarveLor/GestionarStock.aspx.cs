@@ -81,7 +81,7 @@ namespace GarveLor
         {
             var results = new List<ProductosCantidad>();
 
-            string URL1 = "https://pedidos.example/webservices/pedidos.php";
+            string URL1 = System.Configuration.ConfigurationManager.AppSettings["UrlPedidos"];
 
             WebClient cliente = new WebClient();
             NameValueCollection postData = new NameValueCollection();

@@ -4,7 +4,6 @@ using static Modelos.Cliente.CDR;
 using Modelos.TokenPE;
 using Modelos.TupayInfo;
 using Negocios;
-using Negocios.Gestion_de_Clientes.Bonificaciones;
 using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;
@@ -29,8 +28,6 @@ using static Negocios.CdrLN;
 using static Negocios.ClienteLN;
 using static Negocios.ProductoLN;
 using System.Text;
-using Negocios.Mantenimiento;
-using GarveLor.Auxiliares;
 
 namespace GarveLor
 {
@@ -356,27 +353,35 @@ namespace GarveLor
 
         public static void ConsumirWS_PDF(List<StockProductosRegistro> listaPR, string yachai, string monto, string tipoPedido, string idPedido)
         {
-            WebRequest req = WebRequest.Create("https://tienda.shop.example/Autocompletado.asmx/GenerarPDF");
+            WebRequest req = WebRequest.Create(System.Configuration.ConfigurationManager.AppSettings["UrlSitio"] + "Autocompletado.asmx/GenerarPDF");
             req.Method = "POST";
             req.ContentType = "application/json";
             using (var streamWriter = new StreamWriter(req.GetRequestStream()))
             {
                 var obj = new
                 {
-                    registro = listaPR,
-                    acronimo = yachai,
-                    montoPago = monto,
-                    tipo_pedido = tipoPedido,
-                    id_Solicitud = idPedido
+                    listaPR,
+                    yachai,
+                    monto,
+                    tipoPedido,
+                    idPedido
                 };
                 string json = Newtonsoft.Json.JsonConvert.SerializeObject(obj);
                 streamWriter.Write(json);
             }
-            var httpResponse = (HttpWebResponse)req.GetResponse();
             var result = "";
-            using (var streamReader = new StreamReader(httpResponse.GetResponseStream()))
+            try
             {
-                result = streamReader.ReadToEnd();
+                var httpResponse = (HttpWebResponse)req.GetResponse();
+                using (var streamReader = new StreamReader(httpResponse.GetResponseStream()))
+                {
+                    result = streamReader.ReadToEnd();
+                }
+            }
+            catch (WebException ex)
+            {
+                // The order is already kept; a PDF that could not be made doesn't undo it.
+                result = ex.Message;
             }
         }
 

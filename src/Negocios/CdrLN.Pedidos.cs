@@ -186,6 +186,20 @@ namespace Negocios
             }
         }
 
+        /// <summary>The 50 clients who paid most for purchases dispatched by the Yachai Wasi's store in the CDR period.</summary>
+        public List<Top50Clientes> ListaTOP50_YW(string documento, int idPeriodo)
+        {
+            var periodo = Periodo(idPeriodo);
+            using (var cn = Conexion.getInstance().Conectar())
+            {
+                return cn.Query<Top50Clientes>("SELECT c.numeroDoc AS Documento, TRIM(COALESCE(c.nombre, '') || ' ' || COALESCE(c.apellidoPat, '') || ' ' || COALESCE(c.apellidoMat, '')) AS Nombres, " +
+                    "COUNT(*) AS Pedidos, SUM(co.MontoAPagar) AS Monto FROM Compra co JOIN Cliente c ON c.idCliente = co.IdCliente " +
+                    "WHERE co.Despacho IN (SELECT IdPeruShop FROM Cliente WHERE numeroDoc = @documento UNION SELECT IdPeruShop FROM Establecimiento WHERE numeroDoc = @documento) " +
+                    "AND date(co.FechaPago) BETWEEN @desde AND @hasta GROUP BY c.numeroDoc ORDER BY Monto DESC LIMIT 50",
+                    new { documento, desde = periodo.Item1, hasta = periodo.Item2 }).ToList();
+            }
+        }
+
         /// <summary>The bounds (yyyy-MM-dd) of a CDR period, whose dates are kept as d/M/yyyy.</summary>
         private Tuple<string, string> Periodo(int idPeriodo)
         {

@@ -228,7 +228,10 @@ CREATE TABLE IF NOT EXISTS RetencionSocio (
 
 CREATE TABLE IF NOT EXISTS Compra (
     Ticket TEXT PRIMARY KEY,
-    IdCliente TEXT
+    IdCliente TEXT,
+    Despacho TEXT,
+    MontoAPagar DOUBLE,
+    FechaPago DATETIME
 );
 
 CREATE TABLE IF NOT EXISTS DatosPersonalesCDR (

@@ -1,6 +1,7 @@
 // Stand-ins for the outside services the site talks to, on 127.0.0.1; each keeps what it receives under carpeta=<folder>.
 //   mono Servicios.exe carpeta=<folder> smtp=<port>
 // smtp: the mail server atc.aspx sends through (correo.example:25 in the first commit), see Smtp.cs.
+// pedidos, pagoefectivo, tupay: the order web service, PagoEfectivo and the Tupay API, see Pedidos.cs, PagoEfectivo.cs, Tupay.cs.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -18,6 +19,18 @@ namespace Servicios
             if (opciones.ContainsKey("smtp"))
             {
                 new Smtp(int.Parse(opciones["smtp"]), Path.Combine(carpeta, "correo")).Iniciar();
+            }
+            if (opciones.ContainsKey("pedidos"))
+            {
+                new Pedidos(int.Parse(opciones["pedidos"]), Path.Combine(carpeta, "pedidos")).Iniciar();
+            }
+            if (opciones.ContainsKey("pagoefectivo"))
+            {
+                new PagoEfectivo(int.Parse(opciones["pagoefectivo"]), Path.Combine(carpeta, "pagoefectivo")).Iniciar();
+            }
+            if (opciones.ContainsKey("tupay"))
+            {
+                new Tupay(int.Parse(opciones["tupay"]), Path.Combine(carpeta, "tupay")).Iniciar();
             }
             Console.WriteLine("Servicios: " + string.Join(" ", args));
             Thread.Sleep(Timeout.Infinite);

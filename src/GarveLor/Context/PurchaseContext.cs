@@ -22,7 +22,7 @@ namespace GarveLor.Context
         private readonly string apiSignature;
         public PurchaseContext()
         {
-            apiUrl = "https://api.tupayonline.com";
+            apiUrl = System.Configuration.ConfigurationManager.AppSettings["UrlTupay"];
             apiKey = "<tupay-api-key>";
             apiSignature = "<tupay-api-signature>";
 
@@ -48,7 +48,7 @@ namespace GarveLor.Context
 
                 string authorization = BuildDepositKeySignature(this.apiSignature, xdate, apiKey, jsonFormat);
 
-                var restClient = new RestClient("https://api.tupayonline.com");
+                var restClient = new RestClient(apiUrl);
 
                 var request = new RestRequest(service, Method.Post);
 
@@ -163,6 +163,7 @@ namespace GarveLor.Context
 
         private DepositRequest BodyData(DepositRequest data)
         {
+            string sitio = System.Configuration.ConfigurationManager.AppSettings["UrlSitio"];
             var body = new DepositRequest
             {
                 Country = "PE",
@@ -178,10 +179,10 @@ namespace GarveLor.Context
                     LastName = data.Payer.LastName,
                     Email = data.Payer.Email,
                 },
-                NotificationUrl = "https://shop.example/Autocompletado.asmx/NotificationTupay",
-                BackUrl = "https://shop.example/DetalleDeCompra.aspx",
-                SuccessUrl = "https://shop.example/MisComprasV2.aspx",
-                ErrorUrl = "https://shop.example/PaginaError.aspx"
+                NotificationUrl = sitio + "Autocompletado.asmx/NotificationTupay",
+                BackUrl = sitio + "DetalleDeCompra.aspx",
+                SuccessUrl = sitio + "MisComprasV2.aspx",
+                ErrorUrl = sitio + "PaginaError.aspx"
             };
 
             return body;
@@ -201,7 +202,7 @@ namespace GarveLor.Context
 
                 string authorization = BuildDepositKeySignature(this.apiSignature, xdate, apiKey, jsonFormat);
 
-                var restClient = new RestClient("https://api.tupayonline.com");
+                var restClient = new RestClient(apiUrl);
 
                 var request = new RestRequest(service, Method.Get);
 

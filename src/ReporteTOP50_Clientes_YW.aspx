@@ -1,0 +1,11 @@
+<%@ Page Language="C#" AutoEventWireup="true" Inherits="GarveLor.ReporteTOP50_Clientes_YW" %>
+<!DOCTYPE html>
+<html>
+<head runat="server"><title>ReporteTOP50_Clientes_YW</title></head>
+<body>
+    <form id="form1" runat="server">
+        <asp:DropDownList ID="cboPeriodo" runat="server" />
+        <button id="btnFiltrar" runat="server"></button>
+    </form>
+</body>
+</html>
