@@ -24,6 +24,9 @@ dotnet build stubs/Servicios/Servicios.csproj -nologo -v q
 nohup mono stubs/Servicios/bin/Servicios.exe carpeta=.run smtp=2525 pedidos=8091 pagoefectivo=8092 tupay=8093 > .run/servicios.log 2>&1 &
 echo $! > .run/servicios.pid
 export MONO_IOMAP=all
+# The code asks for the Windows zone "SA Pacific Standard Time" (Lima); Mono finds zones by file name under TZDIR.
+mkdir -p .run/zoneinfo && cp /usr/share/zoneinfo/America/Lima ".run/zoneinfo/SA Pacific Standard Time"
+export TZDIR="$PWD/.run/zoneinfo"
 nohup fastcgi-mono-server4 /applications=/:"$PWD/src" /socket=tcp:127.0.0.1:9005 > .run/mono.log 2>&1 &
 echo $! > .run/mono.pid
 nginx -p "$PWD/" -c nginx.conf

@@ -73,6 +73,10 @@ namespace Tests
                 RedirectStandardError = true
             };
             inicio.EnvironmentVariables["MONO_IOMAP"] = "all";
+            // The code asks for the Windows zone "SA Pacific Standard Time" (Lima); Mono finds zones by file name under TZDIR.
+            Directory.CreateDirectory(Path.Combine(raiz, "zoneinfo"));
+            File.Copy("/usr/share/zoneinfo/America/Lima", Path.Combine(raiz, "zoneinfo", "SA Pacific Standard Time"));
+            inicio.EnvironmentVariables["TZDIR"] = Path.Combine(raiz, "zoneinfo");
             mono = Process.Start(inicio);
             mono.BeginOutputReadLine();
             mono.BeginErrorReadLine();

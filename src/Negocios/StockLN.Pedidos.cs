@@ -24,8 +24,10 @@ namespace Negocios
         {
             using (var cn = Conexion.getInstance().Conectar())
             {
-                return cn.Query<StockCDR>("SELECT s.*, pp.Nombre AS NombreProducto FROM StockCDR s LEFT JOIN ProductoPais pp ON pp.IdProductoxPais = s.IDProductoXPais " +
-                    "WHERE s.DNICDR = @dniCDR AND s.Pais IS @pais ORDER BY pp.Nombre", new { dniCDR, pais }).ToList();
+                // A product registered more than once for the CDR is one stock: the sum of its rows.
+                return cn.Query<StockCDR>("SELECT s.DNICDR, s.IDProducto, s.IDPS, s.Imagen, SUM(s.Cantidad) AS Cantidad, s.IDProductoXPais, s.ControlStock, s.ProdPromo, s.Pais, " +
+                    "pp.Nombre AS NombreProducto FROM StockCDR s LEFT JOIN ProductoPais pp ON pp.IdProductoxPais = s.IDProductoXPais " +
+                    "WHERE s.DNICDR = @dniCDR AND s.Pais IS @pais GROUP BY s.IDProductoXPais ORDER BY pp.Nombre", new { dniCDR, pais }).ToList();
             }
         }
 
@@ -33,7 +35,8 @@ namespace Negocios
         {
             using (var cn = Conexion.getInstance().Conectar())
             {
-                return cn.Execute("UPDATE StockCDR SET Cantidad = @Cantidad, ControlStock = @ControlStock WHERE DNICDR = @DNICDR AND IDProductoXPais = @IDProductoXPais", stock) > 0;
+                return cn.Execute("UPDATE StockCDR SET Cantidad = CASE WHEN IdStock = (SELECT MIN(IdStock) FROM StockCDR WHERE DNICDR = @DNICDR AND IDProductoXPais = @IDProductoXPais) " +
+                    "THEN @Cantidad ELSE 0 END, ControlStock = @ControlStock WHERE DNICDR = @DNICDR AND IDProductoXPais = @IDProductoXPais", stock) > 0;
             }
         }
 
