@@ -66,6 +66,7 @@ namespace Tests
             var admin = Sitio.Administrador("admin1");
             Assert.Equal(HttpStatusCode.OK, admin.GetAsync("GestionarStock.aspx").Result.StatusCode);
             Assert.Contains(Sitio.Metodo(admin, Stock + "ListadoCDRCombo", new { }), c => (string)c["DNICDR"] == "70009001");
+            Assert.Contains(Sitio.Metodo(admin, Stock + "ListarCDRStock", new { }), c => (string)c["DNICDR"] == "99966698");
             Assert.Contains(Sitio.Metodo(admin, Stock + "ListarProductosRegistro", new { CDR = "70009001" }), p => (string)p["IDProductoXPais"] == a && (string)p["IDPS"] == "PST9001");
 
             Assert.True((bool)Sitio.Metodo(admin, Stock + "RegistrarStock", new { prueba = new[] { Fila(a, 7), Fila(b, 3) }, CDR = "70009001" }));
@@ -97,6 +98,8 @@ namespace Tests
             Assert.Equal(new[] { "T9011:2", "T9012:4" }, productos.Select(p => p["IDProducto"] + ":" + p["Cantidad"]).OrderBy(p => p));
             Assert.Equal(new[] { 98, 96 }, new[] { a, b }.Select(p => Cantidad(admin, "99966698", p)));
             Assert.True((bool)Sitio.Metodo(cdr, Solicitar + "CantidadPendientesCDR_TipoPago", new { TipoPago = 3 })["pendientes"]);
+            Assert.True((bool)Sitio.Metodo(cdr, Solicitar + "ValidarLimiteSD", new { montoPagoS = 75, montoSD = 1000 }));
+            Assert.True((bool)Sitio.Metodo(cdr, Solicitar + "Validar_SD_2000", new { montoPagoS = 75 }));
 
             Assert.StartsWith("Existe un producto duplicado", (string)Pedir(cdr, "3", Fila(a, 1, 10), Fila(a, 1, 10))["mensaje"]);
             Assert.Equal("El pedido supera el monto de su Saldo Disponible", (string)Pedir(cdr, "3", Fila(a, 1, 1001))["mensaje"]);
@@ -119,6 +122,7 @@ namespace Tests
             var listado = Sitio.Metodo(admin, Aprobar + "ListarSolicitudesTotalesFiltro", new { fecha1 = DateTime.Now.AddDays(-2).ToString("dd/MM/yyyy"), fecha2 = DateTime.Now.AddDays(1).ToString("dd/MM/yyyy") })
                 .Where(p => (string)p["DNICDR"] == "70009021").ToList();
             Assert.Equal(2, listado.Count);
+            Assert.Equal(listado.Select(p => (int)p["IdSolicitud"]), Sitio.Metodo(admin, Aprobar + "ListarSolicitudesTotales", new { }).Where(p => (string)p["DNICDR"] == "70009021").Select(p => (int)p["IdSolicitud"]));
             var lineaCredito = listado[0];
             Assert.True((bool)Sitio.Metodo(admin, Aprobar + "AprobarSolicitudCDR", new { idSolicitud = (string)lineaCredito["IdSolicitud"], dni = "70009021", fecha = (string)lineaCredito["FechaSolicitud"], monto = 62.5, tipoCompra = "3", txTipoCompra = "LINEA DE CREDITO" }));
 

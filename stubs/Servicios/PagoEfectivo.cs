@@ -1,6 +1,8 @@
 // Stand-in for PagoEfectivo (billing): issues access tokens (POST v1/authorizations) and CIPs, the payment codes
 // (POST v1/cips with "Authorization: Bearer <token>"), each with its payment URL (GET cip/<cip> shows it). A CIP stays
-// unpaid; only a test's own call POST cip/<cip>/pagar marks it paid. What it issues is kept in <carpeta>/cips.txt.
+// unpaid; only a test's own call POST cip/<cip>/pagar marks it paid, and, when that call's JSON names a "url", notifies
+// it as PagoEfectivo notifies a shop: {eventType, operationNumber, data: {cip, currency, amount, transactionCode,
+// paymentDate}}. What it issues is kept in <carpeta>/cips.txt.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -58,8 +60,15 @@ namespace Servicios
             {
                 if (partes.Length == 3 && partes[2] == "pagar" && peticion.HttpMethod == "POST")
                 {
-                    cips[numero]["pagado"] = true;
-                    File.AppendAllText(Path.Combine(carpeta, "cips.txt"), json.Serialize(cips[numero]) + "\n");
+                    var cip = cips[numero];
+                    cip["pagado"] = true;
+                    File.AppendAllText(Path.Combine(carpeta, "cips.txt"), json.Serialize(cip) + "\n");
+                    var pago = string.IsNullOrEmpty(cuerpo) ? new Dictionary<string, object>() : json.Deserialize<Dictionary<string, object>>(cuerpo);
+                    if (pago.ContainsKey("url"))
+                    {
+                        Notificar((string)pago["url"], new { eventType = "cip.paid", operationNumber = (numero + 100000).ToString(), data = new { cip = numero.ToString(), currency = cip["currency"],
+                            amount = cip["amount"], transactionCode = cip["transactionCode"], paymentDate = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") } });
+                    }
                 }
                 return json.Serialize(cips[numero]);
             }

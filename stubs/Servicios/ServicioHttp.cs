@@ -55,6 +55,31 @@ namespace Servicios
             contexto.Response.Close();
         }
 
+        /// <summary>Posts a notification (JSON) to the shop, as a payment service does, once the request that caused it is
+        /// answered (the shop may call back); what the shop answered is kept in notificaciones.txt.</summary>
+        protected void Notificar(string url, object aviso)
+        {
+            new Thread(() => Avisar(url, aviso)) { IsBackground = true }.Start();
+        }
+
+        private void Avisar(string url, object aviso)
+        {
+            string respuesta;
+            try
+            {
+                using (var cliente = new WebClient { Encoding = Encoding.UTF8 })
+                {
+                    cliente.Headers[HttpRequestHeader.ContentType] = "application/json";
+                    respuesta = cliente.UploadString(url, new System.Web.Script.Serialization.JavaScriptSerializer().Serialize(aviso));
+                }
+            }
+            catch (WebException ex)
+            {
+                respuesta = ex.Message;
+            }
+            lock (this) File.AppendAllText(Path.Combine(carpeta, "notificaciones.txt"), url + " " + respuesta + "\n");
+        }
+
         /// <summary>Answers one request (its body already read); sets estado for anything but 200.</summary>
         protected abstract string Responder(HttpListenerRequest peticion, string cuerpo, ref int estado);
     }

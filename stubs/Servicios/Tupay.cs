@@ -1,6 +1,7 @@
 // Stand-in for the Tupay API (billing): POST v3/deposits creates a deposit (the same X-Idempotency-Key gives the same
 // deposit) and answers its id, amount, reference and redirect URL (GET v3/checkout/<id> shows it); GET v3/deposits/<id>
-// answers its status. A deposit stays PENDING; only a test's own call POST v3/deposits/<id>/pagar marks it COMPLETED.
+// answers its status. A deposit stays PENDING; only a test's own call POST v3/deposits/<id>/pagar marks it COMPLETED,
+// and then posts {"deposit_id": id} to the deposit's notification URL, as Tupay notifies a shop.
 // What it creates is kept in <carpeta>/depositos.txt.
 using System.Collections.Generic;
 using System.IO;
@@ -61,6 +62,7 @@ namespace Servicios
                 {
                     deposito["status"] = "COMPLETED";
                     File.AppendAllText(Path.Combine(carpeta, "depositos.txt"), json.Serialize(deposito) + "\n");
+                    if (deposito["notification_url"] != null) Notificar((string)deposito["notification_url"], new { deposit_id = numero });
                 }
                 return json.Serialize(new { deposit_id = numero, status = deposito["status"], payment_method = "XA", payment_type = "VOUCHER", amount = deposito["amount"], redirect_url = deposito["redirect_url"] });
             }
