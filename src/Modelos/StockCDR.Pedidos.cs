@@ -30,6 +30,7 @@ namespace Modelos
     {
         public string codigo { get; set; }
         public string PS { get; set; }
+        public string nombre { get; set; }
         public string imgP { get; set; }
         public string cantidad { get; set; }
         public string idProductoPais { get; set; }
@@ -46,7 +47,7 @@ namespace Modelos
 
     public class LimiteDias
     {
-        public int IdLimite { get; set; }
+        public int idLimite { get; set; }
         public string Descripcion { get; set; }
         public int numeroDias { get; set; }
     }
@@ -61,7 +62,7 @@ namespace Modelos
                 public string IdPS { get; set; }
             }
 
-            public class DatosCompraPE_IDOP
+            public partial class DatosCompraPE_IDOP
             {
                 public string Direccion { get; set; }
                 public string IdPeruShop { get; set; }
@@ -92,18 +93,9 @@ namespace Modelos
                 public bool Pagado { get; set; }
             }
 
-            public class DatosTupayCDR
+            /// <summary>A Tupay deposit of a CDR order.</summary>
+            public class DatosTupayCDR : DatosTupay
             {
-                public string IdSolicitud_CDR { get; set; }
-                public string DNI_CDR { get; set; }
-                public int DepositID { get; set; }
-                public System.DateTime FechaCreacion { get; set; }
-                public System.DateTime FechaExpiracion { get; set; }
-                public decimal Monto { get; set; }
-                public string Status { get; set; }
-                public string Reference { get; set; }
-                public string URL { get; set; }
-                public bool Estado { get; set; }
             }
 
             public class ProdMasVendidos_YW

@@ -186,7 +186,7 @@ namespace Negocios
             }
         }
 
-        /// <summary>The 50 clients who paid most for purchases dispatched by the Yachai Wasi's store in the CDR period.</summary>
+        /// <summary>The 50 clients whose purchases dispatched by the Yachai Wasi's store in the CDR period amount to most.</summary>
         public List<Top50Clientes> ListaTOP50_YW(string documento, int idPeriodo)
         {
             var periodo = Periodo(idPeriodo);
