@@ -83,6 +83,7 @@ namespace Tests
             var admin = Almacen(a, b);
             var cdr = CDR("70009011");
             string pagina = cdr.GetAsync("SolicitarStockCDR.aspx").Result.Content.ReadAsStringAsync().Result;
+            Assert.Contains("<span id=\"txtLineaCredito\">1000</span>", pagina);
             Assert.Contains("CDR 70009011", pagina);
             Assert.Contains("<option value=\"3\">LINEA DE CREDITO</option>", pagina);
             Assert.Contains(Sitio.Metodo(cdr, Solicitar + "ListaProductosCombo", new { tipoCompra = "3" }), p => (string)p["IdProducto"] == "T9011");
