@@ -28,6 +28,9 @@ namespace Tests
         private static readonly System.Collections.Generic.Dictionary<string, int> Servicios = new System.Collections.Generic.Dictionary<string, int>
         {
             ["smtp"] = 2525,
+            ["pedidos"] = 8091,
+            ["pagoefectivo"] = 8092,
+            ["tupay"] = 8093,
         };
 
         public Sitio()
@@ -70,6 +73,10 @@ namespace Tests
                 RedirectStandardError = true
             };
             inicio.EnvironmentVariables["MONO_IOMAP"] = "all";
+            // The code asks for the Windows zone "SA Pacific Standard Time" (Lima); Mono finds zones by file name under TZDIR.
+            Directory.CreateDirectory(Path.Combine(raiz, "zoneinfo"));
+            File.Copy("/usr/share/zoneinfo/America/Lima", Path.Combine(raiz, "zoneinfo", "SA Pacific Standard Time"));
+            inicio.EnvironmentVariables["TZDIR"] = Path.Combine(raiz, "zoneinfo");
             mono = Process.Start(inicio);
             mono.BeginOutputReadLine();
             mono.BeginErrorReadLine();
