@@ -28,6 +28,7 @@ namespace Tests
         private static readonly System.Collections.Generic.Dictionary<string, int> Servicios = new System.Collections.Generic.Dictionary<string, int>
         {
             ["smtp"] = 2525,
+            ["logistica"] = 8095,
         };
 
         public Sitio()

@@ -1,4 +1,4 @@
-using Modelos.ArchivosPDF;
+using static Modelos.ArchivosPDF;
 using Negocios;
 using System;
 using System.Collections.Generic;

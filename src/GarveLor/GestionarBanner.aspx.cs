@@ -13,11 +13,8 @@ using System.Data;
 using System.Web.Services.Protocols;
 
 using Negocios;
-using TorbeNex.funciones;
-using Modelos.Usuario;
-using TorbeNex.seguridad;
 using System.Security.Cryptography;
-using Modelos.ArchivosPDF;
+using static Modelos.ArchivosPDF;
 
 namespace GarveLor
 {

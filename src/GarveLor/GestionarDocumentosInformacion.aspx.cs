@@ -1,4 +1,3 @@
-using TorbeNex.funciones;
 using System;
 using System.Collections.Generic;
 using System.Data.OleDb;
@@ -12,17 +11,11 @@ using System.Web.Caching;
 using System.IO;
 using System.Data;
 using System.Web.Services.Protocols;
-using Modelos.ArchivosPDF;
+using static Modelos.ArchivosPDF;
 using Modelos;
-using Modelos.Usuario.LogWebVisitas;
 using Negocios;
-using TorbeNex.seguridad;
 using System.Security.Cryptography;
-using TorbeNex.login;
-using Modelos.Usuario;
-using Modelos.Newsletter;
 using System.Net.Mail;
-using Modelos.Usuario.Debitos_Creditos;
 using iTextSharp.text;
 using iTextSharp.text.pdf;
 using Exception = System.Exception;
@@ -30,7 +23,6 @@ using NPOI.XWPF.UserModel;
 using NPOI.HSSF.UserModel;
 using NPOI.HSSF.Util;
 using NPOI.SS.UserModel;
-using Modelos.Usuario.Clinica;
 
 namespace GarveLor
 {

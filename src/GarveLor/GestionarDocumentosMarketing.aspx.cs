@@ -1,6 +1,5 @@
-using Modelos.ArchivosPDF;
+using static Modelos.ArchivosPDF;
 using Negocios;
-using TorbeNex.funciones;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -110,7 +109,7 @@ namespace GarveLor
         {
             try
             {                
-                String path = RutaDentroDeCarpeta("~/documentos/", archivoS);
+                String path = RutaDentroDeCarpeta("~/marketing/", archivoS);
                 if (path != null && System.IO.File.Exists(path))
                 {
                     System.IO.File.Delete(path);

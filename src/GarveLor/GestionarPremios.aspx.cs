@@ -1,7 +1,6 @@
 using Modelos;
-using Modelos.ArchivosPDF;
+using static Modelos.ArchivosPDF;
 using Negocios;
-using TorbeNex.funciones;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -66,7 +65,7 @@ namespace GarveLor
         [WebMethod]
         public static bool EliminarArchivo(String archivo)
         {
-            String path = RutaDentroDeCarpeta("~/promociones/", archivo);
+            String path = RutaDentroDeCarpeta("~/premios/", archivo);
             if (path != null && System.IO.File.Exists(path))
             {
                 System.IO.File.Delete(path);

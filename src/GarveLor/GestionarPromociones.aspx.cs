@@ -12,17 +12,10 @@ using System.Web.Caching;
 using System.IO;
 using System.Data;
 using System.Web.Services.Protocols;
-using Modelos.ArchivosPDF;
-using Modelos.Compra;
-using Modelos.Usuario.LogWebVisitas;
-using TorbeNex.funciones;
-using TorbeNex.seguridad;
+using static Modelos.ArchivosPDF;
+using static Modelos.Compra;
 using System.Security.Cryptography;
-using TorbeNex.login;
-using Modelos.Usuario;
-using Modelos.Newsletter;
 using System.Net.Mail;
-using Modelos.Usuario.Debitos_Creditos;
 using iTextSharp.text;
 using iTextSharp.text.pdf;
 using Exception = System.Exception;
@@ -30,7 +23,6 @@ using NPOI.XWPF.UserModel;
 using NPOI.HSSF.UserModel;
 using NPOI.HSSF.Util;
 using NPOI.SS.UserModel;
-using Modelos.Usuario.Clinica;
 
 namespace GarveLor
 {

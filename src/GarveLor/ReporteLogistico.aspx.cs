@@ -1,4 +1,4 @@
-using Modelos.Model_ReporteLogistico;
+using static Modelos.Model_ReporteLogistico;
 using Negocios;
 using System;
 using System.Collections.Generic;

@@ -411,3 +411,69 @@ CREATE TABLE IF NOT EXISTS MontosValidacion (
 );
 
 INSERT OR IGNORE INTO FechaPedidoComisionCDR (ID_Pedido, FechaInicio, FechaFin) VALUES (1, '', '');
+
+-- Documents, media and news: banners, information and marketing documents, pop-ups, collection files, logistics report, news
+CREATE TABLE IF NOT EXISTS ImagenesBanners (
+    Id INTEGER PRIMARY KEY AUTOINCREMENT,
+    Nombre TEXT,
+    Imagen TEXT,
+    Pais TEXT
+);
+
+CREATE TABLE IF NOT EXISTS DocumentosInformacion (
+    Id INTEGER PRIMARY KEY AUTOINCREMENT,
+    Nombre TEXT,
+    Archivo TEXT,
+    TipoArchivo TEXT,
+    Codigo TEXT,
+    Pais TEXT
+);
+
+CREATE TABLE IF NOT EXISTS DocumentosMarketing (
+    Id INTEGER PRIMARY KEY AUTOINCREMENT,
+    Nombre TEXT,
+    Url TEXT,
+    Archivo TEXT,
+    Pais TEXT
+);
+
+CREATE TABLE IF NOT EXISTS ImagenesPopup (
+    Id INTEGER PRIMARY KEY AUTOINCREMENT,
+    Nombre TEXT,
+    Imagen TEXT,
+    Estado BOOLEAN
+);
+
+CREATE TABLE IF NOT EXISTS ArchivosRecaudo (
+    ID INTEGER PRIMARY KEY AUTOINCREMENT,
+    Banco TEXT,
+    NombreArchivo TEXT,
+    Fecha TEXT,
+    Accion TEXT
+);
+
+CREATE TABLE IF NOT EXISTS ReporteLogistico (
+    ID INTEGER PRIMARY KEY AUTOINCREMENT,
+    Tipo TEXT,
+    idop TEXT,
+    local TEXT,
+    localorg TEXT,
+    localdst TEXT,
+    idcliente TEXT,
+    hora TEXT,
+    tipodoc TEXT,
+    idprod TEXT,
+    nombre TEXT,
+    cantidad DOUBLE,
+    Usuario TEXT
+);
+
+CREATE TABLE IF NOT EXISTS Novedad (
+    idNovedades INTEGER PRIMARY KEY AUTOINCREMENT,
+    titulo TEXT,
+    mensaje TEXT,
+    enlace TEXT,
+    imagen TEXT,
+    estado BOOLEAN,
+    fecha TEXT
+);

@@ -1,6 +1,7 @@
 // Stand-ins for the outside services the site talks to, on 127.0.0.1; each keeps what it receives under carpeta=<folder>.
-//   mono Servicios.exe carpeta=<folder> smtp=<port>
+//   mono Servicios.exe carpeta=<folder> smtp=<port> logistica=<port>
 // smtp: the mail server atc.aspx sends through (correo.example:25 in the first commit), see Smtp.cs.
+// logistica: the logistics API (logistica.example in the first commit), see Logistica.cs.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -18,6 +19,10 @@ namespace Servicios
             if (opciones.ContainsKey("smtp"))
             {
                 new Smtp(int.Parse(opciones["smtp"]), Path.Combine(carpeta, "correo")).Iniciar();
+            }
+            if (opciones.ContainsKey("logistica"))
+            {
+                new Logistica(int.Parse(opciones["logistica"]), Path.Combine(carpeta, "logistica")).Iniciar();
             }
             Console.WriteLine("Servicios: " + string.Join(" ", args));
             Thread.Sleep(Timeout.Infinite);

@@ -1,0 +1,66 @@
+using Dapper;
+using Modelos;
+using Newtonsoft.Json;
+using System.Collections.Generic;
+using System.Configuration;
+using System.IO;
+using System.Linq;
+using System.Net;
+using static Modelos.Model_ReporteLogistico;
+
+namespace Negocios
+{
+    public partial class ArchivosLN
+    {
+        /// <summary>The general dispatch report's rows (LDespachos), as downloaded.</summary>
+        public List<Estructura> ListarReporteLogistico_RG()
+        {
+            return Listar<Estructura>("SELECT * FROM ReporteLogistico WHERE Tipo = 'RG' ORDER BY ID");
+        }
+
+        /// <summary>The rows of the order reports (LConsultaOp for one idop), as downloaded.</summary>
+        public List<Estructura> ListarReporteLogistico_PD()
+        {
+            return Listar<Estructura>("SELECT * FROM ReporteLogistico WHERE Tipo = 'PD' ORDER BY ID");
+        }
+
+        /// <summary>Downloads a report from the logistics API (appSettings UrlLogistica) and keeps its rows under the user:
+        /// Tipo "PD" asks LConsultaOp for datos.idop, any other the general LDespachos ("RG").</summary>
+        public bool RegistroReporteLogistico(Estructura datos)
+        {
+            bool pedido = datos.Tipo == "PD";
+            Model_ReporteLogistico modelo = ConsultarLogistica(pedido ? "LConsultaOp" : "LDespachos", pedido ? JsonConvert.SerializeObject(new Idop(datos.idop)) : null);
+            List<Estructura> filas = (pedido ? modelo.Pedido : modelo.despachos) ?? new List<Estructura>();
+            foreach (Estructura fila in filas)
+            {
+                fila.Tipo = pedido ? "PD" : "RG";
+                fila.Usuario = datos.Usuario;
+            }
+            return Ejecutar("INSERT INTO ReporteLogistico (Tipo, idop, local, localorg, localdst, idcliente, hora, tipodoc, idprod, nombre, cantidad, Usuario) " +
+                "VALUES (@Tipo, @idop, @local, @localorg, @localdst, @idcliente, @hora, @tipodoc, @idprod, @nombre, @cantidad, @Usuario)", filas) > 0;
+        }
+
+        private static Model_ReporteLogistico ConsultarLogistica(string metodo, string cuerpo)
+        {
+            WebRequest request = WebRequest.Create(ConfigurationManager.AppSettings["UrlLogistica"] + metodo);
+            request.Method = "POST";
+            request.ContentType = "application/json";
+            if (cuerpo != null)
+            {
+                using (var sw = new StreamWriter(request.GetRequestStream()))
+                {
+                    sw.Write(cuerpo);
+                }
+            }
+            else
+            {
+                request.ContentLength = 0;
+            }
+            using (var response = request.GetResponse())
+            using (var sr = new StreamReader(response.GetResponseStream()))
+            {
+                return JsonConvert.DeserializeObject<Model_ReporteLogistico>(sr.ReadToEnd());
+            }
+        }
+    }
+}
