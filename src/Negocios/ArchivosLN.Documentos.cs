@@ -93,17 +93,17 @@ namespace Negocios
 
         public List<ImagenesPopup> ListarPopup()
         {
-            return Listar<ImagenesPopup>("SELECT * FROM ImagenesPopup ORDER BY Id");
+            return Listar<ImagenesPopup>("SELECT * FROM Popup ORDER BY Id");
         }
 
         public bool RegistroPopup(ImagenesPopup datos)
         {
-            return Ejecutar("INSERT INTO ImagenesPopup (Nombre, Imagen, Estado) VALUES (@Nombre, @Imagen, @Estado)", datos) > 0;
+            return Ejecutar("INSERT INTO Popup (Nombre, Imagen, Estado) VALUES (@Nombre, @Imagen, @Estado)", datos) > 0;
         }
 
         public bool ActualizarPopup(ImagenesPopup datos)
         {
-            return Ejecutar("UPDATE ImagenesPopup SET Nombre = @Nombre, Imagen = @Imagen, Estado = @Estado WHERE Id = @Id", datos) > 0;
+            return Ejecutar("UPDATE Popup SET Nombre = @Nombre, Imagen = @Imagen, Estado = @Estado WHERE Id = @Id", datos) > 0;
         }
 
         public List<ArchivosPDF> ListarPremiosPDF()

@@ -1,6 +1,7 @@
 using Dapper;
 using Modelos;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using System.Collections.Generic;
 using System.Configuration;
 using System.IO;
@@ -29,8 +30,8 @@ namespace Negocios
         public bool RegistroReporteLogistico(Estructura datos)
         {
             bool pedido = datos.Tipo == "PD";
-            Model_ReporteLogistico modelo = ConsultarLogistica(pedido ? "LConsultaOp" : "LDespachos", pedido ? JsonConvert.SerializeObject(new Idop(datos.idop)) : null);
-            List<Estructura> filas = (pedido ? modelo.Pedido : modelo.despachos) ?? new List<Estructura>();
+            JObject respuesta = ConsultarLogistica(pedido ? "LConsultaOp" : "LDespachos", pedido ? JsonConvert.SerializeObject(new { datos.idop }) : null);
+            List<Estructura> filas = respuesta[pedido ? "Pedido" : "despachos"]?.ToObject<List<Estructura>>() ?? new List<Estructura>();
             foreach (Estructura fila in filas)
             {
                 fila.Tipo = pedido ? "PD" : "RG";
@@ -40,7 +41,7 @@ namespace Negocios
                 "VALUES (@Tipo, @idop, @local, @localorg, @localdst, @idcliente, @hora, @tipodoc, @idprod, @nombre, @cantidad, @Usuario)", filas) > 0;
         }
 
-        private static Model_ReporteLogistico ConsultarLogistica(string metodo, string cuerpo)
+        private static JObject ConsultarLogistica(string metodo, string cuerpo)
         {
             WebRequest request = WebRequest.Create(ConfigurationManager.AppSettings["UrlLogistica"] + metodo);
             request.Method = "POST";
@@ -59,7 +60,7 @@ namespace Negocios
             using (var response = request.GetResponse())
             using (var sr = new StreamReader(response.GetResponseStream()))
             {
-                return JsonConvert.DeserializeObject<Model_ReporteLogistico>(sr.ReadToEnd());
+                return JObject.Parse(sr.ReadToEnd());
             }
         }
     }

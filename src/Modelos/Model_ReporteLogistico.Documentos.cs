@@ -1,23 +1,9 @@
-using System.Collections.Generic;
-
 namespace Modelos
 {
-    /// <summary>The logistics API's answer (LDespachos: despachos; LConsultaOp: Pedido) and the rows the site keeps of it.</summary>
-    public class Model_ReporteLogistico
+    public partial class Model_ReporteLogistico
     {
-        public List<Estructura> despachos { get; set; }
-        public List<Estructura> Pedido { get; set; }
-
-        public class Idop
-        {
-            public Idop(string idop)
-            {
-                this.idop = idop;
-            }
-
-            public string idop { get; set; }
-        }
-
+        /// <summary>A row of a logistics report as the site keeps it: a dispatch (LDespachos, Tipo "RG") or an order line
+        /// (LConsultaOp, Tipo "PD"), with the user who downloaded it.</summary>
         public class Estructura
         {
             public int ID { get; set; }
