@@ -173,22 +173,22 @@ namespace Tests
         [Fact]
         public void NovedadConImagenSeListaActualizaYElimina()
         {
-            var socio = Sitio.Administrador("admin1");
+            var admin = Sitio.Administrador("admin1");
             const string Novedades = "Novedades.aspx/";
             string imagen = Unico(".png");
             Subir("FileUploadNovedad.ashx", null, imagen);
             Assert.True(File.Exists(EnSitio("novedad", imagen)));
-            Sitio.Metodo(socio, Novedades + "RegistrarNovedad", new { tituloNove = "Nuevo catalogo", mensajeNove = "Ya llego", enlaceNove = "https://tienda.example", imagenNove = imagen, estadoNove = "true", fechaNove = "01/03/2027" });
-            var novedad = Sitio.Metodo(socio, Novedades + "ListaNovedad", new { }).Single(n => (string)n["imagen"] == imagen);
+            Sitio.Metodo(admin, Novedades + "RegistrarNovedad", new { tituloNove = "Nuevo catalogo", mensajeNove = "Ya llego", enlaceNove = "https://tienda.example", imagenNove = imagen, estadoNove = "true", fechaNove = "01/03/2027" });
+            var novedad = Sitio.Metodo(admin, Novedades + "ListaNovedad", new { }).Single(n => (string)n["imagen"] == imagen);
             string id = (string)novedad["idNovedades"];
             Assert.True((bool)novedad["estado"]);
-            Sitio.Metodo(socio, Novedades + "ActualizarNovedad", new { idNove = id, tituloNove = "Catalogo de marzo", mensajeNove = "Ya llego", enlaceNove = "", imagenNove = imagen, estadoNove = "false", fechaNove = "02/03/2027" });
-            novedad = Sitio.Metodo(socio, Novedades + "ListaNovedad", new { }).Single(n => (string)n["idNovedades"] == id);
+            Sitio.Metodo(admin, Novedades + "ActualizarNovedad", new { idNove = id, tituloNove = "Catalogo de marzo", mensajeNove = "Ya llego", enlaceNove = "", imagenNove = imagen, estadoNove = "false", fechaNove = "02/03/2027" });
+            novedad = Sitio.Metodo(admin, Novedades + "ListaNovedad", new { }).Single(n => (string)n["idNovedades"] == id);
             Assert.Equal("Catalogo de marzo False 02/03/2027", novedad["titulo"] + " " + novedad["estado"] + " " + novedad["fecha"]);
 
-            Sitio.Metodo(socio, Novedades + "EliminarFilaNovedad", new { idNove = id });
-            Assert.DoesNotContain(Sitio.Metodo(socio, Novedades + "ListaNovedad", new { }), n => (string)n["idNovedades"] == id);
-            Assert.True((bool)Sitio.Metodo(socio, Novedades + "EliminarImagen", new { imagen = "../novedad/" + imagen }));
+            Sitio.Metodo(admin, Novedades + "EliminarFilaNovedad", new { idNove = id });
+            Assert.DoesNotContain(Sitio.Metodo(admin, Novedades + "ListaNovedad", new { }), n => (string)n["idNovedades"] == id);
+            Assert.True((bool)Sitio.Metodo(admin, Novedades + "EliminarImagen", new { imagen = "../novedad/" + imagen }));
             Assert.False(File.Exists(EnSitio("novedad", imagen)));
         }
 
@@ -222,8 +222,8 @@ namespace Tests
         [Fact]
         public void PrincipalAbreConElSelectorDeVistaOcultoSinRutaDeCambio()
         {
-            var socio = Sitio.Administrador("admin1");
-            var respuesta = socio.GetAsync("Principal.aspx").Result;
+            var admin = Sitio.Administrador("admin1");
+            var respuesta = admin.GetAsync("Principal.aspx").Result;
             string pagina = respuesta.Content.ReadAsStringAsync().Result;
             Assert.Equal(HttpStatusCode.OK, respuesta.StatusCode);
             Assert.Contains("<form", pagina);
