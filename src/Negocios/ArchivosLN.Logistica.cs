@@ -53,10 +53,6 @@ namespace Negocios
                     sw.Write(cuerpo);
                 }
             }
-            else
-            {
-                request.ContentLength = 0;
-            }
             using (var response = request.GetResponse())
             using (var sr = new StreamReader(response.GetResponseStream()))
             {
