@@ -31,6 +31,7 @@ namespace Tests
             ["pedidos"] = 8091,
             ["pagoefectivo"] = 8092,
             ["tupay"] = 8093,
+            ["logistica"] = 8095,
         };
 
         public Sitio()
