@@ -31,6 +31,8 @@ namespace GarveLor
             Session["IdCliente"] = cliente.idCliente;
             Session["NumDocCliente"] = cliente.numeroDoc;
             Session["TipoCliente"] = cliente.tipoCliente;
+            Session["PacketeSocio"] = cliente.Packete;
+            Session["PreRegistro"] = cliente.PreRegistro;
             Session["Pais"] = cliente.paisTienda;
             Session["Correo"] = cliente.correo;
             Session["Nombres"] = cliente.nombre;
@@ -68,6 +70,7 @@ namespace GarveLor
             Session["comboProvinciaSelect"] = "0";
             Session["comboDistritoSelect"] = "0";
             Session["comboTiendaSelect"] = "";
+            Session["comboTiendaSelectName"] = "";
             Session["PromoAplicada"] = 0;
             Session["VamosCompra"] = 0;
             Session["EliminarPromo"] = 0;

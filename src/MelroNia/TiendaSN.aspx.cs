@@ -1,8 +1,8 @@
 using Modelos;
-using Modelos.ArchivosPDF;
+using static Modelos.ArchivosPDF;
 using static Modelos.Cliente;
 using static Modelos.ProductoV2;
-using Modelos.Compra;
+using static Modelos.Compra;
 using Negocios;
 using System;
 using System.Collections.Generic;

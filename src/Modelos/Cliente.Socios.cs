@@ -12,6 +12,8 @@ namespace Modelos
         {
             public string IdCliente { get; set; }
             public string IdPaquete { get; set; }
+            public string CboPreregistro { get; set; }
+            public string TipoCliente { get; set; }
         }
 
         public partial class Compresion

@@ -258,7 +258,7 @@ namespace Negocios
         {
             using (var cn = Conexion.getInstance().Conectar())
             {
-                return cn.Query<Cliente.ClientePreRegistro>("SELECT idCliente AS IdCliente, Packete AS IdPaquete FROM Cliente " +
+                return cn.Query<Cliente.ClientePreRegistro>("SELECT idCliente AS IdCliente, Packete AS IdPaquete, numeroDoc || ' - ' || nombre || ' ' || IFNULL(apellidoPat, '') AS CboPreregistro, tipoCliente AS TipoCliente FROM Cliente " +
                     "WHERE patrocinador = @documento AND PreRegistro = 1 ORDER BY CAST(idCliente AS INTEGER)", new { documento }).ToList();
             }
         }

@@ -145,7 +145,9 @@ CREATE TABLE IF NOT EXISTS PreguntaSeguridad (
 CREATE TABLE IF NOT EXISTS Packete (
     IdPackete INTEGER PRIMARY KEY,
     Codigo TEXT UNIQUE,
-    _Packete TEXT
+    _Packete TEXT,
+    Descuento TEXT,
+    Puntos DOUBLE
 );
 
 -- The stores (establecimientos); numeroDoc is the DNI of the CDR that runs it.
@@ -154,7 +156,8 @@ CREATE TABLE IF NOT EXISTS Establecimiento (
     apodo TEXT,
     numeroDoc TEXT,
     ruc TEXT,
-    Premio INTEGER
+    Premio INTEGER,
+    Delivery INTEGER DEFAULT 0
 );
 
 CREATE TABLE IF NOT EXISTS Departamento (
@@ -228,7 +231,13 @@ CREATE TABLE IF NOT EXISTS RetencionSocio (
 
 CREATE TABLE IF NOT EXISTS Compra (
     Ticket TEXT PRIMARY KEY,
-    IdCliente TEXT
+    IdCliente TEXT,
+    FechaPago DATETIME,
+    FechaStock DATETIME,
+    Estado INTEGER,
+    TipoCompra TEXT,
+    PuntosTotal DOUBLE,
+    MontoAPagar DOUBLE
 );
 
 CREATE TABLE IF NOT EXISTS DatosPersonalesCDR (
@@ -280,7 +289,8 @@ CREATE TABLE IF NOT EXISTS Producto (
     LineaCDR TEXT,
     Corazones DECIMAL,
     Canal TEXT,
-    Pais TEXT
+    Pais TEXT,
+    Peso DOUBLE
 );
 
 CREATE TABLE IF NOT EXISTS ProductoPais (
@@ -411,3 +421,79 @@ CREATE TABLE IF NOT EXISTS MontosValidacion (
 );
 
 INSERT OR IGNORE INTO FechaPedidoComisionCDR (ID_Pedido, FechaInicio, FechaFin) VALUES (1, '', '');
+
+-- Tienda: the shop's catalogue, cart rules and purchase types
+-- A purchase's products (Compra.Estado: 1 waiting for payment, 2 paid).
+CREATE TABLE IF NOT EXISTS DetalleCompra (
+    Ticket TEXT,
+    Codigo TEXT,
+    IdProdPeruShop TEXT,
+    Cantidad INTEGER
+);
+
+-- The products inside a bundle (Producto.Paquete = idPaquete).
+CREATE TABLE IF NOT EXISTS PaqueteNaturaDetalle (
+    idPaquete TEXT,
+    idProductoGeneral TEXT,
+    cantidadGeneral INTEGER
+);
+
+CREATE TABLE IF NOT EXISTS TipoPago (
+    idPago TEXT PRIMARY KEY,
+    descripcion TEXT
+);
+
+-- Hours a purchase holds the stock it took (ids 1, 2, 3, 6, 9, as the pages ask for them).
+CREATE TABLE IF NOT EXISTS LimiteDias (
+    Id INTEGER PRIMARY KEY,
+    numeroDias INTEGER
+);
+
+-- Minimum purchase per partner package; Packete '' is every other package.
+CREATE TABLE IF NOT EXISTS MinimoCompra (
+    Packete TEXT PRIMARY KEY,
+    puntaje DOUBLE,
+    monto DOUBLE
+);
+
+-- Delivery price: PrecioBase plus PrecioKilo per kilo, by district (or the whole province or department when Distrito/Provincia are '').
+CREATE TABLE IF NOT EXISTS PrecioDelivery (
+    Departamento TEXT,
+    Provincia TEXT,
+    Distrito TEXT,
+    PrecioBase DOUBLE,
+    PrecioKilo DOUBLE
+);
+
+-- Direct-sale partners' (type 11) discount by what they buy in the period.
+CREATE TABLE IF NOT EXISTS PorcentajeVD (
+    MontoMinimo DOUBLE,
+    Porcentaje DOUBLE
+);
+
+-- The points a partner bought in a period, kept by PacketeNegocios.UpdateUserDiscount.
+CREATE TABLE IF NOT EXISTS DescuentoSocio (
+    idCliente TEXT PRIMARY KEY,
+    idPeriodo INTEGER,
+    Puntos DOUBLE
+);
+
+CREATE TABLE IF NOT EXISTS ImagenesBanners (
+    Id INTEGER PRIMARY KEY AUTOINCREMENT,
+    Nombre TEXT,
+    Imagen TEXT,
+    Pais TEXT
+);
+
+INSERT OR IGNORE INTO Packete (IdPackete, Codigo, _Packete, Descuento, Puntos) VALUES
+    (30, '30', 'Consumo', '0.15', 0), (41, '41', 'Paquete 20%', '0.20', 100), (42, '42', 'Paquete 25%', '0.25', 200), (43, '43', 'Paquete 30%', '0.30', 300);
+
+INSERT OR IGNORE INTO TipoPago (idPago, descripcion) VALUES ('01', 'DEPOSITO BANCARIO'), ('04', 'PAGOEFECTIVO'), ('10', 'TUPAY');
+
+INSERT OR IGNORE INTO LimiteDias (Id, numeroDias) VALUES (1, 24), (2, 48), (3, 48), (6, 24), (9, 24);
+
+INSERT OR IGNORE INTO MinimoCompra (Packete, puntaje, monto) VALUES ('', 10, 30);
+
+INSERT INTO PorcentajeVD (MontoMinimo, Porcentaje) SELECT 0, 0.15 WHERE NOT EXISTS (SELECT 1 FROM PorcentajeVD);
+
+INSERT INTO PrecioDelivery (Departamento, Provincia, Distrito, PrecioBase, PrecioKilo) SELECT '0115', '', '', 10, 2 WHERE NOT EXISTS (SELECT 1 FROM PrecioDelivery);

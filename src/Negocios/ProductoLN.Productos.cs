@@ -93,7 +93,7 @@ namespace Negocios
         {
             using (var cn = Conexion.getInstance().Conectar())
             {
-                return cn.Query<ProductoV2>("SELECT IdProducto, Pais, Nombre AS NombreProducto, IdProductoxPais AS ProductoPais FROM ProductoPais WHERE Nombre IS NOT NULL ORDER BY Nombre").ToList();
+                return cn.Query<ProductoV2>("SELECT IdProducto, Pais, Nombre AS NombreProducto, IdProductoxPais AS ProductoPais, IdProductoPeruShop FROM ProductoPais WHERE Nombre IS NOT NULL ORDER BY Nombre").ToList();
             }
         }
 
