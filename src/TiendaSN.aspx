@@ -61,7 +61,6 @@
         <h2><%= lineaNombre %></h2>
         <% foreach (var p in listaProductos) { %><div class="producto" data-codigo="<%= p.Codigo %>"><%= p.NombreProducto %> S/.<%= p.PrecioUnitario %> <%= p.Puntos %> pts</div>
         <% } %><% foreach (var b in ListaBanners) { %><img src="<%= b.Imagen %>" alt="<%= b.Nombre %>" />
-        <% } %><% foreach (var c in productosCarritoPaquete) { %><div class="carrito"><%= c.NombreProducto %> x<%= c.Cantidad %></div>
         <% } %><%= desProducto %>
     </form>
 </body>
