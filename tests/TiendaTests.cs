@@ -59,7 +59,7 @@ namespace Tests
         private static void Compra(string ticket, string doc, int estado, string codigo, string idPS, int cantidad, double puntos, double monto, string fecha = "datetime('now')")
         {
             Sitio.Sql("INSERT INTO Compra (Ticket, IdCliente, FechaPago, FechaStock, Estado, TipoCompra, PuntosTotal, MontoAPagar) VALUES ('" + ticket + "', '" + doc + "', " + fecha + ", " + fecha +
-                ", " + estado + ", 'Consumo', " + puntos + ", " + monto + ");INSERT INTO DetalleCompra (Ticket, Codigo, IdProdPeruShop, Cantidad) VALUES ('" + ticket + "', '" + codigo + "', '" + idPS + "', " + cantidad + ")");
+                ", " + estado + ", 'Consumo', " + puntos + ", " + monto + ");INSERT INTO DetalleCompra (Ticket, CodigoProductoDC, IdProductoPeruShop, Cantidad) VALUES ('" + ticket + "', '" + codigo + "', '" + idPS + "', " + cantidad + ")");
         }
 
         [Fact]

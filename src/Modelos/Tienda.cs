@@ -4,8 +4,6 @@ namespace Modelos
 {
     public partial class ProductoV2
     {
-        public string IdProductoPeruShop { get; set; }
-
         public class AgregarCarrito
         {
             public string CantidadExistente { get; set; }
@@ -111,6 +109,8 @@ namespace Modelos
 
     public class LimiteDias
     {
+        public int idLimite { get; set; }
+        public string Descripcion { get; set; }
         public int numeroDias { get; set; }
     }
 

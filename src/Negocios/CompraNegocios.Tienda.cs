@@ -51,7 +51,7 @@ namespace Negocios
             using (var cn = Conexion.getInstance().Conectar())
             {
                 return cn.ExecuteScalar<int>("SELECT IFNULL(SUM(d.Cantidad), 0) FROM DetalleCompra d JOIN Compra c ON c.Ticket = d.Ticket " +
-                    "WHERE c.IdCliente = @idCliente AND c.Estado IN (1, 2) AND d.Codigo = @codigo AND c.FechaPago >= @desde", new { idCliente, codigo, desde });
+                    "WHERE c.IdCliente = @idCliente AND c.Estado IN (1, 2) AND d.CodigoProductoDC = @codigo AND c.FechaPago >= @desde", new { idCliente, codigo, desde });
             }
         }
 
@@ -118,7 +118,7 @@ namespace Negocios
         {
             using (var cn = Conexion.getInstance().Conectar())
             {
-                return cn.ExecuteScalar<int>("SELECT COUNT(DISTINCT c.Ticket) FROM Compra c JOIN DetalleCompra d ON d.Ticket = c.Ticket WHERE c.IdCliente = @idCliente AND c.Estado = @estado AND d.Codigo = @codigo",
+                return cn.ExecuteScalar<int>("SELECT COUNT(DISTINCT c.Ticket) FROM Compra c JOIN DetalleCompra d ON d.Ticket = c.Ticket WHERE c.IdCliente = @idCliente AND c.Estado = @estado AND d.CodigoProductoDC = @codigo",
                     new { idCliente, codigo, estado });
             }
         }
@@ -151,7 +151,7 @@ namespace Negocios
             using (var cn = Conexion.getInstance().Conectar())
             {
                 var reserva = cn.Query<(DateTime fecha, long cantidad)>("SELECT c.FechaStock, SUM(d.Cantidad) FROM Compra c JOIN DetalleCompra d ON d.Ticket = c.Ticket " +
-                    "WHERE c.Estado = 1 AND d.IdProdPeruShop = @idPS GROUP BY c.Ticket ORDER BY c.FechaStock LIMIT 1", new { idPS }).ToList();
+                    "WHERE c.Estado = 1 AND d.IdProductoPeruShop = @idPS GROUP BY c.Ticket ORDER BY c.FechaStock LIMIT 1", new { idPS }).ToList();
                 return new List<HoraCantidad> { reserva.Count == 0 ? new HoraCantidad { fecha = "0" } : new HoraCantidad { fecha = reserva[0].fecha.ToString("dd/MM/yyyy HH:mm:ss"), cantidad = (int)reserva[0].cantidad } };
             }
         }
@@ -160,7 +160,7 @@ namespace Negocios
         {
             using (var cn = Conexion.getInstance().Conectar())
             {
-                return cn.ExecuteScalar<int>("SELECT IFNULL(SUM(d.Cantidad), 0) FROM Compra c JOIN DetalleCompra d ON d.Ticket = c.Ticket WHERE c.Estado = 1 AND d.IdProdPeruShop = @idPS",
+                return cn.ExecuteScalar<int>("SELECT IFNULL(SUM(d.Cantidad), 0) FROM Compra c JOIN DetalleCompra d ON d.Ticket = c.Ticket WHERE c.Estado = 1 AND d.IdProductoPeruShop = @idPS",
                     new { idPS }).ToString();
             }
         }

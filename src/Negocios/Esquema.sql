@@ -423,12 +423,21 @@ CREATE TABLE IF NOT EXISTS MontosValidacion (
 INSERT OR IGNORE INTO FechaPedidoComisionCDR (ID_Pedido, FechaInicio, FechaFin) VALUES (1, '', '');
 
 -- Tienda: the shop's catalogue, cart rules and purchase types
--- A purchase's products (Compra.Estado: 1 waiting for payment, 2 paid).
+-- A purchase's products (Compra.Estado: 1 waiting for payment, 2 paid; CodigoProductoDC the IdProductoxPais), as the purchases' area keeps them.
 CREATE TABLE IF NOT EXISTS DetalleCompra (
+    IdDetalle INTEGER PRIMARY KEY AUTOINCREMENT,
     Ticket TEXT,
-    Codigo TEXT,
-    IdProdPeruShop TEXT,
-    Cantidad INTEGER
+    CodigoProductoDC TEXT,
+    IdProductoPeruShop TEXT,
+    Cantidad INTEGER,
+    CantiPS INTEGER,
+    PrecioUnitario DOUBLE,
+    PrecioPS DOUBLE,
+    SubTotal DOUBLE,
+    Puntos DOUBLE,
+    PuntosPromocion DOUBLE,
+    Corazones DOUBLE,
+    LineaSend TEXT
 );
 
 -- The products inside a bundle (Producto.Paquete = idPaquete).
@@ -443,9 +452,10 @@ CREATE TABLE IF NOT EXISTS TipoPago (
     descripcion TEXT
 );
 
--- Hours a purchase holds the stock it took (ids 1, 2, 3, 6, 9, as the pages ask for them).
+-- Time limits by id (numeroDias, in hours), as the purchases' area keeps them.
 CREATE TABLE IF NOT EXISTS LimiteDias (
-    Id INTEGER PRIMARY KEY,
+    IdLimite INTEGER PRIMARY KEY,
+    Descripcion TEXT,
     numeroDias INTEGER
 );
 
@@ -490,7 +500,10 @@ INSERT OR IGNORE INTO Packete (IdPackete, Codigo, _Packete, Descuento, Puntos) V
 
 INSERT OR IGNORE INTO TipoPago (idPago, descripcion) VALUES ('01', 'DEPOSITO BANCARIO'), ('04', 'PAGOEFECTIVO'), ('10', 'TUPAY');
 
-INSERT OR IGNORE INTO LimiteDias (Id, numeroDias) VALUES (1, 24), (2, 48), (3, 48), (6, 24), (9, 24);
+-- The other time limits (hours): 3 PagoEfectivo and 9 Tupay for partners' purchases, 1 and 2 the shop's stock reservation,
+-- 5 call centre, 6 other payments.
+INSERT OR IGNORE INTO LimiteDias (IdLimite, Descripcion, numeroDias) VALUES (1, 'RESERVA STOCK', 24), (2, 'RESERVA STOCK PAGOEFECTIVO', 48),
+    (3, 'PAGOEFECTIVO SOCIOS', 48), (5, 'CALL CENTER', 24), (6, 'OTROS PAGOS', 48), (9, 'TUPAY SOCIOS', 48);
 
 INSERT OR IGNORE INTO MinimoCompra (Packete, puntaje, monto) VALUES ('', 10, 30);
 

@@ -7,23 +7,31 @@ namespace Negocios
 {
     public partial class FechasLimiteLN
     {
-        private static FechasLimiteLN objFechas;
+        private static FechasLimiteLN objFechasLimite;
 
         private FechasLimiteLN() { }
         public static FechasLimiteLN getInstance()
         {
-            if (objFechas == null)
+            if (objFechasLimite == null)
             {
-                objFechas = new FechasLimiteLN();
+                objFechasLimite = new FechasLimiteLN();
             }
-            return objFechas;
+            return objFechasLimite;
         }
 
-        public List<LimiteDias> ListaLimite(int id)
+        public List<LimiteDias> ListaLimite(int idLimite)
         {
             using (var cn = Conexion.getInstance().Conectar())
             {
-                return cn.Query<LimiteDias>("SELECT numeroDias FROM LimiteDias WHERE Id = @id", new { id }).ToList();
+                return cn.Query<LimiteDias>("SELECT * FROM LimiteDias WHERE IdLimite = @idLimite", new { idLimite }).ToList();
+            }
+        }
+
+        public void ActualizarLimiteAutomático(LimiteDias limite)
+        {
+            using (var cn = Conexion.getInstance().Conectar())
+            {
+                cn.Execute("UPDATE LimiteDias SET numeroDias = @numeroDias WHERE IdLimite = @idLimite", limite);
             }
         }
     }
