@@ -21,9 +21,11 @@ namespace Tests
             Sitio.Sql("UPDATE Cliente SET IdPeruShop = 'PS91' WHERE numeroDoc = '71119001';" +
                 "INSERT INTO Establecimiento (IdPeruShop, apodo, numeroDoc, ruc, Premio, Delivery) VALUES ('PS91', 'TIENDA PRUEBA', '71119001', '20100000091', 0, 1);" +
                 "INSERT INTO Producto (IdProducto, Linea, PrecioUnitario, Puntos, PuntosPromocion, Corazones, Paquete, Peso) VALUES " +
-                "('P9101', '02', 100, 20, 2, 1, '00', 1.5), ('P9102', '03', 50, 10, 1, 0, '00', 2), ('P9103', '02', 40, 5, 0, 0, '00', 1), ('P9704', '02', 30, 0, 0, 0, '00', 0);" +
+                "('P9101', '02', 100, 20, 2, 1, '00', 1.5), ('P9102', '03', 50, 10, 1, 0, '00', 2), ('P9103', '02', 40, 5, 0, 0, '00', 1), ('P9704', '02', 30, 0, 0, 0, '00', 0), " +
+                "('P9105', '03', 10, 0, 0, 0, '00', 0), ('P9313', '03', 5, 0, 0, 0, '00', 0);" +
                 "INSERT INTO ProductoPais (IdProductoxPais, IdProducto, Nombre, IdProductoPeruShop, Pais) VALUES ('PP09101', 'P9101', 'Colageno Tienda', '91001', '01'), " +
-                "('PP09102', 'P9102', 'Te Verde Tienda', '91002', '01'), ('PP09103', 'P9103', 'Crema Promo Tienda', '91003', '01'), ('PP00704', 'P9704', 'Seguro Tienda', '91704', '01');" +
+                "('PP09102', 'P9102', 'Te Verde Tienda', '91002', '01'), ('PP09103', 'P9103', 'Crema Promo Tienda', '91003', '01'), ('PP00704', 'P9704', 'Seguro Tienda', '91704', '01'), " +
+                "('PP09105', 'P9105', 'Regalo Unico', '91005', '01'), ('PP01313', 'P9313', 'Promo Puntos', '91313', '01');" +
                 "INSERT INTO StockCDR (DNICDR, IDProducto, IDPS, Cantidad, IDProductoXPais, ControlStock, Pais) VALUES ('71119001', 'P9101', '91001', 5, 'PP09101', 1, '01'), " +
                 "('71119001', 'P9102', '91002', 0, 'PP09102', 0, '01'), ('71119001', 'P9103', '91003', 9, 'PP09103', 1, '01');" +
                 "INSERT INTO PromoUnica_Paquete (IdProductoXPais, Pais, Maximo_uni, Obligatorio, Estado) VALUES ('PP09103', '01', 2, 0, 1)");
@@ -137,6 +139,30 @@ namespace Tests
         }
 
         [Fact]
+        public void PromocionPorPuntosYPromocionUnica()
+        {
+            var cliente = EnTienda("71110009");
+            const string NoCumple = "No cumple con los requisitos para adquirir la promoción";
+            Assert.Equal(NoCumple, (string)Agregar(cliente, "PP01313", 1)["Mensaje"]);
+            Agregar(cliente, "PP09101", 2);
+            Assert.Equal("OK", (string)Agregar(cliente, "PP01313", 1)["Mensaje"]);
+            Assert.Equal(NoCumple, (string)Agregar(cliente, "PP01313", 1)["Mensaje"]);
+
+            // Two units of the single-use promotion's product at most, counting those the partner already bought.
+            Sitio.Sql("INSERT INTO PromocionUnica (ProductoPais, FechaInicio, FechaFin, Estado, Cantidad) VALUES ('PP09105', '01/01/2020', '31/12/2099', 1, 2)");
+            Compra("T911009", "71110009", 2, "PP09105", "91005", 1, 0, 10);
+            try
+            {
+                Assert.Equal("Ha superado la cantidad máxima de esta promoción", (string)Agregar(cliente, "PP09105", 2)["Mensaje"]);
+                Assert.Equal("OK", (string)Agregar(cliente, "PP09105", 1)["Mensaje"]);
+            }
+            finally
+            {
+                Sitio.Sql("UPDATE PromocionUnica SET Estado = 0 WHERE ProductoPais = 'PP09105'");
+            }
+        }
+
+        [Fact]
         public void ListasDeProductosYBusqueda()
         {
             var cliente = EnTienda("71110005");
@@ -173,6 +199,14 @@ namespace Tests
 
             var tipo = Sitio.Metodo(cliente, Tienda + "ObtenerTipoCliente", new { });
             Assert.Equal(new[] { "", "71110006", "01", "30" }, new[] { (string)tipo["val1"], (string)tipo["idCliente"], (string)tipo["tipoCliente"], (string)tipo["tipoCompra"] });
+
+            // Buying for a partner it pre-registered takes that partner's package as the purchase type.
+            Sitio.Sql("INSERT INTO Cliente (idCliente, numeroDoc, usuario, clave, nombre, apellidoPat, tipoCliente, patrocinador, PreRegistro, Packete) VALUES " +
+                "('71110016', '71110016', 'PRE71110016', 'x', 'PRE', 'SOCIO', '05', '71110006', 1, '41')");
+            Assert.Contains(">71110016 - PRE SOCIO</option>", cliente.GetStringAsync("TiendaSN.aspx").Result);
+            Assert.Equal("41", (string)Sitio.Metodo(cliente, Tienda + "GuardarIDCombos", new { comboS = "Pregis", idComboS = "71110016", nameComboS = "" })["IdPaquete"]);
+            tipo = Sitio.Metodo(cliente, Tienda + "ObtenerTipoCliente", new { });
+            Assert.Equal(new[] { "05", "41" }, new[] { (string)tipo["val1"], (string)tipo["tipoCompra"] });
         }
 
         [Fact]
