@@ -22,10 +22,11 @@ namespace Tests
                 "INSERT INTO Establecimiento (IdPeruShop, apodo, numeroDoc, ruc, Premio, Delivery) VALUES ('PS91', 'TIENDA PRUEBA', '71119001', '20100000091', 0, 1);" +
                 "INSERT INTO Producto (IdProducto, Linea, PrecioUnitario, Puntos, PuntosPromocion, Corazones, Paquete, Peso) VALUES " +
                 "('P9101', '02', 100, 20, 2, 1, '00', 1.5), ('P9102', '03', 50, 10, 1, 0, '00', 2), ('P9103', '02', 40, 5, 0, 0, '00', 1), ('P9704', '02', 30, 0, 0, 0, '00', 0), " +
-                "('P9105', '03', 10, 0, 0, 0, '00', 0), ('P9313', '03', 5, 0, 0, 0, '00', 0);" +
+                "('P9105', '03', 10, 0, 0, 0, '00', 0), ('P9313', '03', 5, 0, 0, 0, '00', 0), ('P9106', '03', 0, 0, 0, 0, '02', 0);" +
+                "INSERT INTO PaqueteNaturaDetalle (idPaquete, idProductoGeneral, cantidadGeneral) VALUES ('02', 'P9102', 2), ('02', 'P9101', 1);" +
                 "INSERT INTO ProductoPais (IdProductoxPais, IdProducto, Nombre, IdProductoPeruShop, Pais) VALUES ('PP09101', 'P9101', 'Colageno Tienda', '91001', '01'), " +
                 "('PP09102', 'P9102', 'Te Verde Tienda', '91002', '01'), ('PP09103', 'P9103', 'Crema Promo Tienda', '91003', '01'), ('PP00704', 'P9704', 'Seguro Tienda', '91704', '01'), " +
-                "('PP09105', 'P9105', 'Regalo Unico', '91005', '01'), ('PP01313', 'P9313', 'Promo Puntos', '91313', '01');" +
+                "('PP09105', 'P9105', 'Regalo Unico', '91005', '01'), ('PP01313', 'P9313', 'Promo Puntos', '91313', '01'), ('PP09106', 'P9106', 'Paquete Tienda', '91006', '01');" +
                 "INSERT INTO StockCDR (DNICDR, IDProducto, IDPS, Cantidad, IDProductoXPais, ControlStock, Pais) VALUES ('71119001', 'P9101', '91001', 5, 'PP09101', 1, '01'), " +
                 "('71119001', 'P9102', '91002', 0, 'PP09102', 0, '01'), ('71119001', 'P9103', '91003', 9, 'PP09103', 1, '01');" +
                 "INSERT INTO PromoUnica_Paquete (IdProductoXPais, Pais, Maximo_uni, Obligatorio, Estado) VALUES ('PP09103', '01', 2, 0, 1)");
@@ -113,6 +114,18 @@ namespace Tests
         }
 
         [Fact]
+        public void PaqueteAgregaSusProductosConSuPrecioYSuStock()
+        {
+            var cliente = EnTienda("71110010");
+            Assert.StartsWith("Stock insuficiente", (string)Agregar(cliente, "PP09106", 6)["Mensaje"]);
+            // Four units of PP09102 (line 03, in full) and two of PP09101 (line 02): the points reached at the second part take the
+            // line 02 discount to 20%.
+            var paquete = Agregar(cliente, "PP09106", 2);
+            Assert.Equal(new object[] { "OK", 360d, 80d }, new object[] { (string)paquete["Mensaje"], (double)paquete["Monto"], (double)paquete["Puntos"] });
+            Assert.Equal(120d, (double)Agregar(cliente, "PP09106", 1)["Puntos"]);
+        }
+
+        [Fact]
         public void StockReservadoPorUnaCompraPendienteYProductoSinControlDeStock()
         {
             var cliente = EnTienda("71110003");
@@ -170,7 +183,7 @@ namespace Tests
             Assert.Contains("PP09102", linea);
             Assert.DoesNotContain("PP09101", linea);
             var buscados = Sitio.Metodo(cliente, Tienda + "ListaProductos", new { Pais = "Peru", Buscar = "Tienda" }).Select(p => (string)p["Codigo"]).ToList();
-            Assert.Equal(new[] { "PP09101", "PP09103", "PP00704", "PP09102" }, buscados);
+            Assert.Equal(new[] { "PP09101", "PP09103", "PP09106", "PP00704", "PP09102" }, buscados);
 
             // The search button posts the page back; the listed products are those whose name holds the text.
             string pagina = cliente.GetStringAsync("TiendaSN.aspx").Result;
