@@ -146,7 +146,7 @@ namespace Tests
             Assert.Equal("La cantidad máxima seleccionable es de 2", (string)Agregar(cliente, "PP09103", 2)["Mensaje"]);
 
             Assert.StartsWith("No has logrado superar el primer requisito", (string)Agregar(cliente, "PP00704", 1)["Mensaje"]);
-            Compra("T911005", "71110004", 2, "PP09101", "91001", 2, 40, 200, "datetime('now', 'start of month', '-1 month', '+1 day')");
+            Compra("T911005", "71110004", 2, "PP09101", "91001", 2, 40, 200, "datetime('now', '-2 hours', 'start of month', '-1 month', '+1 day')");
             Assert.Equal("OK", (string)Agregar(cliente, "PP00704", 1)["Mensaje"]);
             Assert.Equal("Solo puede solicitar comprar 1 Seguro MLM de Salud y Vida SN", (string)Agregar(cliente, "PP00704", 1)["Mensaje"]);
         }
