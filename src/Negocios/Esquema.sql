@@ -145,7 +145,9 @@ CREATE TABLE IF NOT EXISTS PreguntaSeguridad (
 CREATE TABLE IF NOT EXISTS Packete (
     IdPackete INTEGER PRIMARY KEY,
     Codigo TEXT UNIQUE,
-    _Packete TEXT
+    _Packete TEXT,
+    Descuento TEXT,
+    Puntos DOUBLE
 );
 
 -- The stores (establecimientos); numeroDoc is the DNI of the CDR that runs it.
@@ -154,7 +156,8 @@ CREATE TABLE IF NOT EXISTS Establecimiento (
     apodo TEXT,
     numeroDoc TEXT,
     ruc TEXT,
-    Premio INTEGER
+    Premio INTEGER,
+    Delivery INTEGER DEFAULT 0
 );
 
 CREATE TABLE IF NOT EXISTS Departamento (
@@ -229,9 +232,53 @@ CREATE TABLE IF NOT EXISTS RetencionSocio (
 CREATE TABLE IF NOT EXISTS Compra (
     Ticket TEXT PRIMARY KEY,
     IdCliente TEXT,
-    Despacho TEXT,
+    DireccionRUC TEXT,
+    IdopPeruShop TEXT,
+    Cantidad INTEGER,
+    MontoTotal DOUBLE,
+    PuntosTotal DOUBLE,
+    Corazones DOUBLE,
+    PuntosTotalPromo DOUBLE,
     MontoAPagar DOUBLE,
-    FechaPago DATETIME
+    FechaPago DATETIME,
+    FechaStock DATETIME,
+    FechaExpiracionRecaudo DATETIME,
+    FechaDeposito DATETIME,
+    Estado INTEGER,
+    TipoPago TEXT,
+    idTipoCompra TEXT,
+    TipoCompra TEXT,
+    DepositoTotal DOUBLE,
+    DepositoFraccionado DOUBLE,
+    Despacho TEXT,
+    montoComision DOUBLE,
+    montoComisionCI DOUBLE,
+    IdPromo TEXT,
+    cantPromo INTEGER,
+    cantRegalo INTEGER,
+    puntosGastados DOUBLE,
+    IdPago TEXT,
+    Transaction_Date TEXT,
+    Merchant TEXT,
+    Id_Unico TEXT,
+    Transaction_ID TEXT,
+    CardS TEXT,
+    Aauthorization_Code TEXT,
+    AMOUNT TEXT,
+    CURRENCY TEXT,
+    BRAND TEXT,
+    STATUSS TEXT,
+    ACTION_DESCRIPTION TEXT,
+    NotaDelivery TEXT,
+    NotaPS TEXT,
+    Comprobante TEXT,
+    Ruc TEXT,
+    PaqueteSocio TEXT,
+    PaquetePosterior TEXT,
+    IDP INTEGER,
+    FechaPagada TEXT,
+    NumOperacion TEXT,
+    FechaEnvioPS DATETIME
 );
 
 CREATE TABLE IF NOT EXISTS DatosPersonalesCDR (
@@ -283,7 +330,8 @@ CREATE TABLE IF NOT EXISTS Producto (
     LineaCDR TEXT,
     Corazones DECIMAL,
     Canal TEXT,
-    Pais TEXT
+    Pais TEXT,
+    Peso DOUBLE
 );
 
 CREATE TABLE IF NOT EXISTS ProductoPais (
@@ -609,3 +657,92 @@ CREATE TABLE IF NOT EXISTS Novedad (
     estado BOOLEAN,
     fecha TEXT
 );
+
+-- Tienda: the shop's catalogue, cart rules and purchase types
+-- A purchase's products (Compra.Estado: 1 waiting for payment, 2 paid; CodigoProductoDC the IdProductoxPais), as the purchases' area keeps them.
+CREATE TABLE IF NOT EXISTS DetalleCompra (
+    IdDetalle INTEGER PRIMARY KEY AUTOINCREMENT,
+    Ticket TEXT,
+    CodigoProductoDC TEXT,
+    IdProductoPeruShop TEXT,
+    Cantidad INTEGER,
+    CantiPS INTEGER,
+    PrecioUnitario DOUBLE,
+    PrecioPS DOUBLE,
+    SubTotal DOUBLE,
+    Puntos DOUBLE,
+    PuntosPromocion DOUBLE,
+    Corazones DOUBLE,
+    LineaSend TEXT
+);
+
+-- The products inside a bundle (Producto.Paquete = idPaquete).
+CREATE TABLE IF NOT EXISTS PaqueteNaturaDetalle (
+    idPaquete TEXT,
+    idProductoGeneral TEXT,
+    cantidadGeneral INTEGER
+);
+
+CREATE TABLE IF NOT EXISTS TipoPago (
+    idPago TEXT PRIMARY KEY,
+    descripcion TEXT
+);
+
+-- Time limits by id (numeroDias, in hours), as the purchases' area keeps them.
+CREATE TABLE IF NOT EXISTS LimiteDias (
+    IdLimite INTEGER PRIMARY KEY,
+    Descripcion TEXT,
+    numeroDias INTEGER
+);
+
+-- Minimum purchase per partner package; Packete '' is every other package.
+CREATE TABLE IF NOT EXISTS MinimoCompra (
+    Packete TEXT PRIMARY KEY,
+    puntaje DOUBLE,
+    monto DOUBLE
+);
+
+-- Delivery price: PrecioBase plus PrecioKilo per kilo, by district (or the whole province or department when Distrito/Provincia are '').
+CREATE TABLE IF NOT EXISTS PrecioDelivery (
+    Departamento TEXT,
+    Provincia TEXT,
+    Distrito TEXT,
+    PrecioBase DOUBLE,
+    PrecioKilo DOUBLE
+);
+
+-- Direct-sale partners' (type 11) discount by what they buy in the period.
+CREATE TABLE IF NOT EXISTS PorcentajeVD (
+    MontoMinimo DOUBLE,
+    Porcentaje DOUBLE
+);
+
+-- The points a partner bought in a period, kept by PacketeNegocios.UpdateUserDiscount.
+CREATE TABLE IF NOT EXISTS DescuentoSocio (
+    idCliente TEXT PRIMARY KEY,
+    idPeriodo INTEGER,
+    Puntos DOUBLE
+);
+
+CREATE TABLE IF NOT EXISTS ImagenesBanners (
+    Id INTEGER PRIMARY KEY AUTOINCREMENT,
+    Nombre TEXT,
+    Imagen TEXT,
+    Pais TEXT
+);
+
+INSERT OR IGNORE INTO Packete (IdPackete, Codigo, _Packete, Descuento, Puntos) VALUES
+    (30, '30', 'Consumo', '0.15', 0), (41, '41', 'Paquete 20%', '0.20', 100), (42, '42', 'Paquete 25%', '0.25', 200), (43, '43', 'Paquete 30%', '0.30', 300);
+
+INSERT OR IGNORE INTO TipoPago (idPago, descripcion) VALUES ('01', 'DEPOSITO BANCARIO'), ('04', 'PAGOEFECTIVO'), ('10', 'TUPAY');
+
+-- The other time limits (hours): 3 PagoEfectivo and 9 Tupay for partners' purchases, 1 and 2 the shop's stock reservation,
+-- 5 call centre, 6 other payments.
+INSERT OR IGNORE INTO LimiteDias (IdLimite, Descripcion, numeroDias) VALUES (1, 'RESERVA STOCK', 24), (2, 'RESERVA STOCK PAGOEFECTIVO', 48),
+    (3, 'PAGOEFECTIVO SOCIOS', 48), (5, 'CALL CENTER', 24), (6, 'OTROS PAGOS', 48), (9, 'TUPAY SOCIOS', 48);
+
+INSERT OR IGNORE INTO MinimoCompra (Packete, puntaje, monto) VALUES ('', 10, 30);
+
+INSERT INTO PorcentajeVD (MontoMinimo, Porcentaje) SELECT 0, 0.15 WHERE NOT EXISTS (SELECT 1 FROM PorcentajeVD);
+
+INSERT INTO PrecioDelivery (Departamento, Provincia, Distrito, PrecioBase, PrecioKilo) SELECT '0115', '', '', 10, 2 WHERE NOT EXISTS (SELECT 1 FROM PrecioDelivery);
