@@ -198,17 +198,29 @@ INSERT INTO Periodo (nombre, fechaInicio, fechaFin) SELECT nombre, fechaInicio, 
 
 INSERT INTO PeriodoComision (nombre, fechaInicio, fechaFin) SELECT nombre, fechaInicio, fechaFin FROM Periodo WHERE NOT EXISTS (SELECT 1 FROM PeriodoComision) ORDER BY idPeriodo;
 
--- A partner's row in each points period.
+-- A partner's row in each points period, with its points (PP personal points, VP personal volume, VR network volume,
+-- VG general volume, VQ qualified volume) and its rank in that period.
 CREATE TABLE IF NOT EXISTS PeriodoCliente (
     idPeriodo INTEGER,
     idCliente TEXT,
     numeroDoc TEXT,
     factorComision TEXT,
     tipoCliente TEXT,
-    patrocinador TEXT
+    patrocinador TEXT,
+    PP DOUBLE DEFAULT 0,
+    VP DOUBLE DEFAULT 0,
+    VIP DOUBLE DEFAULT 0,
+    VR DOUBLE DEFAULT 0,
+    VG DOUBLE DEFAULT 0,
+    VPR DOUBLE DEFAULT 0,
+    VQ DOUBLE DEFAULT 0,
+    rango TEXT DEFAULT 'NO ACTIVO',
+    idRango INTEGER DEFAULT 0,
+    MaximoRango TEXT DEFAULT ''
 );
 
--- A partner's rows in each commission period: Pais '01' general, '02' Bolivia, '08' EEUU.
+-- A partner's rows in each commission period: Pais '01' general, '02' Bolivia, '08' EEUU; the commissions credited:
+-- unilevel (COMUNI, by level NIVEL1-5), affiliation (COMAFI, by level AFI1-5), bronze, marketing and schooling bonuses.
 CREATE TABLE IF NOT EXISTS PeriodoComisionCliente (
     idPeriodoComision INTEGER,
     Pais TEXT,
@@ -216,7 +228,22 @@ CREATE TABLE IF NOT EXISTS PeriodoComisionCliente (
     numeroDoc TEXT,
     factorComision TEXT,
     patrocinador TEXT,
-    tipoCliente TEXT
+    tipoCliente TEXT,
+    COMUNI DOUBLE DEFAULT 0,
+    NIVEL1 DOUBLE DEFAULT 0,
+    NIVEL2 DOUBLE DEFAULT 0,
+    NIVEL3 DOUBLE DEFAULT 0,
+    NIVEL4 DOUBLE DEFAULT 0,
+    NIVEL5 DOUBLE DEFAULT 0,
+    COMAFI DOUBLE DEFAULT 0,
+    AFI1 DOUBLE DEFAULT 0,
+    AFI2 DOUBLE DEFAULT 0,
+    AFI3 DOUBLE DEFAULT 0,
+    AFI4 DOUBLE DEFAULT 0,
+    AFI5 DOUBLE DEFAULT 0,
+    COMBRONCE DOUBLE DEFAULT 0,
+    COMMERCADEO DOUBLE DEFAULT 0,
+    COMESCOLARIDAD DOUBLE DEFAULT 0
 );
 
 CREATE TABLE IF NOT EXISTS RetencionSocio (
@@ -411,3 +438,59 @@ CREATE TABLE IF NOT EXISTS MontosValidacion (
 );
 
 INSERT OR IGNORE INTO FechaPedidoComisionCDR (ID_Pedido, FechaInicio, FechaFin) VALUES (1, '', '');
+
+-- Comisiones, rangos y red
+-- The ranks, from the highest; a partner reaches one with PP and qualified volume (at most PML counted per direct line)
+-- and, above the third, Num_Calificada qualified lines.
+CREATE TABLE IF NOT EXISTS DatosRango (
+    IdRango INTEGER PRIMARY KEY,
+    Nombre TEXT,
+    PuntajeRango INTEGER,
+    PP INTEGER,
+    PML INTEGER,
+    Num_Calificada INTEGER
+);
+
+INSERT OR IGNORE INTO DatosRango (IdRango, Nombre, PuntajeRango, PP, PML, Num_Calificada) VALUES
+    (1, 'EMPRENDEDOR', 0, 40, 0, 0), (2, 'BRONCE', 300, 40, 200, 0), (3, 'PLATA', 1000, 40, 600, 0),
+    (4, 'ORO', 3000, 40, 1500, 2), (5, 'ZAFIRO', 8000, 40, 3500, 2), (6, 'DIAMANTE', 20000, 40, 8000, 3);
+
+-- The new plan's bonuses by level: Bono 'AFILIACION', 'LIDERAZGO', 'GENERACION' or 'SUPERGENERACION'.
+CREATE TABLE IF NOT EXISTS ComisionBono (
+    idPeriodoComision INTEGER,
+    idCliente TEXT,
+    Bono TEXT,
+    Nivel INTEGER,
+    Porcentaje DOUBLE,
+    Monto DOUBLE
+);
+
+-- Closed periods kept apart: points periods up to the last one here, and commission periods below the first one after
+-- the last one here (per country), are read from these tables.
+CREATE TABLE IF NOT EXISTS PeriodoClienteHistorico (
+    idPeriodo INTEGER,
+    idCliente TEXT,
+    numeroDoc TEXT,
+    patrocinador TEXT,
+    PP DOUBLE,
+    VP DOUBLE,
+    VIP DOUBLE,
+    VR DOUBLE,
+    VG DOUBLE,
+    VQ DOUBLE,
+    rango TEXT,
+    idRango INTEGER,
+    MaximoRango TEXT
+);
+
+CREATE TABLE IF NOT EXISTS PeriodoComisionClienteHistorico (
+    idPeriodoComision INTEGER,
+    Pais TEXT,
+    idCliente TEXT,
+    numeroDoc TEXT,
+    COMUNI DOUBLE,
+    COMAFI DOUBLE,
+    COMBRONCE DOUBLE,
+    COMMERCADEO DOUBLE,
+    COMESCOLARIDAD DOUBLE
+);
