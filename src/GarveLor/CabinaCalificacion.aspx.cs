@@ -1,5 +1,5 @@
 using Modelos;
-using Modelos.DatosSocios;
+using static Modelos.DatosSocios;
 using Negocios;
 using System;
 using System.Collections.Generic;

@@ -1,0 +1,100 @@
+<%@ Page Language="C#" AutoEventWireup="true" Inherits="GarveLor.Bonificaciones" %>
+<!DOCTYPE html>
+<html>
+<head runat="server"><title>Bonificaciones</title></head>
+<body>
+    <form id="form1" runat="server">
+        <asp:DropDownList ID="cboSocios" runat="server" />
+        <asp:Label ID="txtTotalSocioDirecto" runat="server" />
+        <asp:Label ID="txtActivosSociosDirecto" runat="server" />
+        <asp:Label ID="txtNuevosSociosDirecto" runat="server" />
+        <asp:Label ID="txtTotalConsultorDirecto" runat="server" />
+        <asp:Label ID="txtActivosConsultorDirecto" runat="server" />
+        <asp:Label ID="txtNuevosConsultorDirecto" runat="server" />
+        <asp:Label ID="txtTotalCIDirecto" runat="server" />
+        <asp:Label ID="txtActivoCIDirecto" runat="server" />
+        <asp:Label ID="txtNuevoCIDirecto" runat="server" />
+        <asp:Label ID="txtTotalSocioRed" runat="server" />
+        <asp:Label ID="txtActivoSocioRed" runat="server" />
+        <asp:Label ID="txtNuevoSocioRed" runat="server" />
+        <asp:Label ID="txtTotalConsultorRed" runat="server" />
+        <asp:Label ID="txtActivoConsultorRed" runat="server" />
+        <asp:Label ID="txtNuevoConsultorRed" runat="server" />
+        <asp:Label ID="txtTotalCIRed" runat="server" />
+        <asp:Label ID="txtActivoCIRed" runat="server" />
+        <asp:Label ID="txtNuevoCIRed" runat="server" />
+        <asp:Label ID="txtMontosLineaGeneral" runat="server" />
+        <asp:Label ID="txtUNI" runat="server" />
+        <asp:Label ID="txtFS" runat="server" />
+        <asp:Label ID="txtTIBU" runat="server" />
+        <asp:Label ID="txtBRON" runat="server" />
+        <asp:Label ID="txtCIN" runat="server" />
+        <asp:Label ID="txtCONSUL" runat="server" />
+        <asp:Label ID="txtESCO" runat="server" />
+        <asp:Label ID="txtMERCA" runat="server" />
+        <asp:Label ID="txtMATRI" runat="server" />
+        <asp:Label ID="txtProgreUni" runat="server" />
+        <asp:Label ID="txtProgreFast" runat="server" />
+        <asp:Label ID="txtProgreCI" runat="server" />
+        <asp:Label ID="txtProgreCon" runat="server" />
+        <asp:DropDownList ID="ddlPais" runat="server" />
+        <asp:DropDownList ID="ddlPeriodo" runat="server" />
+        <asp:Label ID="txtNomPeriodo" runat="server" />
+        <asp:Label ID="txtUnilevel" runat="server" />
+        <asp:Label ID="txtAfiliacion" runat="server" />
+        <asp:Label ID="txtTiburon" runat="server" />
+        <asp:Label ID="txtBronce" runat="server" />
+        <asp:Label ID="txtGrati" runat="server" />
+        <asp:Label ID="txtAuto" runat="server" />
+        <asp:Label ID="txtCI" runat="server" />
+        <asp:Label ID="txtCon" runat="server" />
+        <asp:Label ID="txtEscolaridad" runat="server" />
+        <asp:Label ID="txtMercadeo" runat="server" />
+        <asp:Label ID="txtMatricial" runat="server" />
+        <asp:Label ID="txtFamiliar" runat="server" />
+        <asp:Label ID="txtComiTotal" runat="server" />
+        <asp:Label ID="txtUNI1" runat="server" />
+        <asp:Label ID="txtPORUNI1" runat="server" />
+        <asp:Label ID="txtUNI2" runat="server" />
+        <asp:Label ID="txtPORUNI2" runat="server" />
+        <asp:Label ID="txtUNI3" runat="server" />
+        <asp:Label ID="txtPORUNI3" runat="server" />
+        <asp:Label ID="txtUNI4" runat="server" />
+        <asp:Label ID="txtPORUNI4" runat="server" />
+        <asp:Label ID="txtUNI5" runat="server" />
+        <asp:Label ID="txtPORUNI5" runat="server" />
+        <asp:Label ID="txtUNI6" runat="server" />
+        <asp:Label ID="txtPORUNI6" runat="server" />
+        <asp:Label ID="txtUNI7" runat="server" />
+        <asp:Label ID="txtPORUNI7" runat="server" />
+        <asp:Label ID="txtUNI8" runat="server" />
+        <asp:Label ID="txtPORUNI8" runat="server" />
+        <asp:Label ID="txtUNI9" runat="server" />
+        <asp:Label ID="txtPORUNI9" runat="server" />
+        <asp:Label ID="txtUNI10" runat="server" />
+        <asp:Label ID="txtPORUNI10" runat="server" />
+        <asp:Label ID="txtUNI11" runat="server" />
+        <asp:Label ID="txtPORUNI11" runat="server" />
+        <asp:Label ID="txtUNI12" runat="server" />
+        <asp:Label ID="txtPORUNI12" runat="server" />
+        <asp:Label ID="txtUNI13" runat="server" />
+        <asp:Label ID="txtPORUNI13" runat="server" />
+        <asp:Label ID="txtUNI14" runat="server" />
+        <asp:Label ID="txtPORUNI14" runat="server" />
+        <asp:Label ID="txtUNI15" runat="server" />
+        <asp:Label ID="txtPORUNI15" runat="server" />
+        <asp:Label ID="txtSumaUnilevel" runat="server" />
+        <asp:Label ID="txtNivel1" runat="server" />
+        <asp:Label ID="txtPORAFI1" runat="server" />
+        <asp:Label ID="txtNivel2" runat="server" />
+        <asp:Label ID="txtPORAFI2" runat="server" />
+        <asp:Label ID="txtNivel3" runat="server" />
+        <asp:Label ID="txtPORAFI3" runat="server" />
+        <asp:Label ID="txtNivel4" runat="server" />
+        <asp:Label ID="txtPORAFI4" runat="server" />
+        <asp:Label ID="txtNivel5" runat="server" />
+        <asp:Label ID="txtPORAFI5" runat="server" />
+        <asp:Label ID="txtSumaAfiliacion" runat="server" />
+    </form>
+</body>
+</html>

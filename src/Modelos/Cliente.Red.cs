@@ -1,0 +1,15 @@
+namespace Modelos
+{
+    public partial class Cliente
+    {
+        // The partner's points and rank in a points period, and the rank it goes for next.
+        public double PP { get; set; }
+        public double VP { get; set; }
+        public double VPR { get; set; }
+        public double VQ { get; set; }
+        public string rango { get; set; }
+        public int idRango { get; set; }
+        public string rangoProximo { get; set; }
+        public double VQProximo { get; set; }
+    }
+}
