@@ -7,14 +7,6 @@ namespace Negocios
 {
     public partial class ClienteLN
     {
-        private static List<T> ListaRed<T>(string sql, object parametros)
-        {
-            using (var cn = Conexion.getInstance().Conectar())
-            {
-                return cn.Query<T>(sql, parametros).ToList();
-            }
-        }
-
         private static int PeriodoPuntos()
         {
             return PuntosNegocios.getInstance().MostrarIdPeriodoPuntosActivo();
@@ -23,7 +15,7 @@ namespace Negocios
         // The partner's rank in the open points period (NO ACTIVO without a row) and the next rank with the VQ it asks for.
         public List<Cliente> ListarDatosRangoProximo(string documento)
         {
-            return ListaRed<Cliente>("SELECT c.idCliente, c.numeroDoc, IFNULL(pc.rango, 'NO ACTIVO') AS rango, IFNULL(pc.idRango, 0) AS idRango, " +
+            return PuntosNegocios.Lista<Cliente>("SELECT c.idCliente, c.numeroDoc, IFNULL(pc.rango, 'NO ACTIVO') AS rango, IFNULL(pc.idRango, 0) AS idRango, " +
                 "r.Nombre AS rangoProximo, r.PuntajeRango AS VQProximo FROM Cliente c LEFT JOIN PeriodoCliente pc ON pc.numeroDoc = c.numeroDoc AND pc.idPeriodo = @idp " +
                 "JOIN DatosRango r ON r.IdRango = " + SocioLN.RangoSiguiente("IFNULL(pc.idRango, 0)") + " " +
                 "WHERE c.numeroDoc = @documento", new { documento, idp = PeriodoPuntos() });
@@ -32,7 +24,7 @@ namespace Negocios
         // The partner's points and rank in the open points period.
         public List<Cliente> ListarDatosIndex(string documento)
         {
-            return ListaRed<Cliente>("SELECT c.idCliente, c.numeroDoc, c.nombre, c.apellidoPat, c.apellidoMat, IFNULL(pc.PP, 0.0) AS PP, IFNULL(pc.VP, 0.0) AS VP, " +
+            return PuntosNegocios.Lista<Cliente>("SELECT c.idCliente, c.numeroDoc, c.nombre, c.apellidoPat, c.apellidoMat, IFNULL(pc.PP, 0.0) AS PP, IFNULL(pc.VP, 0.0) AS VP, " +
                 "IFNULL(pc.VPR, 0.0) AS VPR, IFNULL(pc.VQ, 0.0) AS VQ, IFNULL(pc.rango, 'NO ACTIVO') AS rango, IFNULL(pc.idRango, 0) AS idRango FROM Cliente c " +
                 "LEFT JOIN PeriodoCliente pc ON pc.numeroDoc = c.numeroDoc AND pc.idPeriodo = @idp WHERE c.numeroDoc = @documento", new { documento, idp = PeriodoPuntos() });
         }
@@ -40,7 +32,7 @@ namespace Negocios
         // MapaRed's GenerarVQ: the partner and its network in the open points period, with their points.
         public List<Cliente> ListarClienteRedVQ(string documento)
         {
-            return ListaRed<Cliente>(ElementosTreeGridLN.Red("PeriodoCliente", "idPeriodo", ElementosTreeGridLN.Upline) +
+            return PuntosNegocios.Lista<Cliente>(ElementosTreeGridLN.Red("PeriodoCliente", "idPeriodo", ElementosTreeGridLN.Upline) +
                 "SELECT c.idCliente, c.numeroDoc, pc.PP, pc.VP, pc.VPR, pc.VQ FROM Red JOIN PeriodoCliente pc ON pc.numeroDoc = Red.numeroDoc AND pc.idPeriodo = @idp " +
                 "JOIN Cliente c ON c.numeroDoc = Red.numeroDoc ORDER BY Red.Nivel DESC", new { doc = documento.Trim(), idp = PeriodoPuntos() });
         }
@@ -49,14 +41,14 @@ namespace Negocios
         public MomentaneoComi ComisionMomentanea(string documento)
         {
             int idp = PuntosNegocios.getInstance().MostrarIdPeriodoComisionActivo();
-            var fila = ListaRed<PeriodoComision>("SELECT pc.*, p.nombre FROM PeriodoComisionCliente pc JOIN PeriodoComision p ON p.idPeriodoComision = pc.idPeriodoComision " +
+            var fila = PuntosNegocios.Lista<PeriodoComision>("SELECT pc.*, p.nombre FROM PeriodoComisionCliente pc JOIN PeriodoComision p ON p.idPeriodoComision = pc.idPeriodoComision " +
                 "WHERE pc.numeroDoc = @documento AND pc.idPeriodoComision = @idp AND pc.Pais = '01'", new { documento, idp }).FirstOrDefault();
             if (fila == null)
             {
                 return null;
             }
-            double bonos = ListaRed<double>("SELECT IFNULL(SUM(Monto), 0.0) FROM ComisionBono WHERE idCliente = @idCliente AND idPeriodoComision = @idp", new { fila.idCliente, idp }).Single();
-            double retencion = ListaRed<double>("SELECT IFNULL(SUM(Retencion), 0.0) FROM RetencionSocio WHERE numeroDoc = @documento AND idPeriodoComision = @idp", new { documento, idp }).Single();
+            double bonos = PuntosNegocios.Uno<double>("SELECT IFNULL(SUM(Monto), 0.0) FROM ComisionBono WHERE idCliente = @idCliente AND idPeriodoComision = @idp", new { fila.idCliente, idp });
+            double retencion = PuntosNegocios.Uno<double>("SELECT IFNULL(SUM(Retencion), 0.0) FROM RetencionSocio WHERE numeroDoc = @documento AND idPeriodoComision = @idp", new { documento, idp });
             double subTotal = fila.COMUNI + fila.COMAFI + fila.COMBRONCE + fila.COMMERCADEO + fila.COMESCOLARIDAD + bonos;
             return new MomentaneoComi(documento, fila.nombre, fila.COMUNI, fila.COMAFI, fila.COMBRONCE, fila.COMMERCADEO, fila.COMESCOLARIDAD, bonos, subTotal, retencion, subTotal - retencion);
         }
@@ -64,7 +56,7 @@ namespace Negocios
         // ResumenVentas: the network of the partner (by id) in a points period, with the points of each one.
         private static List<T> ResumenRed<T>(string idCliente, int idPeriodo, string consulta)
         {
-            return ListaRed<T>(ElementosTreeGridLN.Red("PeriodoCliente", "idPeriodo", ElementosTreeGridLN.Upline,
+            return PuntosNegocios.Lista<T>(ElementosTreeGridLN.Red("PeriodoCliente", "idPeriodo", ElementosTreeGridLN.Upline,
                 "(SELECT numeroDoc FROM Cliente WHERE idCliente = @idCliente)") + consulta, new { idCliente, idp = idPeriodo });
         }
 

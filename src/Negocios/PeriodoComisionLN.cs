@@ -21,14 +21,6 @@ namespace Negocios
             return objPeriodoComision;
         }
 
-        private static List<PeriodoComision> Lista(string sql, object parametros = null)
-        {
-            using (var cn = Conexion.getInstance().Conectar())
-            {
-                return cn.Query<PeriodoComision>(sql, parametros).ToList();
-            }
-        }
-
         private static string Pais(string pais)
         {
             return pais == "02" || pais == "08" ? pais : "01";
@@ -42,20 +34,20 @@ namespace Negocios
         // The commission periods up to the open one, the latest first.
         public List<PeriodoComision> ListarPeriodoComisionCombo()
         {
-            return Lista("SELECT idPeriodoComision, nombre, fechaInicio, fechaFin FROM PeriodoComision WHERE idPeriodoComision <= @activo ORDER BY idPeriodoComision DESC",
+            return PuntosNegocios.Lista<PeriodoComision>("SELECT idPeriodoComision, nombre, fechaInicio, fechaFin FROM PeriodoComision WHERE idPeriodoComision <= @activo ORDER BY idPeriodoComision DESC",
                 new { activo = MostrarIdPeriodoComisionActivo() });
         }
 
         // The partner's commissions in each period (general rows), in order.
         public List<PeriodoComision> ListaComisionesLinea(string documento)
         {
-            return Lista("SELECT pc.*, p.nombre, p.fechaInicio, p.fechaFin FROM PeriodoComisionCliente pc JOIN PeriodoComision p ON p.idPeriodoComision = pc.idPeriodoComision " +
+            return PuntosNegocios.Lista<PeriodoComision>("SELECT pc.*, p.nombre, p.fechaInicio, p.fechaFin FROM PeriodoComisionCliente pc JOIN PeriodoComision p ON p.idPeriodoComision = pc.idPeriodoComision " +
                 "WHERE pc.numeroDoc = @documento AND pc.Pais = '01' ORDER BY pc.idPeriodoComision", new { documento });
         }
 
         private static List<PeriodoComision> Comisiones(string tabla, string documento, int idPeriodo, string pais)
         {
-            return Lista("SELECT pc.*, p.nombre, p.fechaInicio, p.fechaFin FROM " + tabla + " pc JOIN PeriodoComision p ON p.idPeriodoComision = pc.idPeriodoComision " +
+            return PuntosNegocios.Lista<PeriodoComision>("SELECT pc.*, p.nombre, p.fechaInicio, p.fechaFin FROM " + tabla + " pc JOIN PeriodoComision p ON p.idPeriodoComision = pc.idPeriodoComision " +
                 "WHERE pc.numeroDoc = @documento AND pc.idPeriodoComision = @idPeriodo AND pc.Pais = @pais", new { documento, idPeriodo, pais = Pais(pais) });
         }
 

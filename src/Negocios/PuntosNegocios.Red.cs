@@ -7,7 +7,7 @@ namespace Negocios
 {
     public partial class PuntosNegocios
     {
-        private static T Uno<T>(string sql, object parametros = null)
+        internal static T Uno<T>(string sql, object parametros = null)
         {
             using (var cn = Conexion.getInstance().Conectar())
             {
@@ -15,7 +15,7 @@ namespace Negocios
             }
         }
 
-        private static List<T> Lista<T>(string sql, object parametros = null)
+        internal static List<T> Lista<T>(string sql, object parametros = null)
         {
             using (var cn = Conexion.getInstance().Conectar())
             {
