@@ -24,17 +24,17 @@ namespace Tests
             P = (long)Sitio.Sql("SELECT idPeriodo FROM Periodo WHERE fechaInicio = '1/" + mes + "' ORDER BY idPeriodo LIMIT 1");
             C = (long)Sitio.Sql("SELECT idPeriodoComision FROM PeriodoComision WHERE fechaInicio = '1/" + mes + "' ORDER BY idPeriodoComision LIMIT 1");
             Sitio.Sql("INSERT INTO Cliente (idCliente, numeroDoc, usuario, clave, nombre, apellidoPat, tipoCliente, patrocinador, factorComision, FechaClave) VALUES " +
-                "('1700', '71700000', 'RED1700', 'Clave1700', 'ANA', 'RED', '01', '', '', datetime('now')), ('1701', '71700001', 'RED1701', 'x', 'BETO', 'RED', '01', '71700000', '', NULL), " +
+                "('1700', '71700000', 'RED1700', 'Clave1700', 'ANA', 'RED', '01', '', '', datetime('now')), ('1701', '71700001', 'RED1701', 'x', 'BETO', 'RED', '01', '71700000', '71700000', NULL), " +
                 "('1702', '71700002', 'RED1702', 'x', 'CARLA', 'RED', '05', '71700000', '71700000', NULL), ('1703', '71700003', 'RED1703', 'x', 'DANI', 'RED', '03', '71700001', '71700001', NULL), " +
                 "('1704', '71700004', 'RED1704', 'x', 'EVA', 'RED', '01', '71700002', '71700002', NULL), ('1799', '99999999', 'RED1799', 'Clave1799', 'CENTRO', 'RED', '01', '', '', datetime('now'));" +
                 "INSERT INTO PreguntaSeguridad (idCliente, Pregunta, Respuesta) VALUES ('1700', 'Color', 'Azul');" +
                 "INSERT INTO PeriodoCliente (idPeriodo, idCliente, numeroDoc, factorComision, tipoCliente, patrocinador, PP, VP, VR, VG, VPR, VQ, rango, idRango) VALUES " +
-                $"({P}, '1700', '71700000', '', '01', '', 100, 100, 495, 595, 1000, 395, 'BRONCE', 2), ({P}, '1701', '71700001', '', '01', '71700000', 60, 60, 0, 400, 400, 60, 'EMPRENDEDOR', 1), " +
+                $"({P}, '1700', '71700000', '', '01', '', 100, 100, 495, 595, 1000, 375, 'BRONCE', 2), ({P}, '1701', '71700001', '71700000', '01', '71700000', 60, 60, 0, 400, 400, 60, 'EMPRENDEDOR', 1), " +
                 $"({P}, '1702', '71700002', '71700000', '05', '71700000', 50, 50, 45, 95, 95, 999, 'EMPRENDEDOR', 1), ({P}, '1703', '71700003', '71700001', '03', '71700001', 0, 0, 0, 0, 0, 0, 'NO ACTIVO', 0), " +
                 $"({P}, '1704', '71700004', '71700002', '01', '71700002', 45, 45, 0, 45, 45, 45, 'EMPRENDEDOR', 1), ({P - 1}, '1700', '71700000', '', '01', '', 80, 80, 0, 80, 80, 1200, 'PLATA', 3);" +
                 $"INSERT INTO PeriodoClienteHistorico (idPeriodo, idCliente, numeroDoc, patrocinador, PP, VQ, rango, idRango) VALUES ({P - 2}, '1700', '71700000', '', 70, 0, 'EMPRENDEDOR', 1);" +
                 "INSERT INTO PeriodoComisionCliente (idPeriodoComision, Pais, idCliente, numeroDoc, factorComision, patrocinador, tipoCliente, COMUNI, NIVEL1, NIVEL2, COMAFI, AFI1) VALUES " +
-                $"({C}, '01', '1700', '71700000', '99999999', '99999999', '01', 120.5, 100, 20.5, 30, 30), ({C}, '01', '1701', '71700001', '', '71700000', '01', 10, 10, 0, 0, 0), " +
+                $"({C}, '01', '1700', '71700000', '99999999', '99999999', '01', 120.5, 100, 20.5, 30, 30), ({C}, '01', '1701', '71700001', '71700000', '71700000', '01', 10, 10, 0, 0, 0), " +
                 $"({C}, '01', '1702', '71700002', '71700000', '71700000', '05', 5, 5, 0, 0, 0), ({C}, '01', '1703', '71700003', '71700001', '71700001', '03', 0, 0, 0, 0, 0), " +
                 $"({C}, '01', '1704', '71700004', '71700002', '71700002', '01', 0, 0, 0, 0, 0);" +
                 $"INSERT INTO PeriodoComisionClienteHistorico (idPeriodoComision, Pais, idCliente, numeroDoc, COMUNI) VALUES (1, '02', '1700', '71700000', 7.25);" +
@@ -97,7 +97,7 @@ namespace Tests
         {
             string pagina = Socio().GetStringAsync("CabinaCalificacion.aspx").Result;
             Func<string, string> campo = id => Regex.Match(pagina, "<span id=\"" + id + "\">([^<]*)</span>").Groups[1].Value;
-            Assert.Equal(new[] { "BRONCE", "PLATA", "100", "2", "2 de 0", "395", "40", "1000", "85" },
+            Assert.Equal(new[] { "BRONCE", "PLATA", "100", "2", "2 de 0", "375", "62", "600", "90.5" },
                 new[] { "RANGO", "RANGOPROXIMO", "PUNTOS", "ACTIVOS_DIRECTOS", "LINEAS_CALIFICADAS", "VOLUMEN", "VOLUMEN_P", "VOLUMEN_R", "PORCENTAJE" }.Select(campo));
         }
 
@@ -113,7 +113,7 @@ namespace Tests
             var red = Sitio.Metodo(socio, "MapaRed.aspx/ListarEstructura", new { });
             Assert.Equal(new[] { "71700000", "71700001", "71700002", "71700003", "71700004" }, Documentos(red));
             Assert.Equal(new[] { 0, 1, 1, 2, 2 }, red.Select(f => (int)f["Nivel"]));
-            Assert.Equal(new[] { 395, 60, 50, 0, 45.0 }, red.Select(f => (double)f["VQ"]));
+            Assert.Equal(new[] { 375, 60, 50, 0, 45.0 }, red.Select(f => (double)f["VQ"]));
             Assert.Equal(new[] { 100, 60, 50, 0, 45.0 }, red.Select(f => (double)f["PP"]));
             Assert.Equal("71700002", (string)red[4]["Padre"]);
             Assert.Equal("PLATA", (string)Sitio.Metodo(socio, "MapaRed.aspx/ListarEstructurabyPeriodo", new { IDP = P - 1 }).Single()["Rango"]);
@@ -154,7 +154,7 @@ namespace Tests
         public void ResumenVentasListaLasVentasDeLaRed()
         {
             var socio = Socio();
-            Assert.Equal(new[] { "71700001", "71700002", "71700004" }, Documentos(Sitio.Metodo(socio, "ResumenVentas.aspx/Lista_TopVentasActual", new { })));
+            Assert.Equal(new[] { "71700001", "71700002", "71700004" }, Documentos(Sitio.Metodo(socio, "ResumenVentas.aspx/Lista_TopVentasActual", new { }), "numeroDoc"));
             Assert.Equal(1, (int)Sitio.Metodo(socio, "ResumenVentas.aspx/Lista_TopPatrocinioActual", new { }).Single(f => (string)f["Documento"] == "71700002")["Patrocinados"]);
             Assert.Equal(3, Sitio.Metodo(socio, "ResumenVentas.aspx/Lista_TopEmperadorActual", new { }).Count());
             Assert.Equal("71700003", (string)Sitio.Metodo(socio, "ResumenVentas.aspx/Lista_TopInactivosActual", new { }).Single()["Documento"]);

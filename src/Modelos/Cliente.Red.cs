@@ -2,10 +2,7 @@ namespace Modelos
 {
     public partial class Cliente
     {
-        // The partner's points and rank in a points period, and the rank it goes for next.
-        public double PP { get; set; }
-        public double VP { get; set; }
-        public double VPR { get; set; }
+        // The partner's qualified volume and rank in a points period, and the rank it goes for next.
         public double VQ { get; set; }
         public string rango { get; set; }
         public int idRango { get; set; }

@@ -9,4 +9,13 @@ namespace Modelos
         public int PML { get; set; }
         public int Num_Calificada { get; set; }
     }
+
+    public partial class CalculoPuntosStructure
+    {
+        public decimal VG { get; set; }
+    }
+
+    public partial class DirectCustumerStructure
+    {
+    }
 }

@@ -16,11 +16,9 @@ namespace Modelos
         public double Retencion { get; set; }
 
         // Qualified lines: those the next rank asks for (Eval_Calificada) and those the partner has (Eval_Obtenida).
-        public class TablaCalificada
+        public partial class TablaCalificada
         {
             public string Respuesta { get; set; }
-            public int Eval_Calificada { get; set; }
-            public int Eval_Obtenida { get; set; }
         }
 
         // What a rank asks for.

@@ -1,15 +1,11 @@
 namespace Modelos
 {
-    // A partner in a network tree: its parent, its depth (Nivel), its points and rank in the period.
+    /// <summary>A partner of a network as the network grids and reports show it in a period.</summary>
     public partial class ElementosTreeGrid
     {
-        public string idCliente { get; set; }
-        public string Documento { get; set; }
-        public string Padre { get; set; }
-        public int Nivel { get; set; }
         public int IDRANGO { get; set; }
+        public string Documento { get; set; }
         public string LastName { get; set; }
-        public string TipoCliente { get; set; }
         public double PP { get; set; }
         public double VIP { get; set; }
         public double VP { get; set; }

@@ -1,46 +1,46 @@
-using System.Collections.Generic;
-
 namespace Modelos
 {
-    // A partner's points, rank or commission in a period, as the network and commission views list them.
     public partial class PuntosComisiones
     {
-        public int IdPeriodo { get; set; }
-        public string Periodo { get; set; }
-        public string idCliente { get; set; }
-        public string Documento { get; set; }
-        public string Nombre { get; set; }
-        public int Nivel { get; set; }
-        public string Rango { get; set; }
-        public int IdRango { get; set; }
-        public double PP { get; set; }
-        public double VP { get; set; }
-        public double VR { get; set; }
         public double VolumenGeneral { get; set; }
-        public double VQ { get; set; }
-        public double Comision { get; set; }
+        public double VolumenRed { get; set; }
+        public double PuntosPersonales { get; set; }
+        public double VolumenPersonal { get; set; }
 
-        // The new plan's commission of a partner in a commission period: each bonus and its detail by level.
-        public partial class ComisionNuevoPlan
+        public class RecalculoIndividual
         {
+            public bool Estado { get; set; }
+            public double VQ { get; set; }
+            public string Rango { get; set; }
+            public int IdRango { get; set; }
+        }
+
+        public class DatosIndividualRango
+        {
+            public string Documento { get; set; }
             public int IdPeriodo { get; set; }
-            public string idCliente { get; set; }
-            public double BonoAfilia { get; set; }
-            public double BonoLiderazgo { get; set; }
-            public double BonoGeneracion { get; set; }
-            public double BonoSuperGeneracion { get; set; }
-            public double Total { get; set; }
-            public List<DetalleBono> DetalleBonoAfilia { get; set; }
-            public List<DetalleBono> DetalleBonoLiderazgo { get; set; }
-            public List<DetalleBono> DetalleBonoGeneracion { get; set; }
-            public List<DetalleBono> DetalleBonoSuperGeneracion { get; set; }
         }
+    }
 
-        public class DetalleBono
+    public partial class DatosSocios
+    {
+        public partial class TablaCalificada
         {
-            public int Nivel { get; set; }
-            public double Porcentaje { get; set; }
-            public double Monto { get; set; }
+            public int Eval_Calificada { get; set; }
+            public int Eval_Obtenida { get; set; }
         }
+    }
+
+    public partial class PeriodoComision
+    {
+        public int idPeriodo { get; set; }
+        public string idCliente { get; set; }
+        public double COMUNI { get; set; }
+    }
+
+    public partial class ComAfiliacion
+    {
+        public string documento { get; set; }
+        public string paquete { get; set; }
     }
 }

@@ -1,14 +1,6 @@
 namespace Modelos
 {
     // The sales summary of a partner's network in a points period.
-    public partial class TopVentas
-    {
-        public string Documento { get; set; }
-        public string Nombre { get; set; }
-        public int Nivel { get; set; }
-        public double VP { get; set; }
-    }
-
     public partial class TopPatrocinio
     {
         public string Documento { get; set; }

@@ -32,7 +32,7 @@ namespace Negocios
         // MapaRed's GenerarVQ: the partner and its network in the open points period, with their points.
         public List<Cliente> ListarClienteRedVQ(string documento)
         {
-            return PuntosNegocios.Lista<Cliente>(ElementosTreeGridLN.Red("PeriodoCliente", "idPeriodo", ElementosTreeGridLN.Upline) +
+            return PuntosNegocios.Lista<Cliente>(ElementosTreeGridLN.Red("PeriodoCliente", "idPeriodo") +
                 "SELECT c.idCliente, c.numeroDoc, pc.PP, pc.VP, pc.VPR, pc.VQ FROM Red JOIN PeriodoCliente pc ON pc.numeroDoc = Red.numeroDoc AND pc.idPeriodo = @idp " +
                 "JOIN Cliente c ON c.numeroDoc = Red.numeroDoc ORDER BY Red.Nivel DESC", new { doc = documento.Trim(), idp = PeriodoPuntos() });
         }
@@ -56,16 +56,16 @@ namespace Negocios
         // ResumenVentas: the network of the partner (by id) in a points period, with the points of each one.
         private static List<T> ResumenRed<T>(string idCliente, int idPeriodo, string consulta)
         {
-            return PuntosNegocios.Lista<T>(ElementosTreeGridLN.Red("PeriodoCliente", "idPeriodo", ElementosTreeGridLN.Upline,
-                "(SELECT numeroDoc FROM Cliente WHERE idCliente = @idCliente)") + consulta, new { idCliente, idp = idPeriodo });
+            return PuntosNegocios.Lista<T>(ElementosTreeGridLN.Red("PeriodoCliente", "idPeriodo", "(SELECT numeroDoc FROM Cliente WHERE idCliente = @idCliente)") + consulta, new { idCliente, idp = idPeriodo });
         }
 
         private const string MiembrosRed = "FROM Red JOIN PeriodoCliente pc ON pc.numeroDoc = Red.numeroDoc AND pc.idPeriodo = @idp JOIN Cliente c ON c.numeroDoc = Red.numeroDoc WHERE Red.Nivel > 0 ";
 
+        // The ten partners of the network who bought the most points (VP) in the period.
         public List<TopVentas> Lista_TopVentas(string idCliente, int idPeriodo)
         {
-            return ResumenRed<TopVentas>(idCliente, idPeriodo, "SELECT c.numeroDoc AS Documento, " + ElementosTreeGridLN.NombreCliente + " AS Nombre, Red.Nivel, pc.VP " +
-                MiembrosRed + "AND pc.VP > 0 ORDER BY pc.VP DESC, Nombre LIMIT 10");
+            return ResumenRed<TopVentas>(idCliente, idPeriodo, "SELECT c.numeroDoc, " + ElementosTreeGridLN.NombreCliente + " AS Nombres, pc.VP AS Puntos " +
+                MiembrosRed + "AND pc.VP > 0 ORDER BY pc.VP DESC, c.numeroDoc LIMIT 10");
         }
 
         // Those who sponsor the most active directs in the period.

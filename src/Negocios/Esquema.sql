@@ -216,11 +216,15 @@ CREATE TABLE IF NOT EXISTS PeriodoCliente (
     VQ DOUBLE DEFAULT 0,
     rango TEXT DEFAULT 'NO ACTIVO',
     idRango INTEGER DEFAULT 0,
-    MaximoRango TEXT DEFAULT ''
+    MaximoRango TEXT DEFAULT '',
+    idPatrocinador TEXT,
+    LineaCalificada INTEGER DEFAULT 0,
+    IdMaximoRango INTEGER DEFAULT 0
 );
 
 -- A partner's rows in each commission period: Pais '01' general, '02' Bolivia, '08' EEUU; the commissions credited:
--- unilevel (COMUNI, by level NIVEL1-5), affiliation (COMAFI, by level AFI1-5), bronze, marketing and schooling bonuses.
+-- unilevel (COMUNI, by level NIVEL1-5), affiliation (COMAFI, by level AFI1-5), bronze, marketing and schooling bonuses;
+-- VIP the purchases' points and Corazones their hearts.
 CREATE TABLE IF NOT EXISTS PeriodoComisionCliente (
     idPeriodoComision INTEGER,
     Pais TEXT,
@@ -243,7 +247,10 @@ CREATE TABLE IF NOT EXISTS PeriodoComisionCliente (
     AFI5 DOUBLE DEFAULT 0,
     COMBRONCE DOUBLE DEFAULT 0,
     COMMERCADEO DOUBLE DEFAULT 0,
-    COMESCOLARIDAD DOUBLE DEFAULT 0
+    COMESCOLARIDAD DOUBLE DEFAULT 0,
+    VIP DOUBLE DEFAULT 0,
+    Corazones DOUBLE DEFAULT 0,
+    EvalTiburon INTEGER DEFAULT 0
 );
 
 CREATE TABLE IF NOT EXISTS RetencionSocio (
@@ -440,8 +447,7 @@ CREATE TABLE IF NOT EXISTS MontosValidacion (
 INSERT OR IGNORE INTO FechaPedidoComisionCDR (ID_Pedido, FechaInicio, FechaFin) VALUES (1, '', '');
 
 -- Comisiones, rangos y red
--- The ranks, from the highest; a partner reaches one with PP and qualified volume (at most PML counted per direct line)
--- and, above the third, Num_Calificada qualified lines.
+-- The ranks, read highest first by the rank loops; a partner with PP 40 and two qualified directs is at least EMPRENDEDOR.
 CREATE TABLE IF NOT EXISTS DatosRango (
     IdRango INTEGER PRIMARY KEY,
     Nombre TEXT,
@@ -452,8 +458,9 @@ CREATE TABLE IF NOT EXISTS DatosRango (
 );
 
 INSERT OR IGNORE INTO DatosRango (IdRango, Nombre, PuntajeRango, PP, PML, Num_Calificada) VALUES
-    (1, 'EMPRENDEDOR', 0, 40, 0, 0), (2, 'BRONCE', 300, 40, 200, 0), (3, 'PLATA', 1000, 40, 600, 0),
-    (4, 'ORO', 3000, 40, 1500, 2), (5, 'ZAFIRO', 8000, 40, 3500, 2), (6, 'DIAMANTE', 20000, 40, 8000, 3);
+    (1, 'EMPRENDEDOR', 0, 40, 0, 0), (2, 'BRONCE', 300, 40, 180, 0), (3, 'PLATA', 600, 40, 360, 0),
+    (4, 'ORO', 1500, 60, 900, 2), (5, 'ZAFIRO', 3000, 80, 1800, 2), (6, 'RUBI', 6000, 100, 3600, 3),
+    (7, 'ESMERALDA', 12000, 100, 7200, 3), (8, 'DIAMANTE', 25000, 100, 15000, 4);
 
 -- The new plan's bonuses by level: Bono 'AFILIACION', 'LIDERAZGO', 'GENERACION' or 'SUPERGENERACION'.
 CREATE TABLE IF NOT EXISTS ComisionBono (

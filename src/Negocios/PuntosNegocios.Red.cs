@@ -94,12 +94,12 @@ namespace Negocios
         }
 
         private const string ColumnasPuntos = "c.idCliente, c.numeroDoc AS Documento, " + ElementosTreeGridLN.NombreCliente + " AS Nombre, " +
-            "pc.idPeriodo AS IdPeriodo, pc.rango AS Rango, pc.idRango AS IdRango, pc.PP, pc.VP, pc.VR, pc.VG AS VolumenGeneral, pc.VQ";
+            "pc.idPeriodo AS IdPeriodo, pc.rango AS Rango, pc.idRango AS IdRango, pc.PP AS PuntosPersonales, pc.VP AS VolumenPersonal, pc.VR AS VolumenRed, pc.VG AS VolumenGeneral, pc.VQ";
 
         // A partner's network in a points period with its points, filtered and ordered as each list asks.
         private static List<PuntosComisiones> RedPuntos(string documento, int idPeriodo, string condicion)
         {
-            return Lista<PuntosComisiones>(ElementosTreeGridLN.Red("PeriodoCliente", "idPeriodo", ElementosTreeGridLN.Upline) +
+            return Lista<PuntosComisiones>(ElementosTreeGridLN.Red("PeriodoCliente", "idPeriodo") +
                 "SELECT " + ColumnasPuntos + ", Red.Nivel FROM Red JOIN PeriodoCliente pc ON pc.numeroDoc = Red.numeroDoc AND pc.idPeriodo = @idp " +
                 "JOIN Cliente c ON c.numeroDoc = Red.numeroDoc WHERE " + condicion, new { doc = documento.Trim(), idp = idPeriodo });
         }
@@ -125,7 +125,7 @@ namespace Negocios
 
         public List<PuntosComisiones> ListaTop10Comisiones(string documento, int idPeriodoComision)
         {
-            return Lista<PuntosComisiones>(ElementosTreeGridLN.Red("(SELECT * FROM PeriodoComisionCliente WHERE Pais = '01')", "idPeriodoComision", ElementosTreeGridLN.Upline) +
+            return Lista<PuntosComisiones>(ElementosTreeGridLN.Red("(SELECT * FROM PeriodoComisionCliente WHERE Pais = '01')", "idPeriodoComision") +
                 "SELECT c.idCliente, c.numeroDoc AS Documento, " + ElementosTreeGridLN.NombreCliente + " AS Nombre, Red.Nivel, pc.idPeriodoComision AS IdPeriodo, " +
                 TotalComision + " AS Comision FROM Red JOIN PeriodoComisionCliente pc ON pc.numeroDoc = Red.numeroDoc AND pc.idPeriodoComision = @idp AND pc.Pais = '01' " +
                 "JOIN Cliente c ON c.numeroDoc = Red.numeroDoc WHERE Red.Nivel > 0 ORDER BY Comision DESC, Nombre LIMIT 10", new { doc = documento.Trim(), idp = idPeriodoComision });
@@ -152,7 +152,7 @@ namespace Negocios
 
         public List<PuntosComisiones> ListaLineaMultinivelUpline(int idPeriodoComision, string idCliente)
         {
-            return LineaMultinivel(idPeriodoComision, idCliente, ElementosTreeGridLN.Upline);
+            return LineaMultinivel(idPeriodoComision, idCliente, "h.factorComision");
         }
 
         public List<PuntosComisiones> ListaLineaMultinivelPatrocinio(int idPeriodoComision, string idCliente)

@@ -27,7 +27,7 @@ namespace Negocios
             int idPuntos = PuntosNegocios.Uno<int>("SELECT IFNULL(MIN(p.idPeriodo), 0) FROM Periodo p JOIN PeriodoComision pc ON pc.fechaInicio = p.fechaInicio " +
                 "WHERE pc.idPeriodoComision = @idPeriodoComision", new { idPeriodoComision });
             string nuevo = "((SELECT MIN(a.idPeriodo) FROM PeriodoCliente a WHERE a.numeroDoc = c.numeroDoc) = @idp)";
-            return PuntosNegocios.Lista<DatosSocios>(ElementosTreeGridLN.Red("PeriodoCliente", "idPeriodo", ElementosTreeGridLN.Upline) +
+            return PuntosNegocios.Lista<DatosSocios>(ElementosTreeGridLN.Red("PeriodoCliente", "idPeriodo") +
                 "SELECT c.tipoCliente AS TipoCliente, SUM(Red.Nivel = 1) AS Total, SUM(Red.Nivel = 1 AND pc.PP >= 40) AS Activos, SUM(Red.Nivel = 1 AND " + nuevo + ") AS Nuevos, " +
                 "COUNT(*) AS TotalRed, SUM(pc.PP >= 40) AS ActivosRed, SUM(" + nuevo + ") AS NuevosRed FROM Red JOIN PeriodoCliente pc ON pc.numeroDoc = Red.numeroDoc " +
                 "AND pc.idPeriodo = @idp JOIN Cliente c ON c.numeroDoc = Red.numeroDoc WHERE Red.Nivel > 0 GROUP BY c.tipoCliente ORDER BY c.tipoCliente",
