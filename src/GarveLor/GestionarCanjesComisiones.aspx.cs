@@ -1,9 +1,7 @@
 using Modelos;
-using Modelos.ArchivosPDF;
-using Modelos.Compra;
+using static Modelos.ArchivosPDF;
+using static Modelos.Compra;
 using Negocios;
-using TorbeNex.funciones;
-using TorbeNex.seguridad;
 using System;
 using System.Collections.Generic;
 using System.Data.OleDb;

@@ -1,5 +1,5 @@
 using Modelos;
-using Modelos.Compra;
+using static Modelos.Compra;
 using Negocios;
 using System;
 using System.Collections.Generic;

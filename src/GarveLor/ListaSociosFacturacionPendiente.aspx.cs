@@ -1,4 +1,4 @@
-using Modelos.Compra;
+using static Modelos.Compra;
 using Negocios;
 using System;
 using System.Collections.Generic;

@@ -216,7 +216,8 @@ CREATE TABLE IF NOT EXISTS PeriodoComisionCliente (
     numeroDoc TEXT,
     factorComision TEXT,
     patrocinador TEXT,
-    tipoCliente TEXT
+    tipoCliente TEXT,
+    Comision DECIMAL
 );
 
 CREATE TABLE IF NOT EXISTS RetencionSocio (
@@ -411,3 +412,25 @@ CREATE TABLE IF NOT EXISTS MontosValidacion (
 );
 
 INSERT OR IGNORE INTO FechaPedidoComisionCDR (ID_Pedido, FechaInicio, FechaFin) VALUES (1, '', '');
+
+-- Facturación de comisiones: the partners' invoices per commission period and their redemption control
+-- (PeriodoComisionCliente.Comision is the partner's commission in the period, by country).
+CREATE TABLE IF NOT EXISTS ControlCanjes (
+    Id_Datos INTEGER PRIMARY KEY AUTOINCREMENT,
+    IdPeriodo INTEGER,
+    IdCliente TEXT,
+    TipoCliente TEXT,
+    RUC TEXT,
+    Archivo TEXT,
+    DniCliente TEXT,
+    Nombres TEXT,
+    FechaRegistro DATETIME,
+    EstadoSaldoDisponible TEXT,
+    SolicitudCanje BOOLEAN NOT NULL DEFAULT 0,
+    MontoCanje DECIMAL NOT NULL DEFAULT 0,
+    EstadoCanje TEXT,
+    Tickets TEXT,
+    Observacion TEXT,
+    Correcion TEXT,
+    Sellado BOOLEAN NOT NULL DEFAULT 0
+);
