@@ -27,9 +27,9 @@ namespace Tests
             Sitio.Sql("INSERT INTO Cliente (idCliente, numeroDoc, usuario, clave, nombre, apellidoPat, tipoCliente, ruc) VALUES " +
                 "('18001', '71800001', 'FACT18001', 'Clave18001', 'FACTURA', 'SOCIO', '01', '10718000011'), ('18002', '71800002', 'FACT18002', 'Clave18002', 'SIN', 'RUC', '01', NULL), " +
                 "('18003', '71800003', 'FACT18003', 'Clave18003', 'PENDIENTE', 'SOCIO', '03', '10718000031');" +
-                "INSERT INTO PeriodoComisionCliente (idPeriodoComision, Pais, idCliente, numeroDoc, Comision) VALUES " +
-                "(" + Anterior + ", '01', '18001', '71800001', 150.5), (" + Antepasado + ", '01', '18001', '71800001', 40), (" + Anterior + ", '01', '18003', '71800003', 60), " +
-                "(" + Anterior + ", '08', '18003', '71800003', 20), (" + Anterior + ", '01', '18002', '71800002', 0)");
+                "INSERT INTO PeriodoComisionCliente (idPeriodoComision, Pais, idCliente, numeroDoc, COMUNI, COMAFI) VALUES " +
+                "(" + Anterior + ", '01', '18001', '71800001', 150.5, 0), (" + Antepasado + ", '01', '18001', '71800001', 0, 40), (" + Anterior + ", '01', '18003', '71800003', 50, 10), " +
+                "(" + Anterior + ", '08', '18003', '71800003', 20, 0), (" + Anterior + ", '01', '18002', '71800002', 0, 0)");
         }
 
         private static HttpClient Socio(string id)
@@ -54,7 +54,7 @@ namespace Tests
         {
             var socio = Socio("18001");
             Assert.Equal("EditarPerfil.aspx", socio.GetAsync("HistorialFacturas1.aspx").Result.Headers.Location.OriginalString.Split('/').Last());
-            Func<string, object, int[]> periodos = (metodo, p) => Sitio.Metodo(socio, Historial + metodo, p).Select(x => (int)x["idPeriodo"]).ToArray();
+            Func<string, object, int[]> periodos = (metodo, p) => Sitio.Metodo(socio, Historial + metodo, p).Select(x => (int)x["idPeriodoComision"]).ToArray();
             Assert.Equal(new[] { Anterior, Antepasado }, periodos("ListaPeriodoComisionFacturacion", new { }).Take(2));
 
             int id = Facturar(socio, Antepasado, "factura-socio.pdf");
@@ -88,7 +88,7 @@ namespace Tests
             var admin = Sitio.Administrador("admin1");
             Assert.Equal(HttpStatusCode.OK, admin.GetAsync(pagina.TrimEnd('/')).Result.StatusCode);
             Assert.Contains(Sitio.Metodo(admin, pagina + "ListaCanjesAbono", new { periodoS = 0 }), f => (int)f["Id_Datos"] == id);
-            Assert.Equal(Anterior, (int)Sitio.Metodo(admin, pagina + "ListaPeriodoModalCanjesAbono", new { periodoS = 0 }).First()["idPeriodo"]);
+            Assert.Equal(Anterior, (int)Sitio.Metodo(admin, pagina + "ListaPeriodoModalCanjesAbono", new { periodoS = 0 }).First()["idPeriodoComision"]);
 
             Sitio.Metodo(admin, pagina + "ActualizarDetalleCanjesAbono", new { idDatoS = id, idPeriodoS = Anterior, estadoSaldoDiS = "DISPONIBLE", solicitudCanjeS = "SI",
                 montoS = 120.5m, estadoCanjeS = "CANJEADO", ticketS = "T-1, T-2", observacionS = "ok", correcionS = "NO", idClienteS = "18001" });
@@ -120,7 +120,7 @@ namespace Tests
             Assert.Equal(HttpStatusCode.OK, admin.GetAsync("ListaSociosFacturacionPendiente.aspx").Result.StatusCode);
             var pendientes = Sitio.Metodo(admin, "ListaSociosFacturacionPendiente.aspx/ListaSociosPendientes", new { periodoS = 0 });
             var socio = pendientes.Single(p => (string)p["DniCliente"] == "71800003");
-            Assert.Equal(80m, (decimal)socio["Comision"]);
+            Assert.Equal(80d, (double)socio["Comision"]);
             Assert.Equal("PENDIENTE SOCIO", (string)socio["Nombres"]);
             Assert.DoesNotContain(pendientes, p => (string)p["DniCliente"] == "71800002");
         }

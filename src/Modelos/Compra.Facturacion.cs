@@ -35,7 +35,7 @@ namespace Modelos
             public string Nombres { get; set; }
             public string TipoCliente { get; set; }
             public string RUC { get; set; }
-            public decimal Comision { get; set; }
+            public double Comision { get; set; }
         }
     }
 }

@@ -208,7 +208,8 @@ CREATE TABLE IF NOT EXISTS PeriodoCliente (
     patrocinador TEXT
 );
 
--- A partner's rows in each commission period: Pais '01' general, '02' Bolivia, '08' EEUU.
+-- A partner's rows in each commission period: Pais '01' general, '02' Bolivia, '08' EEUU; the commissions credited:
+-- unilevel (COMUNI, by level NIVEL1-5), affiliation (COMAFI, by level AFI1-5), bronze, marketing and schooling bonuses.
 CREATE TABLE IF NOT EXISTS PeriodoComisionCliente (
     idPeriodoComision INTEGER,
     Pais TEXT,
@@ -217,7 +218,21 @@ CREATE TABLE IF NOT EXISTS PeriodoComisionCliente (
     factorComision TEXT,
     patrocinador TEXT,
     tipoCliente TEXT,
-    Comision DECIMAL
+    COMUNI DOUBLE DEFAULT 0,
+    NIVEL1 DOUBLE DEFAULT 0,
+    NIVEL2 DOUBLE DEFAULT 0,
+    NIVEL3 DOUBLE DEFAULT 0,
+    NIVEL4 DOUBLE DEFAULT 0,
+    NIVEL5 DOUBLE DEFAULT 0,
+    COMAFI DOUBLE DEFAULT 0,
+    AFI1 DOUBLE DEFAULT 0,
+    AFI2 DOUBLE DEFAULT 0,
+    AFI3 DOUBLE DEFAULT 0,
+    AFI4 DOUBLE DEFAULT 0,
+    AFI5 DOUBLE DEFAULT 0,
+    COMBRONCE DOUBLE DEFAULT 0,
+    COMMERCADEO DOUBLE DEFAULT 0,
+    COMESCOLARIDAD DOUBLE DEFAULT 0
 );
 
 CREATE TABLE IF NOT EXISTS RetencionSocio (
@@ -413,8 +428,7 @@ CREATE TABLE IF NOT EXISTS MontosValidacion (
 
 INSERT OR IGNORE INTO FechaPedidoComisionCDR (ID_Pedido, FechaInicio, FechaFin) VALUES (1, '', '');
 
--- Facturación de comisiones: the partners' invoices per commission period and their redemption control
--- (PeriodoComisionCliente.Comision is the partner's commission in the period, by country).
+-- Facturación de comisiones: the partners' invoices per commission period and their redemption control.
 CREATE TABLE IF NOT EXISTS ControlCanjes (
     Id_Datos INTEGER PRIMARY KEY AUTOINCREMENT,
     IdPeriodo INTEGER,

@@ -7,11 +7,11 @@ namespace Negocios
 {
     public partial class PeriodoComisionLN
     {
-        /// <summary>The partners' commission in each commission period (all countries' rows together), for commission billing.</summary>
-        internal const string ComisionesPorPeriodo = "SELECT idPeriodoComision, idCliente, TOTAL(Comision) AS Comision FROM PeriodoComisionCliente " +
-            "GROUP BY idPeriodoComision, idCliente HAVING TOTAL(Comision) > 0";
+        /// <summary>The partners' commissions in each commission period (all its bonuses, all countries' rows together), for commission billing.</summary>
+        internal const string ComisionesPorPeriodo = "SELECT idPeriodoComision, idCliente, TOTAL(COMUNI + COMAFI + COMBRONCE + COMMERCADEO + COMESCOLARIDAD) AS Comision " +
+            "FROM PeriodoComisionCliente GROUP BY idPeriodoComision, idCliente HAVING Comision > 0";
 
-        private const string CamposPeriodo = "SELECT p.idPeriodoComision AS idPeriodo, p.nombre, p.fechaInicio, p.fechaFin FROM PeriodoComision p ";
+        private const string CamposPeriodo = "SELECT p.idPeriodoComision, p.nombre, p.fechaInicio, p.fechaFin FROM PeriodoComision p ";
 
         /// <summary>The periods in which the partner has commissions and has not invoiced them yet, and the period given (the invoice being edited).</summary>
         public List<PeriodoComision> ListaPeriodoComisionFacturacionModal(string idCliente, int idPeriodo)
