@@ -836,3 +836,24 @@ CREATE TABLE IF NOT EXISTS PeriodoComisionClienteHistorico (
     COMMERCADEO DOUBLE,
     COMESCOLARIDAD DOUBLE
 );
+
+-- Facturación de comisiones: the partners' invoices per commission period and their redemption control.
+CREATE TABLE IF NOT EXISTS ControlCanjes (
+    Id_Datos INTEGER PRIMARY KEY AUTOINCREMENT,
+    IdPeriodo INTEGER,
+    IdCliente TEXT,
+    TipoCliente TEXT,
+    RUC TEXT,
+    Archivo TEXT,
+    DniCliente TEXT,
+    Nombres TEXT,
+    FechaRegistro DATETIME,
+    EstadoSaldoDisponible TEXT,
+    SolicitudCanje BOOLEAN NOT NULL DEFAULT 0,
+    MontoCanje DECIMAL NOT NULL DEFAULT 0,
+    EstadoCanje TEXT,
+    Tickets TEXT,
+    Observacion TEXT,
+    Correcion TEXT,
+    Sellado BOOLEAN NOT NULL DEFAULT 0
+);
