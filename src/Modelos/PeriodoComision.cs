@@ -8,9 +8,7 @@ namespace Modelos
         public string fechaInicio { get; set; }
         public string fechaFin { get; set; }
         public string Pais { get; set; }
-        public string idCliente { get; set; }
         public string numeroDoc { get; set; }
-        public double COMUNI { get; set; }
         public double NIVEL1 { get; set; }
         public double NIVEL2 { get; set; }
         public double NIVEL3 { get; set; }

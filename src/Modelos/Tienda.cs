@@ -39,8 +39,6 @@ namespace Modelos
 
     public partial class Cliente
     {
-        public double PP { get; set; }
-
         public class Data_For_Delivery_Calculation
         {
             public double peso { get; set; }
@@ -63,17 +61,6 @@ namespace Modelos
         {
             public double puntaje { get; set; }
             public double monto { get; set; }
-        }
-    }
-
-    public partial class ArchivosPDF
-    {
-        public class ImagenesBanners
-        {
-            public int Id { get; set; }
-            public string Nombre { get; set; }
-            public string Imagen { get; set; }
-            public string Pais { get; set; }
         }
     }
 
@@ -105,13 +92,6 @@ namespace Modelos
     {
         public string fecha { get; set; }
         public int cantidad { get; set; }
-    }
-
-    public class LimiteDias
-    {
-        public int idLimite { get; set; }
-        public string Descripcion { get; set; }
-        public int numeroDias { get; set; }
     }
 
     public class TipoPago

@@ -12,17 +12,6 @@ namespace Negocios
             return ListaEstablecimiento();
         }
 
-        // The partner's data with PP, the points it paid for in the current period.
-        public List<Cliente> ListarDatosIndex(string numeroDoc)
-        {
-            using (var cn = Conexion.getInstance().Conectar())
-            {
-                List<Cliente> datos = cn.Query<Cliente>("SELECT * FROM Cliente WHERE numeroDoc = @numeroDoc", new { numeroDoc }).ToList();
-                datos.ForEach(c => c.PP = CompraNegocios.PuntosPeriodo(c.idCliente));
-                return datos;
-            }
-        }
-
         // The stores that deliver to the partner's address.
         public List<string> GetYWDelivery()
         {
