@@ -21,7 +21,7 @@ stop
 dotnet build src/GarveLor.csproj -nologo -v q
 dotnet build stubs/Servicios/Servicios.csproj -nologo -v q
 # The stand-ins for outside services (stubs/Servicios); what they receive is kept under .run/ (mail in .run/correo/).
-nohup mono stubs/Servicios/bin/Servicios.exe carpeta=.run smtp=2525 > .run/servicios.log 2>&1 &
+nohup mono stubs/Servicios/bin/Servicios.exe carpeta=.run smtp=2525 ruc=8094 sms=8096 > .run/servicios.log 2>&1 &
 echo $! > .run/servicios.pid
 export MONO_IOMAP=all
 nohup fastcgi-mono-server4 /applications=/:"$PWD/src" /socket=tcp:127.0.0.1:9005 > .run/mono.log 2>&1 &

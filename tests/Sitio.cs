@@ -28,6 +28,8 @@ namespace Tests
         private static readonly System.Collections.Generic.Dictionary<string, int> Servicios = new System.Collections.Generic.Dictionary<string, int>
         {
             ["smtp"] = 2525,
+            ["ruc"] = 8094,
+            ["sms"] = 8096,
         };
 
         public Sitio()
