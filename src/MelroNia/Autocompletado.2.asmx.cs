@@ -10,19 +10,13 @@ namespace MelroNia
     using System.Web.Http.Cors;
     using Modelos;
     using static Modelos.Cliente.CDR;
-    using Modelos.kushkiV1;
-    using Modelos.TokenPE.Anulacion;
     using iTextSharp.text;
     using iTextSharp.text.pdf;
-    using Modelos.TokenPE.Registro;
-    using Modelos.StPeters;
     using System.Net;
     using RestRequest = RestSharp.RestRequest;
     using RestClient = RestSharp.RestClient;
-    using Modelos.Cliente.addCardForTransfer;
     using static Modelos.Compra;
-    using ClienteBaseDato;
-    using TorbeNex.Socket;
+    using static MelroNia.MetodosComunes;
     using System.Text.RegularExpressions;
     using System.Net.Http;
     using Modelos.TokenPE.Notification;
@@ -153,6 +147,7 @@ namespace MelroNia
         public void GenerarPDF(List<StockProductosRegistro> listaPR, string yachai, string monto, string tipoPedido, string idPedido)
         {
             MemoryStream msPdf = new MemoryStream();
+            Directory.CreateDirectory(Server.MapPath("~/pdf/"));
             FileStream fsPdf = new FileStream(Server.MapPath("~/pdf/YW-" + idPedido + ".pdf"), FileMode.Create);
             Document doc = new Document(PageSize.LETTER, 20, 20, 20, 20);
             PdfWriter write = PdfWriter.GetInstance(doc, fsPdf);
@@ -226,7 +221,7 @@ namespace MelroNia
         {
             bool response = false;
             string token = "YOUR_API_TOKEN";
-            var httpWebRequest = (HttpWebRequest)WebRequest.Create("https://api.peruapis.com/v1/ruc");
+            var httpWebRequest = (HttpWebRequest)WebRequest.Create(System.Configuration.ConfigurationManager.AppSettings["UrlRuc"]);
             httpWebRequest.Method = "POST";
             httpWebRequest.ContentType = "application/json";
             httpWebRequest.Headers.Add("Authorization", "Bearer " + token);

@@ -11,6 +11,7 @@ using Negocios;
 using System.Net;
 using Newtonsoft.Json;
 using Modelos;
+using static MelroNia.MetodosComunes;
 
 namespace MelroNia
 {

@@ -14,18 +14,14 @@ using System.Web.UI;
 using Modelos;
 using static Modelos.Cliente;
 using static Modelos.Cliente.CDR;
-using Modelos.Constantes;
-using Modelos.Motivos;
 using Negocios;
+using static MelroNia.MetodosComunes;
 using NPOI.HSSF.Record.Chart;
 using System.Collections.Specialized;
-using Modelos.CategoriaNegocios;
 using System.Web.UI.WebControls;
 using System.Text;
-using Modelos.PaymentMethod;
 using System.Security.Policy;
 using static Org.BouncyCastle.Math.EC.ECCurve;
-using Modelos.Domain.CDR;
 using System.Net.Http.Headers;
 
 namespace MelroNia
@@ -417,6 +413,7 @@ namespace MelroNia
         {
             // The file is named after the idop, so a repeated idop, including the "8989898"
             // sentinel, overwrites the earlier file.
+            Directory.CreateDirectory(Server.MapPath("~/recaudo/"));
             string fullPath = Path.Combine(Server.MapPath("~/recaudo/"), idop + ".csv");
 
             using (StreamWriter sw = File.CreateText(fullPath))

@@ -1,10 +1,8 @@
 using Modelos;
-using Modelos.Base;
 using static Modelos.Cliente;
 using NPOI.SS.Formula.Functions;
 using NPOI.XSSF.UserModel;
 using Negocios;
-using Negocios.Base;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
@@ -15,15 +13,10 @@ using System.Text.RegularExpressions;
 using System.Web.Services;
 using iTextSharp.text.pdf;
 using System.Net;
-using MelroNia.Servicio.PeruShopios;
-using Negocios.Lib.Services;
-using Negocios.Lib.Services.OperServices;
 using System.Web.UI;
 using System.Net.Http;
-using Modelos.Points;
 using System.Data.SqlTypes;
 using System.Security.Policy;
-using Modelos.Empresa;
 using System.IO;
 
 namespace MelroNia
@@ -108,7 +101,7 @@ namespace MelroNia
                 try
                 {
 
-                    var httpWebRequest = (HttpWebRequest)WebRequest.Create("http://www.altiria.net/apirest/ws/sendSms");
+                    var httpWebRequest = (HttpWebRequest)WebRequest.Create(System.Configuration.ConfigurationManager.AppSettings["UrlSms"]);
                     httpWebRequest.ContentType = "application/json";
                     httpWebRequest.Method = "POST";
                     httpWebRequest.Timeout = 60000;
@@ -419,6 +412,7 @@ namespace MelroNia
                 DateTime fecha_hora = DateTime.Now;
                 string fecha_excel = fecha_hora.ToString().Replace("/", "-").Replace(":", ".");
                 string ruta = AppDomain.CurrentDomain.BaseDirectory + @"redMultinivel\";
+                Directory.CreateDirectory(ruta);
                 var book = new NPOI.XSSF.UserModel.XSSFWorkbook();
                 string fecha_excel_descarga = "";
                 var sheet = book.CreateSheet("Descarga");
@@ -492,7 +486,7 @@ namespace MelroNia
             {
 
                 string strToken = "<TOKEN_DESPACHOS>";
-                WebRequest request = WebRequest.Create("https://logistica.example/api2/wsb/LDespachos");
+                WebRequest request = WebRequest.Create(System.Configuration.ConfigurationManager.AppSettings["UrlLogistica"] + "LDespachos");
                 request.Method = "POST";
                 request.ContentType = "application/json";
                 request.Headers.Add("token", strToken);
@@ -509,6 +503,7 @@ namespace MelroNia
                 DateTime fecha_hora = DateTime.Now;
                 string fecha_excel = fecha_hora.ToString().Replace("/", "-").Replace(":", ".");
                 string ruta = AppDomain.CurrentDomain.BaseDirectory + @"excel logistico\despacho\";
+                Directory.CreateDirectory(ruta);
                 var book = new NPOI.XSSF.UserModel.XSSFWorkbook();
                 var sheet = book.CreateSheet("Reporte");
 
@@ -573,7 +568,7 @@ namespace MelroNia
             {
 
                 string strToken = "<TOKEN_CONSULTA_OP>";
-                WebRequest request = WebRequest.Create("https://logistica.example/api2/wsb/LConsultaOp");
+                WebRequest request = WebRequest.Create(System.Configuration.ConfigurationManager.AppSettings["UrlLogistica"] + "LConsultaOp");
                 request.Method = "POST";
                 request.ContentType = "application/json";
                 request.Headers.Add("token", strToken);
@@ -598,6 +593,7 @@ namespace MelroNia
                 DateTime fecha_hora = DateTime.Now;
                 string fecha_excel = fecha_hora.ToString().Replace("/", "-").Replace(":", ".");
                 string ruta = AppDomain.CurrentDomain.BaseDirectory + @"excel logistico\recepcion\";
+                Directory.CreateDirectory(ruta);
 
                 var book = new NPOI.XSSF.UserModel.XSSFWorkbook();
                 var sheet = book.CreateSheet("Reporte");

@@ -1,6 +1,6 @@
 using Microsoft.Office.Interop.Excel;
 using Modelos;
-using Modelos.Compra;
+using static Modelos.Compra;
 using Modelos.RecaudoASBANC;
 using Modelos.TupayInfo;
 using Negocios;
@@ -33,7 +33,7 @@ namespace MelroNia
     [System.ComponentModel.ToolboxItem(false)]
     [System.Web.Script.Services.ScriptService]
 
-    public class Autocompletado : System.Web.Services.WebService
+    public partial class Autocompletado : System.Web.Services.WebService
     {
         #region Webservice Recalculo
 
@@ -635,6 +635,7 @@ namespace MelroNia
                 fecha = fecha.Replace("/", "-").Replace(":", ".");
 
                 string ruta = AppDomain.CurrentDomain.BaseDirectory + "recaudo\\Descarga\\";
+                Directory.CreateDirectory(ruta);
 
                 int row = 2;
 
@@ -693,6 +694,7 @@ namespace MelroNia
                 fecha = fecha.Replace("/", "-").Replace(":", ".");
 
                 string ruta = AppDomain.CurrentDomain.BaseDirectory + "recaudo\\Descarga\\";
+                Directory.CreateDirectory(ruta);
 
                 string data = "";
 

@@ -13,6 +13,7 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 
 
+using static MelroNia.MetodosComunes;
 namespace MelroNia
 {
     public partial class DetalleDeCompra : System.Web.UI.Page
@@ -740,32 +741,6 @@ namespace MelroNia
         {
             HttpContext.Current.Session["PrecioDelivery"] = 0;
             return true;
-        }
-
-        private static int getPeriodoRango_Comision(DateTime fechaSimple)
-        {
-            int i = 0;
-            bool bf = false;
-            int ip = 0;
-            DateTime dtInicio = DateTime.Now;
-            DateTime dtFin = DateTime.Now;
-            List<Periodo> LP = PeriodoLN.getInstance().ListarPeriodoComisionTop3();
-
-
-            while (!bf && i < LP.Count())
-            {
-                dtInicio = DateTime.ParseExact(LP[i].fechaInicio, "d/M/yyyy", CultureInfo.InvariantCulture);
-                dtFin = DateTime.ParseExact(LP[i].fechaFin, "d/M/yyyy", CultureInfo.InvariantCulture);
-                dtFin = dtFin.AddDays(1);
-                if (fechaSimple >= dtInicio && fechaSimple < dtFin)
-                {
-                    bf = true;
-                    ip = LP[i].idPeriodoComision;
-                }
-                i++;
-            }
-            int idPC = PeriodoLN.getInstance().ObtenerIdperiodoRango_Comi(ip);
-            return idPC;
         }
 
     }

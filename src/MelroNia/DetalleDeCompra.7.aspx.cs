@@ -15,6 +15,7 @@ using Newtonsoft.Json;
 using System.Web.Http;
 using Negocios.Utilitarios;
 
+using static MelroNia.MetodosComunes;
 namespace MelroNia
 {
     public partial class DetalleDeCompra : System.Web.UI.Page
@@ -132,15 +133,6 @@ namespace MelroNia
                 retornar = (total_retornar == true ? false : true);
             }
             return retornar;
-        }
-
-        private static bool ValidacionNumero(string num)
-        {
-            try
-            {
-                int newNum = Int32.Parse(num);
-                return true;
-            } catch { return false; }
         }
 
         private static Modelos.Cliente.RetornarDatosAfiliacion RegistrarAfiliacion(string txDocumento, string txFechaNac, string txCDRPreferido, string txCDRPremio, string txUsuario, string txClave, string txNombre, string txApellidoPat, string txApellidoMat, string txSexo, string txTDoc, string txCorreo, string txTelefono, string txCelular, string cPais, string cDepartamento, string cProvincia, string cDistrito, string txDireccion, string txReferencia, string txDetraccion, string txRUC, string txBanco, string txNumCuenta, string txInterbancaria, string cTCliente, string txUpline, string cTCompra)

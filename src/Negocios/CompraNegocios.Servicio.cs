@@ -35,5 +35,17 @@ namespace Negocios
                 return cn.Execute("INSERT OR REPLACE INTO IdRuc (Documento, IdRuc, Fecha) VALUES (@documento, @idRuc, @fecha)", new { documento, idRuc, fecha }) > 0;
             }
         }
+
+        // A paid purchase's commission amount, recorded for its commission period with the buyer's factor and sponsor.
+        public bool RegistroComisionCompra(string documento, string factorComision, string patrocinador, string paquete, double monto, string idTipoCompra,
+            string tipoCliente, int idPeriodoComision, int idPeriodo, DateTime fechaPago)
+        {
+            using (var cn = Conexion.getInstance().Conectar())
+            {
+                return cn.Execute("INSERT INTO ComisionCompra (Documento, FactorComision, Patrocinador, Paquete, Monto, IdTipoCompra, TipoCliente, IdPeriodoComision, IdPeriodo, FechaPago) " +
+                    "VALUES (@documento, @factorComision, @patrocinador, @paquete, @monto, @idTipoCompra, @tipoCliente, @idPeriodoComision, @idPeriodo, @fechaPago)",
+                    new { documento, factorComision, patrocinador, paquete, monto, idTipoCompra, tipoCliente, idPeriodoComision, idPeriodo, fechaPago }) > 0;
+            }
+        }
     }
 }

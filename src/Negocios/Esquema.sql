@@ -433,3 +433,18 @@ CREATE TABLE IF NOT EXISTS IdRuc (
     IdRuc TEXT,
     Fecha DATETIME
 );
+
+-- Each paid purchase's commission amount (Compra.montoComision) in the commission period of its payment (actualizarComisiones).
+CREATE TABLE IF NOT EXISTS ComisionCompra (
+    IdComision INTEGER PRIMARY KEY AUTOINCREMENT,
+    Documento TEXT,
+    FactorComision TEXT,
+    Patrocinador TEXT,
+    Paquete TEXT,
+    Monto DOUBLE,
+    IdTipoCompra TEXT,
+    TipoCliente TEXT,
+    IdPeriodoComision INTEGER,
+    IdPeriodo INTEGER,
+    FechaPago DATETIME
+);
