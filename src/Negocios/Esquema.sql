@@ -205,7 +205,13 @@ CREATE TABLE IF NOT EXISTS PeriodoCliente (
     numeroDoc TEXT,
     factorComision TEXT,
     tipoCliente TEXT,
-    patrocinador TEXT
+    patrocinador TEXT,
+    PP DOUBLE DEFAULT 0,
+    VP DOUBLE DEFAULT 0,
+    VR DOUBLE DEFAULT 0,
+    VG DOUBLE DEFAULT 0,
+    VPR DOUBLE DEFAULT 0,
+    VIP DOUBLE DEFAULT 0
 );
 
 -- A partner's rows in each commission period: Pais '01' general, '02' Bolivia, '08' EEUU.
@@ -216,7 +222,9 @@ CREATE TABLE IF NOT EXISTS PeriodoComisionCliente (
     numeroDoc TEXT,
     factorComision TEXT,
     patrocinador TEXT,
-    tipoCliente TEXT
+    tipoCliente TEXT,
+    VIP DOUBLE DEFAULT 0,
+    Corazones DOUBLE DEFAULT 0
 );
 
 CREATE TABLE IF NOT EXISTS RetencionSocio (
@@ -226,9 +234,59 @@ CREATE TABLE IF NOT EXISTS RetencionSocio (
     Retencion REAL
 );
 
+-- A purchase (Compra.CodCliente is stored as IdCliente). Estado: 1 waiting for its payment, 2 paid.
+-- TipoPago: '01' bank collection ticket (BBVA, ASBANC), '04' PagoEfectivo, '10' Tupay, others paid at the shop.
+-- IdopPeruShop: the order number the order web service gave; FechaPagada (yyyyMMdd) and NumOperacion: the bank's payment.
 CREATE TABLE IF NOT EXISTS Compra (
     Ticket TEXT PRIMARY KEY,
-    IdCliente TEXT
+    IdCliente TEXT,
+    DireccionRUC TEXT,
+    IdopPeruShop TEXT,
+    Cantidad INTEGER,
+    MontoTotal DOUBLE,
+    PuntosTotal DOUBLE,
+    Corazones DOUBLE,
+    PuntosTotalPromo DOUBLE,
+    MontoAPagar DOUBLE,
+    FechaPago DATETIME,
+    FechaStock DATETIME,
+    FechaExpiracionRecaudo DATETIME,
+    FechaDeposito DATETIME,
+    Estado INTEGER,
+    TipoPago TEXT,
+    idTipoCompra TEXT,
+    TipoCompra TEXT,
+    DepositoTotal DOUBLE,
+    DepositoFraccionado DOUBLE,
+    Despacho TEXT,
+    montoComision DOUBLE,
+    montoComisionCI DOUBLE,
+    IdPromo TEXT,
+    cantPromo INTEGER,
+    cantRegalo INTEGER,
+    puntosGastados DOUBLE,
+    IdPago TEXT,
+    Transaction_Date TEXT,
+    Merchant TEXT,
+    Id_Unico TEXT,
+    Transaction_ID TEXT,
+    CardS TEXT,
+    Aauthorization_Code TEXT,
+    AMOUNT TEXT,
+    CURRENCY TEXT,
+    BRAND TEXT,
+    STATUSS TEXT,
+    ACTION_DESCRIPTION TEXT,
+    NotaDelivery TEXT,
+    NotaPS TEXT,
+    Comprobante TEXT,
+    Ruc TEXT,
+    PaqueteSocio TEXT,
+    PaquetePosterior TEXT,
+    IDP INTEGER,
+    FechaPagada TEXT,
+    NumOperacion TEXT,
+    FechaEnvioPS DATETIME
 );
 
 CREATE TABLE IF NOT EXISTS DatosPersonalesCDR (
@@ -411,3 +469,102 @@ CREATE TABLE IF NOT EXISTS MontosValidacion (
 );
 
 INSERT OR IGNORE INTO FechaPedidoComisionCDR (ID_Pedido, FechaInicio, FechaFin) VALUES (1, '', '');
+
+-- Autocompletado: purchases, bank collections, PagoEfectivo and Tupay deposits, points and commissions
+-- PeriodoCliente (per points period): PP own points, VR network points, VG group volume (own and network), VP personal volume,
+-- VPR points of the partners whose commission factor is this partner, VIP the purchases' points. PeriodoComisionCliente: VIP and Corazones.
+CREATE TABLE IF NOT EXISTS DetalleCompra (
+    IdDetalle INTEGER PRIMARY KEY AUTOINCREMENT,
+    Ticket TEXT,
+    CodigoProductoDC TEXT,
+    IdProductoPeruShop TEXT,
+    Cantidad INTEGER,
+    CantiPS INTEGER,
+    PrecioUnitario DOUBLE,
+    PrecioPS DOUBLE,
+    SubTotal DOUBLE,
+    Puntos DOUBLE,
+    PuntosPromocion DOUBLE,
+    Corazones DOUBLE,
+    LineaSend TEXT
+);
+
+-- Each call of the BBVA and ASBANC collection services.
+CREATE TABLE IF NOT EXISTS RequestBBVA (
+    IdRequest INTEGER PRIMARY KEY AUTOINCREMENT,
+    codigoOperacion TEXT,
+    numeroOperacion TEXT,
+    fechaOperacion TEXT,
+    horaOperacion TEXT,
+    codigo TEXT,
+    numeroReferenciaDeuda TEXT,
+    Fecha DATETIME,
+    Tipo TEXT
+);
+
+CREATE TABLE IF NOT EXISTS RequestASBANC (
+    IdRequest INTEGER PRIMARY KEY AUTOINCREMENT,
+    NumOperacionBanco TEXT,
+    Fecha TEXT,
+    Hora TEXT,
+    CanalPago TEXT,
+    FormaPago TEXT,
+    CodigoBanco TEXT,
+    IdConsulta TEXT,
+    Tipo TEXT,
+    Codigo TEXT
+);
+
+-- A purchase's PagoEfectivo CIP; FechaPagada and NumOperacion come with PagoEfectivo's notification.
+CREATE TABLE IF NOT EXISTS DatosPagoEfectivo (
+    Ticket TEXT,
+    IdCliente TEXT,
+    FechaCreacion DATETIME,
+    FechaExpiracion DATETIME,
+    CIP TEXT,
+    Monto DOUBLE,
+    CodeStatus TEXT,
+    FechaPagada TEXT,
+    NumOperacion TEXT
+);
+
+-- Tupay deposits: a partner's purchase (Ticket, IdCliente) or a CDR order (IdSolicitud_CDR, DNI_CDR). Estado 0 once COMPLETED.
+CREATE TABLE IF NOT EXISTS DatosTupay (
+    DepositID INTEGER,
+    Ticket TEXT,
+    IdCliente TEXT,
+    IdSolicitud_CDR TEXT,
+    DNI_CDR TEXT,
+    FechaCreacion DATETIME,
+    FechaExpiracion DATETIME,
+    Monto DOUBLE,
+    Status TEXT,
+    Reference TEXT,
+    URL TEXT,
+    FechaNotificacion TEXT,
+    Estado INTEGER DEFAULT 1,
+    PaymentMethod TEXT,
+    PaymentType TEXT
+);
+
+-- Whether the paid purchases' job is running (one row).
+CREATE TABLE IF NOT EXISTS EstadoTarea (
+    Tarea TEXT PRIMARY KEY,
+    Estado INTEGER
+);
+
+-- Partners whose rank is to be recalculated for a period, after a purchase credited them.
+CREATE TABLE IF NOT EXISTS DatosRangoIndividual (
+    Documento TEXT,
+    IdPeriodo INTEGER,
+    UNIQUE (Documento, IdPeriodo)
+);
+
+-- Hours a purchase or order waits for its payment, by kind (idLimite): 3 PagoEfectivo and 9 Tupay for partners,
+-- 4 PagoEfectivo and 10 Tupay for CDR orders, 1 and 2 the shop's stock reservation, 5 call centre, 6 other payments.
+CREATE TABLE IF NOT EXISTS LimiteDias (
+    idLimite INTEGER PRIMARY KEY,
+    numeroDias INTEGER
+);
+
+INSERT OR IGNORE INTO LimiteDias (idLimite, numeroDias) VALUES (1, 24), (2, 48), (3, 48), (4, 48), (5, 24), (6, 48), (7, 24), (8, 24), (9, 48), (10, 48);
