@@ -33,7 +33,7 @@ namespace Modelos
 
         public partial class CDR
         {
-            public class DatosPersonalesCDR
+            public partial class DatosPersonalesCDR
             {
                 public string DniCDR { get; set; }
                 public string Nombres { get; set; }

@@ -198,7 +198,8 @@ INSERT INTO Periodo (nombre, fechaInicio, fechaFin) SELECT nombre, fechaInicio, 
 
 INSERT INTO PeriodoComision (nombre, fechaInicio, fechaFin) SELECT nombre, fechaInicio, fechaFin FROM Periodo WHERE NOT EXISTS (SELECT 1 FROM PeriodoComision) ORDER BY idPeriodo;
 
--- A partner's row in each points period.
+-- A partner's row in each points period, with its points (PP personal points, VP personal volume, VR network volume,
+-- VG general volume, VQ qualified volume) and its rank in that period.
 CREATE TABLE IF NOT EXISTS PeriodoCliente (
     idPeriodo INTEGER,
     idCliente TEXT,
@@ -208,13 +209,19 @@ CREATE TABLE IF NOT EXISTS PeriodoCliente (
     patrocinador TEXT,
     PP DOUBLE DEFAULT 0,
     VP DOUBLE DEFAULT 0,
+    VIP DOUBLE DEFAULT 0,
     VR DOUBLE DEFAULT 0,
     VG DOUBLE DEFAULT 0,
     VPR DOUBLE DEFAULT 0,
-    VIP DOUBLE DEFAULT 0
+    VQ DOUBLE DEFAULT 0,
+    rango TEXT DEFAULT 'NO ACTIVO',
+    idRango INTEGER DEFAULT 0,
+    MaximoRango TEXT DEFAULT ''
 );
 
--- A partner's rows in each commission period: Pais '01' general, '02' Bolivia, '08' EEUU.
+-- A partner's rows in each commission period: Pais '01' general, '02' Bolivia, '08' EEUU; the commissions credited:
+-- unilevel (COMUNI, by level NIVEL1-5), affiliation (COMAFI, by level AFI1-5), bronze, marketing and schooling bonuses;
+-- VIP the purchases' points and Corazones their hearts.
 CREATE TABLE IF NOT EXISTS PeriodoComisionCliente (
     idPeriodoComision INTEGER,
     Pais TEXT,
@@ -223,6 +230,21 @@ CREATE TABLE IF NOT EXISTS PeriodoComisionCliente (
     factorComision TEXT,
     patrocinador TEXT,
     tipoCliente TEXT,
+    COMUNI DOUBLE DEFAULT 0,
+    NIVEL1 DOUBLE DEFAULT 0,
+    NIVEL2 DOUBLE DEFAULT 0,
+    NIVEL3 DOUBLE DEFAULT 0,
+    NIVEL4 DOUBLE DEFAULT 0,
+    NIVEL5 DOUBLE DEFAULT 0,
+    COMAFI DOUBLE DEFAULT 0,
+    AFI1 DOUBLE DEFAULT 0,
+    AFI2 DOUBLE DEFAULT 0,
+    AFI3 DOUBLE DEFAULT 0,
+    AFI4 DOUBLE DEFAULT 0,
+    AFI5 DOUBLE DEFAULT 0,
+    COMBRONCE DOUBLE DEFAULT 0,
+    COMMERCADEO DOUBLE DEFAULT 0,
+    COMESCOLARIDAD DOUBLE DEFAULT 0,
     VIP DOUBLE DEFAULT 0,
     Corazones DOUBLE DEFAULT 0
 );
@@ -471,8 +493,8 @@ CREATE TABLE IF NOT EXISTS MontosValidacion (
 INSERT OR IGNORE INTO FechaPedidoComisionCDR (ID_Pedido, FechaInicio, FechaFin) VALUES (1, '', '');
 
 -- Autocompletado: purchases, bank collections, PagoEfectivo and Tupay deposits, points and commissions
--- PeriodoCliente (per points period): PP own points, VR network points, VG group volume (own and network), VP personal volume,
--- VPR points of the partners whose commission factor is this partner, VIP the purchases' points. PeriodoComisionCliente: VIP and Corazones.
+-- Points credited per points period (PeriodoCliente): PP the partner's own points, VR its network's, VG both, VPR the points of
+-- the partners whose commission factor it is, VIP its purchases' points; per commission period (PeriodoComisionCliente): VIP, Corazones.
 CREATE TABLE IF NOT EXISTS DetalleCompra (
     IdDetalle INTEGER PRIMARY KEY AUTOINCREMENT,
     Ticket TEXT,
@@ -528,6 +550,17 @@ CREATE TABLE IF NOT EXISTS DatosPagoEfectivo (
     NumOperacion TEXT
 );
 
+-- Delivery address of a purchase sent to the partner's door.
+CREATE TABLE IF NOT EXISTS DataDelivery (
+    Ticket TEXT,
+    PaisId TEXT,
+    DepartamentoId TEXT,
+    ProvinciaId TEXT,
+    DistritoId TEXT,
+    Direccion TEXT,
+    Referencia TEXT
+);
+
 -- Tupay deposits: a partner's purchase (Ticket, IdCliente) or a CDR order (IdSolicitud_CDR, DNI_CDR). Estado 0 once COMPLETED.
 CREATE TABLE IF NOT EXISTS DatosTupay (
     DepositID INTEGER,
@@ -544,7 +577,8 @@ CREATE TABLE IF NOT EXISTS DatosTupay (
     FechaNotificacion TEXT,
     Estado INTEGER DEFAULT 1,
     PaymentMethod TEXT,
-    PaymentType TEXT
+    PaymentType TEXT,
+    FechaPagada TEXT
 );
 
 -- Whether the paid purchases' job is running (one row).
