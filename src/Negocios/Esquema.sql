@@ -60,8 +60,8 @@ CREATE TABLE IF NOT EXISTS PERIODOCDR (
 CREATE TABLE IF NOT EXISTS ComisionLineaCDR (
     IDPeriodoCDR INTEGER,
     DniCDR TEXT,
-    Comision REAL,
-    LineaCredito REAL
+    Comision DOUBLE,
+    LineaCredito DOUBLE
 );
 
 CREATE TABLE IF NOT EXISTS Modificaciones (
@@ -101,7 +101,7 @@ CREATE TABLE IF NOT EXISTS PorcentajeLineaCDR (
     IdLineaCDR INTEGER PRIMARY KEY AUTOINCREMENT,
     IdLinea TEXT,
     CDRPS TEXT,
-    Porcentaje REAL
+    Porcentaje DOUBLE
 );
 
 CREATE TABLE IF NOT EXISTS PromocionPDF (
@@ -198,17 +198,30 @@ INSERT INTO Periodo (nombre, fechaInicio, fechaFin) SELECT nombre, fechaInicio, 
 
 INSERT INTO PeriodoComision (nombre, fechaInicio, fechaFin) SELECT nombre, fechaInicio, fechaFin FROM Periodo WHERE NOT EXISTS (SELECT 1 FROM PeriodoComision) ORDER BY idPeriodo;
 
--- A partner's row in each points period.
+-- A partner's row in each points period, with its points (PP personal points, VP personal volume, VR network volume,
+-- VG general volume, VQ qualified volume) and its rank in that period.
 CREATE TABLE IF NOT EXISTS PeriodoCliente (
     idPeriodo INTEGER,
     idCliente TEXT,
     numeroDoc TEXT,
     factorComision TEXT,
     tipoCliente TEXT,
-    patrocinador TEXT
+    patrocinador TEXT,
+    PP DOUBLE DEFAULT 0,
+    VP DOUBLE DEFAULT 0,
+    VIP DOUBLE DEFAULT 0,
+    VR DOUBLE DEFAULT 0,
+    VG DOUBLE DEFAULT 0,
+    VPR DOUBLE DEFAULT 0,
+    VQ DOUBLE DEFAULT 0,
+    rango TEXT DEFAULT 'NO ACTIVO',
+    idRango INTEGER DEFAULT 0,
+    MaximoRango TEXT DEFAULT ''
 );
 
--- A partner's rows in each commission period: Pais '01' general, '02' Bolivia, '08' EEUU.
+-- A partner's rows in each commission period: Pais '01' general, '02' Bolivia, '08' EEUU; the commissions credited:
+-- unilevel (COMUNI, by level NIVEL1-5), affiliation (COMAFI, by level AFI1-5), bronze, marketing and schooling bonuses;
+-- VIP the purchases' points and Corazones their hearts.
 CREATE TABLE IF NOT EXISTS PeriodoComisionCliente (
     idPeriodoComision INTEGER,
     Pais TEXT,
@@ -216,19 +229,86 @@ CREATE TABLE IF NOT EXISTS PeriodoComisionCliente (
     numeroDoc TEXT,
     factorComision TEXT,
     patrocinador TEXT,
-    tipoCliente TEXT
+    tipoCliente TEXT,
+    COMUNI DOUBLE DEFAULT 0,
+    NIVEL1 DOUBLE DEFAULT 0,
+    NIVEL2 DOUBLE DEFAULT 0,
+    NIVEL3 DOUBLE DEFAULT 0,
+    NIVEL4 DOUBLE DEFAULT 0,
+    NIVEL5 DOUBLE DEFAULT 0,
+    COMAFI DOUBLE DEFAULT 0,
+    AFI1 DOUBLE DEFAULT 0,
+    AFI2 DOUBLE DEFAULT 0,
+    AFI3 DOUBLE DEFAULT 0,
+    AFI4 DOUBLE DEFAULT 0,
+    AFI5 DOUBLE DEFAULT 0,
+    COMBRONCE DOUBLE DEFAULT 0,
+    COMMERCADEO DOUBLE DEFAULT 0,
+    COMESCOLARIDAD DOUBLE DEFAULT 0,
+    VIP DOUBLE DEFAULT 0,
+    Corazones DOUBLE DEFAULT 0
 );
 
 CREATE TABLE IF NOT EXISTS RetencionSocio (
     idPeriodoComision INTEGER,
     idCliente TEXT,
     numeroDoc TEXT,
-    Retencion REAL
+    Retencion DOUBLE
 );
 
+-- A purchase (Compra.CodCliente is stored as IdCliente). Estado: 1 waiting for its payment, 2 paid.
+-- TipoPago: '01' bank collection ticket (BBVA, ASBANC), '04' PagoEfectivo, '10' Tupay, others paid at the shop.
+-- IdopPeruShop: the order number the order web service gave; FechaPagada (yyyyMMdd) and NumOperacion: the bank's payment.
 CREATE TABLE IF NOT EXISTS Compra (
     Ticket TEXT PRIMARY KEY,
-    IdCliente TEXT
+    IdCliente TEXT,
+    DireccionRUC TEXT,
+    IdopPeruShop TEXT,
+    Cantidad INTEGER,
+    MontoTotal DOUBLE,
+    PuntosTotal DOUBLE,
+    Corazones DOUBLE,
+    PuntosTotalPromo DOUBLE,
+    MontoAPagar DOUBLE,
+    FechaPago DATETIME,
+    FechaStock DATETIME,
+    FechaExpiracionRecaudo DATETIME,
+    FechaDeposito DATETIME,
+    Estado INTEGER,
+    TipoPago TEXT,
+    idTipoCompra TEXT,
+    TipoCompra TEXT,
+    DepositoTotal DOUBLE,
+    DepositoFraccionado DOUBLE,
+    Despacho TEXT,
+    montoComision DOUBLE,
+    montoComisionCI DOUBLE,
+    IdPromo TEXT,
+    cantPromo INTEGER,
+    cantRegalo INTEGER,
+    puntosGastados DOUBLE,
+    IdPago TEXT,
+    Transaction_Date TEXT,
+    Merchant TEXT,
+    Id_Unico TEXT,
+    Transaction_ID TEXT,
+    CardS TEXT,
+    Aauthorization_Code TEXT,
+    AMOUNT TEXT,
+    CURRENCY TEXT,
+    BRAND TEXT,
+    STATUSS TEXT,
+    ACTION_DESCRIPTION TEXT,
+    NotaDelivery TEXT,
+    NotaPS TEXT,
+    Comprobante TEXT,
+    Ruc TEXT,
+    PaqueteSocio TEXT,
+    PaquetePosterior TEXT,
+    IDP INTEGER,
+    FechaPagada TEXT,
+    NumOperacion TEXT,
+    FechaEnvioPS DATETIME
 );
 
 CREATE TABLE IF NOT EXISTS DatosPersonalesCDR (
@@ -241,7 +321,7 @@ CREATE TABLE IF NOT EXISTS DatosPersonalesCDR (
 
 CREATE TABLE IF NOT EXISTS LimiteSD (
     DNICDR TEXT,
-    Limite REAL,
+    Limite DOUBLE,
     Estado INTEGER
 );
 
@@ -394,7 +474,7 @@ CREATE TABLE IF NOT EXISTS FechaPedidoComisionCDR (
 CREATE TABLE IF NOT EXISTS SustraccionInversion (
     ID_sustraccion INTEGER PRIMARY KEY AUTOINCREMENT,
     DNI_CDR TEXT,
-    Sustraccion REAL,
+    Sustraccion DOUBLE,
     Observacion TEXT
 );
 
@@ -406,7 +486,7 @@ CREATE TABLE IF NOT EXISTS Horas_Limite_YW (
 
 CREATE TABLE IF NOT EXISTS MontosValidacion (
     Id INTEGER PRIMARY KEY AUTOINCREMENT,
-    Monto REAL,
+    Monto DOUBLE,
     Descripcion TEXT
 );
 
@@ -448,3 +528,114 @@ CREATE TABLE IF NOT EXISTS ComisionCompra (
     IdPeriodo INTEGER,
     FechaPago DATETIME
 );
+
+-- Autocompletado: purchases, bank collections, PagoEfectivo and Tupay deposits, points and commissions
+-- Points credited per points period (PeriodoCliente): PP the partner's own points, VR its network's, VG both, VPR the points of
+-- the partners whose commission factor it is, VIP its purchases' points; per commission period (PeriodoComisionCliente): VIP, Corazones.
+CREATE TABLE IF NOT EXISTS DetalleCompra (
+    IdDetalle INTEGER PRIMARY KEY AUTOINCREMENT,
+    Ticket TEXT,
+    CodigoProductoDC TEXT,
+    IdProductoPeruShop TEXT,
+    Cantidad INTEGER,
+    CantiPS INTEGER,
+    PrecioUnitario DOUBLE,
+    PrecioPS DOUBLE,
+    SubTotal DOUBLE,
+    Puntos DOUBLE,
+    PuntosPromocion DOUBLE,
+    Corazones DOUBLE,
+    LineaSend TEXT
+);
+
+-- Each call of the BBVA and ASBANC collection services.
+CREATE TABLE IF NOT EXISTS RequestBBVA (
+    IdRequest INTEGER PRIMARY KEY AUTOINCREMENT,
+    codigoOperacion TEXT,
+    numeroOperacion TEXT,
+    fechaOperacion TEXT,
+    horaOperacion TEXT,
+    codigo TEXT,
+    numeroReferenciaDeuda TEXT,
+    Fecha DATETIME,
+    Tipo TEXT
+);
+
+CREATE TABLE IF NOT EXISTS RequestASBANC (
+    IdRequest INTEGER PRIMARY KEY AUTOINCREMENT,
+    NumOperacionBanco TEXT,
+    Fecha TEXT,
+    Hora TEXT,
+    CanalPago TEXT,
+    FormaPago TEXT,
+    CodigoBanco TEXT,
+    IdConsulta TEXT,
+    Tipo TEXT,
+    Codigo TEXT
+);
+
+-- A purchase's PagoEfectivo CIP; FechaPagada and NumOperacion come with PagoEfectivo's notification.
+CREATE TABLE IF NOT EXISTS DatosPagoEfectivo (
+    Ticket TEXT,
+    IdCliente TEXT,
+    FechaCreacion DATETIME,
+    FechaExpiracion DATETIME,
+    CIP TEXT,
+    Monto DOUBLE,
+    CodeStatus TEXT,
+    FechaPagada TEXT,
+    NumOperacion TEXT
+);
+
+-- Delivery address of a purchase sent to the partner's door.
+CREATE TABLE IF NOT EXISTS DataDelivery (
+    Ticket TEXT,
+    PaisId TEXT,
+    DepartamentoId TEXT,
+    ProvinciaId TEXT,
+    DistritoId TEXT,
+    Direccion TEXT,
+    Referencia TEXT
+);
+
+-- Tupay deposits: a partner's purchase (Ticket, IdCliente) or a CDR order (IdSolicitud_CDR, DNI_CDR). Estado 0 once COMPLETED.
+CREATE TABLE IF NOT EXISTS DatosTupay (
+    DepositID INTEGER,
+    Ticket TEXT,
+    IdCliente TEXT,
+    IdSolicitud_CDR TEXT,
+    DNI_CDR TEXT,
+    FechaCreacion DATETIME,
+    FechaExpiracion DATETIME,
+    Monto DOUBLE,
+    Status TEXT,
+    Reference TEXT,
+    URL TEXT,
+    FechaNotificacion TEXT,
+    Estado INTEGER DEFAULT 1,
+    PaymentMethod TEXT,
+    PaymentType TEXT,
+    FechaPagada TEXT
+);
+
+-- Whether the paid purchases' job is running (one row).
+CREATE TABLE IF NOT EXISTS EstadoTarea (
+    Tarea TEXT PRIMARY KEY,
+    Estado INTEGER
+);
+
+-- Partners whose rank is to be recalculated for a period, after a purchase credited them.
+CREATE TABLE IF NOT EXISTS DatosRangoIndividual (
+    Documento TEXT,
+    IdPeriodo INTEGER,
+    UNIQUE (Documento, IdPeriodo)
+);
+
+-- Hours a purchase or order waits for its payment, by kind (idLimite): 3 PagoEfectivo and 9 Tupay for partners,
+-- 4 PagoEfectivo and 10 Tupay for CDR orders, 1 and 2 the shop's stock reservation, 5 call centre, 6 other payments.
+CREATE TABLE IF NOT EXISTS LimiteDias (
+    idLimite INTEGER PRIMARY KEY,
+    numeroDias INTEGER
+);
+
+INSERT OR IGNORE INTO LimiteDias (idLimite, numeroDias) VALUES (1, 24), (2, 48), (3, 48), (4, 48), (5, 24), (6, 48), (7, 24), (8, 24), (9, 48), (10, 48);
