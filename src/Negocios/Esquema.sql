@@ -211,7 +211,14 @@ CREATE TABLE IF NOT EXISTS PeriodoCliente (
     VR DOUBLE DEFAULT 0,
     VG DOUBLE DEFAULT 0,
     VPR DOUBLE DEFAULT 0,
-    VIP DOUBLE DEFAULT 0
+    VIP DOUBLE DEFAULT 0,
+    idPatrocinador TEXT,
+    VQ DOUBLE DEFAULT 0,
+    Rango TEXT,
+    IdRango INTEGER DEFAULT 0,
+    LineaCalificada INTEGER DEFAULT 0,
+    MaximoRango TEXT,
+    IdMaximoRango INTEGER DEFAULT 0
 );
 
 -- A partner's rows in each commission period: Pais '01' general, '02' Bolivia, '08' EEUU.
@@ -224,7 +231,23 @@ CREATE TABLE IF NOT EXISTS PeriodoComisionCliente (
     patrocinador TEXT,
     tipoCliente TEXT,
     VIP DOUBLE DEFAULT 0,
-    Corazones DOUBLE DEFAULT 0
+    Corazones DOUBLE DEFAULT 0,
+    COMAFI DOUBLE DEFAULT 0,
+    COMAFI1 DOUBLE DEFAULT 0,
+    COMAFI2 DOUBLE DEFAULT 0,
+    COMAFI3 DOUBLE DEFAULT 0,
+    COMAFI4 DOUBLE DEFAULT 0,
+    COMAFI5 DOUBLE DEFAULT 0,
+    NIVEL1 DOUBLE DEFAULT 0,
+    NIVEL2 DOUBLE DEFAULT 0,
+    NIVEL3 DOUBLE DEFAULT 0,
+    NIVEL4 DOUBLE DEFAULT 0,
+    NIVEL5 DOUBLE DEFAULT 0,
+    COMUNI DOUBLE DEFAULT 0,
+    COMMERCADEO DOUBLE DEFAULT 0,
+    COMESCOLARIDAD DOUBLE DEFAULT 0,
+    COMBRONCE DOUBLE DEFAULT 0,
+    EvalTiburon INTEGER DEFAULT 0
 );
 
 CREATE TABLE IF NOT EXISTS RetencionSocio (
@@ -568,3 +591,31 @@ CREATE TABLE IF NOT EXISTS LimiteDias (
 );
 
 INSERT OR IGNORE INTO LimiteDias (idLimite, numeroDias) VALUES (1, 24), (2, 48), (3, 48), (4, 48), (5, 24), (6, 48), (7, 24), (8, 24), (9, 48), (10, 48);
+
+-- Rangos y puntos: the ranks and the batches' log. PeriodoCliente also holds VQ the qualified volume, Rango/IdRango the
+-- period's rank, LineaCalificada the rank its line counts with, MaximoRango/IdMaximoRango the highest rank reached up to
+-- the period, idPatrocinador the sponsor's idCliente. PeriodoComisionCliente (Pais '01' row) holds the bonuses: COMAFI
+-- (affiliation, COMAFI1..5 by level), NIVEL1..5 and COMUNI (unilevel), COMMERCADEO, COMESCOLARIDAD, COMBRONCE, EvalTiburon.
+-- EstadoTarea's lock flags of the rank batches: Tarea '3' points recalculation, '4' ranks, '5' individual ranks.
+-- The ranks, read highest first by the rank loops; a partner with PP 40 and two qualified directs is at least EMPRENDEDOR.
+CREATE TABLE IF NOT EXISTS DatosRango (
+    IdRango INTEGER PRIMARY KEY,
+    Nombre TEXT,
+    PuntajeRango INTEGER,
+    PP INTEGER,
+    PML INTEGER,
+    Num_Calificada INTEGER
+);
+
+INSERT OR IGNORE INTO DatosRango (IdRango, Nombre, PuntajeRango, PP, PML, Num_Calificada) VALUES
+    (1, 'EMPRENDEDOR', 0, 40, 0, 0), (2, 'BRONCE', 300, 40, 180, 0), (3, 'PLATA', 600, 40, 360, 0),
+    (4, 'ORO', 1500, 60, 900, 2), (5, 'ZAFIRO', 3000, 80, 1800, 2), (6, 'RUBI', 6000, 100, 3600, 3),
+    (7, 'ESMERALDA', 12000, 100, 7200, 3), (8, 'DIAMANTE', 25000, 100, 15000, 4);
+
+CREATE TABLE IF NOT EXISTS RecalculoMultinivel (
+    IdRecalculo INTEGER PRIMARY KEY AUTOINCREMENT,
+    Usuario TEXT,
+    Fecha DATETIME,
+    Accion TEXT,
+    Detalle TEXT
+);
