@@ -2,7 +2,6 @@ using Dapper;
 using Modelos;
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.Linq;
 
 namespace Negocios
@@ -67,13 +66,19 @@ namespace Negocios
             }
         }
 
-        // Pre-registered partners who never bought.
+        // Partners pre-registered before the active points period began who never bought.
         public List<Cliente> ListarClienteSinCompras_FiltroPreregistro()
         {
+            DateTime inicio = DateTime.Now.AddHours(-2).Date;
+            inicio = new DateTime(inicio.Year, inicio.Month, 1);
             using (var cn = Conexion.getInstance().Conectar())
             {
-                return cn.Query<Cliente>("SELECT idCliente, numeroDoc, tipoCliente FROM Cliente c WHERE " + TiposSocio +
-                    " AND PreRegistro = 1 AND NOT EXISTS (SELECT 1 FROM Compra k WHERE k.IdCliente = c.idCliente)").ToList();
+                string activo = cn.ExecuteScalar<string>("SELECT fechaInicio FROM Periodo WHERE idPeriodo = @IDP",
+                    new { IDP = PuntosNegocios.getInstance().MostrarIdPeriodoPuntosActivo() });
+                if (activo != null) inicio = PeriodoLN.Fecha(activo);
+                return cn.Query<Cliente>("SELECT idCliente, numeroDoc, tipoCliente, FechaRegistro FROM Cliente c WHERE " + TiposSocio +
+                    " AND PreRegistro = 1 AND IFNULL(FechaRegistro, '') <> '' AND NOT EXISTS (SELECT 1 FROM Compra k WHERE k.IdCliente = c.idCliente)")
+                    .Where(c => PeriodoLN.Fecha(c.FechaRegistro) < inicio).ToList();
             }
         }
 
@@ -90,7 +95,7 @@ namespace Negocios
         {
             List<Periodo> cerrados = PeriodoLN.getInstance().ListarUltimos4Periodos().Skip(1).ToList();
             if (cerrados.Count < 3) return new List<Cliente.Compresion>();
-            DateTime inicio = DateTime.ParseExact(cerrados[0].fechaInicio, "d/M/yyyy", CultureInfo.InvariantCulture);
+            DateTime inicio = PeriodoLN.Fecha(cerrados[0].fechaInicio);
             using (var cn = Conexion.getInstance().Conectar())
             {
                 return cn.Query<(string Documento, string IdCliente, string TipoCliente, string FechaRegistro)>(
@@ -98,7 +103,7 @@ namespace Negocios
                     " AND numeroDoc NOT LIKE '%-C%' AND IFNULL(PreRegistro, 0) <> 1 AND IFNULL(FechaRegistro, '') <> '' AND NOT EXISTS " +
                     "(SELECT 1 FROM PeriodoCliente p WHERE p.idCliente = c.idCliente AND p.PP >= 40 AND p.idPeriodo IN @periodos)",
                     new { periodos = cerrados.Select(p => p.idPeriodo).ToArray() })
-                    .Where(s => DateTime.ParseExact(s.FechaRegistro, "d/M/yyyy", CultureInfo.InvariantCulture) < inicio)
+                    .Where(s => PeriodoLN.Fecha(s.FechaRegistro) < inicio)
                     .Select(s => new Cliente.Compresion { Documento = s.Documento, IdCliente = s.IdCliente, TipoCliente = s.TipoCliente }).ToList();
             }
         }

@@ -2,7 +2,6 @@ using Dapper;
 using Modelos;
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.Linq;
 
 namespace Negocios
@@ -36,8 +35,8 @@ namespace Negocios
         // A newcomer's affiliation: its first paid purchase (Estado 2), paid between the two dates (d/M/yyyy), with a commission.
         public List<Compra> ListaCompraAfiliacion(string fechaInicio, string fechaFin)
         {
-            DateTime inicio = DateTime.ParseExact(fechaInicio, "d/M/yyyy", CultureInfo.InvariantCulture);
-            DateTime fin = DateTime.ParseExact(fechaFin, "d/M/yyyy", CultureInfo.InvariantCulture).AddDays(1);
+            DateTime inicio = PeriodoLN.Fecha(fechaInicio);
+            DateTime fin = PeriodoLN.Fecha(fechaFin).AddDays(1);
             using (var cn = Conexion.getInstance().Conectar())
             {
                 return cn.Query<Compra>("SELECT k.*, c.numeroDoc AS DNICliente FROM Compra k JOIN Cliente c ON c.idCliente = k.IdCliente " +

@@ -9,7 +9,8 @@ namespace Negocios
 {
     public partial class PeriodoLN
     {
-        private static DateTime Fecha(string fecha)
+        // A date as the periods and partners keep it (d/M/yyyy).
+        internal static DateTime Fecha(string fecha)
         {
             return DateTime.ParseExact(fecha, "d/M/yyyy", CultureInfo.InvariantCulture);
         }

@@ -1,6 +1,5 @@
 using Dapper;
 using System;
-using System.Globalization;
 using System.Linq;
 
 namespace Negocios
@@ -49,14 +48,14 @@ namespace Negocios
         // The general volume of the partner's points periods that lie between the two dates (d/M/yyyy).
         public double ObtenerPuntosXFechas(string documento, string fechaInicio, string fechaFin)
         {
-            DateTime inicio = DateTime.ParseExact(fechaInicio, "d/M/yyyy", CultureInfo.InvariantCulture);
-            DateTime fin = DateTime.ParseExact(fechaFin, "d/M/yyyy", CultureInfo.InvariantCulture);
+            DateTime inicio = PeriodoLN.Fecha(fechaInicio);
+            DateTime fin = PeriodoLN.Fecha(fechaFin);
             using (var cn = Conexion.getInstance().Conectar())
             {
                 return cn.Query<(string inicio, string fin, double VG)>("SELECT d.fechaInicio, d.fechaFin, p.VG FROM PeriodoCliente p " +
                     "JOIN Periodo d ON d.idPeriodo = p.idPeriodo WHERE p.numeroDoc = @documento", new { documento })
-                    .Where(p => DateTime.ParseExact(p.inicio, "d/M/yyyy", CultureInfo.InvariantCulture) >= inicio
-                             && DateTime.ParseExact(p.fin, "d/M/yyyy", CultureInfo.InvariantCulture) <= fin)
+                    .Where(p => PeriodoLN.Fecha(p.inicio) >= inicio
+                             && PeriodoLN.Fecha(p.fin) <= fin)
                     .Sum(p => p.VG);
             }
         }
