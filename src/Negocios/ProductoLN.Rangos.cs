@@ -9,7 +9,7 @@ namespace Negocios
         {
             using (var cn = Conexion.getInstance().Conectar())
             {
-                cn.Execute("UPDATE Producto SET PuntosPromocion = Puntos " + operacion + " @valor WHERE Promocion = 1", new { valor });
+                cn.Execute("UPDATE Producto SET PuntosPromocion = Puntos * 1.0 " + operacion + " @valor WHERE Promocion = 1", new { valor });
             }
         }
 
