@@ -198,7 +198,8 @@ INSERT INTO Periodo (nombre, fechaInicio, fechaFin) SELECT nombre, fechaInicio, 
 
 INSERT INTO PeriodoComision (nombre, fechaInicio, fechaFin) SELECT nombre, fechaInicio, fechaFin FROM Periodo WHERE NOT EXISTS (SELECT 1 FROM PeriodoComision) ORDER BY idPeriodo;
 
--- A partner's row in each points period.
+-- A partner's row in each points period, with its points (PP personal points, VP personal volume, VR network volume,
+-- VG general volume, VQ qualified volume) and its rank in that period.
 CREATE TABLE IF NOT EXISTS PeriodoCliente (
     idPeriodo INTEGER,
     idCliente TEXT,
@@ -208,20 +209,22 @@ CREATE TABLE IF NOT EXISTS PeriodoCliente (
     patrocinador TEXT,
     PP DOUBLE DEFAULT 0,
     VP DOUBLE DEFAULT 0,
+    VIP DOUBLE DEFAULT 0,
     VR DOUBLE DEFAULT 0,
     VG DOUBLE DEFAULT 0,
     VPR DOUBLE DEFAULT 0,
-    VIP DOUBLE DEFAULT 0,
-    idPatrocinador TEXT,
     VQ DOUBLE DEFAULT 0,
-    Rango TEXT,
-    IdRango INTEGER DEFAULT 0,
+    rango TEXT DEFAULT 'NO ACTIVO',
+    idRango INTEGER DEFAULT 0,
+    MaximoRango TEXT DEFAULT '',
+    idPatrocinador TEXT,
     LineaCalificada INTEGER DEFAULT 0,
-    MaximoRango TEXT,
     IdMaximoRango INTEGER DEFAULT 0
 );
 
--- A partner's rows in each commission period: Pais '01' general, '02' Bolivia, '08' EEUU.
+-- A partner's rows in each commission period: Pais '01' general, '02' Bolivia, '08' EEUU; the commissions credited:
+-- unilevel (COMUNI, by level NIVEL1-5), affiliation (COMAFI, by level AFI1-5), bronze, marketing and schooling bonuses;
+-- VIP the purchases' points and Corazones their hearts.
 CREATE TABLE IF NOT EXISTS PeriodoComisionCliente (
     idPeriodoComision INTEGER,
     Pais TEXT,
@@ -230,23 +233,23 @@ CREATE TABLE IF NOT EXISTS PeriodoComisionCliente (
     factorComision TEXT,
     patrocinador TEXT,
     tipoCliente TEXT,
-    VIP DOUBLE DEFAULT 0,
-    Corazones DOUBLE DEFAULT 0,
-    COMAFI DOUBLE DEFAULT 0,
-    COMAFI1 DOUBLE DEFAULT 0,
-    COMAFI2 DOUBLE DEFAULT 0,
-    COMAFI3 DOUBLE DEFAULT 0,
-    COMAFI4 DOUBLE DEFAULT 0,
-    COMAFI5 DOUBLE DEFAULT 0,
+    COMUNI DOUBLE DEFAULT 0,
     NIVEL1 DOUBLE DEFAULT 0,
     NIVEL2 DOUBLE DEFAULT 0,
     NIVEL3 DOUBLE DEFAULT 0,
     NIVEL4 DOUBLE DEFAULT 0,
     NIVEL5 DOUBLE DEFAULT 0,
-    COMUNI DOUBLE DEFAULT 0,
+    COMAFI DOUBLE DEFAULT 0,
+    AFI1 DOUBLE DEFAULT 0,
+    AFI2 DOUBLE DEFAULT 0,
+    AFI3 DOUBLE DEFAULT 0,
+    AFI4 DOUBLE DEFAULT 0,
+    AFI5 DOUBLE DEFAULT 0,
+    COMBRONCE DOUBLE DEFAULT 0,
     COMMERCADEO DOUBLE DEFAULT 0,
     COMESCOLARIDAD DOUBLE DEFAULT 0,
-    COMBRONCE DOUBLE DEFAULT 0,
+    VIP DOUBLE DEFAULT 0,
+    Corazones DOUBLE DEFAULT 0,
     EvalTiburon INTEGER DEFAULT 0
 );
 
@@ -494,8 +497,8 @@ CREATE TABLE IF NOT EXISTS MontosValidacion (
 INSERT OR IGNORE INTO FechaPedidoComisionCDR (ID_Pedido, FechaInicio, FechaFin) VALUES (1, '', '');
 
 -- Autocompletado: purchases, bank collections, PagoEfectivo and Tupay deposits, points and commissions
--- PeriodoCliente (per points period): PP own points, VR network points, VG group volume (own and network), VP personal volume,
--- VPR points of the partners whose commission factor is this partner, VIP the purchases' points. PeriodoComisionCliente: VIP and Corazones.
+-- Points credited per points period (PeriodoCliente): PP the partner's own points, VR its network's, VG both, VPR the points of
+-- the partners whose commission factor it is, VIP its purchases' points; per commission period (PeriodoComisionCliente): VIP, Corazones.
 CREATE TABLE IF NOT EXISTS DetalleCompra (
     IdDetalle INTEGER PRIMARY KEY AUTOINCREMENT,
     Ticket TEXT,
@@ -551,6 +554,17 @@ CREATE TABLE IF NOT EXISTS DatosPagoEfectivo (
     NumOperacion TEXT
 );
 
+-- Delivery address of a purchase sent to the partner's door.
+CREATE TABLE IF NOT EXISTS DataDelivery (
+    Ticket TEXT,
+    PaisId TEXT,
+    DepartamentoId TEXT,
+    ProvinciaId TEXT,
+    DistritoId TEXT,
+    Direccion TEXT,
+    Referencia TEXT
+);
+
 -- Tupay deposits: a partner's purchase (Ticket, IdCliente) or a CDR order (IdSolicitud_CDR, DNI_CDR). Estado 0 once COMPLETED.
 CREATE TABLE IF NOT EXISTS DatosTupay (
     DepositID INTEGER,
@@ -567,7 +581,8 @@ CREATE TABLE IF NOT EXISTS DatosTupay (
     FechaNotificacion TEXT,
     Estado INTEGER DEFAULT 1,
     PaymentMethod TEXT,
-    PaymentType TEXT
+    PaymentType TEXT,
+    FechaPagada TEXT
 );
 
 -- Whether the paid purchases' job is running (one row).
@@ -592,10 +607,10 @@ CREATE TABLE IF NOT EXISTS LimiteDias (
 
 INSERT OR IGNORE INTO LimiteDias (idLimite, numeroDias) VALUES (1, 24), (2, 48), (3, 48), (4, 48), (5, 24), (6, 48), (7, 24), (8, 24), (9, 48), (10, 48);
 
--- Rangos y puntos: the ranks and the batches' log. PeriodoCliente also holds VQ the qualified volume, Rango/IdRango the
+-- Rangos y puntos: the ranks and the batches' log. PeriodoCliente also holds VQ the qualified volume, rango/idRango the
 -- period's rank, LineaCalificada the rank its line counts with, MaximoRango/IdMaximoRango the highest rank reached up to
--- the period, idPatrocinador the sponsor's idCliente. PeriodoComisionCliente (Pais '01' row) holds the bonuses: COMAFI
--- (affiliation, COMAFI1..5 by level), NIVEL1..5 and COMUNI (unilevel), COMMERCADEO, COMESCOLARIDAD, COMBRONCE, EvalTiburon.
+-- the period, idPatrocinador the sponsor's idCliente. The bonus batches write the Pais '01' row of PeriodoComisionCliente;
+-- EvalTiburon is the Tiburon evaluation (0, 1 or 2).
 -- EstadoTarea's lock flags of the rank batches: Tarea '3' points recalculation, '4' ranks, '5' individual ranks.
 -- The ranks, read highest first by the rank loops; a partner with PP 40 and two qualified directs is at least EMPRENDEDOR.
 CREATE TABLE IF NOT EXISTS DatosRango (

@@ -111,7 +111,7 @@ namespace Negocios
 
         public bool ResetearComAfiAutomatico()
         {
-            return ResetearBono("COMAFI = 0, COMAFI1 = 0, COMAFI2 = 0, COMAFI3 = 0, COMAFI4 = 0, COMAFI5 = 0");
+            return ResetearBono("COMAFI = 0, AFI1 = 0, AFI2 = 0, AFI3 = 0, AFI4 = 0, AFI5 = 0");
         }
 
         // A product out of promotion earns its own points as commission (promotion) points; one in promotion keeps
