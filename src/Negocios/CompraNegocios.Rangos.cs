@@ -25,8 +25,8 @@ namespace Negocios
         {
             using (var cn = Conexion.getInstance().Conectar())
             {
-                return cn.Execute("UPDATE PeriodoComisionCliente SET COMAFI = COMAFI + @monto, COMAFI1 = COMAFI1 + @nivel1, COMAFI2 = COMAFI2 + @nivel2, " +
-                    "COMAFI3 = COMAFI3 + @nivel3, COMAFI4 = COMAFI4 + @nivel4, COMAFI5 = COMAFI5 + @nivel5 " +
+                return cn.Execute("UPDATE PeriodoComisionCliente SET COMAFI = COMAFI + @monto, AFI1 = AFI1 + @nivel1, AFI2 = AFI2 + @nivel2, " +
+                    "AFI3 = AFI3 + @nivel3, AFI4 = AFI4 + @nivel4, AFI5 = AFI5 + @nivel5 " +
                     "WHERE numeroDoc = @documento AND idPeriodoComision = @IDP AND Pais = '01'",
                     new { documento, monto, IDP, nivel1, nivel2, nivel3, nivel4, nivel5 }) > 0;
             }

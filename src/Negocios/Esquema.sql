@@ -213,12 +213,12 @@ CREATE TABLE IF NOT EXISTS PeriodoCliente (
     VR DOUBLE DEFAULT 0,
     VG DOUBLE DEFAULT 0,
     VPR DOUBLE DEFAULT 0,
-    idPatrocinador TEXT,
     VQ DOUBLE DEFAULT 0,
-    Rango TEXT,
-    IdRango INTEGER DEFAULT 0,
+    rango TEXT DEFAULT 'NO ACTIVO',
+    idRango INTEGER DEFAULT 0,
+    MaximoRango TEXT DEFAULT '',
+    idPatrocinador TEXT,
     LineaCalificada INTEGER DEFAULT 0,
-    MaximoRango TEXT,
     IdMaximoRango INTEGER DEFAULT 0
 );
 
@@ -250,21 +250,6 @@ CREATE TABLE IF NOT EXISTS PeriodoComisionCliente (
     COMESCOLARIDAD DOUBLE DEFAULT 0,
     VIP DOUBLE DEFAULT 0,
     Corazones DOUBLE DEFAULT 0,
-    COMAFI DOUBLE DEFAULT 0,
-    COMAFI1 DOUBLE DEFAULT 0,
-    COMAFI2 DOUBLE DEFAULT 0,
-    COMAFI3 DOUBLE DEFAULT 0,
-    COMAFI4 DOUBLE DEFAULT 0,
-    COMAFI5 DOUBLE DEFAULT 0,
-    NIVEL1 DOUBLE DEFAULT 0,
-    NIVEL2 DOUBLE DEFAULT 0,
-    NIVEL3 DOUBLE DEFAULT 0,
-    NIVEL4 DOUBLE DEFAULT 0,
-    NIVEL5 DOUBLE DEFAULT 0,
-    COMUNI DOUBLE DEFAULT 0,
-    COMMERCADEO DOUBLE DEFAULT 0,
-    COMESCOLARIDAD DOUBLE DEFAULT 0,
-    COMBRONCE DOUBLE DEFAULT 0,
     EvalTiburon INTEGER DEFAULT 0
 );
 
@@ -659,10 +644,10 @@ CREATE TABLE IF NOT EXISTS LimiteDias (
 
 INSERT OR IGNORE INTO LimiteDias (idLimite, numeroDias) VALUES (1, 24), (2, 48), (3, 48), (4, 48), (5, 24), (6, 48), (7, 24), (8, 24), (9, 48), (10, 48);
 
--- Rangos y puntos: the ranks and the batches' log. PeriodoCliente also holds VQ the qualified volume, Rango/IdRango the
+-- Rangos y puntos: the ranks and the batches' log. PeriodoCliente also holds VQ the qualified volume, rango/idRango the
 -- period's rank, LineaCalificada the rank its line counts with, MaximoRango/IdMaximoRango the highest rank reached up to
--- the period, idPatrocinador the sponsor's idCliente. PeriodoComisionCliente (Pais '01' row) holds the bonuses: COMAFI
--- (affiliation, COMAFI1..5 by level), NIVEL1..5 and COMUNI (unilevel), COMMERCADEO, COMESCOLARIDAD, COMBRONCE, EvalTiburon.
+-- the period, idPatrocinador the sponsor's idCliente. The bonus batches write the Pais '01' row of PeriodoComisionCliente;
+-- EvalTiburon is the Tiburon evaluation (0, 1 or 2).
 -- EstadoTarea's lock flags of the rank batches: Tarea '3' points recalculation, '4' ranks, '5' individual ranks.
 -- The ranks, read highest first by the rank loops; a partner with PP 40 and two qualified directs is at least EMPRENDEDOR.
 CREATE TABLE IF NOT EXISTS DatosRango (
@@ -686,3 +671,41 @@ CREATE TABLE IF NOT EXISTS RecalculoMultinivel (
     Accion TEXT,
     Detalle TEXT
 );
+
+-- Autocompletado: registration, look-ups, reports, scheduled tasks and SMS
+-- Each run of the scheduled tasks Tarea1..7.
+CREATE TABLE IF NOT EXISTS EjecucionTarea (
+    IdEjecucion INTEGER PRIMARY KEY AUTOINCREMENT,
+    Tarea TEXT,
+    Fecha DATETIME
+);
+
+-- The SMS of the mass mailing waiting to be sent (Masivo).
+CREATE TABLE IF NOT EXISTS MensajeMasivo (
+    IdMensaje INTEGER PRIMARY KEY AUTOINCREMENT,
+    Numero TEXT,
+    Mensaje TEXT
+);
+
+-- The id the order web service gave to each invoicing holder (document or RUC).
+CREATE TABLE IF NOT EXISTS IdRuc (
+    Documento TEXT PRIMARY KEY,
+    IdRuc TEXT,
+    Fecha DATETIME
+);
+
+-- Each paid purchase's commission amount (Compra.montoComision) in the commission period of its payment (actualizarComisiones).
+CREATE TABLE IF NOT EXISTS ComisionCompra (
+    IdComision INTEGER PRIMARY KEY AUTOINCREMENT,
+    Documento TEXT,
+    FactorComision TEXT,
+    Patrocinador TEXT,
+    Paquete TEXT,
+    Monto DOUBLE,
+    IdTipoCompra TEXT,
+    TipoCliente TEXT,
+    IdPeriodoComision INTEGER,
+    IdPeriodo INTEGER,
+    FechaPago DATETIME
+);
+
