@@ -6,23 +6,11 @@ namespace Modelos
     {
         public partial class CDR
         {
-            public partial class DatosPersonalesCDR
-            {
-                public string Direccion { get; set; }
-                public string IdPS { get; set; }
-            }
-
             public class ComisionLineaCDR
             {
                 public double Comision { get; set; }
                 public double LineaCredito { get; set; }
                 public int IDPeriodoCDR { get; set; }
-                public string DniCDR { get; set; }
-            }
-
-            public partial class DatosPagoEfectivoCDR
-            {
-                public int IdDatos { get; set; }
                 public string DniCDR { get; set; }
             }
 
@@ -37,32 +25,11 @@ namespace Modelos
                 public DateTime Fecha { get; set; }
             }
 
-            public class DatosCompraPE_IDOP
+            public partial class DatosCompraPE_IDOP
             {
-                public string Direccion { get; set; }
-                public string IdPeruShop { get; set; }
-                public string FechaPedido { get; set; }
                 public string DocExtorno { get; set; }
                 public string RazonExtorno { get; set; }
                 public string DirExtorno { get; set; }
-            }
-
-            public class LimiteSD
-            {
-                public bool Estado { get; set; }
-                public double Limite { get; set; }
-            }
-
-            public class SustraccionComisionesLC
-            {
-                public int IdPeriodo { get; set; }
-                public int IdPedido { get; set; }
-                public string DniCDR { get; set; }
-                public DateTime Fecha { get; set; }
-                public double Monto_General { get; set; }
-                public string Concepto { get; set; }
-                public string Descripcion { get; set; }
-                public double Monto_LC { get; set; }
             }
         }
     }
@@ -78,8 +45,6 @@ namespace Modelos
 
     public partial class StockCDR
     {
-        public int IdSolicitud { get; set; }
-
         public class Reposicion
         {
             public string IdProducto { get; set; }
