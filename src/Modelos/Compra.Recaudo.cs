@@ -71,33 +71,6 @@ namespace Modelos
         public int Cantidad { get; set; }
         public string TipoConsulta { get; set; }
     }
-
-    public partial class DatosTupay
-    {
-        public int DepositID { get; set; }
-        public string FechaNotificacion { get; set; }
-        public string Status { get; set; }
-        public bool Estado { get; set; }
-        public string PaymentMethod { get; set; }
-        public string PaymentType { get; set; }
-    }
-
-    public partial class LimiteDias
-    {
-        public int idLimite { get; set; }
-        public int numeroDias { get; set; }
-    }
-}
-
-namespace Modelos.TupayInfo
-{
-    public partial class ValidationResponse
-    {
-        public int deposit_id { get; set; }
-        public string status { get; set; }
-        public string payment_method { get; set; }
-        public string payment_type { get; set; }
-    }
 }
 
 namespace Modelos.TokenPE.Notification

@@ -118,25 +118,25 @@ namespace Negocios
             using (var cn = Conexion.getInstance().Conectar())
             {
                 return cn.Query<CountDepositID>("SELECT 'SOCIOS' AS TipoConsulta, COUNT(Ticket) AS Cantidad FROM DatosTupay WHERE DepositID = @depositId " +
-                    "UNION ALL SELECT 'YW', COUNT(IdSolicitud_CDR) FROM DatosTupay WHERE DepositID = @depositId", new { depositId }).ToList();
+                    "UNION ALL SELECT 'YW', COUNT(*) FROM DatosTupay_CDR WHERE DepositID = @depositId", new { depositId }).ToList();
             }
         }
 
-        private static void ActualizarTupay(DatosTupay datos, string deposito)
+        private static void ActualizarTupay(DatosTupay datos, string tabla)
         {
-            Ejecutar("UPDATE DatosTupay SET FechaNotificacion = @FechaNotificacion, Status = @Status, Estado = @Estado, PaymentMethod = @PaymentMethod, " +
-                "PaymentType = @PaymentType, FechaPagada = @fechaPagada WHERE DepositID = @DepositID AND " + deposito + " IS NOT NULL",
+            Ejecutar("UPDATE " + tabla + " SET FechaNotificacion = @FechaNotificacion, Status = @Status, Estado = @Estado, PaymentMethod = @PaymentMethod, " +
+                "PaymentType = @PaymentType" + (tabla == "DatosTupay" ? ", FechaPagada = @fechaPagada" : "") + " WHERE DepositID = @DepositID",
                 new { datos.FechaNotificacion, datos.Status, datos.Estado, datos.PaymentMethod, datos.PaymentType, datos.DepositID, fechaPagada = DateTime.Now.AddHours(-2).ToString("yyyyMMdd") });
         }
 
         public void ActualizarDatosTupay(DatosTupay datos)
         {
-            ActualizarTupay(datos, "Ticket");
+            ActualizarTupay(datos, "DatosTupay");
         }
 
         public void ActualizarDatosTupay_YW(DatosTupay datos)
         {
-            ActualizarTupay(datos, "IdSolicitud_CDR");
+            ActualizarTupay(datos, "DatosTupay_CDR");
         }
 
         // The paid purchases the job sends to the order web service: unsent, paid through PagoEfectivo, a bank or Tupay.

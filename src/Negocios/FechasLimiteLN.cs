@@ -19,12 +19,11 @@ namespace Negocios
             return objFechasLimite;
         }
 
-        // The hours a kind of purchase or order waits for its payment.
         public List<LimiteDias> ListaLimite(int idLimite)
         {
             using (var cn = Conexion.getInstance().Conectar())
             {
-                return cn.Query<LimiteDias>("SELECT idLimite, numeroDias FROM LimiteDias WHERE idLimite = @idLimite", new { idLimite }).ToList();
+                return cn.Query<LimiteDias>("SELECT * FROM LimiteDias WHERE IdLimite = @idLimite", new { idLimite }).ToList();
             }
         }
 
@@ -32,7 +31,7 @@ namespace Negocios
         {
             using (var cn = Conexion.getInstance().Conectar())
             {
-                cn.Execute("UPDATE LimiteDias SET numeroDias = @numeroDias WHERE idLimite = @idLimite", limite);
+                cn.Execute("UPDATE LimiteDias SET numeroDias = @numeroDias WHERE IdLimite = @idLimite", limite);
             }
         }
     }

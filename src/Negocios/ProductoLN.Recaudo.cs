@@ -7,15 +7,6 @@ namespace Negocios
 {
     public partial class ProductoLN
     {
-        // Each product's units per presentation.
-        public List<ProductoV2> ListaUP_Producto()
-        {
-            using (var cn = Conexion.getInstance().Conectar())
-            {
-                return cn.Query<ProductoV2>("SELECT IdProducto, IFNULL(UnidadPresentacion, 0) AS UnidadPresentacion FROM Producto").ToList();
-            }
-        }
-
         // A country product's CDR price and CDR line.
         public List<ProductoPais.Linea_PrecioCDR> ObtenerLineaPrecioCDR_By_IdProductoPais(string idProductoXPais)
         {
