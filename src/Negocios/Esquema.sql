@@ -749,3 +749,32 @@ CREATE TABLE IF NOT EXISTS DatosRangoIndividual (
 -- 5 call centre, 6 other payments.
 INSERT OR IGNORE INTO LimiteDias (IdLimite, Descripcion, numeroDias) VALUES (1, 'RESERVA STOCK', 24), (2, 'RESERVA STOCK PAGOEFECTIVO', 48),
     (3, 'PAGOEFECTIVO SOCIOS', 48), (5, 'CALL CENTER', 24), (6, 'OTROS PAGOS', 48), (9, 'TUPAY SOCIOS', 48);
+
+
+-- Rangos y puntos: the ranks and the batches' log. PeriodoCliente also holds VQ the qualified volume, rango/idRango the
+-- period's rank, LineaCalificada the rank its line counts with, MaximoRango/IdMaximoRango the highest rank reached up to
+-- the period, idPatrocinador the sponsor's idCliente. The bonus batches write the Pais '01' row of PeriodoComisionCliente;
+-- EvalTiburon is the Tiburon evaluation (0, 1 or 2).
+-- EstadoTarea's lock flags of the rank batches: Tarea '3' points recalculation, '4' ranks, '5' individual ranks.
+-- The ranks, read highest first by the rank loops; a partner with PP 40 and two qualified directs is at least EMPRENDEDOR.
+CREATE TABLE IF NOT EXISTS DatosRango (
+    IdRango INTEGER PRIMARY KEY,
+    Nombre TEXT,
+    PuntajeRango INTEGER,
+    PP INTEGER,
+    PML INTEGER,
+    Num_Calificada INTEGER
+);
+
+INSERT OR IGNORE INTO DatosRango (IdRango, Nombre, PuntajeRango, PP, PML, Num_Calificada) VALUES
+    (1, 'EMPRENDEDOR', 0, 40, 0, 0), (2, 'BRONCE', 300, 40, 180, 0), (3, 'PLATA', 600, 40, 360, 0),
+    (4, 'ORO', 1500, 60, 900, 2), (5, 'ZAFIRO', 3000, 80, 1800, 2), (6, 'RUBI', 6000, 100, 3600, 3),
+    (7, 'ESMERALDA', 12000, 100, 7200, 3), (8, 'DIAMANTE', 25000, 100, 15000, 4);
+
+CREATE TABLE IF NOT EXISTS RecalculoMultinivel (
+    IdRecalculo INTEGER PRIMARY KEY AUTOINCREMENT,
+    Usuario TEXT,
+    Fecha DATETIME,
+    Accion TEXT,
+    Detalle TEXT
+);
