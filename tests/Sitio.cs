@@ -32,6 +32,9 @@ namespace Tests
             ["sms"] = 8096,
         };
 
+        /// <summary>Each stand-in's base URL on its free port, for a test's own calls to it.</summary>
+        public static readonly System.Collections.Generic.Dictionary<string, string> UrlServicios = new System.Collections.Generic.Dictionary<string, string>();
+
         public Sitio()
         {
             string repo = AppDomain.CurrentDomain.BaseDirectory;
@@ -59,6 +62,7 @@ namespace Tests
                 int libre = PuertoLibre();
                 ajustes = ajustes.Replace("value=\"" + servicio.Value + "\"", "value=\"" + libre + "\"").Replace("127.0.0.1:" + servicio.Value, "127.0.0.1:" + libre);
                 opciones += " " + servicio.Key + "=" + libre;
+                UrlServicios[servicio.Key] = "http://127.0.0.1:" + libre + "/";
             }
             File.WriteAllText(config, ajustes);
             servicios = Process.Start(new ProcessStartInfo("mono", Path.Combine(repo, "stubs", "Servicios", "bin", "Servicios.exe") + opciones) { UseShellExecute = false });

@@ -149,7 +149,7 @@ namespace MelroNia
             MemoryStream msPdf = new MemoryStream();
             Directory.CreateDirectory(Server.MapPath("~/pdf/"));
             FileStream fsPdf = new FileStream(Server.MapPath("~/pdf/YW-" + idPedido + ".pdf"), FileMode.Create);
-            Document doc = new Document(PageSize.LETTER, 20, 20, 20, 20);
+            Document doc = new Document(PageSize.Letter, 20, 20, 20, 20);
             PdfWriter write = PdfWriter.GetInstance(doc, fsPdf);
 
 
@@ -160,7 +160,7 @@ namespace MelroNia
 
             PdfPTable tabla = new PdfPTable(5);
             // Texto central
-            Paragraph textCentro = new Paragraph(String.Format("DETALLE DE PEDIDO"), new Font(Font.FontFamily.HELVETICA, 16f));
+            Paragraph textCentro = new Paragraph(String.Format("DETALLE DE PEDIDO"), new Font(Font.HELVETICA, 16f));
 
             textCentro.SpacingBefore = 200;
             textCentro.SpacingAfter = 0;
@@ -169,7 +169,7 @@ namespace MelroNia
 
             doc.Add(textCentro);
 
-            doc.Add(Chunk.NEWLINE);
+            doc.Add(Chunk.Newline);
 
             // Texto Derecho
             Paragraph text2 = new Paragraph(DateTime.Now.AddHours(-2).ToString());
@@ -182,15 +182,15 @@ namespace MelroNia
 
             doc.Add(new Paragraph("\n", fuente));
 
-            doc.Add(new Paragraph(String.Format("Yachai Wasi: " + yachai), new Font(Font.FontFamily.COURIER, 13f, 1)));
+            doc.Add(new Paragraph(String.Format("Yachai Wasi: " + yachai), new Font(Font.COURIER, 13f, 1)));
 
             doc.Add(new Paragraph("\n\n", fuente));
 
-            doc.Add(new Paragraph(String.Format("Monto Neto: " + monto), new Font(Font.FontFamily.COURIER, 13f, 1)));
+            doc.Add(new Paragraph(String.Format("Monto Neto: " + monto), new Font(Font.COURIER, 13f, 1)));
 
             doc.Add(new Paragraph("\n\n", fuente));
 
-            doc.Add(new Paragraph(String.Format("Tipo de Pedido: " + tipoPedido), new Font(Font.FontFamily.COURIER, 13f, 1)));
+            doc.Add(new Paragraph(String.Format("Tipo de Pedido: " + tipoPedido), new Font(Font.COURIER, 13f, 1)));
 
             doc.Add(new Paragraph("\n\n", fuente));
 
