@@ -46,7 +46,7 @@ namespace Modelos
 
     public class LimiteDias
     {
-        public int IdLimite { get; set; }
+        public int idLimite { get; set; }
         public string Descripcion { get; set; }
         public int numeroDias { get; set; }
     }
