@@ -216,7 +216,10 @@ CREATE TABLE IF NOT EXISTS PeriodoCliente (
     VQ DOUBLE DEFAULT 0,
     rango TEXT DEFAULT 'NO ACTIVO',
     idRango INTEGER DEFAULT 0,
-    MaximoRango TEXT DEFAULT ''
+    MaximoRango TEXT DEFAULT '',
+    idPatrocinador TEXT,
+    LineaCalificada INTEGER DEFAULT 0,
+    IdMaximoRango INTEGER DEFAULT 0
 );
 
 -- A partner's rows in each commission period: Pais '01' general, '02' Bolivia, '08' EEUU; the commissions credited:
@@ -246,7 +249,8 @@ CREATE TABLE IF NOT EXISTS PeriodoComisionCliente (
     COMMERCADEO DOUBLE DEFAULT 0,
     COMESCOLARIDAD DOUBLE DEFAULT 0,
     VIP DOUBLE DEFAULT 0,
-    Corazones DOUBLE DEFAULT 0
+    Corazones DOUBLE DEFAULT 0,
+    EvalTiburon INTEGER DEFAULT 0
 );
 
 CREATE TABLE IF NOT EXISTS RetencionSocio (
@@ -492,6 +496,43 @@ CREATE TABLE IF NOT EXISTS MontosValidacion (
 
 INSERT OR IGNORE INTO FechaPedidoComisionCDR (ID_Pedido, FechaInicio, FechaFin) VALUES (1, '', '');
 
+-- Autocompletado: registration, look-ups, reports, scheduled tasks and SMS
+-- Each run of the scheduled tasks Tarea1..7.
+CREATE TABLE IF NOT EXISTS EjecucionTarea (
+    IdEjecucion INTEGER PRIMARY KEY AUTOINCREMENT,
+    Tarea TEXT,
+    Fecha DATETIME
+);
+
+-- The SMS of the mass mailing waiting to be sent (Masivo).
+CREATE TABLE IF NOT EXISTS MensajeMasivo (
+    IdMensaje INTEGER PRIMARY KEY AUTOINCREMENT,
+    Numero TEXT,
+    Mensaje TEXT
+);
+
+-- The id the order web service gave to each invoicing holder (document or RUC).
+CREATE TABLE IF NOT EXISTS IdRuc (
+    Documento TEXT PRIMARY KEY,
+    IdRuc TEXT,
+    Fecha DATETIME
+);
+
+-- Each paid purchase's commission amount (Compra.montoComision) in the commission period of its payment (actualizarComisiones).
+CREATE TABLE IF NOT EXISTS ComisionCompra (
+    IdComision INTEGER PRIMARY KEY AUTOINCREMENT,
+    Documento TEXT,
+    FactorComision TEXT,
+    Patrocinador TEXT,
+    Paquete TEXT,
+    Monto DOUBLE,
+    IdTipoCompra TEXT,
+    TipoCliente TEXT,
+    IdPeriodoComision INTEGER,
+    IdPeriodo INTEGER,
+    FechaPago DATETIME
+);
+
 -- Pedidos y stock de los CDR: orders (solicitudes) with their products, payments by PagoEfectivo and Tupay
 -- A CDR that accepted the Yachai Wasi terms.
 CREATE TABLE IF NOT EXISTS AprobacionTerminosCDR (
@@ -708,3 +749,32 @@ CREATE TABLE IF NOT EXISTS DatosRangoIndividual (
 -- 5 call centre, 6 other payments.
 INSERT OR IGNORE INTO LimiteDias (IdLimite, Descripcion, numeroDias) VALUES (1, 'RESERVA STOCK', 24), (2, 'RESERVA STOCK PAGOEFECTIVO', 48),
     (3, 'PAGOEFECTIVO SOCIOS', 48), (5, 'CALL CENTER', 24), (6, 'OTROS PAGOS', 48), (9, 'TUPAY SOCIOS', 48);
+
+
+-- Rangos y puntos: the ranks and the batches' log. PeriodoCliente also holds VQ the qualified volume, rango/idRango the
+-- period's rank, LineaCalificada the rank its line counts with, MaximoRango/IdMaximoRango the highest rank reached up to
+-- the period, idPatrocinador the sponsor's idCliente. The bonus batches write the Pais '01' row of PeriodoComisionCliente;
+-- EvalTiburon is the Tiburon evaluation (0, 1 or 2).
+-- EstadoTarea's lock flags of the rank batches: Tarea '3' points recalculation, '4' ranks, '5' individual ranks.
+-- The ranks, read highest first by the rank loops; a partner with PP 40 and two qualified directs is at least EMPRENDEDOR.
+CREATE TABLE IF NOT EXISTS DatosRango (
+    IdRango INTEGER PRIMARY KEY,
+    Nombre TEXT,
+    PuntajeRango INTEGER,
+    PP INTEGER,
+    PML INTEGER,
+    Num_Calificada INTEGER
+);
+
+INSERT OR IGNORE INTO DatosRango (IdRango, Nombre, PuntajeRango, PP, PML, Num_Calificada) VALUES
+    (1, 'EMPRENDEDOR', 0, 40, 0, 0), (2, 'BRONCE', 300, 40, 180, 0), (3, 'PLATA', 600, 40, 360, 0),
+    (4, 'ORO', 1500, 60, 900, 2), (5, 'ZAFIRO', 3000, 80, 1800, 2), (6, 'RUBI', 6000, 100, 3600, 3),
+    (7, 'ESMERALDA', 12000, 100, 7200, 3), (8, 'DIAMANTE', 25000, 100, 15000, 4);
+
+CREATE TABLE IF NOT EXISTS RecalculoMultinivel (
+    IdRecalculo INTEGER PRIMARY KEY AUTOINCREMENT,
+    Usuario TEXT,
+    Fecha DATETIME,
+    Accion TEXT,
+    Detalle TEXT
+);
