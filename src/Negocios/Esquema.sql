@@ -496,6 +496,43 @@ CREATE TABLE IF NOT EXISTS MontosValidacion (
 
 INSERT OR IGNORE INTO FechaPedidoComisionCDR (ID_Pedido, FechaInicio, FechaFin) VALUES (1, '', '');
 
+-- Autocompletado: registration, look-ups, reports, scheduled tasks and SMS
+-- Each run of the scheduled tasks Tarea1..7.
+CREATE TABLE IF NOT EXISTS EjecucionTarea (
+    IdEjecucion INTEGER PRIMARY KEY AUTOINCREMENT,
+    Tarea TEXT,
+    Fecha DATETIME
+);
+
+-- The SMS of the mass mailing waiting to be sent (Masivo).
+CREATE TABLE IF NOT EXISTS MensajeMasivo (
+    IdMensaje INTEGER PRIMARY KEY AUTOINCREMENT,
+    Numero TEXT,
+    Mensaje TEXT
+);
+
+-- The id the order web service gave to each invoicing holder (document or RUC).
+CREATE TABLE IF NOT EXISTS IdRuc (
+    Documento TEXT PRIMARY KEY,
+    IdRuc TEXT,
+    Fecha DATETIME
+);
+
+-- Each paid purchase's commission amount (Compra.montoComision) in the commission period of its payment (actualizarComisiones).
+CREATE TABLE IF NOT EXISTS ComisionCompra (
+    IdComision INTEGER PRIMARY KEY AUTOINCREMENT,
+    Documento TEXT,
+    FactorComision TEXT,
+    Patrocinador TEXT,
+    Paquete TEXT,
+    Monto DOUBLE,
+    IdTipoCompra TEXT,
+    TipoCliente TEXT,
+    IdPeriodoComision INTEGER,
+    IdPeriodo INTEGER,
+    FechaPago DATETIME
+);
+
 -- Autocompletado: purchases, bank collections, PagoEfectivo and Tupay deposits, points and commissions
 -- Points credited per points period (PeriodoCliente): PP the partner's own points, VR its network's, VG both, VPR the points of
 -- the partners whose commission factor it is, VIP its purchases' points; per commission period (PeriodoComisionCliente): VIP, Corazones.
