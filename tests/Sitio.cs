@@ -30,6 +30,9 @@ namespace Tests
             ["smtp"] = 2525,
             ["ruc"] = 8094,
             ["sms"] = 8096,
+            ["pedidos"] = 8091,
+            ["pagoefectivo"] = 8092,
+            ["tupay"] = 8093,
         };
 
         /// <summary>Each stand-in's base URL on its free port, for a test's own calls to it.</summary>

@@ -2,6 +2,7 @@
 //   mono Servicios.exe carpeta=<folder> smtp=<port>
 // smtp: the mail server atc.aspx sends through (correo.example:25 in the first commit), see Smtp.cs.
 // ruc: the RUC look-up (api.peruapis.com), see Ruc.cs. sms: the altiria SMS API, see Sms.cs.
+// pedidos, pagoefectivo, tupay: the order web service, PagoEfectivo and the Tupay API, see Pedidos.cs, PagoEfectivo.cs, Tupay.cs.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -27,6 +28,18 @@ namespace Servicios
             if (opciones.ContainsKey("sms"))
             {
                 new Sms(int.Parse(opciones["sms"]), Path.Combine(carpeta, "sms")).Iniciar();
+            }
+            if (opciones.ContainsKey("pedidos"))
+            {
+                new Pedidos(int.Parse(opciones["pedidos"]), Path.Combine(carpeta, "pedidos")).Iniciar();
+            }
+            if (opciones.ContainsKey("pagoefectivo"))
+            {
+                new PagoEfectivo(int.Parse(opciones["pagoefectivo"]), Path.Combine(carpeta, "pagoefectivo")).Iniciar();
+            }
+            if (opciones.ContainsKey("tupay"))
+            {
+                new Tupay(int.Parse(opciones["tupay"]), Path.Combine(carpeta, "tupay")).Iniciar();
             }
             Console.WriteLine("Servicios: " + string.Join(" ", args));
             Thread.Sleep(Timeout.Infinite);
