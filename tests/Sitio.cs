@@ -33,6 +33,7 @@ namespace Tests
             ["pedidos"] = 8091,
             ["pagoefectivo"] = 8092,
             ["tupay"] = 8093,
+            ["logistica"] = 8095,
         };
 
         /// <summary>Each stand-in's base URL on its free port, for a test's own calls to it.</summary>
