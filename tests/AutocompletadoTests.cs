@@ -146,5 +146,76 @@ namespace Tests
             Assert.Contains(guardados, s => s.Contains("51911401440") && s.Contains("Hola Ana 1440"));
             Assert.Contains(guardados, s => s.Contains("51911401441") && s.Contains("Hola Beto 1441"));
         }
+
+        [Fact]
+        public void CrearArchivoNPOIEInteropEscribenLasCobranzasPendientes()
+        {
+            Sitio.Sql("INSERT INTO Compra (Ticket, IdCliente, TipoPago, Estado) VALUES ('T1450', '1401', '01', 1), ('T1451', '1402', '01', 2), ('T1452', '1402', '04', 1)");
+            var npoi = Llamar("CrearArchivoNPOI", new { pais = "01" });
+            var filas = Filas(Archivo("recaudo", "Descarga", (string)npoi[0]));
+            Assert.Equal(new[] { "Codigo", "Nombre", "Informacion" }, filas[0]);
+            Assert.Contains(filas, f => f.SequenceEqual(new[] { "T1450", "BETO HIJO RED", "T1450" }));
+            Assert.DoesNotContain(filas, f => f[0] == "T1451" || f[0] == "T1452");
+
+            Assert.Equal("ok", (string)Llamar("CrearArchivoInterop", new { prueba = "" }));
+            string interop = Directory.GetFiles(Archivo("recaudo", "Descarga")).Where(f => f != Archivo("recaudo", "Descarga", (string)npoi[0])).OrderBy(File.GetLastWriteTime).Last();
+            Assert.Equal(Filas(Archivo("recaudo", "Descarga", (string)npoi[0])).Select(f => string.Join("|", f)), Filas(interop).Select(f => string.Join("|", f)));
+        }
+
+        [Fact]
+        public void ReporteRedMultinivelYTopVentasLeenLaRedDelPeriodo()
+        {
+            var hoy = DateTime.Now.AddHours(-2);
+            long periodo = (long)Sitio.Sql("SELECT idPeriodo FROM Periodo WHERE fechaInicio = '1/" + hoy.Month + "/" + hoy.Year + "' ORDER BY idPeriodo LIMIT 1");
+            Sitio.Sql("INSERT INTO PeriodoCliente (idPeriodo, idCliente, numeroDoc, factorComision, PP, VP) VALUES " +
+                "(" + periodo + ", '1400', '71400000', '', 50, 50), (" + periodo + ", '1401', '71400001', '71400000', 40, 120), (" + periodo + ", '1402', '71400002', '71400001', 10, 80)");
+            var reporte = Llamar("Reporte_Red_Multinivel", new { documento = "71400001", IDP = periodo });
+            var filas = Filas(Archivo("redMultinivel", (string)reporte[0]));
+            Assert.Equal("Nombres", filas[0][1]);
+            Assert.Equal(new[] { "BETO HIJO RED", "CARLA NIETA RED" }, filas.Skip(1).Select(f => f[1]));
+            Assert.Equal("40", filas[1][2]);
+
+            Assert.Equal(new[] { "71400001", "71400002" }, Llamar("Lista_TopVentasActual", new { idCliente = "1400" }).Select(t => (string)t["numeroDoc"]));
+        }
+
+        [Fact]
+        public void ReportesLogisticosEscribenLoQueDaElServicio()
+        {
+            using (var http = new HttpClient())
+                foreach (string linea in new[] { "{\"idop\":\"OP1460\",\"local\":\"RedCovina\",\"idcliente\":\"71400001\",\"hora\":\"10:00\",\"tipodoc\":\"B001\",\"idprod\":\"7001\",\"nombre\":\"Cafe 1460\",\"cantidad\":\"3\"}",
+                    "{\"idop\":\"OP1461\",\"localorg\":\"RedCovina\",\"localdst\":\"PS01\",\"hora\":\"11:00\",\"idprod\":\"7002\",\"nombre\":\"Te 1461\",\"cantidad\":\"5\"}" })
+                    Assert.True(http.PostAsync(Sitio.UrlServicios["logistica"] + "api2/wsb/Despacho", new StringContent(linea, Encoding.UTF8, "application/json")).Result.IsSuccessStatusCode);
+            var despacho = Filas(Archivo("excel logistico", "despacho", (string)Llamar("Reporte_Despacho", new { })[0]));
+            Assert.Contains(despacho, f => f[0] == "OP1460" && f[6] == "Cafe 1460" && f[7] == "3");
+            var recepcion = Filas(Archivo("excel logistico", "recepcion", (string)Llamar("Reporte_Recepcion", new { idop = "OP1461" })[0]));
+            Assert.Equal(new[] { "OP1461", "RedCovina", "PS01", "11:00", "", "7002", "Te 1461", "5" }, recepcion.Single(f => f[0] != "IDOP"));
+        }
+
+        [Fact]
+        public void GenerarPDFEscribeElPedidoConSusProductos()
+        {
+            Llamar("GenerarPDF", new { listaPR = new[] { new { codigo = "P1470", PS = "1470", nombre = "Maca 1470", cantidad = "4", subTotal = "80" } },
+                yachai = "YW 1470", monto = "80.00", tipoPedido = "REPOSICION", idPedido = "1470" });
+            var lector = new iTextSharp.text.pdf.PdfReader(Archivo("pdf", "YW-1470.pdf"));
+            string contenido = string.Concat(Enumerable.Range(1, lector.NumberOfPages).Select(i => Encoding.GetEncoding(1252).GetString(lector.GetPageContent(i))));
+            Assert.Contains("(Maca 1470)", contenido);
+            Assert.Contains("(Yachai Wasi: YW 1470)", contenido);
+        }
+
+        [Fact]
+        public void PruebaCSVEscribeLosProductosDeLaSolicitudEnPresentaciones()
+        {
+            Sitio.Sql("INSERT INTO Producto (IdProducto, UnidadPresentacion) VALUES ('P1480', 6);" +
+                "INSERT INTO SolicitudProductoCDR (IdSolicitud, DNICDR, IDProducto, IDPS, Cantidad, IDProductoXPais) VALUES (27, '71400030', 'P1480', '1480', 12, 'PP1480')");
+            Assert.Equal("2xx", (string)Llamar("PruebaCSV", new { prueba = "" }));
+            Assert.Equal("1480,2", File.ReadAllText(Archivo("recaudo", "123456.csv")).Trim());
+        }
+
+        [Fact]
+        public void GetPopupActivoDaLaImagenDelPopupActivo()
+        {
+            Sitio.Sql("INSERT INTO Popup (Nombre, Imagen, Estado) VALUES ('viejo', 'viejo1490.png', 0), ('actual', 'actual1490.png', 1)");
+            Assert.Equal("actual1490.png", (string)Llamar("GetPopupActivo", new { }));
+        }
     }
 }

@@ -77,6 +77,7 @@ namespace Modelos
                 public string DniCDR { get; set; }
                 public System.DateTime Fecha { get; set; }
                 public double Monto_General { get; set; }
+                public double Monto_LC { get; set; }
                 public string Concepto { get; set; }
                 public string Descripcion { get; set; }
             }
