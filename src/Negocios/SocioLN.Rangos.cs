@@ -14,7 +14,7 @@ namespace Negocios
             using (var cn = Conexion.getInstance().Conectar())
             {
                 pedidas = cn.ExecuteScalar<int>("SELECT IFNULL(MAX(Num_Calificada), 0) FROM DatosRango WHERE IdRango = @idRango", new { idRango });
-                idCliente = PuntosNegocios.getInstance().ObtenerIdSocioByDocumento(documento);
+                idCliente = cn.ExecuteScalar<string>("SELECT idCliente FROM PeriodoCliente WHERE numeroDoc = @documento AND idPeriodo = @IDP", new { documento, IDP });
             }
             return new List<DatosSocios.TablaCalificada> { new DatosSocios.TablaCalificada {
                 Eval_Calificada = pedidas, Eval_Obtenida = PuntosNegocios.getInstance().CantidadLineasCalificadas(idCliente, idRango, IDP) } };
