@@ -27,7 +27,7 @@ namespace Negocios
         public List<Periodo> ListarPeriodoComisionTop3()
         {
             DateTime hoy = DateTime.Now.AddHours(-2).Date;
-            return ListarPeriodosCalculoComision().Where(p => Fecha(p.fechaInicio) <= hoy).OrderByDescending(p => p.idPeriodoComision).Take(3).ToList();
+            return ListarPeriodosCalculoComision().Where(p => Fecha(p.fechaInicio) <= hoy).OrderByDescending(p => Fecha(p.fechaInicio)).Take(3).ToList();
         }
 
         // The last four points periods closed before today, the oldest first.
@@ -36,8 +36,8 @@ namespace Negocios
             DateTime hoy = DateTime.Now.AddHours(-2).Date;
             using (var cn = Conexion.getInstance().Conectar())
             {
-                return cn.Query<Periodo>("SELECT idPeriodo, nombre, fechaInicio, fechaFin FROM Periodo ORDER BY idPeriodo").ToList()
-                    .Where(p => Fecha(p.fechaFin) < hoy).Reverse().Take(4).Reverse().ToList();
+                return cn.Query<Periodo>("SELECT idPeriodo, nombre, fechaInicio, fechaFin FROM Periodo ").ToList()
+                    .Where(p => Fecha(p.fechaFin) < hoy).OrderByDescending(p => Fecha(p.fechaFin)).Take(4).Reverse().ToList();
             }
         }
 
