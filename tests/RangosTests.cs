@@ -116,6 +116,22 @@ namespace Tests
         }
 
         [Fact]
+        public void RecalculoPuntajes_vuelve_a_acreditar_las_compras_del_periodo_y_calcula_los_rangos()
+        {
+            string hoy = DateTime.Now.ToString("d/M/yyyy");
+            Socio("1615S", "", hoy);
+            Socio("1615B", "1615S", hoy);
+            Sitio.Sql($"INSERT INTO PeriodoCliente (idPeriodo, idCliente, numeroDoc, factorComision, patrocinador, PP) VALUES " +
+                $"({Activo}, 'c1615S', '1615S', '', '', 0), ({Activo}, 'c1615B', '1615B', '1615S', '1615S', 999)");
+            Compra("1615B");
+            Llamar("RecalculoPuntajes", new { });
+            Assert.Equal("60 60 EMPRENDEDOR", Valor($"SELECT CAST(PP AS INTEGER) || ' ' || CAST(VIP AS INTEGER) || ' ' || rango FROM PeriodoCliente WHERE numeroDoc = '1615B' AND idPeriodo = {Activo}"));
+            Assert.Equal("60 60 60 NO ACTIVO", Valor($"SELECT CAST(VR AS INTEGER) || ' ' || CAST(VG AS INTEGER) || ' ' || CAST(VPR AS INTEGER) || ' ' || rango FROM PeriodoCliente WHERE numeroDoc = '1615S' AND idPeriodo = {Activo}"));
+            Assert.Equal("FIN PUNTAJE " + Activo + " OK", Valor("SELECT Accion || ' ' || Detalle FROM RecalculoMultinivel WHERE Accion LIKE '%PUNTAJE%' ORDER BY IdRecalculo DESC LIMIT 1"));
+            Assert.Equal(0L, Valor("SELECT Estado FROM EstadoTarea WHERE Tarea = '3'"));
+        }
+
+        [Fact]
         public void ActualizarMaximoRango_guarda_el_mayor_rango_alcanzado()
         {
             Puntos(Activo - 2, "1606", "", 50, idRango: 3);
