@@ -25,7 +25,7 @@ namespace Tests
         private static JObject Json(string metodo, object parametros)
         {
             var (estado, cuerpo) = Servicio(metodo, parametros);
-            Assert.True(estado == HttpStatusCode.OK, metodo + ": " + cuerpo);
+            Assert.True(estado == HttpStatusCode.OK && !cuerpo.Contains("<"), metodo + ": " + cuerpo);
             return JObject.Parse(cuerpo);
         }
 

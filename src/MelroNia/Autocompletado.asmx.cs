@@ -412,7 +412,7 @@ namespace MelroNia
                 }
 
             }
-            catch (Exception)
+            catch (Exception ex) when (!(ex is System.Threading.ThreadAbortException)) // Response.End() ends a reply by aborting the thread
             {
                 PagoResponse response = new PagoResponse
                 (
@@ -493,7 +493,7 @@ namespace MelroNia
 
 
             }
-            catch (Exception)
+            catch (Exception ex) when (!(ex is System.Threading.ThreadAbortException))
             {
                 ExtornoResponse response = new ExtornoResponse
                 (
@@ -595,7 +595,7 @@ namespace MelroNia
                 }
 
             }
-            catch (Exception ex)
+            catch (Exception ex) when (!(ex is System.Threading.ThreadAbortException))
             {
                 ConsultResponseError response = new ConsultResponseError
                 (

@@ -25,6 +25,11 @@ namespace Modelos
                 public DateTime Fecha { get; set; }
             }
 
+            public partial class SustraccionComisionesLC
+            {
+                public double Monto_LC { get; set; }
+            }
+
             public partial class DatosCompraPE_IDOP
             {
                 public string DocExtorno { get; set; }

@@ -26,7 +26,7 @@ namespace Modelos
         }
     }
 
-    public class StockProductosRegistro
+    public partial class StockProductosRegistro
     {
         public string codigo { get; set; }
         public string PS { get; set; }
@@ -68,7 +68,7 @@ namespace Modelos
                 public string FechaPedido { get; set; }
             }
 
-            public class SustraccionComisionesLC
+            public partial class SustraccionComisionesLC
             {
                 public int IdSustraccion { get; set; }
                 public int IdPeriodo { get; set; }
