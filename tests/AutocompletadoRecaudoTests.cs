@@ -1,9 +1,11 @@
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;
+using System.IO;
 using System.Net;
 using System.Net.Http;
 using System.Text;
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace Tests
@@ -29,6 +31,69 @@ namespace Tests
             return JObject.Parse(cuerpo);
         }
 
+        static AutocompletadoRecaudoTests()
+        {
+            // A second points period holding today, so that purchases credit two periods; a CDR product (6 units a box, CDR price 10).
+            Func<int, string> dia = d => DateTime.Now.AddDays(d).ToString("d/M/yyyy");
+            Sitio.Sql("INSERT INTO Periodo (nombre, fechaInicio, fechaFin) VALUES ('recaudo actual', '" + dia(-3) + "', '" + dia(10) + "');" +
+                "INSERT INTO Producto (IdProducto, UnidadPresentacion, precioCDR, PrecioUnitario, LineaCDR) VALUES ('P1500', 6, 10, 20, '01');" +
+                "INSERT INTO ProductoPais (IdProductoxPais, IdProducto, Nombre, IdProductoPeruShop, Pais, Prod_Promo) VALUES ('PP1500', 'P1500', 'NONI', '1500', '01', 0)");
+        }
+
+        /// <summary>A setting of the test site's Web.config (the stand-ins' URLs).</summary>
+        private static string Ajuste(string clave)
+        {
+            return Regex.Match(File.ReadAllText(Path.Combine(Sitio.raiz, "site", "Web.config")), "key=\"" + clave + "\" value=\"([^\"]*)\"").Groups[1].Value;
+        }
+
+        private static string Enviar(string url, object cuerpo)
+        {
+            using (var cliente = new HttpClient())
+            {
+                var peticion = new HttpRequestMessage(HttpMethod.Post, url) { Content = new StringContent(JsonConvert.SerializeObject(cuerpo), Encoding.UTF8, "application/json") };
+                peticion.Headers.TryAddWithoutValidation("Authorization", "D24 prueba");
+                peticion.Headers.TryAddWithoutValidation("X-Login", "prueba");
+                var respuesta = cliente.SendAsync(peticion).Result;
+                Assert.True(respuesta.IsSuccessStatusCode, url);
+                return respuesta.Content.ReadAsStringAsync().Result;
+            }
+        }
+
+        /// <summary>The points of a partner in this month's seeded points period and in this class's own period.</summary>
+        private static string Puntos(string doc, string columna)
+        {
+            string mes = "1/" + DateTime.Now.AddHours(-2).Month + "/" + DateTime.Now.AddHours(-2).Year;
+            Func<string, object> en = periodo => Valor("SELECT " + columna + " FROM PeriodoCliente WHERE numeroDoc = '" + doc + "' AND idPeriodo = (SELECT idPeriodo FROM Periodo WHERE " + periodo + ")");
+            return Convert.ToDouble(en("fechaInicio = '" + mes + "' AND nombre NOT LIKE 'socios%' AND nombre <> 'recaudo actual'")) + "," + Convert.ToDouble(en("nombre = 'recaudo actual'"));
+        }
+
+        private static double Total(string tabla, string columna, string doc)
+        {
+            return Convert.ToDouble(Valor("SELECT SUM(" + columna + ") FROM " + tabla + " WHERE numeroDoc = '" + doc + "'"));
+        }
+
+        /// <summary>A CDR with its personal data, its store and its invoicing holder known to the order web service (test setup).</summary>
+        private static void Cdr(string dni)
+        {
+            Sitio.CDR(dni);
+            Sitio.Sql($"UPDATE Cliente SET IdPeruShop = 'PS{dni}', ruc = '20{dni}', direccion = 'Jr. Lima 1' WHERE numeroDoc = '{dni}';" +
+                $"INSERT INTO DatosPersonalesCDR (DniCDR, Nombres, ApellidoPat, ApellidoMat, Documento) VALUES ('{dni}', 'Rosa', 'Diaz', 'Paz', '{dni}');" +
+                $"INSERT INTO IdRuc (Documento, IdRuc) VALUES ('20{dni}', '301500')");
+        }
+
+        /// <summary>A CDR order of products P1500 (test setup); answers its id.</summary>
+        private static long Pedido(string dni, string tipoPago, int cantidad, double monto)
+        {
+            return (long)Sitio.Sql($"INSERT INTO SolicitudCDR (DNICDR, Fecha, TipoPago, Monto, IDOP) VALUES ('{dni}', date('now'), '{tipoPago}', {monto}, '');" +
+                $"INSERT INTO SolicitudProductoCDR (IdSolicitud, DNICDR, IDProducto, IDPS, Cantidad, IDProductoXPais) VALUES (last_insert_rowid(), '{dni}', 'P1500', '1500', {cantidad}, 'PP1500');" +
+                "SELECT MAX(IdSolicitud) FROM SolicitudCDR");
+        }
+
+        private static object Stock(string dni)
+        {
+            return Valor($"SELECT SUM(Cantidad) FROM StockCDR WHERE DNICDR = '{dni}' AND IDProductoXPais = 'PP1500'");
+        }
+
         private static object Valor(string sql)
         {
             return Sitio.Sql(sql);
@@ -50,7 +115,7 @@ namespace Tests
                 "idTipoCompra, TipoCompra, Despacho, Comprobante, Ruc, PaqueteSocio, NotaPS, IDP) VALUES " +
                 $"('{ticket}', '{doc}', {monto.ToString(System.Globalization.CultureInfo.InvariantCulture)}, {monto.ToString(System.Globalization.CultureInfo.InvariantCulture)}, {puntos}, {promo}, 2, 10, " +
                 "datetime('now', '-2 hours'), datetime('now', '+46 hours'), 1, " + $"'{tipoPago}', '06', 'RECOMPRA', 'PS01', 'Boleta', '', '{paquete}', 'NOTA', 1);" +
-                $"INSERT INTO DetalleCompra (Ticket, CodigoProductoDC, IdProductoPeruShop, Cantidad, CantiPS, PrecioPS, LineaSend) VALUES ('{ticket}', 'PP1', '1001', 2, 2, {monto / 2}, '01')");
+                $"INSERT INTO DetalleCompra (Ticket, CodigoProductoDC, IdProductoPeruShop, Cantidad, CantiPS, PrecioPS, LineaSend) VALUES ('{ticket}', 'PP1500', '1500', 2, 2, {monto / 2}, '01')");
         }
 
         private static object Estado(string ticket)
@@ -120,6 +185,109 @@ namespace Tests
             Assert.Equal("99", (string)desconocido["CodigoRespuesta"]);
             Assert.Equal("NO SE ENCONTRO EL TICKET", (string)desconocido["MensajeRespuesta"]);
             Assert.Equal(6L, Valor("SELECT COUNT(*) FROM RequestASBANC WHERE IdConsulta IN ('T1500002', 'NOEXISTE')"));
+        }
+
+        [Fact]
+        public void NotificationTupay_YObtenerIDOP_DanAlPagoSuPedidoYAcreditanLosPuntosDelSocioYSuPatrocinador()
+        {
+            Socio("71500010", "", "");
+            Socio("71500011", "71500010", "71500010");
+            Compra("T1500011", "71500011", "10", 120, "01", 100, 60);
+            var deposito = JObject.Parse(Enviar(Ajuste("UrlTupay") + "/v3/deposits", new { Amount = 120, Currency = "PEN", Payer = new { Document = "71500011" } }));
+            int id = (int)deposito["deposit_id"];
+            Sitio.Sql($"INSERT INTO DatosTupay (Ticket, IdCliente, DepositID, Monto, Status) VALUES ('T1500011', '71500011', {id}, 120, 'CREATED')");
+
+            Json("NotificationTupay", new { deposit_id = id });
+            Assert.Equal("PENDING", Valor($"SELECT Status FROM DatosTupay WHERE DepositID = {id}"));
+            Enviar(Ajuste("UrlTupay") + "/v3/deposits/" + id + "/pagar", new { });
+            Json("NotificationTupay", new { deposit_id = id });
+            Assert.Equal("COMPLETED", Valor($"SELECT Status FROM DatosTupay WHERE DepositID = {id} AND Estado = 0"));
+
+            Assert.Equal("2xx", (string)Json("ObtenerIDOP_Puntos_Comision", new { prueba = "" })["d"]);
+            Assert.Matches("^5[0-9]{5}$", (string)Valor("SELECT IdopPeruShop FROM Compra WHERE Ticket = 'T1500011'"));
+            Assert.Equal(2L, Estado("T1500011"));
+            Assert.Contains("\"fpagodet\":\"" + id + "\"", File.ReadAllText(Path.Combine(Sitio.raiz, "pedidos", "recibidos.txt")));
+            // The buyer's own points and group volume, its sponsor's network points and group volume, in both periods of today.
+            Assert.Equal(new[] { "60,60", "0,0", "60,60" }, new[] { Puntos("71500011", "PP"), Puntos("71500011", "VR"), Puntos("71500011", "VG") });
+            Assert.Equal(new[] { "0,0", "60,60", "60,60", "60,60" }, new[] { Puntos("71500010", "PP"), Puntos("71500010", "VR"), Puntos("71500010", "VG"), Puntos("71500010", "VPR") });
+            Assert.Equal(new[] { 100d, 100d, 2d }, new[] { Total("PeriodoCliente", "VIP", "71500011"), Total("PeriodoComisionCliente", "VIP", "71500011"), Total("PeriodoComisionCliente", "Corazones", "71500011") });
+            Assert.Equal(2L, Valor("SELECT COUNT(*) FROM DatosRangoIndividual WHERE Documento = '71500011' AND IdPeriodo IN (SELECT idPeriodo FROM PeriodoCliente WHERE numeroDoc = '71500011' AND PP > 0)"));
+        }
+
+        [Fact]
+        public void ObtenerIDOP_PaquetesConsultorYVentaDirecta_AcreditanAlPatrocinadorYAlUpline()
+        {
+            Socio("71500020", "", "");
+            Socio("71500021", "71500020", "");
+            Socio("71500022", "71500021", "71500020");
+            Socio("71500023", "71500020", "71500020");
+            Compra("T1500022", "71500022", "04", 50, "05", 30, 20);
+            Compra("T1500023", "71500023", "04", 50, "29", 30, 20);
+            Sitio.Sql("INSERT INTO DatosPagoEfectivo (Ticket, IdCliente, CIP, Monto) VALUES ('T1500022', '71500022', '1500022', 50), ('T1500023', '71500023', '1500023', 50)");
+            foreach (string cip in new[] { "1500022", "1500023" })
+                Assert.True((bool)Json("Notificacion", new { eventType = "cip.paid", operationNumber = "OP" + cip, data = new { cip, paymentDate = "2027-01-01 10:00:00", transactionCode = "T" + cip } })["d"]);
+
+            Json("ObtenerIDOP_Puntos_Comision", new { prueba = "" });
+            Assert.Equal(2L, Valor("SELECT COUNT(*) FROM Compra WHERE Ticket IN ('T1500022', 'T1500023') AND IdopPeruShop <> '' AND Estado = 2"));
+            // Package 05: the first factor gets only group volume, the next one network points too; the sponsor gets the own points.
+            Assert.Equal(new[] { "20,20", "20,20" }, new[] { Puntos("71500022", "PP"), Puntos("71500022", "VG") });
+            Assert.Equal(new[] { "0,0", "20,20" }, new[] { Puntos("71500021", "VR"), Puntos("71500021", "VG") });
+            // The sponsor 71500020: network points and volume of 71500022's package 05, own points of both, VIP of 71500022's purchase.
+            Assert.Equal(new[] { "20,20", "20,20", "40,40" }, new[] { Puntos("71500020", "VR"), Puntos("71500020", "VG"), Puntos("71500020", "PP") });
+            Assert.Equal(30d, Total("PeriodoComisionCliente", "VIP", "71500020"));
+            // Package 29 (direct sale): only its upline gets points; the buyer gets none but its VIP.
+            Assert.Equal(new[] { "0,0", "0,0" }, new[] { Puntos("71500023", "PP"), Puntos("71500023", "VG") });
+            Assert.Equal(30d, Total("PeriodoComisionCliente", "VIP", "71500023"));
+        }
+
+        [Fact]
+        public void Notificacion_YProcesamientoComprasCDR_EnvianElPedidoPagadoYSumanStockInversionOLineaDeCredito()
+        {
+            Cdr("71500030");
+            long pedido = Pedido("71500030", "1", 2, 120), linea = Pedido("71500030", "9", 12, 120);
+            Sitio.Sql($"INSERT INTO DatosPagoEfectivoCDR (IdDatos, DniCDR, CIP, Monto, Pagado, FechaExpiracion) VALUES ({pedido}, '71500030', '2{pedido}', 120, 0, datetime('now', '+40 hours')), " +
+                $"({linea}, '71500030', '2{linea}', 120, 0, datetime('now', '+40 hours'))");
+            foreach (long id in new[] { pedido, linea })
+                Json("Notificacion", new { eventType = "cip.paid", operationNumber = "OP" + id, data = new { cip = "2" + id, paymentDate = "2027-01-01 10:00:00", transactionCode = id.ToString() } });
+            Assert.Equal(2L, Valor($"SELECT COUNT(*) FROM DatosPagoEfectivoCDR WHERE IdDatos IN ({pedido}, {linea}) AND Pagado = 1"));
+
+            Assert.Equal("OK", (string)Json("ProcesamientoComprasCDR", new { prueba = "" })["d"]);
+            Assert.Equal(2L, Valor($"SELECT COUNT(*) FROM SolicitudCDR WHERE IdSolicitud IN ({pedido}, {linea}) AND IDOP GLOB '5[0-9]*'"));
+            // Type 1: the investment and the boxes in units (2 x 6); type 9: the credit line (12 x CDR price 10).
+            Assert.Equal(12L, Stock("71500030"));
+            Assert.Equal(120d, Convert.ToDouble(Valor("SELECT SUM(Monto) FROM InversionCDR WHERE DNICDR = '71500030' AND TipoCompra = 1")));
+            Assert.Equal(120d, Convert.ToDouble(Valor("SELECT SUM(LineaCredito) FROM ComisionLineaCDR WHERE DniCDR = '71500030'")));
+        }
+
+        [Fact]
+        public void EliminarComprasExpiradasCDR_BorraElPedidoVencidoSinPagoYDevuelveSuStock()
+        {
+            Cdr("71500040");
+            Sitio.Sql("INSERT INTO StockCDR (DNICDR, IDProducto, IDPS, Cantidad, IDProductoXPais) VALUES ('71500040', 'P1500', '1500', 10, 'PP1500')");
+            long vencido = Pedido("71500040", "1", 4, 60), vigente = Pedido("71500040", "1", 3, 45);
+            Sitio.Sql($"INSERT INTO DatosPagoEfectivoCDR (IdDatos, DniCDR, CIP, Monto, Pagado, FechaExpiracion) VALUES ({vencido}, '71500040', 'C{vencido}', 60, 0, datetime('now', '-5 hours')), " +
+                $"({vigente}, '71500040', 'C{vigente}', 45, 0, datetime('now', '+40 hours'))");
+
+            Assert.Equal("2xx", (string)Json("EliminarComprasExpiradasCDR", new { prueba = "" })["d"]);
+            Assert.Equal(14L, Stock("71500040"));
+            Assert.Equal(0L, Valor($"SELECT COUNT(*) FROM SolicitudCDR WHERE IdSolicitud = {vencido}"));
+            Assert.Equal(0L, Valor($"SELECT COUNT(*) FROM SolicitudProductoCDR WHERE IdSolicitud = {vencido}"));
+            Assert.Equal(1L, Valor($"SELECT COUNT(*) FROM DatosPagoEfectivoCDR WHERE IdDatos = {vigente}"));
+        }
+
+        [Fact]
+        public void PedidoReposicion_PideLasCajasQueFaltanDentroDeLaLineaDeCredito()
+        {
+            Cdr("00000015");
+            Sitio.Sql("INSERT INTO StockCDR (DNICDR, IDProducto, IDPS, Cantidad, IDProductoXPais) VALUES ('00000015', 'P1500', '1500', -8, 'PP1500');" +
+                "INSERT INTO LimiteSD (DNICDR, Limite, Estado) VALUES ('00000015', 0, 0);" +
+                "INSERT INTO ComisionLineaCDR (IDPeriodoCDR, DniCDR, Comision, LineaCredito) VALUES (1, '00000015', 0, 500)");
+
+            Assert.Equal("OK", (string)Json("PedidoReposicion", new { prueba = "" })["d"]);
+            // 8 units missing: two boxes of 6 at the CDR price 10.
+            Assert.Equal(4L, Stock("00000015"));
+            Assert.Matches("^5[0-9]{5}$", (string)Valor("SELECT IDOP FROM SolicitudCDR WHERE DNICDR = '00000015' AND TipoPago = '12' AND Monto = 120"));
+            Assert.Equal(120d, Convert.ToDouble(Valor("SELECT SUM(Monto_General) FROM SustraccionComisionesLC WHERE DniCDR = '00000015' AND Concepto = 'REPOSICION'")));
         }
 
         [Fact]

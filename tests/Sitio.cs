@@ -48,6 +48,9 @@ namespace Tests
             string src = Path.Combine(repo, "src");
             foreach (string archivo in Directory.GetFiles(src).Where(f => !f.EndsWith(".csproj")))
                 File.Copy(archivo, Path.Combine(sitio, Path.GetFileName(archivo)));
+            Directory.CreateDirectory(Path.Combine(sitio, "imagenes"));
+            foreach (string archivo in Directory.GetFiles(Path.Combine(src, "imagenes")))
+                File.Copy(archivo, Path.Combine(sitio, "imagenes", Path.GetFileName(archivo)));
             Directory.CreateDirectory(Path.Combine(sitio, "bin"));
             foreach (string archivo in Directory.GetFiles(Path.Combine(src, "bin")))
                 File.Copy(archivo, Path.Combine(sitio, "bin", Path.GetFileName(archivo)));

@@ -1054,7 +1054,7 @@ namespace MelroNia
 
                 if (idRUC != "")
                 {
-                    string _URL = "https://pedidos.example/webservices/pedidos.php";
+                    string _URL = System.Configuration.ConfigurationManager.AppSettings["UrlPedidos"];
                     WebClient _WebClient = new WebClient();
                     NameValueCollection _NameValueCollection = new NameValueCollection();
                     _NameValueCollection.Add("a", "pCatalogo");

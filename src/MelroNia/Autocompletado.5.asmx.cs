@@ -128,7 +128,7 @@ namespace MelroNia
                 ListaProductosPC = Newtonsoft.Json.JsonConvert.SerializeObject(productosSaidsa);
 
                 resultado = ListaProductosPC;
-                urlSaidsa = "https://pedidos.example/webservices/pedidos.php";
+                urlSaidsa = System.Configuration.ConfigurationManager.AppSettings["UrlPedidos"];
 
                 WebClient client = new WebClient();
                 NameValueCollection postData = new NameValueCollection()
@@ -263,7 +263,7 @@ namespace MelroNia
                 ListaProductosPC = Newtonsoft.Json.JsonConvert.SerializeObject(productosSaidsa);
 
                 resultado = ListaProductosPC;
-                urlSaidsa = "https://pedidos.example/webservices/pedidos.php";
+                urlSaidsa = System.Configuration.ConfigurationManager.AppSettings["UrlPedidos"];
 
                 WebClient client = new WebClient();
                 NameValueCollection postData = new NameValueCollection()
@@ -324,7 +324,7 @@ namespace MelroNia
             string pathDefault = Server.MapPath("~/imagenes/CONCENTRADO_DE_NONI.png");
             string image = Conversor(pathDefault);
 
-            string urlSaidsa = "https://pedidos.example/webservices/pedidos.php";
+            string urlSaidsa = System.Configuration.ConfigurationManager.AppSettings["UrlPedidos"];
             WebClient client = new WebClient();
             NameValueCollection postData = new NameValueCollection()
             {
@@ -452,15 +452,14 @@ namespace MelroNia
             // Actualizamos en debito sumando con la compra en ambos periodos
             foreach (Periodo item in ListaIdPeriodo)
             {
-                
+                dniR = dni;
+                cantidadLado = 0;
 
                 if (packetesocio != "29")
                 {
                     List<string> ListaPadres = new List<string>();
 
-                    // Walks up the factor-commission chain until an empty dni. dniR is not reset
-                    // between periods, so after the first period it is already "" and later
-                    // periods add no parents. cantidadLado is not reset either.
+                    // Walks up the factor-commission chain until an empty dni, in each period.
                     while (dniR != "")
                     {
                         dniR = ClienteLN.getInstance().ListarFactorComision(dniR, item.idPeriodo);
