@@ -26,7 +26,7 @@ namespace Modelos
         }
     }
 
-    public class StockProductosRegistro
+    public partial class StockProductosRegistro
     {
         public string codigo { get; set; }
         public string PS { get; set; }
@@ -69,7 +69,7 @@ namespace Modelos
                 public string FechaPedido { get; set; }
             }
 
-            public class SustraccionComisionesLC
+            public partial class SustraccionComisionesLC
             {
                 public int IdSustraccion { get; set; }
                 public int IdPeriodo { get; set; }
@@ -77,7 +77,6 @@ namespace Modelos
                 public string DniCDR { get; set; }
                 public System.DateTime Fecha { get; set; }
                 public double Monto_General { get; set; }
-                public double Monto_LC { get; set; }
                 public string Concepto { get; set; }
                 public string Descripcion { get; set; }
             }
