@@ -33,7 +33,11 @@ namespace Tests
             ["pedidos"] = 8091,
             ["pagoefectivo"] = 8092,
             ["tupay"] = 8093,
+            ["logistica"] = 8095,
         };
+
+        /// <summary>Each stand-in's base URL on its free port, for a test's own calls to it.</summary>
+        public static readonly System.Collections.Generic.Dictionary<string, string> UrlServicios = new System.Collections.Generic.Dictionary<string, string>();
 
         public Sitio()
         {
@@ -65,6 +69,7 @@ namespace Tests
                 int libre = PuertoLibre();
                 ajustes = ajustes.Replace("value=\"" + servicio.Value + "\"", "value=\"" + libre + "\"").Replace("127.0.0.1:" + servicio.Value, "127.0.0.1:" + libre);
                 opciones += " " + servicio.Key + "=" + libre;
+                UrlServicios[servicio.Key] = "http://127.0.0.1:" + libre + "/";
             }
             File.WriteAllText(config, ajustes);
             servicios = Process.Start(new ProcessStartInfo("mono", Path.Combine(repo, "stubs", "Servicios", "bin", "Servicios.exe") + opciones) { UseShellExecute = false });

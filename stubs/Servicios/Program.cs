@@ -1,8 +1,9 @@
 // Stand-ins for the outside services the site talks to, on 127.0.0.1; each keeps what it receives under carpeta=<folder>.
-//   mono Servicios.exe carpeta=<folder> smtp=<port>
+//   mono Servicios.exe carpeta=<folder> smtp=<port> pedidos=<port> pagoefectivo=<port> tupay=<port> ruc=<port> logistica=<port> sms=<port>
 // smtp: the mail server atc.aspx sends through (correo.example:25 in the first commit), see Smtp.cs.
 // ruc: the RUC look-up (api.peruapis.com), see Ruc.cs. sms: the altiria SMS API, see Sms.cs.
 // pedidos, pagoefectivo, tupay: the order web service, PagoEfectivo and the Tupay API, see Pedidos.cs, PagoEfectivo.cs, Tupay.cs.
+// logistica: the logistics API (logistica.example in the first commit), see Logistica.cs.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -40,6 +41,10 @@ namespace Servicios
             if (opciones.ContainsKey("tupay"))
             {
                 new Tupay(int.Parse(opciones["tupay"]), Path.Combine(carpeta, "tupay")).Iniciar();
+            }
+            if (opciones.ContainsKey("logistica"))
+            {
+                new Logistica(int.Parse(opciones["logistica"]), Path.Combine(carpeta, "logistica")).Iniciar();
             }
             Console.WriteLine("Servicios: " + string.Join(" ", args));
             Thread.Sleep(Timeout.Infinite);
