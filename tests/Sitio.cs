@@ -52,6 +52,9 @@ namespace Tests
             string src = Path.Combine(repo, "src");
             foreach (string archivo in Directory.GetFiles(src).Where(f => !f.EndsWith(".csproj")))
                 File.Copy(archivo, Path.Combine(sitio, Path.GetFileName(archivo)));
+            Directory.CreateDirectory(Path.Combine(sitio, "imagenes"));
+            foreach (string archivo in Directory.GetFiles(Path.Combine(src, "imagenes")))
+                File.Copy(archivo, Path.Combine(sitio, "imagenes", Path.GetFileName(archivo)));
             Directory.CreateDirectory(Path.Combine(sitio, "bin"));
             foreach (string archivo in Directory.GetFiles(Path.Combine(src, "bin")))
                 File.Copy(archivo, Path.Combine(sitio, "bin", Path.GetFileName(archivo)));
@@ -80,6 +83,10 @@ namespace Tests
                 RedirectStandardError = true
             };
             inicio.EnvironmentVariables["MONO_IOMAP"] = "all";
+            // The code asks for the Windows zone "SA Pacific Standard Time" (Lima); Mono finds zones by file name under TZDIR.
+            Directory.CreateDirectory(Path.Combine(raiz, "zoneinfo"));
+            File.Copy("/usr/share/zoneinfo/America/Lima", Path.Combine(raiz, "zoneinfo", "SA Pacific Standard Time"));
+            inicio.EnvironmentVariables["TZDIR"] = Path.Combine(raiz, "zoneinfo");
             mono = Process.Start(inicio);
             mono.BeginOutputReadLine();
             mono.BeginErrorReadLine();

@@ -26,7 +26,7 @@ namespace Modelos
         }
     }
 
-    public class StockProductosRegistro
+    public partial class StockProductosRegistro
     {
         public string codigo { get; set; }
         public string PS { get; set; }
@@ -69,7 +69,7 @@ namespace Modelos
                 public string FechaPedido { get; set; }
             }
 
-            public class SustraccionComisionesLC
+            public partial class SustraccionComisionesLC
             {
                 public int IdSustraccion { get; set; }
                 public int IdPeriodo { get; set; }
@@ -77,7 +77,6 @@ namespace Modelos
                 public string DniCDR { get; set; }
                 public System.DateTime Fecha { get; set; }
                 public double Monto_General { get; set; }
-                public double Monto_LC { get; set; }
                 public string Concepto { get; set; }
                 public string Descripcion { get; set; }
             }
@@ -94,18 +93,9 @@ namespace Modelos
                 public bool Pagado { get; set; }
             }
 
-            public class DatosTupayCDR
+            /// <summary>A Tupay deposit of a CDR order.</summary>
+            public class DatosTupayCDR : DatosTupay
             {
-                public string IdSolicitud_CDR { get; set; }
-                public string DNI_CDR { get; set; }
-                public int DepositID { get; set; }
-                public System.DateTime FechaCreacion { get; set; }
-                public System.DateTime FechaExpiracion { get; set; }
-                public decimal Monto { get; set; }
-                public string Status { get; set; }
-                public string Reference { get; set; }
-                public string URL { get; set; }
-                public bool Estado { get; set; }
             }
 
             public class ProdMasVendidos_YW
