@@ -28,11 +28,16 @@ namespace Tests
         private static readonly System.Collections.Generic.Dictionary<string, int> Servicios = new System.Collections.Generic.Dictionary<string, int>
         {
             ["smtp"] = 2525,
+            ["ruc"] = 8094,
+            ["sms"] = 8096,
             ["pedidos"] = 8091,
             ["pagoefectivo"] = 8092,
             ["tupay"] = 8093,
             ["logistica"] = 8095,
         };
+
+        /// <summary>Each stand-in's base URL on its free port, for a test's own calls to it.</summary>
+        public static readonly System.Collections.Generic.Dictionary<string, string> UrlServicios = new System.Collections.Generic.Dictionary<string, string>();
 
         public Sitio()
         {
@@ -47,6 +52,9 @@ namespace Tests
             string src = Path.Combine(repo, "src");
             foreach (string archivo in Directory.GetFiles(src).Where(f => !f.EndsWith(".csproj")))
                 File.Copy(archivo, Path.Combine(sitio, Path.GetFileName(archivo)));
+            Directory.CreateDirectory(Path.Combine(sitio, "imagenes"));
+            foreach (string archivo in Directory.GetFiles(Path.Combine(src, "imagenes")))
+                File.Copy(archivo, Path.Combine(sitio, "imagenes", Path.GetFileName(archivo)));
             Directory.CreateDirectory(Path.Combine(sitio, "bin"));
             foreach (string archivo in Directory.GetFiles(Path.Combine(src, "bin")))
                 File.Copy(archivo, Path.Combine(sitio, "bin", Path.GetFileName(archivo)));
@@ -61,6 +69,7 @@ namespace Tests
                 int libre = PuertoLibre();
                 ajustes = ajustes.Replace("value=\"" + servicio.Value + "\"", "value=\"" + libre + "\"").Replace("127.0.0.1:" + servicio.Value, "127.0.0.1:" + libre);
                 opciones += " " + servicio.Key + "=" + libre;
+                UrlServicios[servicio.Key] = "http://127.0.0.1:" + libre + "/";
             }
             File.WriteAllText(config, ajustes);
             servicios = Process.Start(new ProcessStartInfo("mono", Path.Combine(repo, "stubs", "Servicios", "bin", "Servicios.exe") + opciones) { UseShellExecute = false });

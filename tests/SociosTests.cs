@@ -16,11 +16,8 @@ namespace Tests
     {
         static SociosTests()
         {
-            // A current and a past points period, a current commission period, and the partner who sponsors the new ones.
-            Func<int, string> dia = d => DateTime.Now.AddDays(d).ToString("d/M/yyyy");
-            Sitio.Sql("INSERT INTO Periodo (nombre, fechaInicio, fechaFin) VALUES ('socios pasado', '1/1/2020', '31/1/2020'), ('socios actual', '" + dia(-5) + "', '" + dia(20) + "');" +
-                "INSERT INTO PeriodoComision (nombre, fechaInicio, fechaFin) VALUES ('socios actual', '" + dia(-5) + "', '" + dia(20) + "');" +
-                "INSERT INTO Cliente (idCliente, numeroDoc, usuario, clave, nombre, apellidoPat, tipoCliente) VALUES ('300', '71000300', 'BASE300', 'x', 'BASE', 'SOCIO', '01')");
+            // The partner who sponsors the new ones; the periods are the seeded ones.
+            Sitio.Sql("INSERT INTO Cliente (idCliente, numeroDoc, usuario, clave, nombre, apellidoPat, tipoCliente) VALUES ('300', '71000300', 'BASE300', 'x', 'BASE', 'SOCIO', '01')");
         }
 
         private static Dictionary<string, object> Socio(string doc, string usuario, string tipo, string patrocinador)
@@ -40,11 +37,13 @@ namespace Tests
             return (long)Sitio.Sql("SELECT COUNT(*) FROM " + tabla + " WHERE " + (tabla == "PorcentajeLineaCDR" ? "CDRPS" : tabla == "Cliente" ? "numeroDoc" : "DNICDR") + " = '" + doc + "'");
         }
 
-        /// <summary>The partner's rows in this class's periods: points, commission (all countries), retention.</summary>
+        /// <summary>The partner's rows in the seeded periods of this month and of the last one: points, commission (all countries), retention.</summary>
         private static string Filas(string doc)
         {
-            string comision = " WHERE idPeriodoComision IN (SELECT idPeriodoComision FROM PeriodoComision WHERE nombre LIKE 'socios%')";
-            return string.Join(",", new[] { "PeriodoCliente WHERE idPeriodo IN (SELECT idPeriodo FROM Periodo WHERE nombre LIKE 'socios%')",
+            Func<DateTime, string> mes = f => "'" + System.Globalization.CultureInfo.GetCultureInfo("es-ES").TextInfo.ToTitleCase(f.ToString("MMMM yyyy", System.Globalization.CultureInfo.GetCultureInfo("es-ES"))) + "'";
+            string nombres = " IN (" + mes(DateTime.Now.AddHours(-2)) + ", " + mes(DateTime.Now.AddHours(-2).AddMonths(-1)) + ")";
+            string comision = " WHERE idPeriodoComision IN (SELECT idPeriodoComision FROM PeriodoComision WHERE nombre" + nombres + ")";
+            return string.Join(",", new[] { "PeriodoCliente WHERE idPeriodo IN (SELECT idPeriodo FROM Periodo WHERE nombre" + nombres + ")",
                 "PeriodoComisionCliente" + comision, "RetencionSocio" + comision }.Select(t => Sitio.Sql("SELECT COUNT(*) FROM " + t + " AND numeroDoc = '" + doc + "'")));
         }
 

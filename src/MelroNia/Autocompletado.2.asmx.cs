@@ -10,19 +10,13 @@ namespace MelroNia
     using System.Web.Http.Cors;
     using Modelos;
     using static Modelos.Cliente.CDR;
-    using Modelos.kushkiV1;
-    using Modelos.TokenPE.Anulacion;
     using iTextSharp.text;
     using iTextSharp.text.pdf;
-    using Modelos.TokenPE.Registro;
-    using Modelos.StPeters;
     using System.Net;
     using RestRequest = RestSharp.RestRequest;
     using RestClient = RestSharp.RestClient;
-    using Modelos.Cliente.addCardForTransfer;
     using static Modelos.Compra;
-    using ClienteBaseDato;
-    using TorbeNex.Socket;
+    using static MelroNia.MetodosComunes;
     using System.Text.RegularExpressions;
     using System.Net.Http;
     using Modelos.TokenPE.Notification;
@@ -153,8 +147,9 @@ namespace MelroNia
         public void GenerarPDF(List<StockProductosRegistro> listaPR, string yachai, string monto, string tipoPedido, string idPedido)
         {
             MemoryStream msPdf = new MemoryStream();
+            Directory.CreateDirectory(Server.MapPath("~/pdf/"));
             FileStream fsPdf = new FileStream(Server.MapPath("~/pdf/YW-" + idPedido + ".pdf"), FileMode.Create);
-            Document doc = new Document(PageSize.LETTER, 20, 20, 20, 20);
+            Document doc = new Document(PageSize.Letter, 20, 20, 20, 20);
             PdfWriter write = PdfWriter.GetInstance(doc, fsPdf);
 
 
@@ -165,7 +160,7 @@ namespace MelroNia
 
             PdfPTable tabla = new PdfPTable(5);
             // Texto central
-            Paragraph textCentro = new Paragraph(String.Format("DETALLE DE PEDIDO"), new Font(Font.FontFamily.HELVETICA, 16f));
+            Paragraph textCentro = new Paragraph(String.Format("DETALLE DE PEDIDO"), new Font(Font.HELVETICA, 16f));
 
             textCentro.SpacingBefore = 200;
             textCentro.SpacingAfter = 0;
@@ -174,7 +169,7 @@ namespace MelroNia
 
             doc.Add(textCentro);
 
-            doc.Add(Chunk.NEWLINE);
+            doc.Add(Chunk.Newline);
 
             // Texto Derecho
             Paragraph text2 = new Paragraph(DateTime.Now.AddHours(-2).ToString());
@@ -187,15 +182,15 @@ namespace MelroNia
 
             doc.Add(new Paragraph("\n", fuente));
 
-            doc.Add(new Paragraph(String.Format("Yachai Wasi: " + yachai), new Font(Font.FontFamily.COURIER, 13f, 1)));
+            doc.Add(new Paragraph(String.Format("Yachai Wasi: " + yachai), new Font(Font.COURIER, 13f, 1)));
 
             doc.Add(new Paragraph("\n\n", fuente));
 
-            doc.Add(new Paragraph(String.Format("Monto Neto: " + monto), new Font(Font.FontFamily.COURIER, 13f, 1)));
+            doc.Add(new Paragraph(String.Format("Monto Neto: " + monto), new Font(Font.COURIER, 13f, 1)));
 
             doc.Add(new Paragraph("\n\n", fuente));
 
-            doc.Add(new Paragraph(String.Format("Tipo de Pedido: " + tipoPedido), new Font(Font.FontFamily.COURIER, 13f, 1)));
+            doc.Add(new Paragraph(String.Format("Tipo de Pedido: " + tipoPedido), new Font(Font.COURIER, 13f, 1)));
 
             doc.Add(new Paragraph("\n\n", fuente));
 
@@ -226,7 +221,7 @@ namespace MelroNia
         {
             bool response = false;
             string token = "YOUR_API_TOKEN";
-            var httpWebRequest = (HttpWebRequest)WebRequest.Create("https://api.peruapis.com/v1/ruc");
+            var httpWebRequest = (HttpWebRequest)WebRequest.Create(System.Configuration.ConfigurationManager.AppSettings["UrlRuc"]);
             httpWebRequest.Method = "POST";
             httpWebRequest.ContentType = "application/json";
             httpWebRequest.Headers.Add("Authorization", "Bearer " + token);

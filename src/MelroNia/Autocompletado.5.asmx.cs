@@ -14,18 +14,14 @@ using System.Web.UI;
 using Modelos;
 using static Modelos.Cliente;
 using static Modelos.Cliente.CDR;
-using Modelos.Constantes;
-using Modelos.Motivos;
 using Negocios;
+using static MelroNia.MetodosComunes;
 using NPOI.HSSF.Record.Chart;
 using System.Collections.Specialized;
-using Modelos.CategoriaNegocios;
 using System.Web.UI.WebControls;
 using System.Text;
-using Modelos.PaymentMethod;
 using System.Security.Policy;
 using static Org.BouncyCastle.Math.EC.ECCurve;
-using Modelos.Domain.CDR;
 using System.Net.Http.Headers;
 
 namespace MelroNia
@@ -132,7 +128,7 @@ namespace MelroNia
                 ListaProductosPC = Newtonsoft.Json.JsonConvert.SerializeObject(productosSaidsa);
 
                 resultado = ListaProductosPC;
-                urlSaidsa = "https://pedidos.example/webservices/pedidos.php";
+                urlSaidsa = System.Configuration.ConfigurationManager.AppSettings["UrlPedidos"];
 
                 WebClient client = new WebClient();
                 NameValueCollection postData = new NameValueCollection()
@@ -267,7 +263,7 @@ namespace MelroNia
                 ListaProductosPC = Newtonsoft.Json.JsonConvert.SerializeObject(productosSaidsa);
 
                 resultado = ListaProductosPC;
-                urlSaidsa = "https://pedidos.example/webservices/pedidos.php";
+                urlSaidsa = System.Configuration.ConfigurationManager.AppSettings["UrlPedidos"];
 
                 WebClient client = new WebClient();
                 NameValueCollection postData = new NameValueCollection()
@@ -328,7 +324,7 @@ namespace MelroNia
             string pathDefault = Server.MapPath("~/imagenes/CONCENTRADO_DE_NONI.png");
             string image = Conversor(pathDefault);
 
-            string urlSaidsa = "https://pedidos.example/webservices/pedidos.php";
+            string urlSaidsa = System.Configuration.ConfigurationManager.AppSettings["UrlPedidos"];
             WebClient client = new WebClient();
             NameValueCollection postData = new NameValueCollection()
             {
@@ -417,6 +413,7 @@ namespace MelroNia
         {
             // The file is named after the idop, so a repeated idop, including the "8989898"
             // sentinel, overwrites the earlier file.
+            Directory.CreateDirectory(Server.MapPath("~/recaudo/"));
             string fullPath = Path.Combine(Server.MapPath("~/recaudo/"), idop + ".csv");
 
             using (StreamWriter sw = File.CreateText(fullPath))
@@ -455,15 +452,14 @@ namespace MelroNia
             // Actualizamos en debito sumando con la compra en ambos periodos
             foreach (Periodo item in ListaIdPeriodo)
             {
-                
+                dniR = dni;
+                cantidadLado = 0;
 
                 if (packetesocio != "29")
                 {
                     List<string> ListaPadres = new List<string>();
 
-                    // Walks up the factor-commission chain until an empty dni. dniR is not reset
-                    // between periods, so after the first period it is already "" and later
-                    // periods add no parents. cantidadLado is not reset either.
+                    // Walks up the factor-commission chain until an empty dni, in each period.
                     while (dniR != "")
                     {
                         dniR = ClienteLN.getInstance().ListarFactorComision(dniR, item.idPeriodo);

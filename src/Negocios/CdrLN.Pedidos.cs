@@ -133,7 +133,8 @@ namespace Negocios
         {
             using (var cn = Conexion.getInstance().Conectar())
             {
-                return cn.Query<DatosCompraPE_IDOP>("SELECT COALESCE(c.direccion, '') AS Direccion, c.IdPeruShop, strftime('%d/%m/%Y', s.Fecha) AS FechaPedido " +
+                return cn.Query<DatosCompraPE_IDOP>("SELECT COALESCE(c.direccion, '') AS Direccion, c.IdPeruShop, strftime('%d/%m/%Y', s.Fecha) AS FechaPedido, " +
+                    "COALESCE(NULLIF(c.ruc, ''), c.numeroDoc) AS DocExtorno, COALESCE(c.apodo, '') AS RazonExtorno, COALESCE(c.direccion, '') AS DirExtorno " +
                     "FROM SolicitudCDR s JOIN Cliente c ON c.numeroDoc = s.DNICDR WHERE s.IdSolicitud = @idSolicitud", new { idSolicitud }).ToList();
             }
         }

@@ -61,13 +61,6 @@ namespace Negocios
 
         private const string MiembrosRed = "FROM Red JOIN PeriodoCliente pc ON pc.numeroDoc = Red.numeroDoc AND pc.idPeriodo = @idp JOIN Cliente c ON c.numeroDoc = Red.numeroDoc WHERE Red.Nivel > 0 ";
 
-        // The ten partners of the network who bought the most points (VP) in the period.
-        public List<TopVentas> Lista_TopVentas(string idCliente, int idPeriodo)
-        {
-            return ResumenRed<TopVentas>(idCliente, idPeriodo, "SELECT c.numeroDoc, " + ElementosTreeGridLN.NombreCliente + " AS Nombres, pc.VP AS Puntos " +
-                MiembrosRed + "AND pc.VP > 0 ORDER BY pc.VP DESC, c.numeroDoc LIMIT 10");
-        }
-
         // Those who sponsor the most active directs in the period.
         public List<TopPatrocinio> Lista_TopPatrocinio(string idCliente, int idPeriodo)
         {

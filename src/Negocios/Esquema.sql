@@ -263,6 +263,9 @@ CREATE TABLE IF NOT EXISTS RetencionSocio (
     Retencion DOUBLE
 );
 
+-- A purchase (Compra.CodCliente is stored as IdCliente). Estado: 1 waiting for its payment, 2 paid.
+-- TipoPago: '01' bank collection ticket (BBVA, ASBANC), '04' PagoEfectivo, '10' Tupay, others paid at the shop.
+-- IdopPeruShop: the order number the order web service gave; FechaPagada (yyyyMMdd) and NumOperacion: the bank's payment.
 CREATE TABLE IF NOT EXISTS Compra (
     Ticket TEXT PRIMARY KEY,
     IdCliente TEXT,
@@ -497,6 +500,43 @@ CREATE TABLE IF NOT EXISTS MontosValidacion (
 
 INSERT OR IGNORE INTO FechaPedidoComisionCDR (ID_Pedido, FechaInicio, FechaFin) VALUES (1, '', '');
 
+-- Autocompletado: registration, look-ups, reports, scheduled tasks and SMS
+-- Each run of the scheduled tasks Tarea1..7.
+CREATE TABLE IF NOT EXISTS EjecucionTarea (
+    IdEjecucion INTEGER PRIMARY KEY AUTOINCREMENT,
+    Tarea TEXT,
+    Fecha DATETIME
+);
+
+-- The SMS of the mass mailing waiting to be sent (Masivo).
+CREATE TABLE IF NOT EXISTS MensajeMasivo (
+    IdMensaje INTEGER PRIMARY KEY AUTOINCREMENT,
+    Numero TEXT,
+    Mensaje TEXT
+);
+
+-- The id the order web service gave to each invoicing holder (document or RUC).
+CREATE TABLE IF NOT EXISTS IdRuc (
+    Documento TEXT PRIMARY KEY,
+    IdRuc TEXT,
+    Fecha DATETIME
+);
+
+-- Each paid purchase's commission amount (Compra.montoComision) in the commission period of its payment (actualizarComisiones).
+CREATE TABLE IF NOT EXISTS ComisionCompra (
+    IdComision INTEGER PRIMARY KEY AUTOINCREMENT,
+    Documento TEXT,
+    FactorComision TEXT,
+    Patrocinador TEXT,
+    Paquete TEXT,
+    Monto DOUBLE,
+    IdTipoCompra TEXT,
+    TipoCliente TEXT,
+    IdPeriodoComision INTEGER,
+    IdPeriodo INTEGER,
+    FechaPago DATETIME
+);
+
 -- Pedidos y stock de los CDR: orders (solicitudes) with their products, payments by PagoEfectivo and Tupay
 -- A CDR that accepted the Yachai Wasi terms.
 CREATE TABLE IF NOT EXISTS AprobacionTerminosCDR (
@@ -581,7 +621,8 @@ CREATE TABLE IF NOT EXISTS DatosTupay (
     FechaNotificacion TEXT,
     Estado INTEGER DEFAULT 1,
     PaymentMethod TEXT,
-    PaymentType TEXT
+    PaymentType TEXT,
+    FechaPagada TEXT
 );
 
 -- Time limits by id (numeroDias, in hours): 4 a CDR's PagoEfectivo CIP, 10 a CDR's Tupay deposit.
@@ -625,6 +666,121 @@ INSERT OR IGNORE INTO Cliente (idCliente, numeroDoc, usuario, clave, nombre, apo
     ('99966698', '99966698', 'ALMACENPE', NULL, 'ALMACEN PERU', 'ALMACEN PERU', '1', '01', '01', '07', 'RedCovina'),
     ('00005874', '00005874', 'ALMACENBO', NULL, 'ALMACEN BOLIVIA', 'ALMACEN BOLIVIA', '1', '02', '02', '07', 'RedAndina'),
     ('00003', '00003', 'ALMACEN3', NULL, 'ALMACEN DEVOLUCIONES', 'ALMACEN DEVOLUCIONES', '1', '01', '01', '07', 'RedCovina');
+
+-- Autocompletado: purchases, bank collections, PagoEfectivo and Tupay deposits, points and commissions
+-- Points credited per points period (PeriodoCliente): PP the partner's own points, VR its network's, VG both, VPR the points of
+-- the partners whose commission factor it is, VIP its purchases' points; per commission period (PeriodoComisionCliente): VIP, Corazones.
+CREATE TABLE IF NOT EXISTS DetalleCompra (
+    IdDetalle INTEGER PRIMARY KEY AUTOINCREMENT,
+    Ticket TEXT,
+    CodigoProductoDC TEXT,
+    IdProductoPeruShop TEXT,
+    Cantidad INTEGER,
+    CantiPS INTEGER,
+    PrecioUnitario DOUBLE,
+    PrecioPS DOUBLE,
+    SubTotal DOUBLE,
+    Puntos DOUBLE,
+    PuntosPromocion DOUBLE,
+    Corazones DOUBLE,
+    LineaSend TEXT
+);
+
+-- Each call of the BBVA and ASBANC collection services.
+CREATE TABLE IF NOT EXISTS RequestBBVA (
+    IdRequest INTEGER PRIMARY KEY AUTOINCREMENT,
+    codigoOperacion TEXT,
+    numeroOperacion TEXT,
+    fechaOperacion TEXT,
+    horaOperacion TEXT,
+    codigo TEXT,
+    numeroReferenciaDeuda TEXT,
+    Fecha DATETIME,
+    Tipo TEXT
+);
+
+CREATE TABLE IF NOT EXISTS RequestASBANC (
+    IdRequest INTEGER PRIMARY KEY AUTOINCREMENT,
+    NumOperacionBanco TEXT,
+    Fecha TEXT,
+    Hora TEXT,
+    CanalPago TEXT,
+    FormaPago TEXT,
+    CodigoBanco TEXT,
+    IdConsulta TEXT,
+    Tipo TEXT,
+    Codigo TEXT
+);
+
+-- A purchase's PagoEfectivo CIP; FechaPagada and NumOperacion come with PagoEfectivo's notification.
+CREATE TABLE IF NOT EXISTS DatosPagoEfectivo (
+    Ticket TEXT,
+    IdCliente TEXT,
+    FechaCreacion DATETIME,
+    FechaExpiracion DATETIME,
+    CIP TEXT,
+    Monto DOUBLE,
+    CodeStatus TEXT,
+    FechaPagada TEXT,
+    NumOperacion TEXT
+);
+
+-- Delivery address of a purchase sent to the partner's door.
+CREATE TABLE IF NOT EXISTS DataDelivery (
+    Ticket TEXT,
+    PaisId TEXT,
+    DepartamentoId TEXT,
+    ProvinciaId TEXT,
+    DistritoId TEXT,
+    Direccion TEXT,
+    Referencia TEXT
+);
+
+-- Whether the paid purchases' job is running (one row).
+CREATE TABLE IF NOT EXISTS EstadoTarea (
+    Tarea TEXT PRIMARY KEY,
+    Estado INTEGER
+);
+
+-- Partners whose rank is to be recalculated for a period, after a purchase credited them.
+CREATE TABLE IF NOT EXISTS DatosRangoIndividual (
+    Documento TEXT,
+    IdPeriodo INTEGER,
+    UNIQUE (Documento, IdPeriodo)
+);
+
+-- The other time limits (hours): 3 PagoEfectivo and 9 Tupay for partners' purchases, 1 and 2 the shop's stock reservation,
+-- 5 call centre, 6 other payments.
+INSERT OR IGNORE INTO LimiteDias (IdLimite, Descripcion, numeroDias) VALUES (1, 'RESERVA STOCK', 24), (2, 'RESERVA STOCK PAGOEFECTIVO', 48),
+    (3, 'PAGOEFECTIVO SOCIOS', 48), (5, 'CALL CENTER', 24), (6, 'OTROS PAGOS', 48), (9, 'TUPAY SOCIOS', 48);
+
+-- Rangos y puntos: the ranks and the batches' log. PeriodoCliente also holds VQ the qualified volume, rango/idRango the
+-- period's rank, LineaCalificada the rank its line counts with, MaximoRango/IdMaximoRango the highest rank reached up to
+-- the period, idPatrocinador the sponsor's idCliente. The bonus batches write the Pais '01' row of PeriodoComisionCliente;
+-- EvalTiburon is the Tiburon evaluation (0, 1 or 2).
+-- EstadoTarea's lock flags of the rank batches: Tarea '3' points recalculation, '4' ranks, '5' individual ranks.
+-- The ranks, read highest first by the rank loops; a partner with PP 40 and two qualified directs is at least EMPRENDEDOR.
+CREATE TABLE IF NOT EXISTS DatosRango (
+    IdRango INTEGER PRIMARY KEY,
+    Nombre TEXT,
+    PuntajeRango INTEGER,
+    PP INTEGER,
+    PML INTEGER,
+    Num_Calificada INTEGER
+);
+
+INSERT OR IGNORE INTO DatosRango (IdRango, Nombre, PuntajeRango, PP, PML, Num_Calificada) VALUES
+    (1, 'EMPRENDEDOR', 0, 40, 0, 0), (2, 'BRONCE', 300, 40, 180, 0), (3, 'PLATA', 600, 40, 360, 0),
+    (4, 'ORO', 1500, 60, 900, 2), (5, 'ZAFIRO', 3000, 80, 1800, 2), (6, 'RUBI', 6000, 100, 3600, 3),
+    (7, 'ESMERALDA', 12000, 100, 7200, 3), (8, 'DIAMANTE', 25000, 100, 15000, 4);
+
+CREATE TABLE IF NOT EXISTS RecalculoMultinivel (
+    IdRecalculo INTEGER PRIMARY KEY AUTOINCREMENT,
+    Usuario TEXT,
+    Fecha DATETIME,
+    Accion TEXT,
+    Detalle TEXT
+);
 
 -- Documents, media and news: banners, information and marketing documents, pop-ups, collection files, logistics report, news
 CREATE TABLE IF NOT EXISTS ImagenesBanners (
@@ -692,24 +848,6 @@ CREATE TABLE IF NOT EXISTS Novedad (
     fecha TEXT
 );
 
--- Tienda: the shop's catalogue, cart rules and purchase types
--- A purchase's products (Compra.Estado: 1 waiting for payment, 2 paid; CodigoProductoDC the IdProductoxPais), as the purchases' area keeps them.
-CREATE TABLE IF NOT EXISTS DetalleCompra (
-    IdDetalle INTEGER PRIMARY KEY AUTOINCREMENT,
-    Ticket TEXT,
-    CodigoProductoDC TEXT,
-    IdProductoPeruShop TEXT,
-    Cantidad INTEGER,
-    CantiPS INTEGER,
-    PrecioUnitario DOUBLE,
-    PrecioPS DOUBLE,
-    SubTotal DOUBLE,
-    Puntos DOUBLE,
-    PuntosPromocion DOUBLE,
-    Corazones DOUBLE,
-    LineaSend TEXT
-);
-
 -- The products inside a bundle (Producto.Paquete = idPaquete).
 CREATE TABLE IF NOT EXISTS PaqueteNaturaDetalle (
     idPaquete TEXT,
@@ -720,13 +858,6 @@ CREATE TABLE IF NOT EXISTS PaqueteNaturaDetalle (
 CREATE TABLE IF NOT EXISTS TipoPago (
     idPago TEXT PRIMARY KEY,
     descripcion TEXT
-);
-
--- Time limits by id (numeroDias, in hours), as the purchases' area keeps them.
-CREATE TABLE IF NOT EXISTS LimiteDias (
-    IdLimite INTEGER PRIMARY KEY,
-    Descripcion TEXT,
-    numeroDias INTEGER
 );
 
 -- Minimum purchase per partner package; Packete '' is every other package.
@@ -758,44 +889,16 @@ CREATE TABLE IF NOT EXISTS DescuentoSocio (
     Puntos DOUBLE
 );
 
-CREATE TABLE IF NOT EXISTS ImagenesBanners (
-    Id INTEGER PRIMARY KEY AUTOINCREMENT,
-    Nombre TEXT,
-    Imagen TEXT,
-    Pais TEXT
-);
-
 INSERT OR IGNORE INTO Packete (IdPackete, Codigo, _Packete, Descuento, Puntos) VALUES
     (30, '30', 'Consumo', '0.15', 0), (41, '41', 'Paquete 20%', '0.20', 100), (42, '42', 'Paquete 25%', '0.25', 200), (43, '43', 'Paquete 30%', '0.30', 300);
 
 INSERT OR IGNORE INTO TipoPago (idPago, descripcion) VALUES ('01', 'DEPOSITO BANCARIO'), ('04', 'PAGOEFECTIVO'), ('10', 'TUPAY');
-
--- The other time limits (hours): 3 PagoEfectivo and 9 Tupay for partners' purchases, 1 and 2 the shop's stock reservation,
--- 5 call centre, 6 other payments.
-INSERT OR IGNORE INTO LimiteDias (IdLimite, Descripcion, numeroDias) VALUES (1, 'RESERVA STOCK', 24), (2, 'RESERVA STOCK PAGOEFECTIVO', 48),
-    (3, 'PAGOEFECTIVO SOCIOS', 48), (5, 'CALL CENTER', 24), (6, 'OTROS PAGOS', 48), (9, 'TUPAY SOCIOS', 48);
 
 INSERT OR IGNORE INTO MinimoCompra (Packete, puntaje, monto) VALUES ('', 10, 30);
 
 INSERT INTO PorcentajeVD (MontoMinimo, Porcentaje) SELECT 0, 0.15 WHERE NOT EXISTS (SELECT 1 FROM PorcentajeVD);
 
 INSERT INTO PrecioDelivery (Departamento, Provincia, Distrito, PrecioBase, PrecioKilo) SELECT '0115', '', '', 10, 2 WHERE NOT EXISTS (SELECT 1 FROM PrecioDelivery);
-
--- Comisiones, rangos y red
--- The ranks, read highest first by the rank loops; a partner with PP 40 and two qualified directs is at least EMPRENDEDOR.
-CREATE TABLE IF NOT EXISTS DatosRango (
-    IdRango INTEGER PRIMARY KEY,
-    Nombre TEXT,
-    PuntajeRango INTEGER,
-    PP INTEGER,
-    PML INTEGER,
-    Num_Calificada INTEGER
-);
-
-INSERT OR IGNORE INTO DatosRango (IdRango, Nombre, PuntajeRango, PP, PML, Num_Calificada) VALUES
-    (1, 'EMPRENDEDOR', 0, 40, 0, 0), (2, 'BRONCE', 300, 40, 180, 0), (3, 'PLATA', 600, 40, 360, 0),
-    (4, 'ORO', 1500, 60, 900, 2), (5, 'ZAFIRO', 3000, 80, 1800, 2), (6, 'RUBI', 6000, 100, 3600, 3),
-    (7, 'ESMERALDA', 12000, 100, 7200, 3), (8, 'DIAMANTE', 25000, 100, 15000, 4);
 
 -- The new plan's bonuses by level: Bono 'AFILIACION', 'LIDERAZGO', 'GENERACION' or 'SUPERGENERACION'.
 CREATE TABLE IF NOT EXISTS ComisionBono (

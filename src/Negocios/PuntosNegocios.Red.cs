@@ -167,12 +167,6 @@ namespace Negocios
                 "WHERE pc.patrocinador = @documento AND pc.idPeriodo = @idp", new { documento, idp = MostrarIdPeriodoPuntosActivo() });
         }
 
-        // The ranks from the highest: the first one a partner meets is its rank.
-        public List<DatosRango> ListaCalculaRango()
-        {
-            return Lista<DatosRango>("SELECT * FROM DatosRango ORDER BY IdRango DESC");
-        }
-
         public bool ActualizarVQ(string documento, double VQ)
         {
             using (var cn = Conexion.getInstance().Conectar())
@@ -180,12 +174,6 @@ namespace Negocios
                 return cn.Execute("UPDATE PeriodoCliente SET VQ = @VQ WHERE numeroDoc = @documento AND idPeriodo = @idp",
                     new { documento, VQ, idp = MostrarIdPeriodoPuntosActivo() }) > 0;
             }
-        }
-
-        // Active directs: those the partner sponsors with 40 PP or more in the period.
-        public int ListaGenerarPPDirectosPeriodo(string documento, int idPeriodo)
-        {
-            return Uno<int>("SELECT COUNT(*) FROM PeriodoCliente WHERE patrocinador = @documento AND idPeriodo = @idPeriodo AND PP >= 40", new { documento, idPeriodo });
         }
 
         // ListadoActividad: the last six points periods up to the open one, and the PP of each line in them.

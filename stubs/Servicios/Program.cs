@@ -1,6 +1,7 @@
 // Stand-ins for the outside services the site talks to, on 127.0.0.1; each keeps what it receives under carpeta=<folder>.
-//   mono Servicios.exe carpeta=<folder> smtp=<port> logistica=<port>
+//   mono Servicios.exe carpeta=<folder> smtp=<port> pedidos=<port> pagoefectivo=<port> tupay=<port> ruc=<port> logistica=<port> sms=<port>
 // smtp: the mail server atc.aspx sends through (correo.example:25 in the first commit), see Smtp.cs.
+// ruc: the RUC look-up (api.peruapis.com), see Ruc.cs. sms: the altiria SMS API, see Sms.cs.
 // pedidos, pagoefectivo, tupay: the order web service, PagoEfectivo and the Tupay API, see Pedidos.cs, PagoEfectivo.cs, Tupay.cs.
 // logistica: the logistics API (logistica.example in the first commit), see Logistica.cs.
 using System;
@@ -20,6 +21,14 @@ namespace Servicios
             if (opciones.ContainsKey("smtp"))
             {
                 new Smtp(int.Parse(opciones["smtp"]), Path.Combine(carpeta, "correo")).Iniciar();
+            }
+            if (opciones.ContainsKey("ruc"))
+            {
+                new Ruc(int.Parse(opciones["ruc"]), Path.Combine(carpeta, "ruc")).Iniciar();
+            }
+            if (opciones.ContainsKey("sms"))
+            {
+                new Sms(int.Parse(opciones["sms"]), Path.Combine(carpeta, "sms")).Iniciar();
             }
             if (opciones.ContainsKey("pedidos"))
             {
