@@ -57,12 +57,13 @@ namespace Negocios
             }
         }
 
+        // Partners with a paid purchase.
         public List<Cliente> ListarClienteConCompras()
         {
             using (var cn = Conexion.getInstance().Conectar())
             {
                 return cn.Query<Cliente>("SELECT idCliente, numeroDoc, tipoCliente, FechaRegistro FROM Cliente c WHERE " + TiposSocio +
-                    " AND IFNULL(FechaRegistro, '') <> '' AND EXISTS (SELECT 1 FROM Compra k WHERE k.IdCliente = c.idCliente)").ToList();
+                    " AND IFNULL(FechaRegistro, '') <> '' AND EXISTS (SELECT 1 FROM Compra k WHERE k.IdCliente = c.idCliente AND k.Estado = 2)").ToList();
             }
         }
 
