@@ -209,8 +209,7 @@ namespace Tests
         [Fact]
         public void Bonos_de_mercadeo_escolaridad_y_bronce()
         {
-            string hoy = DateTime.Now.ToString("d/M/yyyy");
-            Socio("1612M", "", hoy);
+            Socio("1612M", "", "1/1/2020");
             Compra("1612M");
             for (int i = 1; i <= 4; i++) Puntos(Activo - 5 + i, "1612M", "", 50, vg: 400 + 100 * i, idRango: i % 2 == 0 ? 2 : 1);
             Puntos(Activo, "1612D1", "1612M", 50);

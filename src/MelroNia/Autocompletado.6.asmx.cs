@@ -492,7 +492,7 @@ namespace MelroNia
                 while (c < (ListaPeriodo.Count))
                 {
                     DateTime fechaFin = DateTime.ParseExact(ListaPeriodo[c].fechaFin, "d/M/yyyy", CultureInfo.InvariantCulture);
-                    if (fechaRegistro > fechaFin)
+                    if (fechaRegistro <= fechaFin)
                     {
                         Puntos = PuntosNegocios.getInstance().ObtenerPuntosXFechas(cliente.numeroDoc, ListaPeriodo[c].fechaInicio, ListaPeriodo[c].fechaFin);
                     }
