@@ -214,10 +214,17 @@ namespace Tests
             for (int i = 1; i <= 4; i++) Puntos(Activo - 5 + i, "1612M", "", 50, vg: 400 + 100 * i, idRango: i % 2 == 0 ? 2 : 1);
             Puntos(Activo, "1612D1", "1612M", 50);
             Puntos(Activo, "1612D2", "1612M", 50);
+            // One who had the schooling bonus in an earlier period gets the lower amount.
+            Socio("1612R", "", "1/1/2020");
+            Compra("1612R");
+            Sitio.Sql($"INSERT INTO PeriodoComisionCliente (idPeriodoComision, Pais, idCliente, numeroDoc, COMESCOLARIDAD) VALUES ({Activo - 1}, '01', 'c1612R', '1612R', 800)");
+            Puntos(Activo, "1612R1", "1612R", 50);
+            Puntos(Activo, "1612R2", "1612R", 50);
             Assert.Equal("2xx", Llamar("ActualizarBonoMercadeo").Value<string>());
             Assert.Equal(700d, Comision("COMMERCADEO", "1612M"));
             Assert.Equal("2xx", Llamar("ActualizarBonoEscolaridad").Value<string>());
             Assert.Equal(800d, Comision("COMESCOLARIDAD", "1612M"));
+            Assert.Equal(500d, Comision("COMESCOLARIDAD", "1612R"));
             Assert.Equal("2xx", Llamar("ActualizarBonoBronce").Value<string>());
             Assert.Equal(150d, Comision("COMBRONCE", "1612M"));
         }
