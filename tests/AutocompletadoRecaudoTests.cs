@@ -211,7 +211,7 @@ namespace Tests
             Assert.Equal(new[] { "60,60", "0,0", "60,60" }, new[] { Puntos("71500011", "PP"), Puntos("71500011", "VR"), Puntos("71500011", "VG") });
             Assert.Equal(new[] { "0,0", "60,60", "60,60", "60,60" }, new[] { Puntos("71500010", "PP"), Puntos("71500010", "VR"), Puntos("71500010", "VG"), Puntos("71500010", "VPR") });
             Assert.Equal(new[] { 100d, 100d, 2d }, new[] { Total("PeriodoCliente", "VIP", "71500011"), Total("PeriodoComisionCliente", "VIP", "71500011"), Total("PeriodoComisionCliente", "Corazones", "71500011") });
-            Assert.Equal(2L, Valor("SELECT COUNT(*) FROM DatosRangoIndividual WHERE Documento = '71500011' AND IdPeriodo IN (SELECT idPeriodo FROM PeriodoCliente WHERE numeroDoc = '71500011' AND PP > 0)"));
+            Assert.Equal(Valor("SELECT COUNT(*) FROM PeriodoCliente WHERE numeroDoc = '71500011' AND PP > 0"), Valor("SELECT COUNT(*) FROM DatosRangoIndividual WHERE Documento = '71500011'"));
         }
 
         [Fact]
