@@ -224,11 +224,17 @@ namespace Tests
             Compra("T1500022", "71500022", "04", 50, "05", 30, 20);
             Compra("T1500023", "71500023", "04", 50, "29", 30, 20);
             Sitio.Sql("INSERT INTO DatosPagoEfectivo (Ticket, IdCliente, CIP, Monto) VALUES ('T1500022', '71500022', '1500022', 50), ('T1500023', '71500023', '1500023', 50)");
+            // And a bank collection ticket paid through ASBANC: its deposit is registered in the order web service.
+            Compra("T1500024", "71500020", "01", 40);
+            Json("PagoASBANC", new { NotificarPago = new { IdConsulta = "T1500024", CanalPago = "AG", FormaPago = "EF", CodigoBanco = "002", NumOperacionBanco = "9024" } });
             foreach (string cip in new[] { "1500022", "1500023" })
                 Assert.True((bool)Json("Notificacion", new { eventType = "cip.paid", operationNumber = "OP" + cip, data = new { cip, paymentDate = "2027-01-01 10:00:00", transactionCode = "T" + cip } })["d"]);
 
             Json("ObtenerIDOP_Puntos_Comision", new { prueba = "" });
             Assert.Equal(2L, Valor("SELECT COUNT(*) FROM Compra WHERE Ticket IN ('T1500022', 'T1500023') AND IdopPeruShop <> '' AND Estado = 2"));
+            Assert.Equal("123456", Valor("SELECT IdopPeruShop FROM Compra WHERE Ticket = 'T1500024'"));
+            Assert.Contains("\"a\":\"pDepositos\",\"idc\":\"227\",\"validado\":\"1\",\"nrodoc\":\"235662\",\"fechadep\":\"" + DateTime.Now.AddHours(-2).ToString("yyyy/MM/dd") + "\",\"monto\":\"40\"",
+                File.ReadAllText(Path.Combine(Sitio.raiz, "pedidos", "recibidos.txt")));
             // Package 05: the first factor gets only group volume, the next one network points too; the sponsor gets the own points.
             Assert.Equal(new[] { "20,20", "20,20" }, new[] { Puntos("71500022", "PP"), Puntos("71500022", "VG") });
             Assert.Equal(new[] { "0,0", "20,20" }, new[] { Puntos("71500021", "VR"), Puntos("71500021", "VG") });
