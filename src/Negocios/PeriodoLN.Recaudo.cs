@@ -2,25 +2,19 @@ using Dapper;
 using Modelos;
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.Linq;
 
 namespace Negocios
 {
     public partial class PeriodoLN
     {
-        private static DateTime Dia(string fecha)
-        {
-            return DateTime.ParseExact(fecha, "d/M/yyyy", CultureInfo.InvariantCulture);
-        }
-
         // The points periods whose dates (d/M/yyyy, the whole last day) hold the date.
         public List<Periodo> ListarIdPeriodoPuntosFecha(DateTime fecha)
         {
             using (var cn = Conexion.getInstance().Conectar())
             {
                 return cn.Query<Periodo>("SELECT idPeriodo, nombre, fechaInicio, fechaFin FROM Periodo ORDER BY idPeriodo").ToList()
-                    .Where(p => Dia(p.fechaInicio) <= fecha && fecha < Dia(p.fechaFin).AddDays(1)).ToList();
+                    .Where(p => Fecha(p.fechaInicio) <= fecha && fecha < Fecha(p.fechaFin).AddDays(1)).ToList();
             }
         }
 
@@ -32,7 +26,7 @@ namespace Negocios
                 string inicio = cn.ExecuteScalar<string>("SELECT fechaInicio FROM PeriodoComision WHERE idPeriodoComision = @idPeriodo", new { idPeriodo });
                 if (inicio == null) return 0;
                 return cn.Query<Periodo>("SELECT idPeriodoComision, fechaInicio, fechaFin FROM PeriodoComision ORDER BY idPeriodoComision").ToList()
-                    .Where(p => Dia(p.fechaInicio) <= Dia(inicio) && Dia(inicio) <= Dia(p.fechaFin)).Select(p => p.idPeriodoComision).FirstOrDefault();
+                    .Where(p => Fecha(p.fechaInicio) <= Fecha(inicio) && Fecha(inicio) <= Fecha(p.fechaFin)).Select(p => p.idPeriodoComision).FirstOrDefault();
             }
         }
     }
