@@ -158,8 +158,9 @@ namespace Tests
             Assert.DoesNotContain(filas, f => f[0] == "T1451" || f[0] == "T1452");
 
             Assert.Equal("ok", (string)Llamar("CrearArchivoInterop", new { prueba = "" }));
-            string interop = Directory.GetFiles(Archivo("recaudo", "Descarga")).Where(f => f != Archivo("recaudo", "Descarga", (string)npoi[0])).OrderBy(File.GetLastWriteTime).Last();
-            Assert.Equal(Filas(Archivo("recaudo", "Descarga", (string)npoi[0])).Select(f => string.Join("|", f)), Filas(interop).Select(f => string.Join("|", f)));
+            // Both name the file by the second they run in, so the interop one may take the NPOI one's place.
+            string interop = Directory.GetFiles(Archivo("recaudo", "Descarga")).OrderBy(File.GetLastWriteTime).Last();
+            Assert.Equal(filas.Select(f => string.Join("|", f)), Filas(interop).Select(f => string.Join("|", f)));
         }
 
         [Fact]

@@ -369,19 +369,11 @@ namespace GarveLor
                 string json = Newtonsoft.Json.JsonConvert.SerializeObject(obj);
                 streamWriter.Write(json);
             }
+            var httpResponse = (HttpWebResponse)req.GetResponse();
             var result = "";
-            try
+            using (var streamReader = new StreamReader(httpResponse.GetResponseStream()))
             {
-                var httpResponse = (HttpWebResponse)req.GetResponse();
-                using (var streamReader = new StreamReader(httpResponse.GetResponseStream()))
-                {
-                    result = streamReader.ReadToEnd();
-                }
-            }
-            catch (WebException ex)
-            {
-                // The order is already kept; a PDF that could not be made doesn't undo it.
-                result = ex.Message;
+                result = streamReader.ReadToEnd();
             }
         }
 
