@@ -256,11 +256,17 @@ namespace Tests
             foreach (long id in new[] { pedido, linea })
                 Json("Notificacion", new { eventType = "cip.paid", operationNumber = "OP" + id, data = new { cip = "2" + id, paymentDate = "2027-01-01 10:00:00", transactionCode = id.ToString() } });
             Assert.Equal(2L, Valor($"SELECT COUNT(*) FROM DatosPagoEfectivoCDR WHERE IdDatos IN ({pedido}, {linea}) AND Pagado = 1"));
+            // A Tupay order (type 16) paid in the stand-in.
+            long tupay = Pedido("71500030", "16", 1, 60);
+            int deposito = (int)JObject.Parse(Enviar(Ajuste("UrlTupay") + "/v3/deposits", new { Amount = 60, Currency = "PEN", Payer = new { Document = "71500030" } }))["deposit_id"];
+            Sitio.Sql($"INSERT INTO DatosTupay_CDR (IdSolicitud_CDR, DNI_CDR, DepositID, Monto, Status, Reference) VALUES ('{tupay}', '71500030', {deposito}, 60, 'CREATED', 'REF{deposito}')");
+            Enviar(Ajuste("UrlTupay") + "/v3/deposits/" + deposito + "/pagar", new { });
+            Json("NotificationTupay", new { deposit_id = deposito });
 
             Assert.Equal("OK", (string)Json("ProcesamientoComprasCDR", new { prueba = "" })["d"]);
-            Assert.Equal(2L, Valor($"SELECT COUNT(*) FROM SolicitudCDR WHERE IdSolicitud IN ({pedido}, {linea}) AND IDOP GLOB '5[0-9]*'"));
-            // Type 1: the investment and the boxes in units (2 x 6); type 9: the credit line (12 x CDR price 10).
-            Assert.Equal(12L, Stock("71500030"));
+            Assert.Equal(3L, Valor($"SELECT COUNT(*) FROM SolicitudCDR WHERE IdSolicitud IN ({pedido}, {linea}, {tupay}) AND IDOP GLOB '5[0-9]*'"));
+            // Type 1: the investment and the boxes in units (2 x 6); type 16: its units; type 9: the credit line (12 x CDR price 10).
+            Assert.Equal(13L, Stock("71500030"));
             Assert.Equal(120d, Convert.ToDouble(Valor("SELECT SUM(Monto) FROM InversionCDR WHERE DNICDR = '71500030' AND TipoCompra = 1")));
             Assert.Equal(120d, Convert.ToDouble(Valor("SELECT SUM(LineaCredito) FROM ComisionLineaCDR WHERE DniCDR = '71500030'")));
         }
