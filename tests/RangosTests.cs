@@ -116,6 +116,22 @@ namespace Tests
         }
 
         [Fact]
+        public void RecalculoPuntajes_vuelve_a_acreditar_las_compras_del_periodo_y_calcula_los_rangos()
+        {
+            string hoy = DateTime.Now.ToString("d/M/yyyy");
+            Socio("1615S", "", hoy);
+            Socio("1615B", "1615S", hoy);
+            Sitio.Sql($"INSERT INTO PeriodoCliente (idPeriodo, idCliente, numeroDoc, factorComision, patrocinador, PP) VALUES " +
+                $"({Activo}, 'c1615S', '1615S', '', '', 0), ({Activo}, 'c1615B', '1615B', '1615S', '1615S', 999)");
+            Compra("1615B");
+            Llamar("RecalculoPuntajes", new { });
+            Assert.Equal("60 60 EMPRENDEDOR", Valor($"SELECT CAST(PP AS INTEGER) || ' ' || CAST(VIP AS INTEGER) || ' ' || rango FROM PeriodoCliente WHERE numeroDoc = '1615B' AND idPeriodo = {Activo}"));
+            Assert.Equal("60 60 60 NO ACTIVO", Valor($"SELECT CAST(VR AS INTEGER) || ' ' || CAST(VG AS INTEGER) || ' ' || CAST(VPR AS INTEGER) || ' ' || rango FROM PeriodoCliente WHERE numeroDoc = '1615S' AND idPeriodo = {Activo}"));
+            Assert.Equal("FIN PUNTAJE " + Activo + " OK", Valor("SELECT Accion || ' ' || Detalle FROM RecalculoMultinivel WHERE Accion LIKE '%PUNTAJE%' ORDER BY IdRecalculo DESC LIMIT 1"));
+            Assert.Equal(0L, Valor("SELECT Estado FROM EstadoTarea WHERE Tarea = '3'"));
+        }
+
+        [Fact]
         public void ActualizarMaximoRango_guarda_el_mayor_rango_alcanzado()
         {
             Puntos(Activo - 2, "1606", "", 50, idRango: 3);
@@ -193,16 +209,22 @@ namespace Tests
         [Fact]
         public void Bonos_de_mercadeo_escolaridad_y_bronce()
         {
-            string hoy = DateTime.Now.ToString("d/M/yyyy");
-            Socio("1612M", "", hoy);
+            Socio("1612M", "", "1/1/2020");
             Compra("1612M");
             for (int i = 1; i <= 4; i++) Puntos(Activo - 5 + i, "1612M", "", 50, vg: 400 + 100 * i, idRango: i % 2 == 0 ? 2 : 1);
             Puntos(Activo, "1612D1", "1612M", 50);
             Puntos(Activo, "1612D2", "1612M", 50);
+            // One who had the schooling bonus in an earlier period gets the lower amount.
+            Socio("1612R", "", "1/1/2020");
+            Compra("1612R");
+            Sitio.Sql($"INSERT INTO PeriodoComisionCliente (idPeriodoComision, Pais, idCliente, numeroDoc, COMESCOLARIDAD) VALUES ({Activo - 1}, '01', 'c1612R', '1612R', 800)");
+            Puntos(Activo, "1612R1", "1612R", 50);
+            Puntos(Activo, "1612R2", "1612R", 50);
             Assert.Equal("2xx", Llamar("ActualizarBonoMercadeo").Value<string>());
             Assert.Equal(700d, Comision("COMMERCADEO", "1612M"));
             Assert.Equal("2xx", Llamar("ActualizarBonoEscolaridad").Value<string>());
             Assert.Equal(800d, Comision("COMESCOLARIDAD", "1612M"));
+            Assert.Equal(500d, Comision("COMESCOLARIDAD", "1612R"));
             Assert.Equal("2xx", Llamar("ActualizarBonoBronce").Value<string>());
             Assert.Equal(150d, Comision("COMBRONCE", "1612M"));
         }
