@@ -313,6 +313,9 @@ CREATE TABLE IF NOT EXISTS Compra (
     FechaPagada TEXT,
     NumOperacion TEXT,
     FechaEnvioPS DATETIME
+    Despacho TEXT,
+    MontoAPagar DOUBLE,
+    FechaPago DATETIME
 );
 
 CREATE TABLE IF NOT EXISTS DatosPersonalesCDR (
