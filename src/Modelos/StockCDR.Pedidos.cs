@@ -30,6 +30,7 @@ namespace Modelos
     {
         public string codigo { get; set; }
         public string PS { get; set; }
+        public string nombre { get; set; }
         public string imgP { get; set; }
         public string cantidad { get; set; }
         public string idProductoPais { get; set; }

@@ -313,9 +313,6 @@ CREATE TABLE IF NOT EXISTS Compra (
     FechaPagada TEXT,
     NumOperacion TEXT,
     FechaEnvioPS DATETIME
-    Despacho TEXT,
-    MontoAPagar DOUBLE,
-    FechaPago DATETIME
 );
 
 CREATE TABLE IF NOT EXISTS DatosPersonalesCDR (

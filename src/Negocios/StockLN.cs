@@ -19,9 +19,13 @@ namespace Negocios
             return objStock;
         }
 
+        // The CDR that serves each store: CDRPS is the store's code (IdPeruShop), as the shop's store combo holds it.
         public List<StockCDR> ListarCDRStock()
         {
-            return ListarCDR();
+            using (var cn = Conexion.getInstance().Conectar())
+            {
+                return cn.Query<StockCDR>("SELECT numeroDoc AS DNICDR, IdPeruShop AS CDRPS, paisTienda AS Pais FROM Cliente WHERE tipoCliente = '07' ORDER BY apodo").ToList();
+            }
         }
 
         public List<StockCDR> ListarCDR()

@@ -28,6 +28,7 @@ namespace Servicios
             if (opciones.ContainsKey("sms"))
             {
                 new Sms(int.Parse(opciones["sms"]), Path.Combine(carpeta, "sms")).Iniciar();
+            }
             if (opciones.ContainsKey("pedidos"))
             {
                 new Pedidos(int.Parse(opciones["pedidos"]), Path.Combine(carpeta, "pedidos")).Iniciar();
