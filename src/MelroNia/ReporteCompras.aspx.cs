@@ -1507,7 +1507,7 @@ namespace MelroNia
                 var tipo = (tipoCliente == "11" || local == "DeliveryCovina") ? "1" : "2";
 
                 #region Enviar pedido a ventas directas
-                string url = "https://pedidos.example/webservices/pedidos.php";
+                string url = System.Configuration.ConfigurationManager.AppSettings["UrlPedidos"];
                 var myWebClient = new WebClient();
                 var pars = new NameValueCollection();
                 pars.Add("a", "pCatalogo");

@@ -37,6 +37,7 @@ namespace Modelos
         public bool controlStock { get; set; }
         public bool prodPromo { get; set; }
         public string subTotal { get; set; }
+        public double precio { get; set; }
     }
 
     public class ProductosCantidad

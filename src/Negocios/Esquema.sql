@@ -778,3 +778,31 @@ CREATE TABLE IF NOT EXISTS RecalculoMultinivel (
     Accion TEXT,
     Detalle TEXT
 );
+
+-- Ventas: call-centre orders and QR-paid orders
+-- The customer of a call-centre order (Compra.idTipoCompra '28'), filled in by the operator after the order is registered.
+CREATE TABLE IF NOT EXISTS DatosPedidoCall (
+    Ticket TEXT PRIMARY KEY,
+    Nombres TEXT,
+    Apellidos TEXT,
+    Celular TEXT,
+    Correo TEXT,
+    Tipo_Documento TEXT,
+    Documento TEXT,
+    Direccion TEXT,
+    Referencia TEXT,
+    Latitud TEXT,
+    Longitud TEXT,
+    Doc_Comprobante TEXT,
+    Tipo_Comprobante TEXT,
+    Tipo_Pago TEXT
+);
+
+-- The QR payment of a purchase paid by QR (GestionarPedidosQR lists the purchases that have one).
+CREATE TABLE IF NOT EXISTS DatosQR (
+    Ticket TEXT PRIMARY KEY,
+    Celular TEXT,
+    NumOperacion TEXT,
+    Monto DOUBLE,
+    FechaPago DATETIME
+);
