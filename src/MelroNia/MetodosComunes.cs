@@ -64,7 +64,7 @@ namespace MelroNia
             JavaScriptSerializer js = new JavaScriptSerializer();
 
             Cliente.CDR.ListaCDRPuntoVenta listaPS = js.Deserialize<Cliente.CDR.ListaCDRPuntoVenta>(responserequest);
-            foreach (object[] c in (List<object>)listaPS.puntos)
+            foreach (System.Collections.IList c in (List<object>)listaPS.puntos)
             {
 
                 var puntoVenta = new Cliente.CDR.DatoSeriePS();

@@ -24,7 +24,7 @@ namespace Negocios
         {
             using (var cn = Conexion.getInstance().Conectar())
             {
-                return cn.Query<StockCDR>("SELECT numeroDoc AS DNICDR, IdPeruShop AS CDRPS, paisTienda AS Pais FROM Cliente WHERE tipoCliente = '07' ORDER BY apodo").ToList();
+                return cn.Query<StockCDR>("SELECT numeroDoc AS DNICDR, IFNULL(IdPeruShop, '') AS CDRPS, paisTienda AS Pais FROM Cliente WHERE tipoCliente = '07' ORDER BY apodo").ToList();
             }
         }
 
