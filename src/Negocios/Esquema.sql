@@ -201,17 +201,33 @@ INSERT INTO Periodo (nombre, fechaInicio, fechaFin) SELECT nombre, fechaInicio, 
 
 INSERT INTO PeriodoComision (nombre, fechaInicio, fechaFin) SELECT nombre, fechaInicio, fechaFin FROM Periodo WHERE NOT EXISTS (SELECT 1 FROM PeriodoComision) ORDER BY idPeriodo;
 
--- A partner's row in each points period.
+-- A partner's row in each points period, with its points (PP personal points, VP personal volume, VR network volume,
+-- VG general volume, VQ qualified volume) and its rank in that period.
 CREATE TABLE IF NOT EXISTS PeriodoCliente (
     idPeriodo INTEGER,
     idCliente TEXT,
     numeroDoc TEXT,
     factorComision TEXT,
     tipoCliente TEXT,
-    patrocinador TEXT
+    patrocinador TEXT,
+    PP DOUBLE DEFAULT 0,
+    VP DOUBLE DEFAULT 0,
+    VIP DOUBLE DEFAULT 0,
+    VR DOUBLE DEFAULT 0,
+    VG DOUBLE DEFAULT 0,
+    VPR DOUBLE DEFAULT 0,
+    VQ DOUBLE DEFAULT 0,
+    rango TEXT DEFAULT 'NO ACTIVO',
+    idRango INTEGER DEFAULT 0,
+    MaximoRango TEXT DEFAULT '',
+    idPatrocinador TEXT,
+    LineaCalificada INTEGER DEFAULT 0,
+    IdMaximoRango INTEGER DEFAULT 0
 );
 
--- A partner's rows in each commission period: Pais '01' general, '02' Bolivia, '08' EEUU.
+-- A partner's rows in each commission period: Pais '01' general, '02' Bolivia, '08' EEUU; the commissions credited:
+-- unilevel (COMUNI, by level NIVEL1-5), affiliation (COMAFI, by level AFI1-5), bronze, marketing and schooling bonuses;
+-- VIP the purchases' points and Corazones their hearts.
 CREATE TABLE IF NOT EXISTS PeriodoComisionCliente (
     idPeriodoComision INTEGER,
     Pais TEXT,
@@ -219,7 +235,25 @@ CREATE TABLE IF NOT EXISTS PeriodoComisionCliente (
     numeroDoc TEXT,
     factorComision TEXT,
     patrocinador TEXT,
-    tipoCliente TEXT
+    tipoCliente TEXT,
+    COMUNI DOUBLE DEFAULT 0,
+    NIVEL1 DOUBLE DEFAULT 0,
+    NIVEL2 DOUBLE DEFAULT 0,
+    NIVEL3 DOUBLE DEFAULT 0,
+    NIVEL4 DOUBLE DEFAULT 0,
+    NIVEL5 DOUBLE DEFAULT 0,
+    COMAFI DOUBLE DEFAULT 0,
+    AFI1 DOUBLE DEFAULT 0,
+    AFI2 DOUBLE DEFAULT 0,
+    AFI3 DOUBLE DEFAULT 0,
+    AFI4 DOUBLE DEFAULT 0,
+    AFI5 DOUBLE DEFAULT 0,
+    COMBRONCE DOUBLE DEFAULT 0,
+    COMMERCADEO DOUBLE DEFAULT 0,
+    COMESCOLARIDAD DOUBLE DEFAULT 0,
+    VIP DOUBLE DEFAULT 0,
+    Corazones DOUBLE DEFAULT 0,
+    EvalTiburon INTEGER DEFAULT 0
 );
 
 CREATE TABLE IF NOT EXISTS RetencionSocio (
@@ -229,15 +263,59 @@ CREATE TABLE IF NOT EXISTS RetencionSocio (
     Retencion DOUBLE
 );
 
+-- A purchase (Compra.CodCliente is stored as IdCliente). Estado: 1 waiting for its payment, 2 paid.
+-- TipoPago: '01' bank collection ticket (BBVA, ASBANC), '04' PagoEfectivo, '10' Tupay, others paid at the shop.
+-- IdopPeruShop: the order number the order web service gave; FechaPagada (yyyyMMdd) and NumOperacion: the bank's payment.
 CREATE TABLE IF NOT EXISTS Compra (
     Ticket TEXT PRIMARY KEY,
     IdCliente TEXT,
+    DireccionRUC TEXT,
+    IdopPeruShop TEXT,
+    Cantidad INTEGER,
+    MontoTotal DOUBLE,
+    PuntosTotal DOUBLE,
+    Corazones DOUBLE,
+    PuntosTotalPromo DOUBLE,
+    MontoAPagar DOUBLE,
     FechaPago DATETIME,
     FechaStock DATETIME,
+    FechaExpiracionRecaudo DATETIME,
+    FechaDeposito DATETIME,
     Estado INTEGER,
+    TipoPago TEXT,
+    idTipoCompra TEXT,
     TipoCompra TEXT,
-    PuntosTotal DOUBLE,
-    MontoAPagar DOUBLE
+    DepositoTotal DOUBLE,
+    DepositoFraccionado DOUBLE,
+    Despacho TEXT,
+    montoComision DOUBLE,
+    montoComisionCI DOUBLE,
+    IdPromo TEXT,
+    cantPromo INTEGER,
+    cantRegalo INTEGER,
+    puntosGastados DOUBLE,
+    IdPago TEXT,
+    Transaction_Date TEXT,
+    Merchant TEXT,
+    Id_Unico TEXT,
+    Transaction_ID TEXT,
+    CardS TEXT,
+    Aauthorization_Code TEXT,
+    AMOUNT TEXT,
+    CURRENCY TEXT,
+    BRAND TEXT,
+    STATUSS TEXT,
+    ACTION_DESCRIPTION TEXT,
+    NotaDelivery TEXT,
+    NotaPS TEXT,
+    Comprobante TEXT,
+    Ruc TEXT,
+    PaqueteSocio TEXT,
+    PaquetePosterior TEXT,
+    IDP INTEGER,
+    FechaPagada TEXT,
+    NumOperacion TEXT,
+    FechaEnvioPS DATETIME
 );
 
 CREATE TABLE IF NOT EXISTS DatosPersonalesCDR (
@@ -510,3 +588,286 @@ INSERT OR IGNORE INTO MinimoCompra (Packete, puntaje, monto) VALUES ('', 10, 30)
 INSERT INTO PorcentajeVD (MontoMinimo, Porcentaje) SELECT 0, 0.15 WHERE NOT EXISTS (SELECT 1 FROM PorcentajeVD);
 
 INSERT INTO PrecioDelivery (Departamento, Provincia, Distrito, PrecioBase, PrecioKilo) SELECT '0115', '', '', 10, 2 WHERE NOT EXISTS (SELECT 1 FROM PrecioDelivery);
+
+-- Autocompletado: registration, look-ups, reports, scheduled tasks and SMS
+-- Each run of the scheduled tasks Tarea1..7.
+CREATE TABLE IF NOT EXISTS EjecucionTarea (
+    IdEjecucion INTEGER PRIMARY KEY AUTOINCREMENT,
+    Tarea TEXT,
+    Fecha DATETIME
+);
+
+-- The SMS of the mass mailing waiting to be sent (Masivo).
+CREATE TABLE IF NOT EXISTS MensajeMasivo (
+    IdMensaje INTEGER PRIMARY KEY AUTOINCREMENT,
+    Numero TEXT,
+    Mensaje TEXT
+);
+
+-- The id the order web service gave to each invoicing holder (document or RUC).
+CREATE TABLE IF NOT EXISTS IdRuc (
+    Documento TEXT PRIMARY KEY,
+    IdRuc TEXT,
+    Fecha DATETIME
+);
+
+-- Each paid purchase's commission amount (Compra.montoComision) in the commission period of its payment (actualizarComisiones).
+CREATE TABLE IF NOT EXISTS ComisionCompra (
+    IdComision INTEGER PRIMARY KEY AUTOINCREMENT,
+    Documento TEXT,
+    FactorComision TEXT,
+    Patrocinador TEXT,
+    Paquete TEXT,
+    Monto DOUBLE,
+    IdTipoCompra TEXT,
+    TipoCliente TEXT,
+    IdPeriodoComision INTEGER,
+    IdPeriodo INTEGER,
+    FechaPago DATETIME
+);
+
+-- Pedidos y stock de los CDR: orders (solicitudes) with their products, payments by PagoEfectivo and Tupay
+-- A CDR that accepted the Yachai Wasi terms.
+CREATE TABLE IF NOT EXISTS AprobacionTerminosCDR (
+    IdCliente TEXT PRIMARY KEY,
+    Fecha DATETIME
+);
+
+-- An order of a CDR: Fecha yyyy-MM-dd; Estado PENDIENTE until approved (APROBADO, with the order service's IDOP).
+CREATE TABLE IF NOT EXISTS SolicitudCDR (
+    IdSolicitud INTEGER PRIMARY KEY AUTOINCREMENT,
+    DNICDR TEXT,
+    Fecha TEXT,
+    TipoPago TEXT,
+    Monto DOUBLE,
+    Estado TEXT DEFAULT 'PENDIENTE',
+    IDOP TEXT,
+    SaldoLC TEXT,
+    FechaAprobacion TEXT,
+    PDF TEXT,
+    Voucher TEXT
+);
+
+CREATE TABLE IF NOT EXISTS SolicitudProductoCDR (
+    IdSolicitud INTEGER,
+    DNICDR TEXT,
+    IDProducto TEXT,
+    IDPS TEXT,
+    Cantidad INTEGER,
+    IDProductoXPais TEXT
+);
+
+CREATE TABLE IF NOT EXISTS SustraccionComisionesLC (
+    IdSustraccion INTEGER PRIMARY KEY AUTOINCREMENT,
+    IdPeriodo INTEGER,
+    IdPedido INTEGER,
+    DniCDR TEXT,
+    Fecha DATETIME,
+    Monto_General DOUBLE,
+    Concepto TEXT,
+    Descripcion TEXT
+);
+
+-- IdDatos is the order's IdSolicitud; Pagado stays 0 until PagoEfectivo reports the CIP paid.
+CREATE TABLE IF NOT EXISTS DatosPagoEfectivoCDR (
+    IdDatos INTEGER PRIMARY KEY,
+    DniCDR TEXT,
+    FechaCreacion DATETIME,
+    FechaExpiracion DATETIME,
+    CIP TEXT,
+    Monto DOUBLE,
+    CodeStatus TEXT,
+    Pagado INTEGER DEFAULT 0
+);
+
+-- Tupay deposits: of CDR orders (DatosTupay_CDR) and of shop purchases (DatosTupay). Estado 1 until COMPLETED.
+CREATE TABLE IF NOT EXISTS DatosTupay_CDR (
+    IdSolicitud_CDR TEXT,
+    DNI_CDR TEXT,
+    DepositID INTEGER,
+    FechaCreacion DATETIME,
+    FechaExpiracion DATETIME,
+    Monto DECIMAL,
+    Status TEXT,
+    Reference TEXT,
+    URL TEXT,
+    FechaNotificacion TEXT,
+    Estado INTEGER DEFAULT 1,
+    PaymentMethod TEXT,
+    PaymentType TEXT
+);
+
+CREATE TABLE IF NOT EXISTS DatosTupay (
+    Ticket TEXT,
+    IdCliente TEXT,
+    DepositID INTEGER,
+    FechaCreacion DATETIME,
+    FechaExpiracion DATETIME,
+    Monto DECIMAL,
+    Status TEXT,
+    Reference TEXT,
+    URL TEXT,
+    FechaNotificacion TEXT,
+    Estado INTEGER DEFAULT 1,
+    PaymentMethod TEXT,
+    PaymentType TEXT,
+    FechaPagada TEXT
+);
+
+-- Time limits by id (numeroDias, in hours): 4 a CDR's PagoEfectivo CIP, 10 a CDR's Tupay deposit.
+CREATE TABLE IF NOT EXISTS LimiteDias (
+    IdLimite INTEGER PRIMARY KEY,
+    Descripcion TEXT,
+    numeroDias INTEGER
+);
+
+-- The purchase types a CDR may choose, by country (DNICDR set: only for that CDR); the week days (1 Monday .. 7 Sunday)
+-- on which line-of-credit/additional (Tipo LC) and emergency (Tipo EMERGENCIA) purchases are open.
+CREATE TABLE IF NOT EXISTS TipoCompraCDR (
+    IDTipoCompra INTEGER,
+    Descripcion TEXT,
+    Pais TEXT,
+    DNICDR TEXT,
+    UNIQUE (IDTipoCompra, Pais, DNICDR)
+);
+
+CREATE TABLE IF NOT EXISTS DiasActivosCDR (
+    IDDias INTEGER,
+    Tipo TEXT,
+    UNIQUE (IDDias, Tipo)
+);
+
+INSERT OR IGNORE INTO LimiteDias (IdLimite, Descripcion, numeroDias) VALUES (4, 'PAGOEFECTIVO CDR', 48), (10, 'TUPAY CDR', 48);
+
+INSERT OR IGNORE INTO TipoCompraCDR (IDTipoCompra, Descripcion, Pais) SELECT t.id, t.nombre, p.Codigo FROM
+    (SELECT 1 AS id, 'PAGOEFECTIVO' AS nombre UNION ALL SELECT 2, 'PAGOEFECTIVO ADICIONAL' UNION ALL SELECT 3, 'LINEA DE CREDITO'
+     UNION ALL SELECT 9, 'PAGOEFECTIVO OTRO CDR' UNION ALL SELECT 10, 'ADICIONAL DEPOSITO' UNION ALL SELECT 11, 'EMERGENCIA DEPOSITO'
+     UNION ALL SELECT 13, 'ADICIONAL CANJE' UNION ALL SELECT 14, 'EMERGENCIA CANJE' UNION ALL SELECT 16, 'ADICIONAL TUPAY'
+     UNION ALL SELECT 17, 'EMERGENCIA TUPAY' UNION ALL SELECT 18, 'TUPAY OTRO CDR') t, Pais p
+    WHERE NOT EXISTS (SELECT 1 FROM TipoCompraCDR);
+
+INSERT OR IGNORE INTO DiasActivosCDR (IDDias, Tipo) VALUES (1, 'LC'), (2, 'LC'), (3, 'LC'), (4, 'LC'), (5, 'LC'), (6, 'LC'), (7, 'LC'),
+    (1, 'EMERGENCIA'), (2, 'EMERGENCIA'), (3, 'EMERGENCIA'), (4, 'EMERGENCIA'), (5, 'EMERGENCIA'), (6, 'EMERGENCIA'), (7, 'EMERGENCIA');
+
+-- The stock holders the order code names: the Peru (99966698) and Bolivia (00005874) warehouses and 00003, where
+-- rejected orders return their stock; clients of type 07 so that GestionarStock lists them.
+INSERT OR IGNORE INTO Cliente (idCliente, numeroDoc, usuario, clave, nombre, apodo, tipoDoc, pais, paisTienda, tipoCliente, IdPeruShop) VALUES
+    ('99966698', '99966698', 'ALMACENPE', NULL, 'ALMACEN PERU', 'ALMACEN PERU', '1', '01', '01', '07', 'RedCovina'),
+    ('00005874', '00005874', 'ALMACENBO', NULL, 'ALMACEN BOLIVIA', 'ALMACEN BOLIVIA', '1', '02', '02', '07', 'RedAndina'),
+    ('00003', '00003', 'ALMACEN3', NULL, 'ALMACEN DEVOLUCIONES', 'ALMACEN DEVOLUCIONES', '1', '01', '01', '07', 'RedCovina');
+
+-- Autocompletado: purchases, bank collections, PagoEfectivo and Tupay deposits, points and commissions
+-- Points credited per points period (PeriodoCliente): PP the partner's own points, VR its network's, VG both, VPR the points of
+-- the partners whose commission factor it is, VIP its purchases' points; per commission period (PeriodoComisionCliente): VIP, Corazones.
+CREATE TABLE IF NOT EXISTS DetalleCompra (
+    IdDetalle INTEGER PRIMARY KEY AUTOINCREMENT,
+    Ticket TEXT,
+    CodigoProductoDC TEXT,
+    IdProductoPeruShop TEXT,
+    Cantidad INTEGER,
+    CantiPS INTEGER,
+    PrecioUnitario DOUBLE,
+    PrecioPS DOUBLE,
+    SubTotal DOUBLE,
+    Puntos DOUBLE,
+    PuntosPromocion DOUBLE,
+    Corazones DOUBLE,
+    LineaSend TEXT
+);
+
+-- Each call of the BBVA and ASBANC collection services.
+CREATE TABLE IF NOT EXISTS RequestBBVA (
+    IdRequest INTEGER PRIMARY KEY AUTOINCREMENT,
+    codigoOperacion TEXT,
+    numeroOperacion TEXT,
+    fechaOperacion TEXT,
+    horaOperacion TEXT,
+    codigo TEXT,
+    numeroReferenciaDeuda TEXT,
+    Fecha DATETIME,
+    Tipo TEXT
+);
+
+CREATE TABLE IF NOT EXISTS RequestASBANC (
+    IdRequest INTEGER PRIMARY KEY AUTOINCREMENT,
+    NumOperacionBanco TEXT,
+    Fecha TEXT,
+    Hora TEXT,
+    CanalPago TEXT,
+    FormaPago TEXT,
+    CodigoBanco TEXT,
+    IdConsulta TEXT,
+    Tipo TEXT,
+    Codigo TEXT
+);
+
+-- A purchase's PagoEfectivo CIP; FechaPagada and NumOperacion come with PagoEfectivo's notification.
+CREATE TABLE IF NOT EXISTS DatosPagoEfectivo (
+    Ticket TEXT,
+    IdCliente TEXT,
+    FechaCreacion DATETIME,
+    FechaExpiracion DATETIME,
+    CIP TEXT,
+    Monto DOUBLE,
+    CodeStatus TEXT,
+    FechaPagada TEXT,
+    NumOperacion TEXT
+);
+
+-- Delivery address of a purchase sent to the partner's door.
+CREATE TABLE IF NOT EXISTS DataDelivery (
+    Ticket TEXT,
+    PaisId TEXT,
+    DepartamentoId TEXT,
+    ProvinciaId TEXT,
+    DistritoId TEXT,
+    Direccion TEXT,
+    Referencia TEXT
+);
+
+-- Whether the paid purchases' job is running (one row).
+CREATE TABLE IF NOT EXISTS EstadoTarea (
+    Tarea TEXT PRIMARY KEY,
+    Estado INTEGER
+);
+
+-- Partners whose rank is to be recalculated for a period, after a purchase credited them.
+CREATE TABLE IF NOT EXISTS DatosRangoIndividual (
+    Documento TEXT,
+    IdPeriodo INTEGER,
+    UNIQUE (Documento, IdPeriodo)
+);
+
+-- The other time limits (hours): 3 PagoEfectivo and 9 Tupay for partners' purchases, 1 and 2 the shop's stock reservation,
+-- 5 call centre, 6 other payments.
+INSERT OR IGNORE INTO LimiteDias (IdLimite, Descripcion, numeroDias) VALUES (1, 'RESERVA STOCK', 24), (2, 'RESERVA STOCK PAGOEFECTIVO', 48),
+    (3, 'PAGOEFECTIVO SOCIOS', 48), (5, 'CALL CENTER', 24), (6, 'OTROS PAGOS', 48), (9, 'TUPAY SOCIOS', 48);
+
+
+-- Rangos y puntos: the ranks and the batches' log. PeriodoCliente also holds VQ the qualified volume, rango/idRango the
+-- period's rank, LineaCalificada the rank its line counts with, MaximoRango/IdMaximoRango the highest rank reached up to
+-- the period, idPatrocinador the sponsor's idCliente. The bonus batches write the Pais '01' row of PeriodoComisionCliente;
+-- EvalTiburon is the Tiburon evaluation (0, 1 or 2).
+-- EstadoTarea's lock flags of the rank batches: Tarea '3' points recalculation, '4' ranks, '5' individual ranks.
+-- The ranks, read highest first by the rank loops; a partner with PP 40 and two qualified directs is at least EMPRENDEDOR.
+CREATE TABLE IF NOT EXISTS DatosRango (
+    IdRango INTEGER PRIMARY KEY,
+    Nombre TEXT,
+    PuntajeRango INTEGER,
+    PP INTEGER,
+    PML INTEGER,
+    Num_Calificada INTEGER
+);
+
+INSERT OR IGNORE INTO DatosRango (IdRango, Nombre, PuntajeRango, PP, PML, Num_Calificada) VALUES
+    (1, 'EMPRENDEDOR', 0, 40, 0, 0), (2, 'BRONCE', 300, 40, 180, 0), (3, 'PLATA', 600, 40, 360, 0),
+    (4, 'ORO', 1500, 60, 900, 2), (5, 'ZAFIRO', 3000, 80, 1800, 2), (6, 'RUBI', 6000, 100, 3600, 3),
+    (7, 'ESMERALDA', 12000, 100, 7200, 3), (8, 'DIAMANTE', 25000, 100, 15000, 4);
+
+CREATE TABLE IF NOT EXISTS RecalculoMultinivel (
+    IdRecalculo INTEGER PRIMARY KEY AUTOINCREMENT,
+    Usuario TEXT,
+    Fecha DATETIME,
+    Accion TEXT,
+    Detalle TEXT
+);
