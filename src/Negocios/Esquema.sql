@@ -871,3 +871,97 @@ CREATE TABLE IF NOT EXISTS RecalculoMultinivel (
     Accion TEXT,
     Detalle TEXT
 );
+
+-- Documents, media and news: banners, information and marketing documents, pop-ups, collection files, logistics report, news
+CREATE TABLE IF NOT EXISTS ImagenesBanners (
+    Id INTEGER PRIMARY KEY AUTOINCREMENT,
+    Nombre TEXT,
+    Imagen TEXT,
+    Pais TEXT
+);
+
+CREATE TABLE IF NOT EXISTS DocumentosInformacion (
+    Id INTEGER PRIMARY KEY AUTOINCREMENT,
+    Nombre TEXT,
+    Archivo TEXT,
+    TipoArchivo TEXT,
+    Codigo TEXT,
+    Pais TEXT
+);
+
+CREATE TABLE IF NOT EXISTS DocumentosMarketing (
+    Id INTEGER PRIMARY KEY AUTOINCREMENT,
+    Nombre TEXT,
+    Url TEXT,
+    Archivo TEXT,
+    Pais TEXT
+);
+
+CREATE TABLE IF NOT EXISTS Popup (
+    Id INTEGER PRIMARY KEY AUTOINCREMENT,
+    Nombre TEXT,
+    Imagen TEXT,
+    Estado BOOLEAN
+);
+
+CREATE TABLE IF NOT EXISTS ArchivosRecaudo (
+    ID INTEGER PRIMARY KEY AUTOINCREMENT,
+    Banco TEXT,
+    NombreArchivo TEXT,
+    Fecha TEXT,
+    Accion TEXT
+);
+
+CREATE TABLE IF NOT EXISTS ReporteLogistico (
+    ID INTEGER PRIMARY KEY AUTOINCREMENT,
+    Tipo TEXT,
+    idop TEXT,
+    local TEXT,
+    localorg TEXT,
+    localdst TEXT,
+    idcliente TEXT,
+    hora TEXT,
+    tipodoc TEXT,
+    idprod TEXT,
+    nombre TEXT,
+    cantidad DOUBLE,
+    Usuario TEXT
+);
+
+CREATE TABLE IF NOT EXISTS Novedad (
+    idNovedades INTEGER PRIMARY KEY AUTOINCREMENT,
+    titulo TEXT,
+    mensaje TEXT,
+    enlace TEXT,
+    imagen TEXT,
+    estado BOOLEAN,
+    fecha TEXT
+);
+
+-- Ventas: call-centre orders and QR-paid orders
+-- The customer of a call-centre order (Compra.idTipoCompra '28'), filled in by the operator after the order is registered.
+CREATE TABLE IF NOT EXISTS DatosPedidoCall (
+    Ticket TEXT PRIMARY KEY,
+    Nombres TEXT,
+    Apellidos TEXT,
+    Celular TEXT,
+    Correo TEXT,
+    Tipo_Documento TEXT,
+    Documento TEXT,
+    Direccion TEXT,
+    Referencia TEXT,
+    Latitud TEXT,
+    Longitud TEXT,
+    Doc_Comprobante TEXT,
+    Tipo_Comprobante TEXT,
+    Tipo_Pago TEXT
+);
+
+-- The QR payment of a purchase paid by QR (GestionarPedidosQR lists the purchases that have one).
+CREATE TABLE IF NOT EXISTS DatosQR (
+    Ticket TEXT PRIMARY KEY,
+    Celular TEXT,
+    NumOperacion TEXT,
+    Monto DOUBLE,
+    FechaPago DATETIME
+);
