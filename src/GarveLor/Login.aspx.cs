@@ -43,67 +43,12 @@ namespace GarveLor
             Session["Foto"] = cliente.imagen;
             Session["ObjCliente"] = cliente;
 
+            // The cart's start values are the ones a finished purchase resets it to.
             Session["CarritoProducto"] = new List<ProductoCarrito>();
             Session["CarritoProductoPaquete2"] = new List<ProductoCarrito>();
-            Session["DataDelivery"] = new DataDelivery();
-            Session["PrecioDelivery"] = 0.00d;
-            Session["SubTotalCorazones"] = 0d;
-            Session["SubTotal"] = 0.00d;
-            Session["SubTotalPuntos"] = 0.00d;
-            Session["SubTotalPuntosPromocion"] = 0.00d;
-            Session["MontoAPagar"] = 0.00d;
-            Session["EvalDelivery"] = 0;
-            Session["NumRUCOP"] = "";
-            Session["CBOPreRegistro"] = "";
-            Session["NombreDelivery"] = "";
-            Session["DNIDelivery"] = "";
-            Session["CelularDelivery"] = "";
-            Session["DireccionDelivery"] = "";
-            Session["TransporteDelivery"] = "";
-            Session["DirecTransporteDelivery"] = "";
-            Session["ProvinciaDelivery"] = "";
-            Session["DirecProvinciaDelivery"] = "";
-            Session["sTipoCompraSelect"] = "";
-            Session["sTipoEntregaSelect"] = "0";
-            Session["sMedioPagoSelect"] = "0";
-            Session["comboDepartSelect"] = "0";
-            Session["comboProvinciaSelect"] = "0";
-            Session["comboDistritoSelect"] = "0";
-            Session["comboTiendaSelect"] = "";
+            MelroNia.DetalleDeCompra.LimpiarSession();
             Session["comboTiendaSelectName"] = "";
-            Session["PromoAplicada"] = 0;
-            Session["VamosCompra"] = 0;
-            Session["EliminarPromo"] = 0;
-            Session["TiendaRetorna"] = 0;
-            Session["ActualizaPag"] = 0;
-            foreach (string codigo in new[] { "codProducto", "codProducto2", "codProducto3", "codProducto4", "codProdBasico", "codProdProfe",
-                "codProdEmpre", "codProdMillo", "codProdBasico2", "codProdProfe2", "codProdEmpre2", "codProdMillo2" })
-            {
-                Session[codigo] = "";
-            }
-            Session["TipoPago"] = "";
-            Session["tipoCompPromo"] = "";
-            Session["TipoAfiliacion"] = "";
-            Session["cantRegalo"] = 0;
-            Session["cboActivar"] = "0";
-            Session["cboComprobante"] = "0";
-            Session["cboTitular"] = "0";
-            Session["cboPremio"] = "";
-            Session["RecargaPagina"] = 0;
-            Session["descuentoCI"] = 0;
-            Session["montoMomentaneo"] = 0d;
-            Session["tokenVISA"] = "";
-            Session["SessiontokenVISA"] = "";
-            Session["IdPagoCliente"] = "00000000";
-            Session["Transaction_Date"] = "";
-            Session["Merchant"] = "";
-            Session["Id_Unico"] = "";
-            Session["CardS"] = "";
-            Session["Aauthorization_Code"] = "";
-            Session["EliminaProductoTienda"] = 0;
-            Session["EliminaProductoxCDR"] = 0;
             Session["mostrarCompraTerminada"] = 0;
-            Session["ValidarRUC"] = 0;
 
             Response.Redirect("Principal.aspx");
         }

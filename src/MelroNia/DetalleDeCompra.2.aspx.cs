@@ -2,7 +2,7 @@ using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
 using Modelos;
-using Modelos.ProductoV2;
+using static Modelos.ProductoV2;
 using Negocios;
 using System.Web;
 using System.Web.Services;

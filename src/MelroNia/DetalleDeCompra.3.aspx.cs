@@ -9,7 +9,7 @@ using Modelos;
 using static Modelos.Cliente;
 using System.Data;
 using Newtonsoft.Json;
-using Modelos.ProductoV2;
+using static Modelos.ProductoV2;
 
 
 namespace MelroNia

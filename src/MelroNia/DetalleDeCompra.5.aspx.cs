@@ -1,8 +1,8 @@
 using Modelos;
 using static Modelos.Cliente;
 using static Modelos.Cliente.CDR;
-using Modelos.Compra;
-using Modelos.ProductoV2;
+using static Modelos.Compra;
+using static Modelos.ProductoV2;
 using Negocios;
 using System;
 using System.Collections.Generic;

@@ -1,7 +1,8 @@
 using Modelos;
 using Modelos.Authenticate;
+using TokenPE = Modelos.TokenPE;
 using static Modelos.Cliente;
-using Modelos.ProductoV2;
+using static Modelos.ProductoV2;
 using Negocios;
 using System;
 using System.Collections.Generic;
@@ -658,7 +659,7 @@ namespace MelroNia
             }
         }
 
-        private static void LimpiarSession()
+        internal static void LimpiarSession()
         {
             HttpContext.Current.Session["DataDelivery"] = new DataDelivery();
 

@@ -13,7 +13,6 @@ using static Modelos.ProductoV2;
 using Modelos;
 using Newtonsoft.Json;
 using System.Web.Http;
-using Negocios.Utilitarios;
 
 using static MelroNia.MetodosComunes;
 namespace MelroNia

@@ -1,5 +1,5 @@
 using Modelos;
-using Modelos.ArchivosPDF;
+using static Modelos.ArchivosPDF;
 using static Modelos.Cliente;
 using Negocios;
 using System;
@@ -11,11 +11,8 @@ using System.Web.UI.HtmlControls;
 
 namespace MelroNia
 {
-    public class DetalleDeCompra : System.Web.UI.Page
+    public partial class DetalleDeCompra : System.Web.UI.Page
     {
-        public List<ProductoCarrito> productosCarrito;
-        public List<ProductoCarrito> productosCarritoPaquete;
-
         protected HtmlSelect STipoCompra;
         protected Label LbCorazones;
         protected Label LbPuntosRango;
@@ -133,8 +130,6 @@ namespace MelroNia
         protected HiddenField TipoEstablecimiento;
         protected HiddenField CDRPremio;
         protected HiddenField Foto;
-
-        public List<ImagenesBanners> ListaBanners;
 
         /// <summary>
         /// Runs on every request, postbacks included, so all lists are rebound and their selections

@@ -10,7 +10,7 @@ namespace Modelos
             public bool Estado { get; set; }
         }
 
-        public class RetornarDatosCarrito
+        public partial class RetornarDatosCarrito
         {
             public string Mensaje { get; set; }
             public string Total { get; set; }
@@ -39,8 +39,6 @@ namespace Modelos
 
     public partial class Cliente
     {
-        public double PP { get; set; }
-
         public class Data_For_Delivery_Calculation
         {
             public double peso { get; set; }
@@ -63,17 +61,6 @@ namespace Modelos
         {
             public double puntaje { get; set; }
             public double monto { get; set; }
-        }
-    }
-
-    public partial class ArchivosPDF
-    {
-        public class ImagenesBanners
-        {
-            public int Id { get; set; }
-            public string Nombre { get; set; }
-            public string Imagen { get; set; }
-            public string Pais { get; set; }
         }
     }
 
@@ -107,12 +94,6 @@ namespace Modelos
         public int cantidad { get; set; }
     }
 
-    public class LimiteDias
-    {
-        public int idLimite { get; set; }
-        public string Descripcion { get; set; }
-        public int numeroDias { get; set; }
-    }
 
     public class TipoPago
     {

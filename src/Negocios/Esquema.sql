@@ -822,7 +822,10 @@ CREATE TABLE IF NOT EXISTS DataDelivery (
     ProvinciaId TEXT,
     DistritoId TEXT,
     Direccion TEXT,
-    Referencia TEXT
+    Referencia TEXT,
+    Nombres_ApellidosDestinatario TEXT,
+    DocumentoDestinatario TEXT,
+    CelularDestinatario TEXT
 );
 
 -- Whether the paid purchases' job is running (one row).
