@@ -211,7 +211,7 @@ namespace Tests
             Assert.Equal(new[] { "60,60", "0,0", "60,60" }, new[] { Puntos("71500011", "PP"), Puntos("71500011", "VR"), Puntos("71500011", "VG") });
             Assert.Equal(new[] { "0,0", "60,60", "60,60", "60,60" }, new[] { Puntos("71500010", "PP"), Puntos("71500010", "VR"), Puntos("71500010", "VG"), Puntos("71500010", "VPR") });
             Assert.Equal(new[] { 100d, 100d, 2d }, new[] { Total("PeriodoCliente", "VIP", "71500011"), Total("PeriodoComisionCliente", "VIP", "71500011"), Total("PeriodoComisionCliente", "Corazones", "71500011") });
-            Assert.Equal(2L, Valor("SELECT COUNT(*) FROM DatosRangoIndividual WHERE Documento = '71500011' AND IdPeriodo IN (SELECT idPeriodo FROM PeriodoCliente WHERE numeroDoc = '71500011' AND PP > 0)"));
+            Assert.Equal(Valor("SELECT COUNT(*) FROM PeriodoCliente WHERE numeroDoc = '71500011' AND PP > 0"), Valor("SELECT COUNT(*) FROM DatosRangoIndividual WHERE Documento = '71500011'"));
         }
 
         [Fact]
@@ -224,11 +224,17 @@ namespace Tests
             Compra("T1500022", "71500022", "04", 50, "05", 30, 20);
             Compra("T1500023", "71500023", "04", 50, "29", 30, 20);
             Sitio.Sql("INSERT INTO DatosPagoEfectivo (Ticket, IdCliente, CIP, Monto) VALUES ('T1500022', '71500022', '1500022', 50), ('T1500023', '71500023', '1500023', 50)");
+            // And a bank collection ticket paid through ASBANC: its deposit is registered in the order web service.
+            Compra("T1500024", "71500020", "01", 40);
+            Json("PagoASBANC", new { NotificarPago = new { IdConsulta = "T1500024", CanalPago = "AG", FormaPago = "EF", CodigoBanco = "002", NumOperacionBanco = "9024" } });
             foreach (string cip in new[] { "1500022", "1500023" })
                 Assert.True((bool)Json("Notificacion", new { eventType = "cip.paid", operationNumber = "OP" + cip, data = new { cip, paymentDate = "2027-01-01 10:00:00", transactionCode = "T" + cip } })["d"]);
 
             Json("ObtenerIDOP_Puntos_Comision", new { prueba = "" });
             Assert.Equal(2L, Valor("SELECT COUNT(*) FROM Compra WHERE Ticket IN ('T1500022', 'T1500023') AND IdopPeruShop <> '' AND Estado = 2"));
+            Assert.Equal("123456", Valor("SELECT IdopPeruShop FROM Compra WHERE Ticket = 'T1500024'"));
+            Assert.Contains("\"a\":\"pDepositos\",\"idc\":\"227\",\"validado\":\"1\",\"nrodoc\":\"235662\",\"fechadep\":\"" + DateTime.Now.AddHours(-2).ToString("yyyy/MM/dd") + "\",\"monto\":\"40\"",
+                File.ReadAllText(Path.Combine(Sitio.raiz, "pedidos", "recibidos.txt")));
             // Package 05: the first factor gets only group volume, the next one network points too; the sponsor gets the own points.
             Assert.Equal(new[] { "20,20", "20,20" }, new[] { Puntos("71500022", "PP"), Puntos("71500022", "VG") });
             Assert.Equal(new[] { "0,0", "20,20" }, new[] { Puntos("71500021", "VR"), Puntos("71500021", "VG") });
@@ -250,11 +256,17 @@ namespace Tests
             foreach (long id in new[] { pedido, linea })
                 Json("Notificacion", new { eventType = "cip.paid", operationNumber = "OP" + id, data = new { cip = "2" + id, paymentDate = "2027-01-01 10:00:00", transactionCode = id.ToString() } });
             Assert.Equal(2L, Valor($"SELECT COUNT(*) FROM DatosPagoEfectivoCDR WHERE IdDatos IN ({pedido}, {linea}) AND Pagado = 1"));
+            // A Tupay order (type 16) paid in the stand-in.
+            long tupay = Pedido("71500030", "16", 1, 60);
+            int deposito = (int)JObject.Parse(Enviar(Ajuste("UrlTupay") + "/v3/deposits", new { Amount = 60, Currency = "PEN", Payer = new { Document = "71500030" } }))["deposit_id"];
+            Sitio.Sql($"INSERT INTO DatosTupay_CDR (IdSolicitud_CDR, DNI_CDR, DepositID, Monto, Status, Reference) VALUES ('{tupay}', '71500030', {deposito}, 60, 'CREATED', 'REF{deposito}')");
+            Enviar(Ajuste("UrlTupay") + "/v3/deposits/" + deposito + "/pagar", new { });
+            Json("NotificationTupay", new { deposit_id = deposito });
 
             Assert.Equal("OK", (string)Json("ProcesamientoComprasCDR", new { prueba = "" })["d"]);
-            Assert.Equal(2L, Valor($"SELECT COUNT(*) FROM SolicitudCDR WHERE IdSolicitud IN ({pedido}, {linea}) AND IDOP GLOB '5[0-9]*'"));
-            // Type 1: the investment and the boxes in units (2 x 6); type 9: the credit line (12 x CDR price 10).
-            Assert.Equal(12L, Stock("71500030"));
+            Assert.Equal(3L, Valor($"SELECT COUNT(*) FROM SolicitudCDR WHERE IdSolicitud IN ({pedido}, {linea}, {tupay}) AND IDOP GLOB '5[0-9]*'"));
+            // Type 1: the investment and the boxes in units (2 x 6); type 16: its units; type 9: the credit line (12 x CDR price 10).
+            Assert.Equal(13L, Stock("71500030"));
             Assert.Equal(120d, Convert.ToDouble(Valor("SELECT SUM(Monto) FROM InversionCDR WHERE DNICDR = '71500030' AND TipoCompra = 1")));
             Assert.Equal(120d, Convert.ToDouble(Valor("SELECT SUM(LineaCredito) FROM ComisionLineaCDR WHERE DniCDR = '71500030'")));
         }
