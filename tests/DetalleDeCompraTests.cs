@@ -118,7 +118,7 @@ namespace Tests
             Assert.Matches("^http://127.0.0.1:[0-9]+/v3/checkout/[0-9]+$", (string)respuesta["URL"]);
 
             string ticket = (string)Sitio.Sql("SELECT Ticket FROM Compra WHERE IdCliente = '71210004'");
-            Assert.Equal((string)respuesta["URL"], Sitio.Sql("SELECT URL FROM DatosTupay WHERE Ticket = '" + ticket + "' AND Estado = 1 AND Status = 'CREATED'"));
+            Assert.Equal(1L, Sitio.Sql("SELECT COUNT(*) FROM DatosTupay WHERE Ticket = '" + ticket + "' AND IdCliente = '71210004' AND URL = '" + respuesta["URL"] + "' AND Estado = 1 AND Status = 'CREATED'"));
         }
 
         [Fact]
@@ -138,9 +138,8 @@ namespace Tests
             Assert.Equal("OK", (string)respuesta["Mensaje"]);
 
             string idNuevo = (string)Sitio.Sql("SELECT idCliente FROM Cliente WHERE numeroDoc = '71219906' AND usuario = 'NUEVO71219906' AND patrocinador = '71210006'");
-            string ticket = (string)Sitio.Sql("SELECT Ticket FROM Compra WHERE IdCliente = '" + idNuevo + "' AND TipoPago = '04'");
-            string cip = (string)Sitio.Sql("SELECT CIP FROM DatosPagoEfectivo WHERE Ticket = '" + ticket + "'");
-            Assert.Contains(cip, (string)respuesta["URL"]);
+            string ticket = (string)Sitio.Sql("SELECT Ticket FROM Compra WHERE IdCliente = '" + idNuevo + "' AND TipoPago = '04' ORDER BY rowid DESC");
+            Assert.Equal(1L, Sitio.Sql("SELECT COUNT(*) FROM DatosPagoEfectivo WHERE Ticket = '" + ticket + "' AND IdCliente = '" + idNuevo + "' AND '" + respuesta["URL"] + "' LIKE '%/' || CIP"));
         }
 
         [Fact]
