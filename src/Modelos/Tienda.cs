@@ -10,7 +10,7 @@ namespace Modelos
             public bool Estado { get; set; }
         }
 
-        public class RetornarDatosCarrito
+        public partial class RetornarDatosCarrito
         {
             public string Mensaje { get; set; }
             public string Total { get; set; }
