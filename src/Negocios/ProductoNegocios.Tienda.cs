@@ -10,7 +10,7 @@ namespace Negocios
     {
         private const string Catalogo = "SELECT pp.IdProductoxPais AS Codigo, pp.IdProductoPeruShop AS IdProdPeruShop, pp.Nombre AS NombreProducto, " +
             "CASE WHEN IFNULL(p.Paquete, '') IN ('', '0', '00') THEN '0' ELSE p.Paquete END AS idPaquete, p.Linea, p.PrecioUnitario, p.Puntos, p.PuntosPromocion, " +
-            "p.Corazones, pp.Foto, IFNULL(p.Peso, 0) AS Peso FROM ProductoPais pp JOIN Producto p ON p.IdProducto = pp.IdProducto ";
+            "p.Corazones, pp.Foto, IFNULL(p.Peso, 0.0) AS Peso FROM ProductoPais pp JOIN Producto p ON p.IdProducto = pp.IdProducto ";
 
         // Products of a single-use package promotion are shown only to the customer types and purchase types it names.
         private const string PromocionAdmite = "NOT EXISTS (SELECT 1 FROM PromoUnica_Paquete u WHERE u.IdProductoXPais = pp.IdProductoxPais AND u.Estado = 1 AND (" +
