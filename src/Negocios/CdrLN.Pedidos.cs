@@ -2,7 +2,6 @@ using Dapper;
 using Modelos;
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.Linq;
 using static Modelos.Cliente.CDR;
 
@@ -205,7 +204,7 @@ namespace Negocios
         private Tuple<string, string> Periodo(int idPeriodo)
         {
             var periodo = ListaPeriodoCDR().Single(p => p.IdPeriodo == idPeriodo);
-            Func<string, string> iso = f => DateTime.ParseExact(f, "d/M/yyyy", CultureInfo.InvariantCulture).ToString("yyyy-MM-dd");
+            Func<string, string> iso = f => PeriodoLN.Fecha(f).ToString("yyyy-MM-dd");
             return Tuple.Create(iso(periodo.FechaInicio), iso(periodo.FechaFin));
         }
     }

@@ -2,7 +2,6 @@ using Dapper;
 using Modelos;
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.Linq;
 
 namespace Negocios
@@ -17,7 +16,7 @@ namespace Negocios
             {
                 DateTime hoy = DateTime.Now.AddHours(-2).Date;
                 var periodos = cn.Query<Periodo>("SELECT idPeriodo, fechaInicio, fechaFin FROM Periodo ORDER BY idPeriodo").ToList();
-                Func<string, DateTime> fecha = f => DateTime.ParseExact(f, "d/M/yyyy", CultureInfo.InvariantCulture);
+                Func<string, DateTime> fecha = PeriodoLN.Fecha;
                 int actual = periodos.FindIndex(p => fecha(p.fechaInicio) <= hoy && fecha(p.fechaFin) >= hoy) - atras;
                 if (actual < 0 || actual >= periodos.Count)
                 {

@@ -2,7 +2,6 @@ using Dapper;
 using Modelos;
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.Linq;
 
 namespace Negocios
@@ -16,7 +15,7 @@ namespace Negocios
             {
                 DateTime hoy = DateTime.Now.AddHours(-2).Date;
                 return cn.Query<(int id, string fin)>(sql)
-                    .Where(p => DateTime.ParseExact(p.fin, "d/M/yyyy", CultureInfo.InvariantCulture) >= hoy)
+                    .Where(p => Fecha(p.fin) >= hoy)
                     .Select(p => p.id).ToList();
             }
         }

@@ -1,6 +1,5 @@
 using Dapper;
 using System;
-using System.Globalization;
 using System.Linq;
 
 namespace Negocios
@@ -14,7 +13,7 @@ namespace Negocios
             {
                 DateTime hoy = DateTime.Now.AddHours(-2).Date;
                 return cn.Query<(int id, string fin)>("SELECT idPeriodoComision, fechaFin FROM PeriodoComision ORDER BY idPeriodoComision")
-                    .Select(p => (p.id, fin: DateTime.ParseExact(p.fin, "d/M/yyyy", CultureInfo.InvariantCulture)))
+                    .Select(p => (p.id, fin: PeriodoLN.Fecha(p.fin)))
                     .Where(p => p.fin < hoy).OrderByDescending(p => p.fin).Select(p => p.id).FirstOrDefault();
             }
         }

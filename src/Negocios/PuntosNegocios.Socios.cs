@@ -1,6 +1,5 @@
 using Dapper;
 using System;
-using System.Globalization;
 using System.Linq;
 
 namespace Negocios
@@ -14,8 +13,7 @@ namespace Negocios
             {
                 DateTime hoy = DateTime.Now.AddHours(-2).Date;
                 return cn.Query<(int id, string inicio, string fin)>(sql)
-                    .Where(p => DateTime.ParseExact(p.inicio, "d/M/yyyy", CultureInfo.InvariantCulture) <= hoy
-                             && DateTime.ParseExact(p.fin, "d/M/yyyy", CultureInfo.InvariantCulture) >= hoy)
+                    .Where(p => PeriodoLN.Fecha(p.inicio) <= hoy && PeriodoLN.Fecha(p.fin) >= hoy)
                     .Select(p => p.id).FirstOrDefault();
             }
         }
