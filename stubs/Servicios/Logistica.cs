@@ -17,33 +17,13 @@ using System.Web.Script.Serialization;
 
 namespace Servicios
 {
-    public class Logistica
+    public class Logistica : ServicioTcp
     {
-        private readonly TcpListener escucha;
-        private readonly string carpeta;
         private readonly JavaScriptSerializer json = new JavaScriptSerializer();
 
-        public Logistica(int puerto, string carpeta)
-        {
-            this.carpeta = carpeta;
-            Directory.CreateDirectory(carpeta);
-            escucha = new TcpListener(IPAddress.Loopback, puerto);
-        }
+        public Logistica(int puerto, string carpeta) : base(puerto, carpeta) { }
 
-        public void Iniciar()
-        {
-            escucha.Start();
-            new Thread(() =>
-            {
-                while (true)
-                {
-                    TcpClient cliente = escucha.AcceptTcpClient();
-                    new Thread(() => Atender(cliente)) { IsBackground = true }.Start();
-                }
-            }) { IsBackground = true }.Start();
-        }
-
-        private void Atender(TcpClient cliente)
+        protected override void Atender(TcpClient cliente)
         {
             using (cliente)
             {

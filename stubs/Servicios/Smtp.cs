@@ -11,33 +11,13 @@ using System.Threading;
 
 namespace Servicios
 {
-    public class Smtp
+    public class Smtp : ServicioTcp
     {
-        private readonly TcpListener escucha;
-        private readonly string carpeta;
         private static int contador;
 
-        public Smtp(int puerto, string carpeta)
-        {
-            this.carpeta = carpeta;
-            Directory.CreateDirectory(carpeta);
-            escucha = new TcpListener(IPAddress.Loopback, puerto);
-        }
+        public Smtp(int puerto, string carpeta) : base(puerto, carpeta) { }
 
-        public void Iniciar()
-        {
-            escucha.Start();
-            new Thread(() =>
-            {
-                while (true)
-                {
-                    TcpClient cliente = escucha.AcceptTcpClient();
-                    new Thread(() => Atender(cliente)) { IsBackground = true }.Start();
-                }
-            }) { IsBackground = true }.Start();
-        }
-
-        private void Atender(TcpClient cliente)
+        protected override void Atender(TcpClient cliente)
         {
             using (cliente)
             using (var flujo = cliente.GetStream())
