@@ -2,7 +2,7 @@
 // (POST v1/cips with "Authorization: Bearer <token>"), each with its payment URL (GET cip/<cip> shows it). A CIP stays
 // unpaid; only a test's own call POST cip/<cip>/pagar marks it paid, and, when that call's JSON names a "url", notifies
 // it as PagoEfectivo notifies a shop: {eventType, operationNumber, data: {cip, currency, amount, transactionCode,
-// paymentDate}}. What it issues is kept in <carpeta>/cips.txt.
+// paymentDate}}. What it issues is kept in <carpeta>/cips.txt and read back on start.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -22,6 +22,12 @@ namespace Servicios
         public PagoEfectivo(int puerto, string carpeta) : base(puerto, carpeta)
         {
             url = "http://127.0.0.1:" + puerto + "/";
+            string archivo = Path.Combine(carpeta, "cips.txt");
+            foreach (string linea in File.Exists(archivo) ? File.ReadAllLines(archivo) : new string[0])
+            {
+                var registro = json.Deserialize<Dictionary<string, object>>(linea);
+                cips[Convert.ToInt64(registro["cip"])] = registro;
+            }
         }
 
         protected override string Responder(HttpListenerRequest peticion, string cuerpo, ref int estado)

@@ -28,7 +28,19 @@ namespace Servicios
                 while (true)
                 {
                     HttpListenerContext contexto = escucha.GetContext();
-                    new Thread(() => Atender(contexto)) { IsBackground = true }.Start();
+                    new Thread(() =>
+                    {
+                        // a request that cannot be answered (the client has gone, or the listener has answered it, as a
+                        // body-less POST's 411) ends alone; the other requests and services go on
+                        try
+                        {
+                            Atender(contexto);
+                        }
+                        catch (Exception ex)
+                        {
+                            Console.WriteLine(ex.Message);
+                        }
+                    }) { IsBackground = true }.Start();
                 }
             }) { IsBackground = true }.Start();
         }

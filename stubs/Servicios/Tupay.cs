@@ -2,7 +2,7 @@
 // deposit) and answers its id, amount, reference and redirect URL (GET v3/checkout/<id> shows it); GET v3/deposits/<id>
 // answers its status. A deposit stays PENDING; only a test's own call POST v3/deposits/<id>/pagar marks it COMPLETED,
 // and then posts {"deposit_id": id} to the deposit's notification URL, as Tupay notifies a shop.
-// What it creates is kept in <carpeta>/depositos.txt.
+// What it creates is kept in <carpeta>/depositos.txt and read back on start.
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -21,6 +21,13 @@ namespace Servicios
         public Tupay(int puerto, string carpeta) : base(puerto, carpeta)
         {
             url = "http://127.0.0.1:" + puerto + "/";
+            string archivo = Path.Combine(carpeta, "depositos.txt");
+            foreach (string linea in File.Exists(archivo) ? File.ReadAllLines(archivo) : new string[0])
+            {
+                var deposito = json.Deserialize<Dictionary<string, object>>(linea);
+                depositos[(int)deposito["deposit_id"]] = deposito;
+                if ((string)deposito["invoice_id"] != "") claves[(string)deposito["invoice_id"]] = (int)deposito["deposit_id"];
+            }
         }
 
         protected override string Responder(HttpListenerRequest peticion, string cuerpo, ref int estado)
