@@ -15,10 +15,11 @@ namespace Tests
     public class DocumentosTests
     {
         /// <summary>Posts one file to an upload handler as the pages' script does; answers the handler's body.</summary>
-        private static string Subir(string handler, string archivo, string nombre)
+        private static string Subir(string handler, string archivo, string nombre, string extension = null)
         {
             var formulario = new MultipartFormDataContent();
             if (archivo != null) formulario.Add(new StringContent(archivo), "\"archivo\"");
+            if (extension != null) formulario.Add(new StringContent(extension), "\"extension\"");
             formulario.Add(new ByteArrayContent(Encoding.UTF8.GetBytes("%PDF-1.4 " + nombre)), "\"file\"", "\"" + nombre + "\"");
             var respuesta = Sitio.Cliente().PostAsync(handler, formulario).Result;
             Assert.Equal(HttpStatusCode.OK, respuesta.StatusCode);
@@ -170,6 +171,16 @@ namespace Tests
             Assert.Equal(1L, Auditoria("45750970", "Eliminado Archivo Recaudo", id));
         }
 
+        [Theory]
+        [InlineData("archiveDni", "archive_dni")]
+        [InlineData("archiveAddress", "archive_address")]
+        public void ImagenDelPreRegistroLlegaASuCarpetaYRespondeSuEnlace(string archivo, string carpeta)
+        {
+            string enlace = (string)JObject.Parse(Subir("FileUpload1.ashx", archivo, "imagen.png", "png"))["enlace"];
+            Assert.EndsWith(".png", enlace);
+            Assert.True(File.Exists(EnSitio(carpeta, enlace)));
+        }
+
         [Fact]
         public void NovedadConImagenSeListaActualizaYElimina()
         {
@@ -211,7 +222,7 @@ namespace Tests
             var pedido = Sitio.Metodo(admin, "ReporteLogistico.aspx/ListarReporteLogistico_PD", new { }).Where(f => (string)f["idop"] == idop).ToList();
             Assert.Equal(new[] { "P1 3 CUSCO 10000001", "P2 5 CUSCO 10000001" }, pedido.Select(f => f["idprod"] + " " + f["cantidad"] + " " + f["localdst"] + " " + f["Usuario"]));
             Assert.DoesNotContain(Sitio.Metodo(admin, "ReporteLogistico.aspx/ListarReporteLogistico_PD", new { }), f => (string)f["idop"] == otro);
-            Assert.Equal(1L, Auditoria("10000001", "Descarga Reporte Logistico", 0));
+            Assert.Equal(1L, Auditoria("10000001", "Descarga Reporte Logistico", (int)pedido.Last()["ID"]));
 
             Assert.True((bool)Sitio.Metodo(admin, "ReporteLogistico.aspx/RegistroReporteLogistico", new { objDatos = new { Tipo = "RG" } }));
             var general = Sitio.Metodo(admin, "ReporteLogistico.aspx/ListarReporteLogistico_RG", new { });

@@ -90,8 +90,8 @@ namespace Tests
             Assert.Contains(Sitio.Metodo(admin, pagina + "ListaCanjesAbono", new { periodoS = 0 }), f => (int)f["Id_Datos"] == id);
             Assert.Equal(Anterior, (int)Sitio.Metodo(admin, pagina + "ListaPeriodoModalCanjesAbono", new { periodoS = 0 }).First()["idPeriodoComision"]);
 
-            Sitio.Metodo(admin, pagina + "ActualizarDetalleCanjesAbono", new { idDatoS = id, idPeriodoS = Anterior, estadoSaldoDiS = "DISPONIBLE", solicitudCanjeS = "SI",
-                montoS = 120.5m, estadoCanjeS = "CANJEADO", ticketS = "T-1, T-2", observacionS = "ok", correcionS = "NO", idClienteS = "18001" });
+            Assert.True((bool)Sitio.Metodo(admin, pagina + "ActualizarDetalleCanjesAbono", new { idDatoS = id, idPeriodoS = Anterior, estadoSaldoDiS = "DISPONIBLE", solicitudCanjeS = "SI",
+                montoS = 120.5m, estadoCanjeS = "CANJEADO", ticketS = "T-1, T-2", observacionS = "ok", correcionS = "NO", idClienteS = "18001" }));
             Func<JToken> detalle = () => Sitio.Metodo(admin, pagina + "ListaDatalleCanjesAbono", new { idDatos = id }).SingleOrDefault();
             Assert.Equal(120.5m, (decimal)detalle()["MontoCanje"]);
             Assert.True((bool)detalle()["SolicitudCanje"]);

@@ -128,6 +128,7 @@ namespace GarveLor
                 datos.IdCliente = idClienteS;
 
                 CompraNegocios.getInstance().ActualizarDetalleCanjesAbono(datos);
+                SalidaChi = true;
 
             }
             catch (Exception E)

@@ -120,6 +120,7 @@ namespace GarveLor
                 ObjDatos.IdCliente = idClienteS;
 
                 CompraNegocios.getInstance().ActualizarDetalleCanjesAbono(ObjDatos);
+                respuesta = true;
             }
             catch (Exception ex)
             {

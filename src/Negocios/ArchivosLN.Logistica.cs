@@ -32,13 +32,17 @@ namespace Negocios
             bool pedido = datos.Tipo == "PD";
             JObject respuesta = ConsultarLogistica(pedido ? "LConsultaOp" : "LDespachos", pedido ? JsonConvert.SerializeObject(new { datos.idop }) : null);
             List<Estructura> filas = respuesta[pedido ? "Pedido" : "despachos"]?.ToObject<List<Estructura>>() ?? new List<Estructura>();
-            foreach (Estructura fila in filas)
+            using (var cn = Conexion.getInstance().Conectar())
             {
-                fila.Tipo = pedido ? "PD" : "RG";
-                fila.Usuario = datos.Usuario;
+                foreach (Estructura fila in filas)
+                {
+                    fila.Tipo = pedido ? "PD" : "RG";
+                    fila.Usuario = datos.Usuario;
+                    datos.ID = cn.ExecuteScalar<int>("INSERT INTO ReporteLogistico (Tipo, idop, local, localorg, localdst, idcliente, hora, tipodoc, idprod, nombre, cantidad, Usuario) " +
+                        "VALUES (@Tipo, @idop, @local, @localorg, @localdst, @idcliente, @hora, @tipodoc, @idprod, @nombre, @cantidad, @Usuario); SELECT last_insert_rowid();", fila);
+                }
+                return datos.ID > 0;
             }
-            return Ejecutar("INSERT INTO ReporteLogistico (Tipo, idop, local, localorg, localdst, idcliente, hora, tipodoc, idprod, nombre, cantidad, Usuario) " +
-                "VALUES (@Tipo, @idop, @local, @localorg, @localdst, @idcliente, @hora, @tipodoc, @idprod, @nombre, @cantidad, @Usuario)", filas) > 0;
         }
 
         private static JObject ConsultarLogistica(string metodo, string cuerpo)
