@@ -2,6 +2,7 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Text;
@@ -300,6 +301,23 @@ namespace Tests
             Assert.Equal(4L, Stock("00000015"));
             Assert.Matches("^5[0-9]{5}$", (string)Valor("SELECT IDOP FROM SolicitudCDR WHERE DNICDR = '00000015' AND TipoPago = '12' AND Monto = 120"));
             Assert.Equal(120d, Convert.ToDouble(Valor("SELECT SUM(Monto_General) FROM SustraccionComisionesLC WHERE DniCDR = '00000015' AND Concepto = 'REPOSICION'")));
+        }
+
+        [Fact]
+        public void PedidoReposicion_PideParaElCdrRegistradoConLosAlmacenesBajoCero()
+        {
+            // A CDR registered through SociosRed1 (its stock limit, an investment of 500) and the warehouses, all below zero in PP1500.
+            var admin = Sitio.Administrador("admin1");
+            Assert.True((bool)Sitio.Metodo(admin, "SociosRed1.aspx/RegistrarCliente", SociosTests.Socio("73001550", "CDR1550", "07", "71000300")));
+            int inversion = (int)Sitio.Metodo(admin, "InversionInicialCDR.aspx/ListaInversionInicialCDR", new { }).Single(i => (string)i["DNICDR"] == "73001550")["IdInversion"];
+            Assert.True((bool)Sitio.Metodo(admin, "InversionInicialCDR.aspx/ActualizarInversionInicialCDR", new { montoS = 500, idInversionS = inversion }));
+            foreach (var (dni, cantidad) in new[] { ("73001550", "-8"), ("99966698", "-5"), ("00005874", "-5") })
+                Assert.True((bool)Sitio.Metodo(admin, "GestionarStock.aspx/RegistrarStock", new { prueba = new[] { new { codigo = "P1500", PS = "1500", cantidad, idProductoPais = "PP1500", controlStock = true } }, CDR = dni }));
+
+            Assert.Equal("OK", (string)Json("PedidoReposicion", new { prueba = "" })["d"]);
+            Assert.Equal(4L, Stock("73001550"));
+            Assert.Matches("^5[0-9]{5}$", (string)Valor("SELECT IDOP FROM SolicitudCDR WHERE DNICDR = '73001550' AND TipoPago = '12' AND Monto = 120"));
+            Assert.Equal(0L, Valor("SELECT COUNT(*) FROM SolicitudCDR WHERE DNICDR IN ('99966698', '00005874') AND TipoPago = '12'"));
         }
 
         [Fact]

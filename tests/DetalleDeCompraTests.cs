@@ -33,6 +33,12 @@ namespace Tests
                 "INSERT INTO PreguntaSeguridad (idCliente, Pregunta, Respuesta) VALUES ('" + doc + "', 'color', 'azul')");
             var cliente = Sitio.Cliente();
             Assert.Equal(HttpStatusCode.Found, Sitio.IniciarSesion(cliente, "COMPRA" + doc, "Clave2027").StatusCode);
+            return EnCarrito(cliente, productos);
+        }
+
+        /// <summary>A signed-in partner's client in store PS121 with the "Consumo" purchase type and the given products in the cart.</summary>
+        internal static HttpClient EnCarrito(HttpClient cliente, params (string codigo, int cantidad)[] productos)
+        {
             Sitio.Metodo(cliente, Pagina + "GuardarIDCombos", new { comboS = "TiendaS", idComboS = "PS121" });
             Sitio.Metodo(cliente, Pagina + "GuardarIDCombos", new { comboS = "TCompra", idComboS = "30" });
             foreach (var (codigo, cantidad) in productos)
@@ -42,7 +48,7 @@ namespace Tests
             return cliente;
         }
 
-        private static JToken Comprar(HttpClient cliente, string tipoPago, string metodo = "RealizarCompraConsumoCanje")
+        internal static JToken Comprar(HttpClient cliente, string tipoPago, string metodo = "RealizarCompraConsumoCanje")
         {
             return Sitio.Metodo(cliente, Pagina + metodo, new { cTienda = "PS121", txTienda = "TIENDA 121", cComprobante = "1", txComprobante = "BOLETA", cTitularRUC = "0",
                 idTCompra = "30", txTCompra = "Consumo", cTipoPago = tipoPago, txRUCCOM = "", txDirRUC = "" });

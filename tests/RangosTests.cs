@@ -1,5 +1,8 @@
 using Newtonsoft.Json.Linq;
 using System;
+using System.Linq;
+using System.Net;
+using System.Net.Http;
 using Xunit;
 
 namespace Tests
@@ -8,6 +11,14 @@ namespace Tests
     [Collection("Sitio")]
     public class RangosTests
     {
+        static RangosTests()
+        {
+            // A product of store PS121 (DetalleDeCompraTests): line 02, S/100, 50 points.
+            Sitio.Sql("INSERT INTO Producto (IdProducto, Linea, PrecioUnitario, Puntos, PuntosPromocion, Corazones, Paquete, Peso) VALUES ('P16170', '02', 100, 50, 50, 0, '00', 1);" +
+                "INSERT INTO ProductoPais (IdProductoxPais, IdProducto, Nombre, IdProductoPeruShop, Pais) VALUES ('PP16170', 'P16170', 'Colageno 1617', '16170', '01');" +
+                "INSERT INTO StockCDR (DNICDR, IDProducto, IDPS, Cantidad, IDProductoXPais, ControlStock, Pais) VALUES ('71212001', 'P16170', '16170', 100, 'PP16170', 1, '01')");
+        }
+
         /// <summary>The seeded monthly period that holds today (the seeds begin twelve months back); points and commission ids match.</summary>
         private static int Activo => (int)(long)Sitio.Sql("SELECT idPeriodo FROM Periodo ORDER BY idPeriodo LIMIT 1 OFFSET 12");
 
@@ -35,6 +46,23 @@ namespace Tests
         private static void Compra(string doc, double montoComision = 0, int estado = 2)
         {
             Sitio.Sql(FormattableString.Invariant($"INSERT INTO Compra (Ticket, IdCliente, Estado, FechaPago, montoComision, IDP, PuntosTotal, PuntosTotalPromo, PaqueteSocio) VALUES ('T{doc}', 'c{doc}', {estado}, '{DateTime.Now:yyyy-MM-dd HH:mm:ss}', {montoComision}, {Activo}, 60, 60, '01')"));
+        }
+
+        /// <summary>A partner of package 01 registered through SociosRed1 under its sponsor (and upline), who buys one PP16170 in the shop
+        /// with a bank ticket paid through PagoASBANC; answers its signed-in client.</summary>
+        private static HttpClient Comprador(string doc, string patrocinador)
+        {
+            var socio = SociosTests.Socio(doc, "R" + doc, "01", patrocinador);
+            socio["uplineUd"] = patrocinador;
+            socio["codigoPackete"] = "01";
+            Assert.True((bool)Sitio.Metodo(Sitio.Administrador("admin1"), "SociosRed1.aspx/RegistrarCliente", socio));
+            var cliente = Sitio.Cliente();
+            Assert.Equal(HttpStatusCode.Found, Sitio.IniciarSesion(cliente, "R" + doc, "Clave" + doc).StatusCode);
+            Assert.Equal("OK", (string)DetalleDeCompraTests.Comprar(DetalleDeCompraTests.EnCarrito(cliente, ("PP16170", 1)), "01")["Mensaje"]);
+            string ticket = (string)Valor($"SELECT k.Ticket FROM Compra k JOIN Cliente c ON c.idCliente = k.IdCliente WHERE c.numeroDoc = '{doc}'");
+            Sitio.Metodo(Sitio.Cliente(), "Autocompletado.asmx/PagoASBANC", new { NotificarPago = new { IdConsulta = ticket, CanalPago = "AG", FormaPago = "EF", CodigoBanco = "002", NumOperacionBanco = "N" + doc } });
+            Assert.Equal(2L, Valor($"SELECT Estado FROM Compra WHERE Ticket = '{ticket}'"));
+            return cliente;
         }
 
         private static string Rango(int idp, string doc) => Valor($"SELECT Rango || ' ' || IdRango FROM PeriodoCliente WHERE idPeriodo = {idp} AND numeroDoc = '{doc}'") as string;
@@ -241,6 +269,31 @@ namespace Tests
             Assert.Equal(1L, evaluacion());
             Assert.Equal("2xx", Llamar("ActualizarEstadoTiburon").Value<string>());
             Assert.Equal(2L, evaluacion());
+        }
+
+        [Fact]
+        public void Compra_en_la_tienda_deja_el_paquete_y_el_patrocinador_cobra_la_afiliacion()
+        {
+            Comprador("71617001", "71000300");
+            Comprador("71617002", "71617001");
+            Assert.Equal("2xx", Llamar("ObtenerIDOP_Puntos_Comision").Value<string>());
+            Assert.Equal("01", Valor("SELECT Packete FROM Cliente WHERE numeroDoc = '71617001'"));
+            Assert.Equal("2xx", Llamar("ActualizarBonoAfiliacion").Value<string>());
+            // 30% of the new partner's commission amount: its line 02 product at the 15% "Consumo" discount.
+            Assert.Equal(25.5, Comision("AFI1", "71617001"), 6);
+        }
+
+        [Fact]
+        public void Volumen_personal_de_las_compras_pagadas_paga_el_unilevel_y_lista_las_ventas()
+        {
+            var patrocinador = Comprador("71618001", "71000300");
+            Comprador("71618002", "71618001");
+            Assert.Equal("2xx", Llamar("ObtenerIDOP_Puntos_Comision").Value<string>());
+            Assert.Equal("2xx", Llamar("CalculoEspejoFastStart").Value<string>());
+            // 10% of the direct's 50 points.
+            Assert.Equal(5d, Comision("NIVEL1", "71618001"), 6);
+            var venta = Sitio.Metodo(patrocinador, "ResumenVentas.aspx/Lista_TopVentasActual", new { }).Single();
+            Assert.Equal("71618002 50", venta["numeroDoc"] + " " + venta["Puntos"]);
         }
 
         [Fact]

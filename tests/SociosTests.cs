@@ -20,7 +20,7 @@ namespace Tests
             Sitio.Sql("INSERT INTO Cliente (idCliente, numeroDoc, usuario, clave, nombre, apellidoPat, tipoCliente) VALUES ('300', '71000300', 'BASE300', 'x', 'BASE', 'SOCIO', '01')");
         }
 
-        private static Dictionary<string, object> Socio(string doc, string usuario, string tipo, string patrocinador)
+        internal static Dictionary<string, object> Socio(string doc, string usuario, string tipo, string patrocinador)
         {
             return new Dictionary<string, object> {
                 ["numeroDocUd"] = doc, ["usuarioUd"] = usuario, ["claveUd"] = "Clave" + doc, ["paisTienda"] = "01", ["nombresUd"] = "socios prueba",

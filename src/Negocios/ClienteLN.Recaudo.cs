@@ -40,13 +40,13 @@ namespace Negocios
             }
         }
 
-        // An upgrade purchase moves the partner to the package the purchase names, from the payment's date.
+        // An upgrade purchase moves the partner to the package the purchase names, from the payment's date; a shop purchase (types 30, 41-43) leaves it.
         public void ActualizarDescuentoUpgrade(string idCliente, string idTipoCompra)
         {
             using (var cn = Conexion.getInstance().Conectar())
             {
                 cn.Execute("UPDATE Cliente SET IdPackete = (SELECT IdPackete FROM Packete WHERE Codigo = @idTipoCompra), Packete = @idTipoCompra, FechaPackete = @fecha " +
-                    "WHERE idCliente = @idCliente AND EXISTS (SELECT 1 FROM Packete WHERE Codigo = @idTipoCompra)",
+                    "WHERE idCliente = @idCliente AND @idTipoCompra NOT IN ('30', '41', '42', '43') AND EXISTS (SELECT 1 FROM Packete WHERE Codigo = @idTipoCompra)",
                     new { idCliente, idTipoCompra, fecha = System.DateTime.Now.AddHours(-2).ToString("dd/MM/yyyy") });
             }
         }

@@ -4,10 +4,10 @@ namespace Negocios
 {
     public partial class CompraNegocios
     {
-        // Credits a partner's points in a points period: VIP, PP own points, VR network points, VG (CDM) group volume, VP personal volume.
+        // Credits a partner's points in a points period: VIP, PP own points and with them VP personal volume, VR network points, VG (CDM) group volume.
         public void ActualizarPuntosComisiones(string documento, double vip, double puntosPropios, double puntosRed, double puntosCDM, double volumenPersonal, int idPeriodo)
         {
-            Ejecutar("UPDATE PeriodoCliente SET VIP = VIP + @vip, PP = PP + @puntosPropios, VR = VR + @puntosRed, VG = VG + @puntosCDM, VP = VP + @volumenPersonal " +
+            Ejecutar("UPDATE PeriodoCliente SET VIP = VIP + @vip, PP = PP + @puntosPropios, VR = VR + @puntosRed, VG = VG + @puntosCDM, VP = VP + @puntosPropios + @volumenPersonal " +
                 "WHERE numeroDoc = @documento AND idPeriodo = @idPeriodo", new { documento, vip, puntosPropios, puntosRed, puntosCDM, volumenPersonal, idPeriodo });
         }
 

@@ -27,12 +27,12 @@ namespace Negocios
             ActualizarEstadoSolicitudPE(idSolicitud, idop);
         }
 
-        // The CDR with products below zero in stock, and those products with their CDR price.
+        // The CDR with products below zero in stock (those with a stock limit, LimiteSD: the warehouses have none), and those products with their CDR price.
         public List<StockCDR> ListaCDR_Reposicion()
         {
             using (var cn = Conexion.getInstance().Conectar())
             {
-                return cn.Query<StockCDR>("SELECT DISTINCT DNICDR FROM StockCDR WHERE Cantidad < 0 ORDER BY DNICDR").ToList();
+                return cn.Query<StockCDR>("SELECT DISTINCT DNICDR FROM StockCDR WHERE Cantidad < 0 AND DNICDR IN (SELECT DNICDR FROM LimiteSD) ORDER BY DNICDR").ToList();
             }
         }
 
