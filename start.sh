@@ -25,9 +25,11 @@ nohup mono stubs/Servicios/bin/Servicios.exe carpeta=.run smtp=2525 pedidos=8091
 echo $! > .run/servicios.pid
 export MONO_IOMAP=all
 # The code asks for the Windows zone "SA Pacific Standard Time" (Lima); Mono finds zones by file name under TZDIR.
-mkdir -p .run/zoneinfo && cp /usr/share/zoneinfo/America/Lima ".run/zoneinfo/SA Pacific Standard Time"
+# It takes the server's clock at UTC-3 (Lima is DateTime.Now.AddHours(-2)): the site runs in Etc/GMT+3.
+mkdir -p .run/zoneinfo/Etc && cp /usr/share/zoneinfo/America/Lima ".run/zoneinfo/SA Pacific Standard Time"
+cp /usr/share/zoneinfo/Etc/GMT+3 .run/zoneinfo/Etc/
 export TZDIR="$PWD/.run/zoneinfo"
-nohup fastcgi-mono-server4 /applications=/:"$PWD/src" /socket=tcp:127.0.0.1:9005 > .run/mono.log 2>&1 &
+TZ=Etc/GMT+3 nohup fastcgi-mono-server4 /applications=/:"$PWD/src" /socket=tcp:127.0.0.1:9005 > .run/mono.log 2>&1 &
 echo $! > .run/mono.pid
 nginx -p "$PWD/" -c nginx.conf
 for i in $(seq 1 60); do

@@ -113,6 +113,11 @@ namespace Tests
             Assert.Equal(1L, Sitio.Sql("SELECT Estado FROM Compra WHERE Ticket = '" + ticket + "'"));
             Assert.Equal(stock - 2, Stock("PP12101"));
             Assert.EndsWith("TiendaSN.aspx", cliente.GetAsync("DetalleDeCompra.aspx").Result.Headers.Location.OriginalString);
+
+            // Deleted in ReporteCompras, its ticket is not given to the next purchase.
+            Assert.True((bool)Sitio.Metodo(Sitio.Administrador("admin1"), "ReporteCompras.aspx/EliminarCompra", new { ticketS = ticket, idopS = "", nombreS = "SOCIO", montoS = "0", tipoPagoS = "01" }));
+            Assert.Equal("OK", (string)Comprar(EnCarrito(cliente, ("PP12102", 1)), "01")["Mensaje"]);
+            Assert.NotEqual(ticket, (string)Sitio.Sql("SELECT Ticket FROM Compra WHERE IdCliente = '71210003'"));
         }
 
         [Fact]
@@ -128,12 +133,21 @@ namespace Tests
         }
 
         [Fact]
-        public void CompraConsumoPENoTerminaComoEstaEscrita()
+        public void CompraConsumoPEDevuelveElCIPYSuPagoLaProcesa()
         {
-            var cliente = ConCarrito("71210005", ("PP12101", 1));
-            Assert.Equal("Ocurrió un error inesperado, porfavor vuelva a realizar la compra", (string)Comprar(cliente, "04", "RealizarCompraConsumoPE")["Mensaje"]);
-            string ticket = (string)Sitio.Sql("SELECT Ticket FROM Compra WHERE IdCliente = '71210005'");
-            Assert.Equal(1L, Sitio.Sql("SELECT COUNT(*) FROM Modificaciones WHERE Accion = 'Error Sistema' AND Usuario = '71210005' AND Detalle = '" + ticket + "'"));
+            var cliente = EnCarrito(SociosTests.Registrado("71210005", "71000300"), ("PP12101", 1), ("PP12102", 1));
+            var respuesta = Comprar(cliente, "04", "RealizarCompraConsumoPE");
+            Assert.Equal("OK", (string)respuesta["Mensaje"]);
+            string cip = ((string)respuesta["URL"]).Substring((Sitio.UrlServicios["pagoefectivo"] + "cip/").Length);
+            string ticket = (string)Sitio.Sql("SELECT k.Ticket FROM Compra k JOIN Cliente c ON c.idCliente = k.IdCliente WHERE c.numeroDoc = '71210005'");
+            Assert.Equal(1L, Sitio.Sql("SELECT COUNT(*) FROM DatosPagoEfectivo d JOIN Compra k ON k.Ticket = d.Ticket WHERE d.Ticket = '" + ticket + "' AND d.CIP = '" + cip +
+                "' AND d.Monto = k.MontoAPagar AND julianday(d.FechaExpiracion) > julianday(d.FechaCreacion) AND ABS(julianday(d.FechaCreacion) - julianday('now', '-5 hours')) < 0.01"));
+
+            Sitio.Metodo(Sitio.Cliente(), Sitio.UrlServicios["pagoefectivo"] + "cip/" + cip + "/pagar", new { url = Sitio.Base + "Autocompletado.asmx/Notificacion" });
+            for (int i = 0; i < 50 && Sitio.Sql("SELECT FechaPagada FROM DatosPagoEfectivo WHERE CIP = '" + cip + "'") is DBNull; i++) System.Threading.Thread.Sleep(200);
+            Assert.Equal("2xx", (string)Sitio.Metodo(Sitio.Cliente(), "Autocompletado.asmx/ObtenerIDOP_Puntos_Comision", new { prueba = "" }));
+            Assert.Equal(1L, Sitio.Sql("SELECT COUNT(*) FROM Compra WHERE Ticket = '" + ticket + "' AND Estado = 2 AND IdopPeruShop <> ''"));
+            Assert.Equal(30d, Convert.ToDouble(Sitio.Sql("SELECT MAX(PP) FROM PeriodoCliente WHERE numeroDoc = '71210005'")));
         }
 
         [Fact]
@@ -163,11 +177,12 @@ namespace Tests
         [Fact]
         public void CompraRechazaStockInsuficienteMontoMinimoYProductoObligatorio()
         {
-            var cliente = ConCarrito("71210008", ("PP12101", 2));
-            Sitio.Sql("UPDATE StockCDR SET Cantidad = 1 WHERE IDProductoXPais = 'PP12103'");
-            Sitio.Metodo(cliente, "TiendaSN.aspx/AgregarProducto", new { codProductoCarrito = "PP12103", cantidadProductos = "1" });
+            // The first product of the cart sold out, the second in stock.
+            var cliente = ConCarrito("71210008", ("PP12103", 1), ("PP12101", 2));
             Sitio.Sql("UPDATE StockCDR SET Cantidad = 0 WHERE IDProductoXPais = 'PP12103'");
+            long stock = Stock("PP12101");
             Assert.StartsWith("Stock insuficiente en el Establecimiento TIENDA 121", (string)Comprar(cliente, "01")["Mensaje"]);
+            Assert.Equal(new[] { 0L, stock }, new[] { Stock("PP12103"), Stock("PP12101") });
             Sitio.Sql("UPDATE StockCDR SET Cantidad = 10 WHERE IDProductoXPais = 'PP12103'");
 
             Sitio.Sql("INSERT INTO PromoUnica_Paquete (IdPromoU, IdProductoXPais, Pais, Maximo_uni, Obligatorio, Estado) VALUES (12101, 'PP12102', '01', 1, 1, 1);" +

@@ -52,12 +52,7 @@ namespace Tests
         /// with a bank ticket paid through PagoASBANC; answers its signed-in client.</summary>
         private static HttpClient Comprador(string doc, string patrocinador)
         {
-            var socio = SociosTests.Socio(doc, "R" + doc, "01", patrocinador);
-            socio["uplineUd"] = patrocinador;
-            socio["codigoPackete"] = "01";
-            Assert.True((bool)Sitio.Metodo(Sitio.Administrador("admin1"), "SociosRed1.aspx/RegistrarCliente", socio));
-            var cliente = Sitio.Cliente();
-            Assert.Equal(HttpStatusCode.Found, Sitio.IniciarSesion(cliente, "R" + doc, "Clave" + doc).StatusCode);
+            var cliente = SociosTests.Registrado(doc, patrocinador);
             Assert.Equal("OK", (string)DetalleDeCompraTests.Comprar(DetalleDeCompraTests.EnCarrito(cliente, ("PP16170", 1)), "01")["Mensaje"]);
             string ticket = (string)Valor($"SELECT k.Ticket FROM Compra k JOIN Cliente c ON c.idCliente = k.IdCliente WHERE c.numeroDoc = '{doc}'");
             Sitio.Metodo(Sitio.Cliente(), "Autocompletado.asmx/PagoASBANC", new { NotificarPago = new { IdConsulta = ticket, CanalPago = "AG", FormaPago = "EF", CodigoBanco = "002", NumOperacionBanco = "N" + doc } });

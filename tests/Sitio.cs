@@ -84,9 +84,12 @@ namespace Tests
             };
             inicio.EnvironmentVariables["MONO_IOMAP"] = "all";
             // The code asks for the Windows zone "SA Pacific Standard Time" (Lima); Mono finds zones by file name under TZDIR.
-            Directory.CreateDirectory(Path.Combine(raiz, "zoneinfo"));
+            // It takes the server's clock at UTC-3, as start.sh runs it.
+            Directory.CreateDirectory(Path.Combine(raiz, "zoneinfo", "Etc"));
             File.Copy("/usr/share/zoneinfo/America/Lima", Path.Combine(raiz, "zoneinfo", "SA Pacific Standard Time"));
+            File.Copy("/usr/share/zoneinfo/Etc/GMT+3", Path.Combine(raiz, "zoneinfo", "Etc", "GMT+3"));
             inicio.EnvironmentVariables["TZDIR"] = Path.Combine(raiz, "zoneinfo");
+            inicio.EnvironmentVariables["TZ"] = "Etc/GMT+3";
             mono = Process.Start(inicio);
             mono.BeginOutputReadLine();
             mono.BeginErrorReadLine();

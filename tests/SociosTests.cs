@@ -32,6 +32,18 @@ namespace Tests
                 ["idPeruShop"] = tipo == "07" ? "PS01" : "", ["codigoPackete"] = "06", ["ubigeo"] = "150122" };
         }
 
+        /// <summary>A partner of package 01 registered through SociosRed1 under the sponsor, signed in.</summary>
+        internal static HttpClient Registrado(string doc, string patrocinador)
+        {
+            var socio = Socio(doc, "R" + doc, "01", patrocinador);
+            socio["uplineUd"] = patrocinador;
+            socio["codigoPackete"] = "01";
+            Assert.True((bool)Sitio.Metodo(Sitio.Administrador("admin1"), "SociosRed1.aspx/RegistrarCliente", socio));
+            var cliente = Sitio.Cliente();
+            Assert.Equal(HttpStatusCode.Found, Sitio.IniciarSesion(cliente, "R" + doc, "Clave" + doc).StatusCode);
+            return cliente;
+        }
+
         private static long Contar(string tabla, string doc)
         {
             return (long)Sitio.Sql("SELECT COUNT(*) FROM " + tabla + " WHERE " + (tabla == "PorcentajeLineaCDR" ? "CDRPS" : tabla == "Cliente" ? "numeroDoc" : "DNICDR") + " = '" + doc + "'");

@@ -56,7 +56,7 @@ namespace MelroNia
 
                         if (resultado.Estado)
                         {
-                            respuesta.Stock = true;
+                            respuesta.Stock = respuesta.Productos.Count == 0;
                         }
                         else
                         {
@@ -78,7 +78,7 @@ namespace MelroNia
                     cantidadExiste = resultado.CantidadExistente;
                     if (resultado.Estado)
                     {
-                        respuesta.Stock = true;
+                        respuesta.Stock = respuesta.Productos.Count == 0;
                     }
                     else
                     {

@@ -60,7 +60,7 @@ namespace MelroNia
 
                         if (objValidacion.Estado)
                         {
-                            objResponse.Stock = true;
+                            objResponse.Stock = objResponse.Productos.Count == 0;
                         }
                         else
                         {
@@ -82,7 +82,7 @@ namespace MelroNia
                     stockExistente = objValidacion.CantidadExistente;
                     if (objValidacion.Estado)
                     {
-                        objResponse.Stock = true;
+                        objResponse.Stock = objResponse.Productos.Count == 0;
                     }
                     else
                     {
@@ -370,6 +370,53 @@ namespace MelroNia
                         string Apellidos = Convert.ToString(HttpContext.Current.Session["Apellidos_Full"]).Trim();
                         string Correo = Convert.ToString(HttpContext.Current.Session["Correo"]).Trim();
                         decimal Pe_MontoTotal = TextoDecimal(Convert.ToString(Math.Round(subTotalNeto, 2)));
+
+                        object token = CompraNegocios.getInstance().getTokenPE("<PAYMENT_SERVICE_ACCESS_KEY>", "<PAYMENT_SERVICE_ID>", "<PAYMENT_SERVICE_SECRET_KEY>", FHA2);
+
+                        Modelos.Authenticate.Data oData = new Modelos.Authenticate.Data
+                        {
+                            currency = "PEN",
+                            amount = Pe_MontoTotal,
+                            transactionCode = IdDocumentoPE,
+                            adminEmail = "pagos@tienda.example",
+                            dateExpiry = FHA4,
+                            paymentConcept = "Compra " + txTCompra,
+                            additionalData = "Datos adicionales",
+                            userEmail = Correo,
+                            userId = idCliente,
+                            userName = Nombres,
+                            userLastName = Apellidos,
+                            userUbigeo = "",
+                            userCountry = "PERU",
+                            userDocumentType = "DNI",
+                            userDocumentNumber = numeroDoc_Socio,
+                            userCodeCountry = "+51",
+                            serviceID = 0
+                        };
+
+                        Modelos.TokenPE.GetObjects peObj = CompraNegocios.getInstance().GetCIP(oData, Convert.ToString(token));
+
+                        if (peObj.error == null || peObj.error == "")
+                        {
+                            CompraNegocios.getInstance().RegistroDatosPagoEfectivo(new DatosPagoEfectivo
+                            {
+                                Ticket = IdDocumentoPE,
+                                IdCliente = idCliente,
+                                FechaCreacion = FHA,
+                                FechaExpiracion = FechaActualMas4,
+                                CIP = Convert.ToString(peObj.cip),
+                                Monto = subTotalNeto,
+                                CodeStatus = peObj.code
+                            });
+
+                            info = new RetornarDatosCarrito
+                            {
+                                Mensaje = "OK",
+                                URL = peObj.cipURL
+                            };
+                            LimpiarSession();
+                            return info;
+                        }
 
                         ClienteLN clienteLN = ClienteLN.getInstance();
                         string numDocCliente = HttpContext.Current.Session["NumDocCliente"].ToString();

@@ -94,7 +94,7 @@ namespace MelroNia
                         cant = oRS.CantidadExistente;
                         if (oRS.Estado == true)
                         {
-                            oStock.Stock = true;
+                            oStock.Stock = oStock.Productos.Count == 0;
                         }
                         else
                         {
@@ -118,7 +118,7 @@ namespace MelroNia
 
                     if (oRS.Estado == true)
                     {
-                        oStock.Stock = true;
+                        oStock.Stock = oStock.Productos.Count == 0;
                     }
                     else
                     {
@@ -370,7 +370,7 @@ namespace MelroNia
                         cant = oRS.CantidadExistente;
                         if (oRS.Estado == true)
                         {
-                            oStock.Stock = true;
+                            oStock.Stock = oStock.Productos.Count == 0;
                         }
                         else
                         {
@@ -394,7 +394,7 @@ namespace MelroNia
 
                     if (oRS.Estado == true)
                     {
-                        oStock.Stock = true;
+                        oStock.Stock = oStock.Productos.Count == 0;
                     }
                     else
                     {

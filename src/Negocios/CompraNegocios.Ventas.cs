@@ -73,15 +73,15 @@ namespace Negocios
                 "JOIN Compra c ON c.Ticket = d.Ticket WHERE d.Ticket = @ticket ORDER BY d.IdDetalle", new { ticket });
         }
 
-        // Registers a purchase and its products under a new ticket (the next number), which it answers. A product's order-service
+        // Registers a purchase and its products under a new ticket ("T" and a number never given before, so that a paid CIP's
+        // transactionCode is not taken for a CDR order's number), which it answers. A product's order-service
         // id and line come from ProductoPais and Producto when the cart does not carry them.
         public string RegistrarCompraAndDetalle(Compra compra, List<ProductoCarrito> productos)
         {
             using (var cn = Conexion.getInstance().Conectar())
             using (var tx = cn.BeginTransaction())
             {
-                long ultimo = cn.ExecuteScalar<long>("SELECT IFNULL(MAX(CAST(Ticket AS INTEGER)), 0) FROM Compra", null, tx);
-                compra.Ticket = Math.Max(ultimo + 1, 100001).ToString();
+                compra.Ticket = "T" + cn.ExecuteScalar<long>("INSERT INTO NumeroTicket DEFAULT VALUES; SELECT 100000 + last_insert_rowid()", null, tx);
                 cn.Execute("INSERT INTO Compra (IdCliente, " + string.Join(", ", ColumnasCompra) + ") VALUES (@CodCliente, @" + string.Join(", @", ColumnasCompra) + ")", compra, tx);
                 foreach (var p in productos)
                 {

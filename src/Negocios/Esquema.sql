@@ -263,6 +263,11 @@ CREATE TABLE IF NOT EXISTS RetencionSocio (
     Retencion DOUBLE
 );
 
+-- The purchase tickets given out (AUTOINCREMENT: a deleted purchase's number is not given again).
+CREATE TABLE IF NOT EXISTS NumeroTicket (
+    Numero INTEGER PRIMARY KEY AUTOINCREMENT
+);
+
 -- A purchase (Compra.CodCliente is stored as IdCliente). Estado: 1 waiting for its payment, 2 paid.
 -- TipoPago: '01' bank collection ticket (BBVA, ASBANC), '04' PagoEfectivo, '10' Tupay, others paid at the shop.
 -- IdopPeruShop: the order number the order web service gave; FechaPagada (yyyyMMdd) and NumOperacion: the bank's payment.
