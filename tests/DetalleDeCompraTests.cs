@@ -147,7 +147,8 @@ namespace Tests
             for (int i = 0; i < 50 && Sitio.Sql("SELECT FechaPagada FROM DatosPagoEfectivo WHERE CIP = '" + cip + "'") is DBNull; i++) System.Threading.Thread.Sleep(200);
             Assert.Equal("2xx", (string)Sitio.Metodo(Sitio.Cliente(), "Autocompletado.asmx/ObtenerIDOP_Puntos_Comision", new { prueba = "" }));
             Assert.Equal(1L, Sitio.Sql("SELECT COUNT(*) FROM Compra WHERE Ticket = '" + ticket + "' AND Estado = 2 AND IdopPeruShop <> ''"));
-            Assert.Equal(30d, Convert.ToDouble(Sitio.Sql("SELECT MAX(PP) FROM PeriodoCliente WHERE numeroDoc = '71210005'")));
+            // The partner's own points: the purchase's promotion points.
+            Assert.Equal(1L, Sitio.Sql("SELECT COUNT(*) FROM Compra WHERE Ticket = '" + ticket + "' AND PuntosTotalPromo > 0 AND PuntosTotalPromo = (SELECT MAX(PP) FROM PeriodoCliente WHERE numeroDoc = '71210005')"));
         }
 
         [Fact]
