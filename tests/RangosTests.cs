@@ -1,7 +1,6 @@
 using Newtonsoft.Json.Linq;
 using System;
 using System.Linq;
-using System.Net;
 using System.Net.Http;
 using Xunit;
 

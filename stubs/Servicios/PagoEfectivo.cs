@@ -22,10 +22,8 @@ namespace Servicios
         public PagoEfectivo(int puerto, string carpeta) : base(puerto, carpeta)
         {
             url = "http://127.0.0.1:" + puerto + "/";
-            string archivo = Path.Combine(carpeta, "cips.txt");
-            foreach (string linea in File.Exists(archivo) ? File.ReadAllLines(archivo) : new string[0])
+            foreach (var registro in Guardado("cips.txt"))
             {
-                var registro = json.Deserialize<Dictionary<string, object>>(linea);
                 cips[Convert.ToInt64(registro["cip"])] = registro;
             }
         }

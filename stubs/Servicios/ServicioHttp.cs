@@ -1,7 +1,9 @@
 // The common part of the HTTP stand-ins of this program: listens on http://127.0.0.1:<port>/ and hands each request
 // to the service; what a service keeps goes under its own folder.
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Text;
 using System.Threading;
@@ -90,6 +92,14 @@ namespace Servicios
                 respuesta = ex.Message;
             }
             lock (this) File.AppendAllText(Path.Combine(carpeta, "notificaciones.txt"), url + " " + respuesta + "\n");
+        }
+
+        /// <summary>What the service wrote to &lt;carpeta&gt;/&lt;nombre&gt;, one JSON object a line, read back on start.</summary>
+        protected IEnumerable<Dictionary<string, object>> Guardado(string nombre)
+        {
+            string archivo = Path.Combine(carpeta, nombre);
+            var json = new System.Web.Script.Serialization.JavaScriptSerializer();
+            return File.Exists(archivo) ? File.ReadAllLines(archivo).Select(linea => json.Deserialize<Dictionary<string, object>>(linea)) : Enumerable.Empty<Dictionary<string, object>>();
         }
 
         /// <summary>Answers one request (its body already read); sets estado for anything but 200.</summary>

@@ -21,10 +21,8 @@ namespace Servicios
         public Tupay(int puerto, string carpeta) : base(puerto, carpeta)
         {
             url = "http://127.0.0.1:" + puerto + "/";
-            string archivo = Path.Combine(carpeta, "depositos.txt");
-            foreach (string linea in File.Exists(archivo) ? File.ReadAllLines(archivo) : new string[0])
+            foreach (var deposito in Guardado("depositos.txt"))
             {
-                var deposito = json.Deserialize<Dictionary<string, object>>(linea);
                 depositos[(int)deposito["deposit_id"]] = deposito;
                 if ((string)deposito["invoice_id"] != "") claves[(string)deposito["invoice_id"]] = (int)deposito["deposit_id"];
             }
