@@ -39,9 +39,16 @@ namespace GarveLor
             }
         }
 
+        /// <summary>What Page_Load asks, for the page methods: Page_Load never runs for them.</summary>
+        private static bool Autorizado()
+        {
+            return Acceso.Admite("10", "45750970", "730115832", "01901931", "17397862");
+        }
+
         [System.Web.Services.WebMethod]
         public static List<Modelos.ArchivosPDF.ArchivosRecaudo> ListarArchivosRecaudo()
         {
+            if (!Autorizado()) return null;
             List<Modelos.ArchivosPDF.ArchivosRecaudo> lstArchivosRecaudo = ArchivosLN.getInstance().ListarArchivosRecaudo();
 
             var res = from item in lstArchivosRecaudo
@@ -53,6 +60,7 @@ namespace GarveLor
         [System.Web.Services.WebMethod]
         public static bool RegistroArchivosRecaudo(Modelos.ArchivosPDF.ArchivosRecaudo objDatos)
         {
+            if (!Autorizado()) return false;
             try
             {
                 string DocumentoCliente = Convert.ToString(HttpContext.Current.Session["NumDocCliente"]);
@@ -69,6 +77,7 @@ namespace GarveLor
         [System.Web.Services.WebMethod]
         public static bool EliminarArchivoRecaudo(int id, string archivo, string accion)
         {
+            if (!Autorizado()) return false;
             try
             {
                 string DocumentoCliente = Convert.ToString(HttpContext.Current.Session["NumDocCliente"]);

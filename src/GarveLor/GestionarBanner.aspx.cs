@@ -43,9 +43,16 @@ namespace GarveLor
             }
         }
 
+        /// <summary>What Page_Load asks, for the page methods: Page_Load never runs for them.</summary>
+        private static bool Autorizado()
+        {
+            return Acceso.Admite("10", "10000001", "10000002");
+        }
+
         [WebMethod]
         public static List<ImagenesBanners> ListarImagenesBanner()
         {
+            if (!Autorizado()) return null;
             List<ImagenesBanners> Titulo = Negocios.ArchivosLN.getInstance().ListarImagenesBanners();
             var lis = Titulo.Select(item => item);
 
@@ -56,6 +63,7 @@ namespace GarveLor
         [WebMethod]
         public static bool RegistroImagenesBanner(ImagenesBanners Datos)
         {
+            if (!Autorizado()) return false;
             try
             {               
                 Negocios.ArchivosLN.getInstance().RegistroImagenBanner(Datos);
@@ -70,6 +78,7 @@ namespace GarveLor
         [WebMethod]
         public static bool EliminarArchivo(String imagen)
         {
+            if (!Autorizado()) return false;
             String path = RutaDentroDeCarpeta("~/banners/", imagen);
             if (path != null && System.IO.File.Exists(path))
             {
@@ -89,6 +98,7 @@ namespace GarveLor
         [WebMethod]
         public static bool ActualizarImagenesBanner(ImagenesBanners Datos)
         {
+            if (!Autorizado()) return false;
             try
             {
                 Negocios.ArchivosLN.getInstance().ActualizarImagenBanner(Datos);
@@ -103,6 +113,7 @@ namespace GarveLor
         [WebMethod]
         public static bool EliminarImagenesBanner(int idS)
         {
+            if (!Autorizado()) return false;
             try
             {
                 Negocios.ArchivosLN.getInstance().EliminarImagenBanner(idS);

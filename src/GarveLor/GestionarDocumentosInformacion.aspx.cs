@@ -51,9 +51,16 @@ namespace GarveLor
             }
         }
 
+        /// <summary>What Page_Load asks, for the page methods: Page_Load never runs for them.</summary>
+        private static bool Autorizado()
+        {
+            return Acceso.Admite("10", "10000001", "10000002");
+        }
+
         [WebMethod]
         public static List<DocumentosInformacion> ListarDocumentosInformacion()
         {
+            if (!Autorizado()) return null;
             List<DocumentosInformacion> Titulo = Negocios.ArchivosLN.getInstance().ListarDocumentosInformacion();
             var lis = Titulo.Select(item => item);
 
@@ -64,6 +71,7 @@ namespace GarveLor
         [WebMethod]
         public static bool RegistroDocumentosInformacion(string nombreS, string archivoS, string tipoArchivoS, string codigoS, string paisS)
         {
+            if (!Autorizado()) return false;
             try
             {               
                 Negocios.ArchivosLN.getInstance().RegistroDocumentosInformacion(nombreS, archivoS, tipoArchivoS, codigoS, paisS);
@@ -78,6 +86,7 @@ namespace GarveLor
         [WebMethod]
         public static bool EliminarArchivo(String archivo)
         {
+            if (!Autorizado()) return false;
             String path = RutaDentroDeCarpeta("~/documentos/", archivo);
             if (path != null && System.IO.File.Exists(path))
             {
@@ -98,6 +107,7 @@ namespace GarveLor
         [WebMethod]
         public static bool ActualizarDocumentosInformacion(string nombreS, string archivoS, string tipoArchivoS, string codigoS, int IdS, string paisS)
         {
+            if (!Autorizado()) return false;
             try
             {
                 Negocios.ArchivosLN.getInstance().ActualizarDocumentosInformacion(nombreS, archivoS, tipoArchivoS, codigoS, IdS, paisS);
@@ -113,6 +123,7 @@ namespace GarveLor
         [WebMethod]
         public static bool EliminarDocumentosInformacion(int idS, string archivoS)
         {
+            if (!Autorizado()) return false;
             try
             {                
                 String path = RutaDentroDeCarpeta("~/documentos/", archivoS);

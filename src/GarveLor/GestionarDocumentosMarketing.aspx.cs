@@ -37,9 +37,16 @@ namespace GarveLor
             }
         }
 
+        /// <summary>What Page_Load asks, for the page methods: Page_Load never runs for them.</summary>
+        private static bool Autorizado()
+        {
+            return Acceso.Admite("10", "10000001", "10000002");
+        }
+
         [WebMethod]
         public static List<DocumentosMarketing> ListarDocumentosMarketing()
         {
+            if (!Autorizado()) return null;
             List<DocumentosMarketing> Titulo = Negocios.ArchivosLN.getInstance().ListarDocumentosMarketing();
             var lis = Titulo.Select(item => item);
 
@@ -49,6 +56,7 @@ namespace GarveLor
         [WebMethod]
         public static List<DocumentosMarketing> ListarDetallesDocumentosMarketing(int idDatos)
         {
+            if (!Autorizado()) return null;
             List<DocumentosMarketing> Titulo = Negocios.ArchivosLN.getInstance().ListarDetallesDocumentosMarketing(idDatos);
             var lis = Titulo.Select(item => item);
 
@@ -58,6 +66,7 @@ namespace GarveLor
         [WebMethod]
         public static bool RegistroDocumentosMarketing(DocumentosMarketing objDatos)
         {
+            if (!Autorizado()) return false;
             try
             {
                 Negocios.ArchivosLN.getInstance().RegistroDocumentosMarketing(objDatos);
@@ -72,6 +81,7 @@ namespace GarveLor
         [WebMethod]
         public static bool EliminarArchivo(String archivo)
         {
+            if (!Autorizado()) return false;
             String path = RutaDentroDeCarpeta("~/marketing/", archivo);
             if (path != null && System.IO.File.Exists(path))
             {
@@ -92,6 +102,7 @@ namespace GarveLor
         [WebMethod]
         public static bool ActualizarDocumentosMarketing(DocumentosMarketing objDatos)
         {
+            if (!Autorizado()) return false;
             try
             {
                 Negocios.ArchivosLN.getInstance().ActualizarDocumentosMarketing(objDatos);
@@ -107,6 +118,7 @@ namespace GarveLor
         [WebMethod]
         public static bool EliminarDocumentosMarketing(int idS, string archivoS)
         {
+            if (!Autorizado()) return false;
             try
             {                
                 String path = RutaDentroDeCarpeta("~/marketing/", archivoS);

@@ -38,9 +38,16 @@ namespace GarveLor
             }
         }
 
+        /// <summary>What Page_Load asks, for the page methods: Page_Load never runs for them.</summary>
+        private static bool Autorizado()
+        {
+            return Acceso.Admite("10", "10000001", "10000002");
+        }
+
         [System.Web.Services.WebMethod]
         public static List<Modelos.ArchivosPDF.ImagenesPopup> ListarPopup()
         {
+            if (!Autorizado()) return null;
             List<ImagenesPopup> ret = ArchivosLN.getInstance().ListarPopup();
             var query = from item in ret
                         select item;
@@ -50,6 +57,7 @@ namespace GarveLor
         [System.Web.Services.WebMethod]
         public static bool RegistroPopup(ImagenesPopup objDatos)
         {
+            if (!Autorizado()) return false;
             try
             {
                 ArchivosLN.getInstance().RegistroPopup(objDatos);
@@ -64,6 +72,7 @@ namespace GarveLor
         [System.Web.Services.WebMethod]
         public static bool EliminarArchivo(string archivo)
         {
+            if (!Autorizado()) return false;
             bool resultado = false;
 
             string rutaCompleta = HttpContext.Current.Server.MapPath("~/popups/" + archivo);
@@ -91,6 +100,7 @@ namespace GarveLor
         [System.Web.Services.WebMethod]
         public static bool ActualizarPopup(ImagenesPopup objDatos)
         {
+            if (!Autorizado()) return false;
             try
             {
                 ArchivosLN.getInstance().ActualizarPopup(objDatos);

@@ -35,6 +35,7 @@ namespace GarveLor
         [System.Web.Services.WebMethod]
         public static bool EliminarImagen(string imagen, string direction)
         {
+            if (!Acceso.Conectado() || (direction != "products" && direction != "productsDetails")) return false;
             bool resultado = false;
 
             string carpeta = HttpContext.Current.Server.MapPath("~/" + direction + "/");

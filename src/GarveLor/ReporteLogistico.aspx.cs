@@ -43,9 +43,16 @@ namespace GarveLor
 
         }
 
+        /// <summary>What Page_Load asks, for the page methods: Page_Load never runs for them.</summary>
+        private static bool Autorizado()
+        {
+            return Acceso.Admite("10", "10000001", "10000002", "10000003", "10000004");
+        }
+
         [WebMethod]
         public static List<Estructura> ListarReporteLogistico_RG()
         {
+            if (!Autorizado()) return null;
             List<Estructura> _Lista;
             _Lista = ArchivosLN.getInstance().ListarReporteLogistico_RG();
             var data = from item in _Lista
@@ -56,6 +63,7 @@ namespace GarveLor
         [WebMethod]
         public static List<Estructura> ListarReporteLogistico_PD()
         {
+            if (!Autorizado()) return null;
             List<Estructura> _Lista;
             _Lista = ArchivosLN.getInstance().ListarReporteLogistico_PD();
             var data = from item in _Lista
@@ -66,6 +74,7 @@ namespace GarveLor
         [WebMethod]
         public static bool RegistroReporteLogistico(Modelos.Model_ReporteLogistico.Estructura objDatos)
         {
+            if (!Autorizado()) return false;
             try
             {
                 objDatos.Usuario = Convert.ToString(HttpContext.Current.Session["NumDocCliente"]);
