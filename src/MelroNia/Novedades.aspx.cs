@@ -23,9 +23,16 @@ namespace MelroNia
 
         }
 
+        /// <summary>What Page_Load asks, for the page methods: Page_Load never runs for them.</summary>
+        private static bool Autorizado()
+        {
+            return GarveLor.Acceso.Conectado();
+        }
+
         [System.Web.Services.WebMethod]
         public static bool RegistrarNovedad(string tituloNove, string mensajeNove, string enlaceNove, string imagenNove, string estadoNove, string fechaNove)
         {
+            if (!Autorizado()) return false;
             Novedad obj = new Novedad
             {
                 titulo = tituloNove,
@@ -37,13 +44,14 @@ namespace MelroNia
             };
 
             bool objResultado = NovedadesLN.getInstance().RegistroNovedades(obj);
-            return true;
+            return objResultado;
 
         }
 
         [System.Web.Services.WebMethod]
         public static bool ActualizarNovedad(string idNove, string tituloNove, string mensajeNove, string enlaceNove, string imagenNove, string estadoNove, string fechaNove)
         {
+            if (!Autorizado()) return false;
             Novedad obj = new Novedad
             {
                 idNovedades = idNove,
@@ -56,19 +64,21 @@ namespace MelroNia
             };
 
             bool objResultado = NovedadesLN.getInstance().ActualizarNovedades(obj);
-            return true;
+            return objResultado;
         }
 
         [System.Web.Services.WebMethod]
         public static bool EliminarFilaNovedad(string idNove)
         {
+            if (!Autorizado()) return false;
             bool objResultado = NovedadesLN.getInstance().EliminarNovedad(idNove);
-            return true;
+            return objResultado;
         }
 
         [System.Web.Services.WebMethod]
         public static List<Novedad> ListaNovedad()
         {
+            if (!Autorizado()) return null;
             var objLista = NovedadesLN.getInstance().ListaNovedades();
 
             var Resultado = from item in objLista
@@ -79,6 +89,7 @@ namespace MelroNia
         [System.Web.Services.WebMethod]
         public static bool EliminarImagen(string imagen)
         {
+            if (!Autorizado()) return false;
             bool resultado;
             string rute = HttpContext.Current.Server.MapPath("~/novedad/" + Path.GetFileName(imagen));
 
