@@ -9,6 +9,11 @@ namespace MelroNia
     {
         public void ProcessRequest(HttpContext context)
         {
+            if (!context.Request.IsAuthenticated)
+            {
+                context.Response.StatusCode = 401;
+                return;
+            }
             string rutaImagen = context.Server.MapPath("~/novedad/");
             if (!System.IO.Directory.Exists(rutaImagen))
             {
@@ -23,7 +28,11 @@ namespace MelroNia
                     HttpPostedFile file = files[i];
                     string filepath = context.Server.MapPath("~/novedad/" + System.IO.Path.GetFileName(file.FileName));
 
-                    if (System.IO.File.Exists(filepath))
+                    if (FileUpload1.DeServidor(filepath))
+                    {
+                        context.Response.StatusCode = 403;
+                    }
+                    else if (System.IO.File.Exists(filepath))
                     {
                         context.Response.ContentType = "text/plain";
                         context.Response.Write("El nombre de la imagen ya existe");

@@ -25,9 +25,15 @@ namespace MelroNia
                 for (int i = 0; i < files.Count; i++)
                 {
                     HttpPostedFile file = files[i];
-                    string filepath = archivo == "products" ? context.Server.MapPath("~/products/" + fechaNombre + "." + extensionArchivo) : context.Server.MapPath("~/productsDetails/" + fechaNombre + "." + extensionArchivo);
+                    // each file its own name, though several arrive in one request or in the same second
+                    string fechaNombreArchivo = fechaNombre + "-" + Guid.NewGuid().ToString("N").Substring(0, 8);
+                    string filepath = archivo == "products" ? context.Server.MapPath("~/products/" + fechaNombreArchivo + "." + extensionArchivo) : context.Server.MapPath("~/productsDetails/" + fechaNombreArchivo + "." + extensionArchivo);
 
-                    if (System.IO.File.Exists(filepath))
+                    if (FileUpload1.DeServidor(filepath))
+                    {
+                        context.Response.StatusCode = 403;
+                    }
+                    else if (System.IO.File.Exists(filepath))
                     {
                         context.Response.ContentType = "text/plain";
                         context.Response.Write("El nombre de la imagen ya existe");
@@ -37,7 +43,7 @@ namespace MelroNia
                         file.SaveAs(filepath);
                         if (archivo == "products" || archivo == "productsDetails")
                         {
-                            var enlaceArchivo = fechaNombre + "." + extensionArchivo;
+                            var enlaceArchivo = fechaNombreArchivo + "." + extensionArchivo;
                             context.Response.ContentType = "application/json";
                             context.Response.Write(
                                 JsonConvert.SerializeObject(

@@ -23,7 +23,11 @@ namespace MelroNia
                     HttpPostedFile file = files[i];
                     string filepath = context.Server.MapPath("~/publis/" + System.IO.Path.GetFileName(file.FileName));
 
-                    if (System.IO.File.Exists(filepath))
+                    if (FileUpload1.DeServidor(filepath))
+                    {
+                        context.Response.StatusCode = 403;
+                    }
+                    else if (System.IO.File.Exists(filepath))
                     {
                         context.Response.ContentType = "text/plain";
                         context.Response.Write("El nombre de la imagen ya existe");
