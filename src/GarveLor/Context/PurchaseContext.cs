@@ -23,8 +23,8 @@ namespace GarveLor.Context
         public PurchaseContext()
         {
             apiUrl = System.Configuration.ConfigurationManager.AppSettings["UrlTupay"];
-            apiKey = "<tupay-api-key>";
-            apiSignature = "<tupay-api-signature>";
+            apiKey = System.Configuration.ConfigurationManager.AppSettings["TupayApiKey"];
+            apiSignature = System.Configuration.ConfigurationManager.AppSettings["TupayApiSignature"];
 
             httpClient = new HttpClient();
             httpClient.BaseAddress = new Uri(apiUrl);

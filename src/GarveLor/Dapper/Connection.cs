@@ -20,7 +20,7 @@ namespace GarveLor.Dapper
         {
             var connection = new SqlConnection();
             connection = new SqlConnection(
-                "Data Source=203.0.113.10, 14331;Initial Catalog=store_db;Integrated Security=False;User ID=<db-user>;password=<db-password>;Connect Timeout=15;Encrypt=False;Packet Size=4096");
+                System.Configuration.ConfigurationManager.AppSettings["ConexionStoreDb"]);
             return connection;
         }
     }
