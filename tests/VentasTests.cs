@@ -132,6 +132,48 @@ namespace Tests
             Assert.Equal("13", Stock("71300004"));
             Assert.False(Lista(admin, Reporte + "ListarCompraGeneral", new { }, "V1300004"));
             Assert.Equal(1L, Sitio.Sql("SELECT COUNT(*) FROM Modificaciones WHERE Accion = 'Eliminar Compra' AND Detalle = 'IDOP:  Nombre: LUIS SOTO Monto: 60 TipoPagoS: 02'"));
+            Assert.False((bool)Sitio.Metodo(admin, Reporte + "EliminarCompra", new { ticketS = "V1300004", idopS = "", nombreS = "LUIS SOTO", montoS = "60", tipoPagoS = "02" }));
+            Assert.Equal("13", Stock("71300004"));
+        }
+
+        /// <summary>Who the page does not admit: no one signed in, and an administrator whose document is not on its list.</summary>
+        private static HttpClient[] Ajenos(string administrador)
+        {
+            return new[] { Sitio.Cliente(), Sitio.Administrador(administrador) };
+        }
+
+        [Fact]
+        public void ReporteCompras_QuienLaPaginaNoAdmiteNiVeNiCambiaCompras()
+        {
+            Compra("V1300009", "71300009", Tienda("71300009"));
+            Sitio.Sql("UPDATE Compra SET IdopPeruShop = '500999' WHERE Ticket = 'V1300009'");
+            foreach (var ajeno in Ajenos("admin2"))
+            {
+                Assert.Equal(JTokenType.Null, Sitio.Metodo(ajeno, Reporte + "ListarCompraGeneral", new { }).Type);
+                Assert.Equal(JTokenType.Null, Sitio.Metodo(ajeno, Reporte + "ListarCompraGeneralFiltrado", new { fecha1 = "10/03/2026", fecha2 = "10/03/2026" }).Type);
+                Assert.Equal(JTokenType.Null, Sitio.Metodo(ajeno, Reporte + "ListaDetalleComprasGeneral", new { id = "V1300009" }).Type);
+                Assert.False((bool)Sitio.Metodo(ajeno, Reporte + "ActualizarCompraDetalle", new
+                {
+                    ticketCom1 = "V1300009", montoPagarCom1 = "1", montoComisionCom1 = "0", puntosTotalCom1 = "0", montoTotalCom1 = "1", fechaCom1 = "11/03/2026",
+                    cantidadProdCom1 = "3", idopCom1 = "", idtipoCom1 = "01", tipoCom1 = "COMPRA", tipoPagoCom1 = "02", estadoCom1 = "2", despachoCom1 = "TIENDA71300009"
+                }));
+                Assert.Equal("", (string)Sitio.Metodo(ajeno, Reporte + "ReenviarCompra", new { ticketS = "V1300009" }));
+                Assert.False((bool)Sitio.Metodo(ajeno, Reporte + "RetornarCompra", new { ticketS = "V1300009" }));
+                Assert.Equal("", (string)Sitio.Metodo(ajeno, Reporte + "NuevoCIP", new { ticketS = "V1300009" }));
+                Assert.False((bool)Sitio.Metodo(ajeno, Reporte + "EliminarCompra", new { ticketS = "V1300009", idopS = "", nombreS = "", montoS = "", tipoPagoS = "" }));
+            }
+            Assert.Equal("500999 1 60.0", Sitio.Sql("SELECT IdopPeruShop || ' ' || Estado || ' ' || MontoAPagar FROM Compra WHERE Ticket = 'V1300009'"));
+            Assert.Equal(0L, Sitio.Sql("SELECT COUNT(*) FROM DatosPagoEfectivo WHERE Ticket = 'V1300009'"));
+            Assert.Equal("10", Stock("71300009"));
+        }
+
+        [Fact]
+        public void ReporteCompras_ReenviarCompraQueElServicioRechazaNoGuardaUnIdop()
+        {
+            Compra("V1300011", "71300011", Tienda("71300011"), "Factura", "");
+            var respuesta = Sitio.Administrador("admin1").PostAsync(Reporte + "ReenviarCompra", new StringContent("{\"ticketS\":\"V1300011\"}", Encoding.UTF8, "application/json")).Result;
+            Assert.False(respuesta.IsSuccessStatusCode);
+            Assert.Equal(" 1", Sitio.Sql("SELECT IdopPeruShop || ' ' || Estado FROM Compra WHERE Ticket = 'V1300011'"));
         }
 
         private static object Fila(string producto, int cantidad)
@@ -148,6 +190,8 @@ namespace Tests
             Assert.Contains(Sitio.Metodo(call, Call + "ListaProductoCallCenter", new { }), p => (string)p["ProductoPais"] == b && (string)p["NombreProducto"] == "PRODUCTO 71300006");
             Assert.Equal(20m, (decimal)Sitio.Metodo(call, Call + "ListaDatosProductosCall", new { IDPRODUCTO = a }).Single()["PrecioUnitario"]);
 
+            Assert.Equal(3, (int)Sitio.Metodo(call, Call + "RegistrarCompra", new { listaDetalle = new[] { Fila(a, 2), Fila(a, 1) }, montoPagoS = 0, cantidadS = 3, tiendaS = "TIENDA71300005" }).Single()["codigo"]);
+            Assert.Equal("10,10", Stock("71300005"));
             var respuesta = Sitio.Metodo(call, Call + "RegistrarCompra", new { listaDetalle = new[] { Fila(a, 2), Fila(b, 1) }, montoPagoS = 0, cantidadS = 3, tiendaS = "TIENDA71300005" });
             Assert.Equal(1, (int)respuesta.Single()["codigo"]);
             Assert.Equal("8,9", Stock("71300005"));
@@ -172,6 +216,36 @@ namespace Tests
             Assert.Equal("10,10", Stock("71300005"));
             Assert.False(Lista(call, Call + "ListarCompraCall", new { }, ticket));
             Assert.Empty(Sitio.Metodo(call, Call + "ListaDetalleDatosCall", new { ticket }));
+            Assert.False((bool)Sitio.Metodo(call, Call + "EliminarCompraCall", new { ticketS = ticket }));
+        }
+
+        [Fact]
+        public void PedidoCallCenter_QuienLaPaginaNoAdmiteNiVeNiCambiaPedidos()
+        {
+            string a = Tienda("71300010");
+            var call = Sitio.Administrador("admin3");
+            Assert.Equal(1, (int)Sitio.Metodo(call, Call + "RegistrarCompra", new { listaDetalle = new[] { Fila(a, 2) }, montoPagoS = 0, cantidadS = 2, tiendaS = "TIENDA71300010" }).Single()["codigo"]);
+            string ticket = (string)Sitio.Metodo(call, Call + "ListarCompraCall", new { }).Single(c => (string)c["Despacho"] == "TIENDA71300010")["Ticket"];
+            string hoy = DateTime.Now.AddHours(-2).ToString("dd/MM/yyyy", CultureInfo.InvariantCulture);
+            foreach (var ajeno in Ajenos("admin1"))
+            {
+                Assert.Equal(JTokenType.Null, Sitio.Metodo(ajeno, Call + "ListarCompraCall", new { }).Type);
+                Assert.Equal(JTokenType.Null, Sitio.Metodo(ajeno, Call + "ListarCompraCallFiltrado", new { fecha1 = hoy, fecha2 = hoy }).Type);
+                Assert.Equal(JTokenType.Null, Sitio.Metodo(ajeno, Call + "ListaDetalleCompraCall", new { ticket }).Type);
+                Assert.Equal(JTokenType.Null, Sitio.Metodo(ajeno, Call + "ListaDetalleDatosCall", new { ticket }).Type);
+                Assert.Equal(3, (int)Sitio.Metodo(ajeno, Call + "RegistrarCompra", new { listaDetalle = new[] { Fila(a, 1) }, montoPagoS = 0, cantidadS = 1, tiendaS = "TIENDA71300010" }).Single()["codigo"]);
+                Assert.False((bool)Sitio.Metodo(ajeno, Call + "ActualizarDatosPedidoCall", new
+                {
+                    ticketS = ticket, nombres = "X", apellidos = "X", documento = "1", celular = "1", correo = "x@mail.example", direccion = "X",
+                    referencia = "", latitud = "", longitud = "", docComprobante = "1", cboTipoDoc = "DNI", cbtoTipoComp = "Boleta", cboTipoPago = "02"
+                }));
+                Assert.Equal("", (string)Sitio.Metodo(ajeno, Call + "PagoEfectivo", new { ticket }));
+                Assert.False((bool)Sitio.Metodo(ajeno, Call + "EliminarCompraCall", new { ticketS = ticket }));
+            }
+            Assert.Equal("8", Stock("71300010"));
+            Assert.Equal(1L, Sitio.Sql("SELECT COUNT(*) FROM Compra WHERE Despacho = 'TIENDA71300010'"));
+            Assert.Equal("", Sitio.Sql("SELECT Nombres FROM DatosPedidoCall WHERE Ticket = '" + ticket + "'"));
+            Assert.Equal(0L, Sitio.Sql("SELECT COUNT(*) FROM DatosPagoEfectivo WHERE Ticket = '" + ticket + "'"));
         }
 
         [Fact]
@@ -181,6 +255,15 @@ namespace Tests
             Compra("V1300007", "71300007", producto);
             Compra("V1300008", "71300007", producto);
             Sitio.Sql("INSERT INTO DatosQR (Ticket, Celular, NumOperacion, Monto, FechaPago) VALUES ('V1300007', '999888777', 'OP77', 60, '2026-03-10 10:05:00')");
+            foreach (var ajeno in Ajenos("admin3"))
+            {
+                Assert.Equal(JTokenType.Null, Sitio.Metodo(ajeno, QR + "ListaComprasQR", new { }).Type);
+                Assert.Equal(JTokenType.Null, Sitio.Metodo(ajeno, QR + "ListaComprasQR_Filtrado", new { fecha1 = "10/03/2026", fecha2 = "10/03/2026" }).Type);
+                Assert.Equal(JTokenType.Null, Sitio.Metodo(ajeno, QR + "ListaDetalleCompra", new { ticket = "V1300007" }).Type);
+                Assert.Equal(JTokenType.Null, Sitio.Metodo(ajeno, QR + "ListaDetalleDatosQR", new { ticket = "V1300007" }).Type);
+                Assert.False((bool)Sitio.Metodo(ajeno, QR + "EliminarCompraQR", new { ticketS = "V1300007" }));
+            }
+            Assert.Equal("10", Stock("71300007"));
             var admin = Sitio.Administrador("admin1");
             Assert.Equal(HttpStatusCode.OK, admin.GetAsync("GestionarPedidosQR.aspx").Result.StatusCode);
             Assert.True(Lista(admin, QR + "ListaComprasQR", new { }, "V1300007"));
@@ -192,6 +275,8 @@ namespace Tests
             Assert.True((bool)Sitio.Metodo(admin, QR + "EliminarCompraQR", new { ticketS = "V1300007" }));
             Assert.Equal("13", Stock("71300007"));
             Assert.False(Lista(admin, QR + "ListaComprasQR", new { }, "V1300007"));
+            Assert.False((bool)Sitio.Metodo(admin, QR + "EliminarCompraQR", new { ticketS = "V1300007" }));
+            Assert.Equal("13", Stock("71300007"));
         }
     }
 }

@@ -39,9 +39,16 @@ namespace GarveLor
             { Response.Redirect("Principal.aspx"); }
         }
 
+        // What Page_Load asks, for the page methods (Page_Load never runs for them).
+        private static bool Autorizado()
+        {
+            return Acceso.Admite("10", "10000001", "10000002");
+        }
+
         [WebMethod]
         public static List<Modelos.Compra> ListaComprasQR()
         {
+            if (!Autorizado()) return null;
             List<Modelos.Compra> SalidaChi = null;
             try
             {
@@ -57,6 +64,7 @@ namespace GarveLor
         [WebMethod]
         public static List<Modelos.Compra> ListaComprasQR_Filtrado(string fecha1, string fecha2)
         {
+            if (!Autorizado()) return null;
             List<Modelos.Compra> SalidaChi = null;
             try
             {
@@ -72,6 +80,7 @@ namespace GarveLor
         [WebMethod]
         public static List<Modelos.DetalleCompra> ListaDetalleCompra(string ticket)
         {
+            if (!Autorizado()) return null;
             List<Modelos.DetalleCompra> SalidaChi = null;
             try
             {
@@ -87,6 +96,7 @@ namespace GarveLor
         [WebMethod]
         public static List<Modelos.Compra.DetalleQR> ListaDetalleDatosQR(string ticket)
         {
+            if (!Autorizado()) return null;
             List<Modelos.Compra.DetalleQR> SalidaChi = null;
             try
             {
@@ -102,6 +112,7 @@ namespace GarveLor
         [WebMethod]
         public static bool EliminarCompraQR(string ticketS)
         {
+            if (!Autorizado()) return false;
             try
             {
                 string NumDocCliente = Convert.ToString(HttpContext.Current.Session["NumDocCliente"]);
@@ -109,9 +120,7 @@ namespace GarveLor
 
                 bool saveAuditoria = ClienteLN.getInstance().RegistroModificaciones(NumDocCliente.Trim(), DateTime.Now.AddHours(-2).AddMinutes(-32), "Eliminar Compra QR", "TICKET: " + ticketS);
 
-                CompraNegocios.getInstance().EliminarCompraCliente(ticketS);
-
-                return true;
+                return CompraNegocios.getInstance().EliminarCompraCliente(ticketS);
             }
             catch (Exception E)
             {

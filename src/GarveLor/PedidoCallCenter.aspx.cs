@@ -43,6 +43,12 @@ namespace GarveLor
             }
         }
 
+        // What Page_Load asks, for the page methods (Page_Load never runs for them).
+        private static bool Autorizado()
+        {
+            return Acceso.Admite("10", "00000001", "000000002");
+        }
+
         [WebMethod]
         public static List<ProductoV2> ListaProductoCallCenter()
         {
@@ -80,6 +86,7 @@ namespace GarveLor
         [WebMethod]
         public static List<Compra> ListarCompraCall()
         {
+            if (!Autorizado()) return null;
             List<Compra> Lista = null;
             try
             {
@@ -95,6 +102,7 @@ namespace GarveLor
         [WebMethod]
         public static List<Compra> ListarCompraCallFiltrado(string fecha1, string fecha2)
         {
+            if (!Autorizado()) return null;
             List<Compra> Lista = null;
             try
             {
@@ -110,6 +118,7 @@ namespace GarveLor
         [WebMethod]
         public static List<DetalleCompra> ListaDetalleCompraCall(string ticket)
         {
+            if (!Autorizado()) return null;
             List<DetalleCompra> Lista = null;
             try
             {
@@ -125,6 +134,7 @@ namespace GarveLor
         [WebMethod]
         public static List<Modelos.Cliente.DatosDeliveryCall> ListaDetalleDatosCall(string ticket)
         {
+            if (!Autorizado()) return null;
             List<Modelos.Cliente.DatosDeliveryCall> Lista = null;
             try
             {
@@ -141,7 +151,7 @@ namespace GarveLor
         public static List<Modelos.StockCDR.CodigoRespuesta> RegistrarCompra(List<StockProductosRegistro> listaDetalle, double montoPagoS, int cantidadS, string tiendaS)
         {
             int i;
-            if (HttpContext.Current.Request.IsAuthenticated)
+            if (Autorizado())
             {
 
                 Boolean validaDuplicado = true;
@@ -164,7 +174,7 @@ namespace GarveLor
                 }
 
                 string returnDocCDR = CdrLN.getInstance().ObtenerDniCDR_By_IDPSCDR(tiendaS);
-                string returnOperacion = CdrLN.getInstance().DescontarStockCDR(listaDetalle, returnDocCDR);
+                string returnOperacion = validaDuplicado ? CdrLN.getInstance().DescontarStockCDR(listaDetalle, returnDocCDR) : "";
 
                 if (validaDuplicado && returnOperacion == "1")
                 {
@@ -296,6 +306,7 @@ namespace GarveLor
         [WebMethod]
         public static bool ActualizarDatosPedidoCall(string ticketS, string nombres, string apellidos, string documento, string celular, string correo, string direccion, string referencia, string latitud, string longitud, string docComprobante, string cboTipoDoc, string cbtoTipoComp, string cboTipoPago)
         {
+            if (!Autorizado()) return false;
             try
             {
                 Modelos.Cliente.DatosDeliveryCall objDatos = new Modelos.Cliente.DatosDeliveryCall();
@@ -325,13 +336,13 @@ namespace GarveLor
         [WebMethod]
         public static bool EliminarCompraCall(string ticketS)
         {
+            if (!Autorizado()) return false;
             try
             {
                 string numDoc = Convert.ToString(HttpContext.Current.Session["NumDocCliente"]);
                 RecuperarStock(ticketS);
                 bool registrarAudit = ClienteLN.getInstance().RegistroModificaciones(numDoc.Trim(), DateTime.Now.AddHours(-2).AddMinutes(-32), "Eliminar Compra Call", "TICKET: " + ticketS);
-                CompraNegocios.getInstance().EliminarCompraCall(ticketS);             
-                return true;
+                return CompraNegocios.getInstance().EliminarCompraCall(ticketS);
             }
             catch (Exception ex)
             {
@@ -355,6 +366,7 @@ namespace GarveLor
         [WebMethod]
         public static string PagoEfectivo(String ticket)
         {
+            if (!Autorizado()) return "";
 
             List<LimiteDias> lstLimite = FechasLimiteLN.getInstance().ListaLimite(5);
 

@@ -49,6 +49,12 @@ namespace MelroNia
             }
         }
 
+        // What Page_Load asks, for the page methods (Page_Load never runs for them).
+        private static bool Autorizado()
+        {
+            return GarveLor.Acceso.Admite("10", "10000001", "10000002", "10000003", "10000004", "10000005", "10000006", "10000007");
+        }
+
         protected void btnValidarEstado_Click(object sender, EventArgs e)
         {
         }
@@ -69,6 +75,7 @@ namespace MelroNia
         [WebMethod]
         public static List<Compra> ListarCompraGeneral()
         {
+            if (!Autorizado()) return null;
             List<Compra> list = null;
             try
             {
@@ -85,6 +92,7 @@ namespace MelroNia
         [WebMethod]
         public static List<Compra> ListarCompraGeneralFiltrado(string fecha1, string fecha2)
         {
+            if (!Autorizado()) return null;
             List<Compra> list = null;
             try
             {
@@ -102,6 +110,7 @@ namespace MelroNia
         [WebMethod]
         public static List<DetalleCompra> ListaDetalleComprasGeneral(string id)
         {
+            if (!Autorizado()) return null;
             List<DetalleCompra> list = null;
             try
             {
@@ -184,6 +193,7 @@ namespace MelroNia
             string montoTotalCom1, string fechaCom1, string cantidadProdCom1, string idopCom1, string idtipoCom1, string tipoCom1,
             string tipoPagoCom1, string estadoCom1, string despachoCom1)
     {
+        if (!Autorizado()) return false;
         DateTime fecha = Convert.ToDateTime(fechaCom1);
         string fechaString = fecha.ToString("yyyy/MM/dd");
         montoPagarCom1 = montoPagarCom1.Replace(".", ",");
@@ -225,6 +235,7 @@ namespace MelroNia
         [WebMethod]
         public static bool RetornarCompra(string ticketS)
         {
+            if (!Autorizado()) return false;
             try
             {
 
@@ -251,6 +262,7 @@ namespace MelroNia
         [WebMethod]
         public static string ReenviarCompra(string ticketS)
         {
+            if (!Autorizado()) return "";
             string respuesta = "";
             try
             {
@@ -293,6 +305,7 @@ namespace MelroNia
         [WebMethod]
         public static string NuevoCIP(string ticketS)
         {
+            if (!Autorizado()) return "";
             string resultado = "";
             try
             {
@@ -362,6 +375,7 @@ namespace MelroNia
         [WebMethod]
         public static bool EliminarCompra(string ticketS, string idopS, string nombreS, string montoS, string tipoPagoS)
         {
+            if (!Autorizado()) return false;
 
 
             try
@@ -387,7 +401,7 @@ namespace MelroNia
                 bool resultado = CompraNegocios.getInstance().EliminarCompraCliente(ticketS);
 
 
-                return true;
+                return resultado;
             }
             catch (Exception ex)
             {
@@ -1556,6 +1570,7 @@ namespace MelroNia
                         Content = content,
                     };
                 }
+                throw;
             }
             #endregion
 
