@@ -121,6 +121,10 @@ namespace Tests
             Assert.Equal("V1300003", (string)pago["transactionCode"]);
             Assert.Equal(60m, (decimal)pago["amount"]);
             Assert.False((bool)pago["pagado"]);
+
+            Sitio.Sql("UPDATE Cliente SET correo = '' WHERE idCliente = 'SV1300003'");
+            Assert.Equal("", (string)Sitio.Metodo(admin, Reporte + "NuevoCIP", new { ticketS = "V1300003" }));
+            Assert.Equal(cip, Sitio.Sql("SELECT CIP FROM DatosPagoEfectivo WHERE Ticket = 'V1300003'"));
         }
 
         [Fact]

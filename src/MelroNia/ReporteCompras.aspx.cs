@@ -347,6 +347,7 @@ namespace MelroNia
                 };
 
                 Modelos.TokenPE.GetObjects objAutProcess = CompraNegocios.getInstance().GetCIP(objDataPETokenRequest, Convert.ToString(token));
+                if (!string.IsNullOrEmpty(objAutProcess.field)) return "";
 
                 //Registro cip generado
                 Modelos.DatosPagoEfectivo pagoEfectivoData = new Modelos.DatosPagoEfectivo
