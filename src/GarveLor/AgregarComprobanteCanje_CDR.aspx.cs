@@ -54,6 +54,8 @@ namespace GarveLor
         {
             try
             {
+                string documento = Convert.ToString(System.Web.HttpContext.Current.Session["NumDocCliente"]);
+                if (!Acceso.Admite("07") || !StockLN.getInstance().ListarSolicitudesGeneradas(documento.Trim()).Exists(s => s.IdSolicitud == idPedido)) return false;
                 ArchivosLN.getInstance().RegistroVoucher(idPedido, archivoS);
                 return true;
             }
