@@ -41,9 +41,15 @@ namespace GarveLor
 
 
 
+        private static bool Autorizado()
+        {
+            return Acceso.Admite("10", "10000001", "100000002", "10000003", "10000004");
+        }
+
         [WebMethod]
         public static List<StockCDR> ListarSolicitudesTotales()
         {
+            if (!Autorizado()) return null;
             List<StockCDR> listado = null;
             try
             {
@@ -66,6 +72,7 @@ namespace GarveLor
         [WebMethod]
         public static List<StockCDR> ListarSolicitudesTotalesFiltro(string fecha1, string fecha2)
         {
+            if (!Autorizado()) return null;
             List<StockCDR> listado = null;
             try
             {
@@ -81,6 +88,7 @@ namespace GarveLor
         [WebMethod]
         public static List<StockCDR> ListarProductosxSolicitud(string idSolicitud)
         {
+            if (!Autorizado()) return null;
             int id = Convert.ToInt32(idSolicitud);
             List<StockCDR> listado = null;
             try
@@ -97,6 +105,7 @@ namespace GarveLor
         [WebMethod]
         public static void EliminarSolicitudCDR(int idPedido, string documento, string TipoPagoS)
         {
+            if (!Autorizado()) return;
             List<StockCDR> listado = null;
             listado = StockLN.getInstance().ListarProductosxSolicitud(idPedido);
 
@@ -113,6 +122,7 @@ namespace GarveLor
         [WebMethod]
         public static bool AprobarSolicitudCDR(string idSolicitud, string dni, string fecha, double monto, string tipoCompra, string txTipoCompra)
         {
+            if (!Autorizado()) return false;
             bool retorno = true;
             int id = Convert.ToInt32(idSolicitud);
             try
@@ -293,7 +303,7 @@ namespace GarveLor
                     List<string> itemproducto = new List<string>();
                     itemproducto.Add(item.IDPS);
                     itemproducto.Add(Convert.ToString(cantid));
-                    itemproducto.Add(precioSinIGV.ToString("N2").Replace(",", ".")); // PRECIO BASE !!!
+                    itemproducto.Add(precioSinIGV.ToString("F2").Replace(",", ".")); // PRECIO BASE !!!
                     itemproducto.Add("0");
                     itemproducto.Add("0");
                     itemproducto.Add(item.IDPS);
@@ -378,7 +388,7 @@ namespace GarveLor
                     List<string> itemproducto = new List<string>();
                     itemproducto.Add(item.IDPS);
                     itemproducto.Add(Convert.ToString(cantid));
-                    itemproducto.Add(precioSinIGV.ToString("N2").Replace(",", ".")); // PRECIO BASE !!!
+                    itemproducto.Add(precioSinIGV.ToString("F2").Replace(",", ".")); // PRECIO BASE !!!
                     itemproducto.Add("0");
                     itemproducto.Add("0");
                     itemproducto.Add(item.IDPS);

@@ -45,9 +45,15 @@ namespace GarveLor
             }
         }
 
+        private static bool Autorizado()
+        {
+            return Acceso.Admite("10", "45750970", "730115832", "01901931", "17397862");
+        }
+
         [WebMethod]
         public static List<StockCDR> ListarSolicitudesTotales()
         {
+            if (!Autorizado()) return null;
             List<StockCDR> lstProductos = null;
             try
             {
@@ -65,6 +71,7 @@ namespace GarveLor
         [WebMethod]
         public static List<StockCDR> ListarSolicitudesTotalesFiltro(string fecha1, string fecha2)
         {
+            if (!Autorizado()) return null;
             List<StockCDR> lstProductos = null;
             try
             {
@@ -82,6 +89,7 @@ namespace GarveLor
         [WebMethod]
         public static List<StockCDR> ListarProductosxSolicitud(string idSolicitud)
         {
+            if (!Autorizado()) return null;
             int idSol = Convert.ToInt32(idSolicitud);
             List<StockCDR> lstProductos = null;
             try
@@ -100,6 +108,7 @@ namespace GarveLor
         [WebMethod]
         public static void EliminarSolicitudCDR(int idPedido, string documento, string TipoPagoS)
         {
+            if (!Autorizado()) return;
             List<StockCDR> lstProductos = null;
             lstProductos = StockLN.getInstance().ListarProductosxSolicitud(idPedido);
             string Documentonow = "";
@@ -128,6 +137,7 @@ namespace GarveLor
         [WebMethod]
         public static bool AprobarSolicitudCDR(string idSolicitud, string dni, string fecha, double monto, string tipoCompra, string txTipoCompra)
         {
+            if (!Autorizado()) return false;
             bool rpta = true;
             int idSol = Convert.ToInt32(idSolicitud);
             try
@@ -279,7 +289,7 @@ namespace GarveLor
                     List<string> p_list = new List<string>();
                     p_list.Add(item.IDPS);
                     p_list.Add(Convert.ToString(CantidadPedido));
-                    p_list.Add(precio_UPP_Cdr.ToString("N2").Replace(",", "."));
+                    p_list.Add(precio_UPP_Cdr.ToString("F2").Replace(",", "."));
                     p_list.Add("0");
                     p_list.Add("0");
                     p_list.Add(item.IDPS);
@@ -359,7 +369,7 @@ namespace GarveLor
                     List<string> p_list = new List<string>();
                     p_list.Add(item.IDPS);
                     p_list.Add(Convert.ToString(item.Cantidad));
-                    p_list.Add(precio_UPP_Cdr.ToString("N2").Replace(",", "."));
+                    p_list.Add(precio_UPP_Cdr.ToString("F2").Replace(",", "."));
                     p_list.Add("0");
                     p_list.Add("0");
                     p_list.Add(item.IDPS);
