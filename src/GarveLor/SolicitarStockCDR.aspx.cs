@@ -109,7 +109,7 @@ namespace GarveLor
                     cboTipoPago.Items.FindByValue("16").Enabled = false;
                     cboTipoPago.Items.FindByValue("3").Enabled = false;
                 }
-                if (dayEmergencia <= 0 || (ultimaFechaCompra == "" || Convert.ToDateTime(ultimaFechaCompra) < Convert.ToDateTime(ultimaFechaCompra).AddDays(-7)))
+                if (dayEmergencia <= 0 || (ultimaFechaCompra == "" || Convert.ToDateTime(ultimaFechaCompra) < fechaActual.AddDays(-7)))
                 {
                     cboTipoPago.Items.FindByValue("11").Enabled = false;
                     cboTipoPago.Items.FindByValue("14").Enabled = false;
@@ -130,9 +130,15 @@ namespace GarveLor
             cboProductoCDR.DataBind();
         }
 
+        private static bool Autorizado()
+        {
+            return Acceso.Admite("07");
+        }
+
         [WebMethod]
         public static List<ProductoV2> ListaProductosCombo(string tipoCompra)
         {
+            if (!Autorizado()) return null;
             List<ProductoV2> lista = null;
             try
             {
@@ -155,6 +161,7 @@ namespace GarveLor
         [WebMethod]
         public static List<ProductoV2> ListarDatosProductosCDR(string IDPRODUCTO)
         {
+            if (!Autorizado()) return null;
             List<ProductoV2> lista = null;
             try
             {
@@ -227,7 +234,7 @@ namespace GarveLor
                 //Logica para calcular el monto total AUTOMATIZADO
                 while (estado && i < prueba.Count())
                 {
-                    montoPagoS += Convert.ToDouble(prueba[i].subTotal.Replace(".", ","));
+                    montoPagoS += Convert.ToInt32(prueba[i].cantidad) * (TipoPagoS == "1" ? 1 : StockLN.getInstance().UnidadPorPresentacionXProducto(prueba[i].codigo)) * StockLN.getInstance().ObtenerPrecioCdrXIDPP(prueba[i].idProductoPais, documentoIdentidad);
                     codes.Add(prueba[i].codigo);
                     int repetition = codes.Count(items => items.Contains(prueba[i].codigo));
                     if (repetition > 1)
@@ -699,6 +706,7 @@ namespace GarveLor
             List<StockCDR> lstPedido = null;
             try
             {
+                if (!Autorizado() || !StockLN.getInstance().ListarSolicitudesGeneradas(Convert.ToString(HttpContext.Current.Session["NumDocCliente"]).Trim()).Any(s => s.IdSolicitud == idSol)) return null;
                 lstPedido = StockLN.getInstance().ListarProductosxSolicitud(idSol);//Lista de Los productos que están dentro del Pedido
             }
             catch (Exception)
@@ -720,7 +728,7 @@ namespace GarveLor
             double limite = (1 + ((limiteSD[0].Limite) / 100)) * calculoInversionCDR;
 
             respuesta = ((!limiteSD[0].Estado && montoPagoS <= montoSD) || (limiteSD[0].Estado && montoPagoS <= limite)) ? true : false;
-            return true;
+            return respuesta;
         }
 
         [WebMethod]
@@ -746,7 +754,7 @@ namespace GarveLor
             var monto = CdrLN.getInstance().CalculoAdicionalCDR_Fecha(docIdentidad, fechaInicio.ToShortDateString(), fechaFin.ToShortDateString());
 
             respuesta = (montoPagoS + monto) > montoS_D ? true : false;
-            return true;
+            return respuesta;
         }
     }
 }
