@@ -97,14 +97,22 @@ namespace Tests
             Assert.Equal("YW-" + pedido["IdSolicitud"] + ".pdf", (string)pedido["PDF"]);
             var productos = Sitio.Metodo(cdr, Solicitar + "ListarProductosxSolicitud", new { idSolicitud = (string)pedido["IdSolicitud"] });
             Assert.Equal(new[] { "T9011:2", "T9012:4" }, productos.Select(p => p["IDProducto"] + ":" + p["Cantidad"]).OrderBy(p => p));
+            // Another CDR, or nobody, sees no products of this order.
+            foreach (var otro in new[] { CDR("70009012"), Sitio.Cliente() })
+            {
+                Assert.Equal(JTokenType.Null, Sitio.Metodo(otro, Solicitar + "ListarProductosxSolicitud", new { idSolicitud = (string)pedido["IdSolicitud"] }).Type);
+            }
             Assert.Equal(new[] { 98, 96 }, new[] { a, b }.Select(p => Cantidad(admin, "99966698", p)));
             Assert.True((bool)Sitio.Metodo(cdr, Solicitar + "CantidadPendientesCDR_TipoPago", new { TipoPago = 3 })["pendientes"]);
             Assert.True((bool)Sitio.Metodo(cdr, Solicitar + "ValidarLimiteSD", new { montoPagoS = 75, montoSD = 1000 }));
-            Assert.True((bool)Sitio.Metodo(cdr, Solicitar + "Validar_SD_2000", new { montoPagoS = 75 }));
+            Assert.False((bool)Sitio.Metodo(cdr, Solicitar + "ValidarLimiteSD", new { montoPagoS = 1500, montoSD = 1000 }));
+            Assert.False((bool)Sitio.Metodo(cdr, Solicitar + "Validar_SD_2000", new { montoPagoS = 75 }));
+            Assert.True((bool)Sitio.Metodo(cdr, Solicitar + "Validar_SD_2000", new { montoPagoS = 2500 }));
 
             Assert.StartsWith("Existe un producto duplicado", (string)Pedir(cdr, "3", Fila(a, 1, 10), Fila(a, 1, 10))["mensaje"]);
-            Assert.Equal("El pedido supera el monto de su Saldo Disponible", (string)Pedir(cdr, "3", Fila(a, 1, 1001))["mensaje"]);
-            var sinStock = Pedir(cdr, "3", Fila(b, 97, 10));
+            // The amount is the products' own price (81 x 12.5), whatever subtotal the page sends.
+            Assert.Equal("El pedido supera el monto de su Saldo Disponible", (string)Pedir(cdr, "3", Fila(a, 81))["mensaje"]);
+            var sinStock = Pedir(cdr, "10", Fila(b, 97, 1212.5));
             Assert.Equal(2, (int)sinStock["codigo"]);
             Assert.Contains("PST9012", (string)sinStock["mensaje"]);
             Assert.Single(Sitio.Metodo(cdr, Solicitar + "ListarSolicitudesGeneradas", new { }));
@@ -120,6 +128,16 @@ namespace Tests
             Assert.Equal(1, (int)Pedir(cdr, "3", Fila(b, 2, 25))["codigo"]);
 
             Assert.Equal(HttpStatusCode.OK, admin.GetAsync("AprobarPedidosCDR.aspx").Result.StatusCode);
+            int primero = (int)Sitio.Metodo(cdr, Solicitar + "ListarSolicitudesGeneradas", new { }).Last()["IdSolicitud"];
+            // Nobody, and an administrator whom the page does not admit, neither list, approve nor reject the orders.
+            foreach (var ajeno in new[] { Sitio.Cliente(), Sitio.Administrador("admin2") })
+            {
+                Assert.Equal(JTokenType.Null, Sitio.Metodo(ajeno, Aprobar + "ListarSolicitudesTotales", new { }).Type);
+                Assert.False((bool)Sitio.Metodo(ajeno, Aprobar + "AprobarSolicitudCDR", new { idSolicitud = primero.ToString(), dni = "70009021", fecha = DateTime.Now.ToString("dd/MM/yyyy"), monto = 62.5, tipoCompra = "3", txTipoCompra = "LINEA DE CREDITO" }));
+                Sitio.Metodo(ajeno, Aprobar + "EliminarSolicitudCDR", new { idPedido = primero + 1, documento = "70009021", TipoPagoS = "3" });
+            }
+            Assert.Equal(new[] { "PENDIENTE", "PENDIENTE" }, Sitio.Metodo(cdr, Solicitar + "ListarSolicitudesGeneradas", new { }).Select(p => (string)p["Estado"]));
+            Assert.Equal(new[] { 95, 98 }, new[] { a, b }.Select(p => Cantidad(admin, "99966698", p)));
             var listado = Sitio.Metodo(admin, Aprobar + "ListarSolicitudesTotalesFiltro", new { fecha1 = DateTime.Now.AddDays(-2).ToString("dd/MM/yyyy"), fecha2 = DateTime.Now.AddDays(1).ToString("dd/MM/yyyy") })
                 .Where(p => (string)p["DNICDR"] == "70009021").ToList();
             Assert.Equal(2, listado.Count);
@@ -151,6 +169,15 @@ namespace Tests
             var cdr = CDR("70009031", "02");
             Assert.Equal(1, (int)Pedir(cdr, "10", Fila(a, 3, 37.5))["codigo"]);
             Assert.Equal(47, Cantidad(admin, "00005874", a));
+
+            foreach (var otro in new[] { Sitio.Cliente(), admin })
+            {
+                int id = (int)Sitio.Metodo(cdr, Solicitar + "ListarSolicitudesGeneradas", new { }).Single()["IdSolicitud"];
+                Assert.False((bool)Sitio.Metodo(otro, "AprobarPedidosCDR_Bolivia.aspx/AprobarSolicitudCDR", new { idSolicitud = id.ToString(), dni = "70009031", fecha = DateTime.Now.ToString("dd/MM/yyyy"), monto = 37.5, tipoCompra = "10", txTipoCompra = "ADICIONAL DEPOSITO" }));
+                Sitio.Metodo(otro, "AprobarPedidosCDR_Bolivia.aspx/EliminarSolicitudCDR", new { idPedido = id, documento = "70009031", TipoPagoS = "10" });
+                Assert.Equal("PENDIENTE", (string)Sitio.Metodo(cdr, Solicitar + "ListarSolicitudesGeneradas", new { }).Single()["Estado"]);
+            }
+            Assert.Equal(0L, Sitio.Sql("SELECT COUNT(*) FROM InversionCDR WHERE DNICDR = '70009031'"));
 
             var boliviano = Sitio.Administrador("admin4");
             Assert.Equal(HttpStatusCode.OK, boliviano.GetAsync("AprobarPedidosCDR_Bolivia.aspx").Result.StatusCode);
@@ -198,6 +225,14 @@ namespace Tests
             var canje = Sitio.Metodo(cdr, "AgregarComprobanteCanje_CDR.aspx/ListarSolicitudesGeneradas", new { }).Single();
             Assert.Equal(new[] { "11", "14" }, new[] { (string)deposito["TipoPago"], (string)canje["TipoPago"] });
 
+            // Nobody, and another CDR, registers a file against this CDR's orders.
+            foreach (var otro in new[] { Sitio.Cliente(), CDR("70009052") })
+            {
+                Assert.False((bool)Sitio.Metodo(otro, "AgregarComprobante.aspx/RegistroVoucher", new { idPedido = (int)deposito["IdSolicitud"], archivoS = "otro.jpg" }));
+                Assert.False((bool)Sitio.Metodo(otro, "AgregarComprobanteCanje_CDR.aspx/RegistroCanje", new { idPedido = (int)canje["IdSolicitud"], archivoS = "otro.jpg" }));
+            }
+            Assert.Equal(0L, Sitio.Sql("SELECT COUNT(*) FROM SolicitudCDR WHERE Voucher IS NOT NULL AND DNICDR = '70009051'"));
+
             Assert.True((bool)Sitio.Metodo(cdr, "AgregarComprobante.aspx/RegistroVoucher", new { idPedido = (int)deposito["IdSolicitud"], archivoS = "voucher1.jpg" }));
             Assert.True((bool)Sitio.Metodo(cdr, "AgregarComprobanteCanje_CDR.aspx/RegistroCanje", new { idPedido = (int)canje["IdSolicitud"], archivoS = "canje1.jpg" }));
             Assert.Empty(Sitio.Metodo(cdr, "AgregarComprobante.aspx/ListarSolicitudesGeneradas", new { }));
@@ -223,6 +258,30 @@ namespace Tests
             Assert.Equal(new[] { "T9062:6", "T9061:1" }, vendidos.Select(p => p["IDProducto"] + ":" + p["Cantidad"]));
             var top = Sitio.Metodo(cdr, "ReporteTOP50_Clientes_YW.aspx/ListaTOP50_YW", new { IDP = periodo }).Single();
             Assert.Equal(new object[] { "70009062", 2, 100.0 }, new object[] { (string)top["Documento"], (int)top["Pedidos"], (double)top["Monto"] });
+        }
+
+        [Fact]
+        public void AprobarPedidos_EnviaAlServicioLosPreciosDeMilOMasConSusDecimales()
+        {
+            var admin = Sitio.Administrador("admin1");
+            foreach (var pais in new[] { new { dni = "70009081", pais = "01", almacen = "99966698", pagina = Aprobar, aprobador = admin },
+                new { dni = "70009082", pais = "02", almacen = "00005874", pagina = "AprobarPedidosCDR_Bolivia.aspx/", aprobador = Sitio.Administrador("admin4") } })
+            {
+                string caro = Producto("T" + pais.dni.Substring(3), pais.pais);
+                Sitio.Sql("UPDATE Producto SET precioCDR = 1000 WHERE IdProducto = '" + caro.Substring(2) + "'");
+                Assert.True((bool)Sitio.Metodo(admin, Stock + "RegistrarStock", new { prueba = new[] { Fila(caro, 10) }, CDR = pais.almacen }));
+                var cdr = CDR(pais.dni, pais.pais);
+                Assert.Equal(1, (int)Pedir(cdr, "3", Fila(caro, 1, 1000))["codigo"]);
+                Assert.Equal(1, (int)Pedir(cdr, "10", Fila(caro, 2, 2000))["codigo"]);
+                foreach (var pedido in Sitio.Metodo(cdr, Solicitar + "ListarSolicitudesGeneradas", new { }))
+                {
+                    Assert.True((bool)Sitio.Metodo(pais.aprobador, pais.pagina + "AprobarSolicitudCDR", new { idSolicitud = (string)pedido["IdSolicitud"], dni = pais.dni, fecha = (string)pedido["FechaSolicitud"], monto = (double)pedido["Monto"], tipoCompra = (string)pedido["TipoPago"], txTipoCompra = "TIPO " + pedido["TipoPago"] }));
+                }
+                var precios = System.IO.File.ReadAllLines(System.IO.Path.Combine(Sitio.raiz, "pedidos", "recibidos.txt")).Select(JObject.Parse)
+                    .Where(l => (string)l["a"] == "pCatalogo" && (string)l["log"] == "CDR" && ((string)l["prod"]).Contains("PS" + caro.Substring(2)))
+                    .Select(l => (string)JArray.Parse((string)l["prod"])[0][2]);
+                Assert.Equal(new[] { "1000.00", "1000.00" }, precios);
+            }
         }
 
         [Fact]
