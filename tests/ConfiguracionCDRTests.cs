@@ -16,6 +16,12 @@ namespace Tests
             return admin;
         }
 
+        // A page method called by someone that the page's Page_Load sends away (anonymous when no user is named).
+        private static JToken Ajeno(string ruta, object parametros, string usuario = null)
+        {
+            return Sitio.Metodo(usuario == null ? Sitio.Cliente() : Sitio.Administrador(usuario), ruta, parametros);
+        }
+
         private static long Auditoria(string accion, string detalle)
         {
             return (long)Sitio.Sql("SELECT COUNT(*) FROM Modificaciones WHERE Usuario = '10000001' AND Accion = '" + accion + "' AND Detalle = '" + detalle + "'");
@@ -48,6 +54,12 @@ namespace Tests
             var fecha = Sitio.Metodo(admin, "RangoFechaEvaluacion.aspx/ListaFechasEvaluacionPedidoCDR", new { }).Single(f => (int)f["ID_Pedido"] == id);
             Assert.Equal("01/02/2027", (string)fecha["FechaInicio"]);
             Assert.Equal("28/02/2027", (string)fecha["FechaFin"]);
+
+            Assert.False((bool)Ajeno("RangoFechaEvaluacion.aspx/ActualizarFechasEvaluacionPedidoCDR", new { idPedidoS = id, fechaInicioS = "01/03/2027", fechaFinS = "31/03/2027" }));
+            Assert.False((bool)Ajeno("RangoFechaEvaluacion.aspx/ActualizarFechasEvaluacionPedidoCDR", new { idPedidoS = id, fechaInicioS = "01/03/2027", fechaFinS = "31/03/2027" }, "admin1"));
+            Assert.Equal(JTokenType.Null, Ajeno("RangoFechaEvaluacion.aspx/ListaFechasEvaluacionPedidoCDR", new { }).Type);
+            Assert.Equal("01/02/2027", Sitio.Sql("SELECT FechaInicio FROM FechaPedidoComisionCDR WHERE ID_Pedido = " + id));
+            Assert.False((bool)Sitio.Metodo(admin, "RangoFechaEvaluacion.aspx/ActualizarFechasEvaluacionPedidoCDR", new { idPedidoS = 999999, fechaInicioS = "01/03/2027", fechaFinS = "31/03/2027" }));
         }
 
         [Fact]
@@ -56,12 +68,17 @@ namespace Tests
             Sitio.CDR("70005011");
             Sitio.Sql("INSERT INTO InversionCDR (Fecha, Monto, DNICDR, IdInicial, TipoCompra) VALUES ('2027-01-01', 300, '70005011', '0', 1)");
             var admin = Pagina("admin1", "InversionInicialCDR.aspx");
+            Assert.False((bool)Ajeno("InversionInicialCDR.aspx/InicioInversionInicialCDR", new { }));
+            Assert.Equal(0L, Sitio.Sql("SELECT COUNT(*) FROM InversionCDR WHERE DNICDR = '70005011' AND IdInicial = '01'"));
+            Assert.Equal(JTokenType.Null, Ajeno("InversionInicialCDR.aspx/ListaInversionInicialCDR", new { }).Type);
             Assert.True((bool)Sitio.Metodo(admin, "InversionInicialCDR.aspx/InicioInversionInicialCDR", new { }));
             var inversion = Sitio.Metodo(admin, "InversionInicialCDR.aspx/ListaInversionInicialCDR", new { }).Single(i => (string)i["DNICDR"] == "70005011");
             Assert.Equal(0m, (decimal)inversion["Monto"]);
             int id = (int)inversion["IdInversion"];
 
             Assert.True((bool)Sitio.Metodo(admin, "InversionInicialCDR.aspx/ActualizarInversionInicialCDR", new { montoS = 1500.5m, idInversionS = id }));
+            Assert.False((bool)Ajeno("InversionInicialCDR.aspx/ActualizarInversionInicialCDR", new { montoS = 1m, idInversionS = id }));
+            Assert.False((bool)Sitio.Metodo(admin, "InversionInicialCDR.aspx/ActualizarInversionInicialCDR", new { montoS = 1m, idInversionS = 999999 }));
             Assert.True((bool)Sitio.Metodo(admin, "InversionInicialCDR.aspx/InicioInversionInicialCDR", new { }));
             Assert.Equal(1500.5m, (decimal)Sitio.Metodo(admin, "InversionInicialCDR.aspx/ListaInversionInicialCDR", new { }).Single(i => (string)i["DNICDR"] == "70005011")["Monto"]);
             Assert.Equal(1L, Auditoria("Actualizar Inversion", "IdInversion: " + id + " Monto: 1500,5"));
@@ -71,12 +88,16 @@ namespace Tests
         public void SustraccionInversion_RegistraConAuditoriaYActualiza()
         {
             var admin = Pagina("admin1", "SustraccionInversion.aspx");
+            Assert.False((bool)Ajeno("SustraccionInversion.aspx/RegistroSustraccionInversion", new { dniCDR = "70005021", Monto = 1.0, observacion = "Ajena" }));
+            Assert.Equal(JTokenType.Null, Ajeno("SustraccionInversion.aspx/ListaSustraccionInversion", new { }).Type);
             Assert.True((bool)Sitio.Metodo(admin, "SustraccionInversion.aspx/RegistroSustraccionInversion", new { dniCDR = "70005021", Monto = 310.4, observacion = "Devolucion " }));
             var sustraccion = Sitio.Metodo(admin, "SustraccionInversion.aspx/ListaSustraccionInversion", new { }).Single(s => (string)s["DNI_CDR"] == "70005021");
             Assert.Equal(310.4, (double)sustraccion["Sustraccion"]);
             Assert.Equal(1L, Auditoria("Sustraccion Inversion", "CDR: 70005021 Monto: 310,4 Observacion: Devolucion"));
 
             Assert.True((bool)Sitio.Metodo(admin, "SustraccionInversion.aspx/ActualizarSustraccionInversion", new { idSus = (int)sustraccion["ID_sustraccion"], Monto = 99.5, observacion = "Corregido" }));
+            Assert.False((bool)Ajeno("SustraccionInversion.aspx/ActualizarSustraccionInversion", new { idSus = (int)sustraccion["ID_sustraccion"], Monto = 1.0, observacion = "Ajena" }, "admin2"));
+            Assert.False((bool)Sitio.Metodo(admin, "SustraccionInversion.aspx/ActualizarSustraccionInversion", new { idSus = 999999, Monto = 1.0, observacion = "Ajena" }));
             sustraccion = Sitio.Metodo(admin, "SustraccionInversion.aspx/ListaSustraccionInversion", new { }).Single(s => (string)s["DNI_CDR"] == "70005021");
             Assert.Equal(99.5, (double)sustraccion["Sustraccion"]);
             Assert.Equal("Corregido", (string)sustraccion["Observacion"]);
@@ -93,6 +114,10 @@ namespace Tests
             Assert.Equal(new[] { "01", "02" }, lineas.Select(l => (string)l["IdLinea"]));
 
             Assert.True((bool)Sitio.Metodo(admin, "PorcentajeLinea.aspx/ActualizarPorcentajeLineaCDR", new { idPorcentaje = (int)lineas[1]["IdLineaCDR"], porcentaje = 12.5 }));
+            Assert.False((bool)Ajeno("PorcentajeLinea.aspx/ActualizarPorcentajeLineaCDR", new { idPorcentaje = (int)lineas[1]["IdLineaCDR"], porcentaje = 99.0 }));
+            Assert.False((bool)Sitio.Metodo(admin, "PorcentajeLinea.aspx/ActualizarPorcentajeLineaCDR", new { idPorcentaje = 999999, porcentaje = 99.0 }));
+            Assert.Equal(JTokenType.Null, Ajeno("PorcentajeLinea.aspx/ListaPorcentajeLineaXCDR", new { DNICDR = "70005031" }).Type);
+            Assert.Equal(JTokenType.Null, Ajeno("PorcentajeLinea.aspx/ListaCDRPorcentaje", new { }, "admin1").Type);
             Assert.Equal(new[] { 0, 12.5 }, Sitio.Metodo(admin, "PorcentajeLinea.aspx/ListaPorcentajeLineaXCDR", new { DNICDR = "70005031" }).Select(l => (double)l["Porcentaje"]));
             Assert.NotEmpty((string)Sitio.Metodo(admin, "PorcentajeLinea.aspx/ObtenerFecha", new { }));
         }
@@ -101,10 +126,15 @@ namespace Tests
         public void LimiteHoras_YW_RegistraActualizaYEliminaConAuditoria()
         {
             var admin = Pagina("admin1", "LimiteHoras_YW.aspx");
+            Assert.Equal("", (string)Ajeno("LimiteHoras_YW.aspx/RegistrarLimite", new { obj = new { NombreYW = "YW AJENO", Horas = 1 } }));
+            Assert.Equal(0L, Sitio.Sql("SELECT COUNT(*) FROM Horas_Limite_YW WHERE NombreYW = 'YW AJENO'"));
+            Assert.Equal(JTokenType.Null, Ajeno("LimiteHoras_YW.aspx/Lista_Horas_Limite_YW", new { }).Type);
             int id = int.Parse((string)Sitio.Metodo(admin, "LimiteHoras_YW.aspx/RegistrarLimite", new { obj = new { NombreYW = "YW NORTE", Horas = 48 } }));
             Assert.Equal(48, (int)Sitio.Metodo(admin, "LimiteHoras_YW.aspx/Lista_Horas_Limite_YW", new { }).Single(l => (int)l["Id"] == id && (string)l["NombreYW"] == "YW NORTE")["Horas"]);
 
             Sitio.Metodo(admin, "LimiteHoras_YW.aspx/ActualizarLimite", new { obj = new { Id = id, NombreYW = "YW NORTE", Horas = 24 } });
+            Ajeno("LimiteHoras_YW.aspx/ActualizarLimite", new { obj = new { Id = id, NombreYW = "YW AJENO", Horas = 1 } });
+            Ajeno("LimiteHoras_YW.aspx/EliminarLimite", new { obj = new { Id = id, NombreYW = "YW NORTE", Horas = 24 } }, "admin2");
             Assert.Equal(24, (int)Sitio.Metodo(admin, "LimiteHoras_YW.aspx/Lista_Horas_Limite_YW", new { }).Single(l => (int)l["Id"] == id)["Horas"]);
 
             Sitio.Metodo(admin, "LimiteHoras_YW.aspx/EliminarLimite", new { obj = new { Id = id, NombreYW = "YW NORTE", Horas = 24 } });
@@ -118,6 +148,9 @@ namespace Tests
         public void ValidacionMontosYW_RegistraYActualizaConAuditoria()
         {
             var admin = Pagina("admin1", "ValidacionMontosYW.aspx");
+            Assert.False((bool)Ajeno("ValidacionMontosYW.aspx/Registro_Monto_Validacion_YW", new { monto = 1.0, descripcion = "Ajeno" }));
+            Assert.Equal(0L, Sitio.Sql("SELECT COUNT(*) FROM MontosValidacion WHERE Descripcion = 'Ajeno'"));
+            Assert.Equal(JTokenType.Null, Ajeno("ValidacionMontosYW.aspx/ListaMontoValidacion_YW", new { }).Type);
             Assert.True((bool)Sitio.Metodo(admin, "ValidacionMontosYW.aspx/Registro_Monto_Validacion_YW", new { monto = 2000.0, descripcion = "Semanal " }));
             var monto = Sitio.Metodo(admin, "ValidacionMontosYW.aspx/ListaMontoValidacion_YW", new { }).First();
             Assert.Equal(2000.0, (double)monto["Monto"]);
@@ -125,6 +158,8 @@ namespace Tests
 
             int id = (int)monto["Id"];
             Assert.True((bool)Sitio.Metodo(admin, "ValidacionMontosYW.aspx/Actualizar_Monto_Validacion_YW", new { id, monto = 2500.5, descripcion = "Semanal bis" }));
+            Assert.False((bool)Ajeno("ValidacionMontosYW.aspx/Actualizar_Monto_Validacion_YW", new { id, monto = 1.0, descripcion = "Ajeno" }));
+            Assert.False((bool)Sitio.Metodo(admin, "ValidacionMontosYW.aspx/Actualizar_Monto_Validacion_YW", new { id = 999999, monto = 1.0, descripcion = "Ajeno" }));
             monto = Sitio.Metodo(admin, "ValidacionMontosYW.aspx/ListaMontoValidacion_YW", new { }).Single(m => (int)m["Id"] == id);
             Assert.Equal(2500.5, (double)monto["Monto"]);
             Assert.Equal("Semanal bis", (string)monto["Descripcion"]);

@@ -29,6 +29,19 @@ namespace Tests
             var actualizado = Sitio.Metodo(admin, "PeriodoCDR.aspx/ListaPeriodoCDR", new { }).Single(p => (int)p["IdPeriodo"] == id);
             Assert.Equal("Enero 2027 bis", (string)actualizado["Descripcion"]);
             Assert.Equal("02/01/2027", (string)actualizado["FechaInicio"]);
+            Assert.False((bool)Sitio.Metodo(admin, "PeriodoCDR.aspx/ActualizarPeriodoCDR",
+                new { id_periodoSend = "999999", nom_periodoSend = "Ninguno", fecInicioSend = "01/01/2027", fecFinSend = "31/01/2027" }));
+
+            // Page_Load's checks hold for the page methods: anonymous callers and admins outside its list change and see nothing
+            foreach (var ajeno in new[] { Sitio.Cliente(), Sitio.Administrador("admin1") })
+            {
+                Assert.False((bool)Sitio.Metodo(ajeno, "PeriodoCDR.aspx/RegistrarPeriodoCDR",
+                    new { nom_periodoSend = "Periodo ajeno", fecInicioSend = "01/02/2027", fecFinSend = "28/02/2027" }));
+                Assert.False((bool)Sitio.Metodo(ajeno, "PeriodoCDR.aspx/ActualizarPeriodoCDR",
+                    new { id_periodoSend = id.ToString(), nom_periodoSend = "Periodo ajeno", fecInicioSend = "01/02/2027", fecFinSend = "28/02/2027" }));
+                Assert.Equal(JTokenType.Null, Sitio.Metodo(ajeno, "PeriodoCDR.aspx/ListaPeriodoCDR", new { }).Type);
+            }
+            Assert.Equal(0L, Sitio.Sql("SELECT COUNT(*) FROM PERIODOCDR WHERE Descripcion = 'Periodo ajeno'"));
         }
     }
 }

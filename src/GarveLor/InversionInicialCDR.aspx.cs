@@ -32,10 +32,16 @@ namespace GarveLor
             }
         }
 
+        // Lo que pide Page_Load, para los métodos de página (Page_Load no corre para ellos).
+        private static bool Autorizado()
+        {
+            return Acceso.Admite("10", "10000001", "10000002", "10000003");
+        }
 
         [System.Web.Services.WebMethod]
         public static bool InicioInversionInicialCDR()
         {
+            if (!Autorizado()) return false;
             bool response;
 
             try
@@ -69,6 +75,7 @@ namespace GarveLor
         [System.Web.Services.WebMethod]
         public static List<InversionCDR> ListaInversionInicialCDR()
         {
+            if (!Autorizado()) return null;
             List<InversionCDR> ListaInversionInicialCDR = CdrLN.getInstance().ListaInversionInicialCDR();
 
             return ListaInversionInicialCDR;
@@ -77,6 +84,7 @@ namespace GarveLor
         [System.Web.Services.WebMethod]
         public static bool ActualizarInversionInicialCDR(decimal montoS, int idInversionS)
         {
+            if (!Autorizado()) return false;
             bool response;
             try
             {
@@ -93,7 +101,7 @@ namespace GarveLor
                 bool result;
 
                 result = ClienteLN.getInstance().RegistroModificaciones(documento.Trim(), DateTime.Now.AddHours(-2).AddMinutes(-32), "Actualizar Inversion", "IdInversion: " + idInversionS.ToString() + " Monto: " + montoS.ToString());
-                response = true;
+                response = responseUpdate;
 
             }
             catch (Exception ex)

@@ -40,9 +40,16 @@ namespace GarveLor
         }
 
 
+        // Lo que pide Page_Load, para los métodos de página (Page_Load no corre para ellos).
+        private static bool Autorizado()
+        {
+            return Acceso.Admite("10", "10000001", "10000002");
+        }
+
         [System.Web.Services.WebMethod]
         public static List<Modelos.Cliente.CDR.Horas_Limite_YW> Lista_Horas_Limite_YW()
         {
+            if (!Autorizado()) return null;
 
             List<Modelos.Cliente.CDR.Horas_Limite_YW> ret = CdrLN.getInstance().Lista_Horas_Limite_YW();
 
@@ -53,6 +60,7 @@ namespace GarveLor
         public static string RegistrarLimite(Modelos.Cliente.CDR.Horas_Limite_YW obj)
         {
             string param = "";
+            if (!Autorizado()) return param;
             try
             {
                 param = CdrLN.getInstance().RegistrarLimiteHoras_YW(obj);
@@ -72,6 +80,7 @@ namespace GarveLor
         [WebMethod]
         public static void ActualizarLimite(Modelos.Cliente.CDR.Horas_Limite_YW obj)
         {
+            if (!Autorizado()) return;
             try
             {
                 CdrLN.getInstance().ActualizarLimiteHoras_YW(obj);
@@ -90,6 +99,7 @@ namespace GarveLor
         [WebMethod]
         public static void EliminarLimite(Modelos.Cliente.CDR.Horas_Limite_YW obj)
         {
+            if (!Autorizado()) return;
             try
             {
                 CdrLN.getInstance().EliminarLimiteHoras_YW(obj.Id);

@@ -28,9 +28,16 @@ namespace GarveLor
             }
         }
 
+        // Lo que pide Page_Load, para los métodos de página (Page_Load no corre para ellos).
+        private static bool Autorizado()
+        {
+            return Acceso.Admite("10", "40000001", "700000002", "00000003");
+        }
+
         [System.Web.Services.WebMethod]
         public static List<PERIODOCDR> ListaPeriodoCDR()
         {
+            if (!Autorizado()) return null;
             var lista = CdrLN.getInstance().ListaPeriodoCDR();
             var res = lista.Select 
             (
@@ -42,6 +49,7 @@ namespace GarveLor
         [WebMethod]
         public static bool RegistrarPeriodoCDR(string nom_periodoSend, string fecInicioSend, string fecFinSend)
         {                                   
+            if (!Autorizado()) return false;
             PERIODOCDR periodo = new PERIODOCDR
             {
                 Descripcion = nom_periodoSend,
@@ -63,6 +71,7 @@ namespace GarveLor
         [WebMethod]
         public static bool ActualizarPeriodoCDR(string id_periodoSend, string nom_periodoSend, string fecInicioSend, string fecFinSend)
         {
+            if (!Autorizado()) return false;
             PERIODOCDR periodo = new PERIODOCDR
             {
                 IdPeriodo = Convert.ToInt32(id_periodoSend),
@@ -71,7 +80,7 @@ namespace GarveLor
                 FechaFin = fecFinSend
             };
             bool actualizar = CdrLN.getInstance().ActualizarPeriodoCDR(periodo);
-            return true;
+            return actualizar;
         }
 
     }

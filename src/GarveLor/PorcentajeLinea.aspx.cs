@@ -46,9 +46,16 @@ namespace GarveLor
         }
 
 
+        // Lo que pide Page_Load, para los métodos de página (Page_Load no corre para ellos).
+        private static bool Autorizado()
+        {
+            return Acceso.Admite("10", "40000001", "700000002", "00000003");
+        }
+
         [WebMethod]
         public static List<Modelos.Cliente.CDR> ListaCDRPorcentaje()
         {           
+            if (!Autorizado()) return null;
             var lista = CdrLN.getInstance().ListaCDRPorcentaje();
             return lista;
        }
@@ -56,6 +63,7 @@ namespace GarveLor
         [WebMethod]
         public static List<Modelos.Cliente.CDR> ListaPorcentajeLineaXCDR(string DNICDR)
         {
+            if (!Autorizado()) return null;
             var lista = CdrLN.getInstance().ListaPorcentajeLineaXCDR(DNICDR);
             return lista;
         }
@@ -65,6 +73,7 @@ namespace GarveLor
         [WebMethod]
         public static bool ActualizarPorcentajeLineaCDR(int idPorcentaje, double porcentaje)
         {
+            if (!Autorizado()) return false;
             try
             {
                 Modelos.Cliente.CDR porcentajeLinea = new Modelos.Cliente.CDR
@@ -73,7 +82,7 @@ namespace GarveLor
                     Porcentaje = porcentaje
                 };
                 bool actualizar = CdrLN.getInstance().ActualizarPorcentajeLineaCDR(porcentajeLinea);
-                return true;
+                return actualizar;
             }
             catch (Exception e)
             {

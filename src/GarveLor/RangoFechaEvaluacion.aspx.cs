@@ -26,9 +26,16 @@ namespace GarveLor
             }
         }
 
+        // Lo que pide Page_Load, para los métodos de página (Page_Load no corre para ellos).
+        private static bool Autorizado()
+        {
+            return Acceso.Admite("10", "40000001", "700000002", "00000003");
+        }
+
         [WebMethod]
         public static List<Modelos.Cliente.CDR.FechaPedidoComisionCDR> ListaFechasEvaluacionPedidoCDR()
         {
+            if (!Autorizado()) return null;
             var lista = CdrLN.getInstance().ListaFechasEvaluacionPedidoCDR();            
             return lista;
         }
@@ -38,6 +45,7 @@ namespace GarveLor
         [WebMethod]
         public static bool ActualizarFechasEvaluacionPedidoCDR(int idPedidoS, string fechaInicioS, string fechaFinS)
         {
+            if (!Autorizado()) return false;
             try
             {
                 var fechaEvaluacion = new FechaPedidoComisionCDR { 
@@ -48,7 +56,7 @@ namespace GarveLor
                    
                 };
                 var actualizar = CdrLN.getInstance().ActualizarFechasEvaluacionPedidoCDR(fechaEvaluacion);
-                return true;
+                return actualizar;
             }
             catch (Exception e)
             {

@@ -37,9 +37,16 @@ namespace GarveLor
             }
         }
 
+        // Lo que pide Page_Load, para los métodos de página (Page_Load no corre para ellos).
+        private static bool Autorizado()
+        {
+            return Acceso.Admite("10", "10000001", "100000002", "10000003");
+        }
+
         [WebMethod]
         public static List<Modelos.Cliente.CDR.SustraccionInversion> ListaSustraccionInversion()
         {
+            if (!Autorizado()) return null;
             List<Modelos.Cliente.CDR.SustraccionInversion> lista =
                 CdrLN.getInstance().ListaSustraccionInversion();
             return lista;
@@ -50,6 +57,7 @@ namespace GarveLor
                                                         double Monto,
                                                         string observacion)
         {
+            if (!Autorizado()) return false;
             bool respuesta;
             try
             {
@@ -85,6 +93,7 @@ namespace GarveLor
                                                           double Monto,
                                                           string observacion)
         {
+            if (!Autorizado()) return false;
             bool respuesta;
             try
             {
@@ -94,8 +103,7 @@ namespace GarveLor
                     Sustraccion = Monto,
                     Observacion = observacion
                 };
-                CdrLN.getInstance().ActualizarSustraccionInversion(objSustraccionInversion);
-                respuesta = true;
+                respuesta = CdrLN.getInstance().ActualizarSustraccionInversion(objSustraccionInversion);
             }
             catch (Exception ex)
             {

@@ -35,9 +35,16 @@ namespace GarveLor
             }
         }
 
+        // Lo que pide Page_Load, para los métodos de página (Page_Load no corre para ellos).
+        private static bool Autorizado()
+        {
+            return Acceso.Admite("10", "10000001", "100000002", "10000003");
+        }
+
         [WebMethod]
         public static List<MontosValidacion> ListaMontoValidacion_YW()
         {
+            if (!Autorizado()) return null;
             List<MontosValidacion> lista =
                 CdrLN.getInstance().ListaMontoValidacion_YW();
             return lista;
@@ -46,6 +53,7 @@ namespace GarveLor
         [WebMethod]
         public static bool Registro_Monto_Validacion_YW(double monto, string descripcion)
         {
+            if (!Autorizado()) return false;
             bool respuesta;
             try
             {
@@ -72,10 +80,11 @@ namespace GarveLor
         [WebMethod]
         public static bool Actualizar_Monto_Validacion_YW(int id, double monto, string descripcion)
         {
+            if (!Autorizado()) return false;
             bool respuesta;
             try
             {
-                CdrLN.getInstance().Actualizar_Monto_Validacion_YW(id, monto, descripcion);
+                respuesta = CdrLN.getInstance().Actualizar_Monto_Validacion_YW(id, monto, descripcion);
                 //Registro regitro
                 string Num_Doc_Cliente = Convert.ToString(HttpContext.Current.Session["NumDocCliente"]);
                 ClienteLN.getInstance().RegistroModificaciones(
@@ -85,8 +94,6 @@ namespace GarveLor
                     "ID: " + id.ToString() +
                     " Monto: " + monto.ToString() +
                     " Descripcion: " + descripcion.Trim());
-
-                respuesta = true;
             }
             catch (Exception ex)
             {
