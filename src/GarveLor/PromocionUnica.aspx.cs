@@ -23,9 +23,16 @@ namespace GarveLor
                 ) Response.Redirect("Principal.aspx"); 
         }
 
+        // Lo que pide Page_Load, para los métodos de página (Page_Load no corre para ellos).
+        private static bool Autorizado()
+        {
+            return Acceso.Admite("10", "40000001", "700000002");
+        }
+
         [System.Web.Services.WebMethod]
         public static List<PromocionUnicaModel> ListaPromocion()
         {
+            if (!Autorizado()) return null;
             var lista = PromocionUnicaLN.getInstance().ListarPromocion();
             var res = lista.Select
             (
@@ -50,6 +57,7 @@ namespace GarveLor
         [WebMethod]
         public static bool  RegistrarPromoUnica(string nom_promoSend, string fecInicioSend, string fecFinSend, string estado_genSend, string cantidadSend)
         {
+            if (!Autorizado()) return false;
             var lista = ProductoLN.getInstance().ListaIdopXNombre();
             nom_promoSend = lista.Where(c => c.NombreProducto.Trim() == nom_promoSend.Trim()).Select(c => c.ProductoPais.Trim()).FirstOrDefault();
             if (nom_promoSend == null)
@@ -68,12 +76,13 @@ namespace GarveLor
                 Cantidad = Convert.ToInt32(cantidadSend)
             };
             bool registro = PromocionUnicaLN.getInstance().RegistroPromoUnica(promo);
-            return true;
+            return registro;
         }
 
         [WebMethod]
         public static bool ActualizarPromocionUnica(string id_promoSend,string nom_promoSend, string fecInicioSend, string fecFinSend, string estado_genSend, string cantidadSend)
         {
+            if (!Autorizado()) return false;
             var lista = ProductoLN.getInstance().ListaIdopXNombre();
             nom_promoSend = lista.Where(c => c.NombreProducto.Trim() == nom_promoSend.Trim()).Select(c => c.ProductoPais.Trim()).FirstOrDefault();
             if (nom_promoSend == null)
@@ -92,7 +101,7 @@ namespace GarveLor
                 Cantidad = Convert.ToInt32(cantidadSend)
             };
             bool actualizar = PromocionUnicaLN.getInstance().ActualizarPromocionUnica(promo);
-            return true;
+            return actualizar;
         }
 
     }

@@ -35,6 +35,12 @@ namespace GarveLor
             }
         }
 
+        // Lo que pide Page_Load, para los métodos de página (Page_Load no corre para ellos).
+        private static bool Autorizado()
+        {
+            return Acceso.Admite("10", "00000001", "000000002");
+        }
+
         [WebMethod]
         public static List<Pais> GetPais()
         {
@@ -46,6 +52,7 @@ namespace GarveLor
         [WebMethod]
         public static List<ProductoV2> ListaProducto(string Pais)
         {
+            if (!Autorizado()) return null;
             List<ProductoV2> lstProductos = ProductoLN.getInstance().ListaProductoReglasVD();
             lstProductos = lstProductos.FindAll(delegate (ProductoV2 a) { return a.Pais == Pais; });
             IEnumerable<ProductoV2> only01p02 = lstProductos.Select(item => item);                    
@@ -55,6 +62,7 @@ namespace GarveLor
         [WebMethod]
         public static List<ProductoV2.PromoUnica_TC_X_Producto> Lista_Promo_Unica_TC_X_Productos()
         {
+            if (!Autorizado()) return null;
             List<ProductoV2.PromoUnica_TC_X_Producto> lstProductos = ProductoLN.getInstance().Lista_Promo_Unica_TC_X_Productos();
             IEnumerable<ProductoV2.PromoUnica_TC_X_Producto> only01p02 = lstProductos.Select(item => item);
             return only01p02.ToList();
@@ -63,6 +71,7 @@ namespace GarveLor
         [WebMethod]
         public static List<ProductoV2.PromoUnica_TC> Lista_Datos_Promo_Unica_TC(int IdPromo)
         {
+            if (!Autorizado()) return null;
             List<ProductoV2.PromoUnica_TC> lstDatosPromocion = ProductoLN.getInstance().Lista_Datos_Promo_Unica_TC(IdPromo);
             return lstDatosPromocion;
         }
@@ -70,6 +79,7 @@ namespace GarveLor
         [WebMethod]
         public static void RegistroPromo_Unica_TC(ProductoV2.PromoUnica_TC objPromo_X_Producto, string idProductoXPais, string Pais)
         {
+            if (!Autorizado()) return;
             ProductoLN.getInstance().RegistroPromo_Unica_TC(objPromo_X_Producto, idProductoXPais, Pais);
 
             string numDoc = Convert.ToString(HttpContext.Current.Session["NumDocCliente"]);
@@ -79,6 +89,7 @@ namespace GarveLor
         [WebMethod]
         public static void ActualizarPromo_Unica_TC(ProductoV2.PromoUnica_TC objPromo, string idProductoXPais, int idPromo, string Pais)
         {
+            if (!Autorizado()) return;
             ProductoLN.getInstance().ActualizarPromo_Unica_TC(objPromo, idProductoXPais, idPromo, Pais);
 
             string numDoc = Convert.ToString(HttpContext.Current.Session["NumDocCliente"]);
@@ -88,6 +99,7 @@ namespace GarveLor
         [WebMethod]
         public static void EliminarPromo_Unica_TC(int idPromo)
         {
+            if (!Autorizado()) return;
             ProductoLN.getInstance().EliminarPromo_Unica_TC(idPromo);
 
             string numDoc = Convert.ToString(HttpContext.Current.Session["NumDocCliente"]);
@@ -97,6 +109,7 @@ namespace GarveLor
         [WebMethod]
         public static List<ProductoV2.PromoUnica_Paquete> Lista_PromoUnica_Paquetes()
         {
+            if (!Autorizado()) return null;
             List<ProductoV2.PromoUnica_Paquete> lstPromos = ProductoLN.getInstance().Lista_PromoUnica_Paquetes();
             IEnumerable<ProductoV2.PromoUnica_Paquete> only01p02 = lstPromos.Select(item => item);
             return only01p02.ToList();
@@ -105,6 +118,7 @@ namespace GarveLor
         [WebMethod]
         public static List<ProductoV2.PromoUnica_Paquete> Lista_Detalle_PromoU_Paquetes(int idPromoU)
         {
+            if (!Autorizado()) return null;
             List<ProductoV2.PromoUnica_Paquete> lstDetallePromoU = ProductoLN.getInstance().Lista_Detalle_PromoU_Paquetes(idPromoU);
             IEnumerable<ProductoV2.PromoUnica_Paquete> only01p02 = lstDetallePromoU.Select(item => item);
             return only01p02.ToList();
@@ -113,6 +127,7 @@ namespace GarveLor
         [WebMethod]
         public static void RegistroPromo_Paquete(ProductoV2.PromoUnica_Paquete objPromo, List<ProductoV2.PromoUnica_by_TCliente> lstTCliente, List<ProductoV2.PromoUnica_by_TCompra> lstTCompra)
         {
+            if (!Autorizado()) return;
             //REGISTRO PROMO_UNICA
             int IdPromoU = ProductoLN.getInstance().RegistroPromo_Unica_Paquete(objPromo);
 
@@ -137,6 +152,7 @@ namespace GarveLor
         [WebMethod]
         public static void ActualizarPromo_Paquete(ProductoV2.PromoUnica_Paquete objPromo, List<ProductoV2.PromoUnica_by_TCliente> lstTCliente, List<ProductoV2.PromoUnica_by_TCompra> lstTCompra)
         {
+            if (!Autorizado()) return;
             //ACTUALIZACION PROMO_UNICA
             int IdPromoU = ProductoLN.getInstance().ActualizarPromo_Unica_Paquete(objPromo);
 

@@ -48,6 +48,12 @@ namespace GarveLor
             }
         }
 
+        // Lo que pide Page_Load, para los métodos de página (Page_Load no corre para ellos).
+        private static bool Autorizado()
+        {
+            return Acceso.Admite("10", "10000001", "10000002");
+        }
+
         [WebMethod]
         public static List<Pais> GetPais()
         {
@@ -62,6 +68,7 @@ namespace GarveLor
         [WebMethod]
         public static List<Modelos.ProductoV2> ListaProductoReglasVD(string Pais)
         {
+            if (!Autorizado()) return null;
             List<Modelos.ProductoV2> _Productos;
             _Productos = ProductoLN.getInstance().ListaProductoReglasVD();
             _Productos = _Productos.FindAll(delegate (ProductoV2 e)
@@ -86,6 +93,7 @@ namespace GarveLor
         [WebMethod]
         public static List<ProductoV2.Regla_X_Producto> Lista_Reglas_X_Productos()
         {
+            if (!Autorizado()) return null;
             List<ProductoV2.Regla_X_Producto> _Regla_X_Productos;
             _Regla_X_Productos = ProductoLN.getInstance().Lista_Reglas_X_Productos();
             var data = from item in _Regla_X_Productos
@@ -96,6 +104,7 @@ namespace GarveLor
         [WebMethod]
         public static List<ProductoV2.ReglasProductoVD> Lista_Datos_Regla_VD(int IdRegla)
         {
+            if (!Autorizado()) return null;
             List<ProductoV2.ReglasProductoVD> _Reglas_X_Productos;
             _Reglas_X_Productos = ProductoLN.getInstance().Lista_Datos_Regla_VD(IdRegla);
             return _Reglas_X_Productos;
@@ -104,6 +113,7 @@ namespace GarveLor
         [WebMethod]
         public static void RegistroReglasProductosVD(ProductoV2.ReglasProductoVD objReglas_X_Producto, string idProductoXPais, string Pais )
         {
+            if (!Autorizado()) return;
             ProductoLN.getInstance().RegistroReglasProductosVD(objReglas_X_Producto, idProductoXPais, Pais);
             string numeroDocCliente = Convert.ToString(HttpContext.Current.Session["NumDocCliente"]);
             bool registro_modificaciones = ClienteLN.getInstance().RegistroModificaciones(numeroDocCliente.Trim(), DateTime.Now.AddHours(-2), "Crear Regla Producto", "Codigos: " + idProductoXPais);
@@ -112,6 +122,7 @@ namespace GarveLor
         [WebMethod]
         public static void ActualizarReglasProductosVD(ProductoV2.ReglasProductoVD objReglasVD, string idProductoXPais,int idRegla, string Pais)
         {
+            if (!Autorizado()) return;
 
             ProductoLN.getInstance().ActualizarReglasProductosVD(objReglasVD, idProductoXPais, idRegla, Pais);
             string numeroDocCliente = Convert.ToString(HttpContext.Current.Session["NumDocCliente"]);
@@ -121,6 +132,7 @@ namespace GarveLor
         [WebMethod]
         public static void EliminarReglasProductosVD(int idRegla)
         {
+            if (!Autorizado()) return;
 
             ProductoLN.getInstance().EliminarReglasProductosVD(idRegla);
             string numeroDocCliente = Convert.ToString(HttpContext.Current.Session["NumDocCliente"]);

@@ -87,6 +87,12 @@ namespace MelroNia
             }
         }
 
+        // Lo que pide Page_Load, para los métodos de página (Page_Load no corre para ellos).
+        private static bool Autorizado()
+        {
+            return GarveLor.Acceso.Admite("10", "10000001", "100000002", "10000003", "10000004");
+        }
+
         [WebMethod] // Productos Registrar Producto
         public static bool RegistrarProducto(string codigoPro, string lineaPro,
             string unidadPro, string contenidoPro, string presentacionPro,
@@ -94,6 +100,7 @@ namespace MelroNia
             string idpaquetePro, string preciocdrPro, string promocionPro, string puntoPro, string LineaCDRPro, string corazonesPro,
             string canalPro,string paisPro)
         {
+            if (!Autorizado()) return false;
             puntosPro = puntosPro.Replace(".", ",");
             precioPro = precioPro.Replace(".", ",");
             preciocdrPro = preciocdrPro.Replace(".", ",");
@@ -120,6 +127,7 @@ namespace MelroNia
             };
 
             bool resultado = ProductoLN.getInstance().RegistroProducto(producto, PPais);
+            if (!resultado) return false;
 
             List<ProductoPais> productosPais = ProductoLN.getInstance().ListarProductoXIdProducto(producto.IdProducto);
 
@@ -147,6 +155,7 @@ namespace MelroNia
         [WebMethod]//nuevos paises creados
         public static bool RegistrarProductoPais(List<ProductoPais> PPais , string lineaPro, string idProdu)
         {
+            if (!Autorizado()) return false;
             try
             {
                 bool respuesta = ProductoLN.getInstance().RegistroProductoPais(PPais);
@@ -197,6 +206,7 @@ namespace MelroNia
             List<ProductoPais> PPais, string LineaCDRPro, string corazonesPro,
             string paisPro)
         {
+            if (!Autorizado()) return false;
             puntosPro = puntosPro.Replace(".", ",");
             precioPro = precioPro.Replace(".", ",");
             preciocdrPro = preciocdrPro.Replace(".", ",");
@@ -223,6 +233,7 @@ namespace MelroNia
             };
             string lineaAnterior = ProductoLN.getInstance().ObtenerLineaIdProducto(codigoPro);
             bool resultado = ProductoLN.getInstance().ActualizarProducto(producto);
+            if (!resultado) return false;
             bool resultado2 = ProductoLN.getInstance().ActualizarProductoXPais(PPais);
             // registramos la actividad en BD
             var docCliente = Convert.ToString(HttpContext.Current.Session["NumDocCliente"]);
@@ -293,6 +304,7 @@ namespace MelroNia
         [WebMethod]//Productos Obtiene productos paises
         public static List<ProductoV2> ListaProductos()
         {
+            if (!Autorizado()) return null;
             List<ProductoV2> lista = ProductoLN.getInstance().ListarProductosPaises();
             var query = lista.Select(item => item);
             return query.ToList();
@@ -308,6 +320,7 @@ namespace MelroNia
         [WebMethod]//Productos Eliminar
         public static bool EliminarFilaProducto(string idProducto, string productoPais)
         {
+            if (!Autorizado()) return false;
             if (HttpContext.Current.Session["NumDocCliente"].ToString() == "10000001" | HttpContext.Current.Session["NumDocCliente"].ToString() == "100000002")
             {
                 bool resultado = ProductoLN.getInstance().EliminarProducto(idProducto, productoPais);
@@ -328,6 +341,7 @@ namespace MelroNia
         [WebMethod]// imagenes
         public static bool EliminarImagen(string imagen)
         {
+            if (!Autorizado()) return false;
             string baseDir = System.IO.Path.GetFullPath(HttpContext.Current.Server.MapPath("~/products/"))
                 .TrimEnd(System.IO.Path.DirectorySeparatorChar, System.IO.Path.AltDirectorySeparatorChar)
                 + System.IO.Path.DirectorySeparatorChar;
@@ -352,6 +366,7 @@ namespace MelroNia
         public static List<ProductoPais> ListarProductoXIdProducto(string idProductoSend)
         {
             List<ProductoPais> listaProductosPais = null;
+            if (!Autorizado()) return listaProductosPais;
             try
             {
                 listaProductosPais = ProductoLN.getInstance().ListarProductoXIdProducto(idProductoSend);
