@@ -82,12 +82,29 @@ namespace Tests
                 $"INSERT INTO IdRuc (Documento, IdRuc) VALUES ('20{dni}', '301500')");
         }
 
-        /// <summary>A CDR order of products P1500 (test setup); answers its id.</summary>
-        private static long Pedido(string dni, string tipoPago, int cantidad, double monto)
+        /// <summary>A CDR order of products P1500 (or P&lt;producto&gt;) (test setup); answers its id.</summary>
+        private static long Pedido(string dni, string tipoPago, int cantidad, double monto, string producto = "1500")
         {
             return (long)Sitio.Sql($"INSERT INTO SolicitudCDR (DNICDR, Fecha, TipoPago, Monto, IDOP) VALUES ('{dni}', date('now'), '{tipoPago}', {monto}, '');" +
-                $"INSERT INTO SolicitudProductoCDR (IdSolicitud, DNICDR, IDProducto, IDPS, Cantidad, IDProductoXPais) VALUES (last_insert_rowid(), '{dni}', 'P1500', '1500', {cantidad}, 'PP1500');" +
+                $"INSERT INTO SolicitudProductoCDR (IdSolicitud, DNICDR, IDProducto, IDPS, Cantidad, IDProductoXPais) VALUES (last_insert_rowid(), '{dni}', 'P{producto}', '{producto}', {cantidad}, 'PP{producto}');" +
                 "SELECT MAX(IdSolicitud) FROM SolicitudCDR");
+        }
+
+        /// <summary>Posts a PagoEfectivo payment notification, its body signed as PagoEfectivo signs it (PE-Signature: HMAC-SHA256
+        /// with the secret key, hex) or unsigned; answers Notificacion's "d".</summary>
+        private static bool Notificacion(object aviso, bool firmada = true)
+        {
+            string cuerpo = JsonConvert.SerializeObject(aviso);
+            using (var cliente = Sitio.Cliente())
+            using (var hmac = new System.Security.Cryptography.HMACSHA256(Encoding.UTF8.GetBytes(Ajuste("PagoEfectivoSecretKey"))))
+            {
+                var peticion = new HttpRequestMessage(HttpMethod.Post, "Autocompletado.asmx/Notificacion") { Content = new StringContent(cuerpo, Encoding.UTF8, "application/json") };
+                if (firmada) peticion.Headers.TryAddWithoutValidation("PE-Signature", BitConverter.ToString(hmac.ComputeHash(Encoding.UTF8.GetBytes(cuerpo))).Replace("-", "").ToLowerInvariant());
+                var respuesta = cliente.SendAsync(peticion).Result;
+                string texto = respuesta.Content.ReadAsStringAsync().Result;
+                Assert.True(respuesta.IsSuccessStatusCode, texto);
+                return (bool)JObject.Parse(texto)["d"];
+            }
         }
 
         private static object Stock(string dni)
@@ -228,8 +245,11 @@ namespace Tests
             // And a bank collection ticket paid through ASBANC: its deposit is registered in the order web service.
             Compra("T1500024", "71500020", "01", 40);
             Json("PagoASBANC", new { NotificarPago = new { IdConsulta = "T1500024", CanalPago = "AG", FormaPago = "EF", CodigoBanco = "002", NumOperacionBanco = "9024" } });
+            // Unsigned, a notification marks nothing paid.
+            Assert.False(Notificacion(new { eventType = "cip.paid", operationNumber = "OP1500022", data = new { cip = "1500022", paymentDate = "2027-01-01 10:00:00", transactionCode = "T1500022" } }, false));
+            Assert.Equal(DBNull.Value, Valor("SELECT FechaPagada FROM DatosPagoEfectivo WHERE CIP = '1500022'"));
             foreach (string cip in new[] { "1500022", "1500023" })
-                Assert.True((bool)Json("Notificacion", new { eventType = "cip.paid", operationNumber = "OP" + cip, data = new { cip, paymentDate = "2027-01-01 10:00:00", transactionCode = "T" + cip } })["d"]);
+                Assert.True(Notificacion(new { eventType = "cip.paid", operationNumber = "OP" + cip, data = new { cip, paymentDate = "2027-01-01 10:00:00", transactionCode = "T" + cip } }));
 
             Json("ObtenerIDOP_Puntos_Comision", new { prueba = "" });
             Assert.Equal(2L, Valor("SELECT COUNT(*) FROM Compra WHERE Ticket IN ('T1500022', 'T1500023') AND IdopPeruShop <> '' AND Estado = 2"));
@@ -254,8 +274,10 @@ namespace Tests
             long pedido = Pedido("71500030", "1", 2, 120), linea = Pedido("71500030", "9", 12, 120);
             Sitio.Sql($"INSERT INTO DatosPagoEfectivoCDR (IdDatos, DniCDR, CIP, Monto, Pagado, FechaExpiracion) VALUES ({pedido}, '71500030', '2{pedido}', 120, 0, datetime('now', '+40 hours')), " +
                 $"({linea}, '71500030', '2{linea}', 120, 0, datetime('now', '+40 hours'))");
+            Assert.False(Notificacion(new { eventType = "cip.paid", operationNumber = "OP" + pedido, data = new { cip = "2" + pedido, paymentDate = "2027-01-01 10:00:00", transactionCode = pedido.ToString() } }, false));
+            Assert.Equal(0L, Valor($"SELECT COUNT(*) FROM DatosPagoEfectivoCDR WHERE IdDatos = {pedido} AND Pagado = 1"));
             foreach (long id in new[] { pedido, linea })
-                Json("Notificacion", new { eventType = "cip.paid", operationNumber = "OP" + id, data = new { cip = "2" + id, paymentDate = "2027-01-01 10:00:00", transactionCode = id.ToString() } });
+                Assert.True(Notificacion(new { eventType = "cip.paid", operationNumber = "OP" + id, data = new { cip = "2" + id, paymentDate = "2027-01-01 10:00:00", transactionCode = id.ToString() } }));
             Assert.Equal(2L, Valor($"SELECT COUNT(*) FROM DatosPagoEfectivoCDR WHERE IdDatos IN ({pedido}, {linea}) AND Pagado = 1"));
             // A Tupay order (type 16) paid in the stand-in.
             long tupay = Pedido("71500030", "16", 1, 60);
@@ -270,6 +292,58 @@ namespace Tests
             Assert.Equal(13L, Stock("71500030"));
             Assert.Equal(120d, Convert.ToDouble(Valor("SELECT SUM(Monto) FROM InversionCDR WHERE DNICDR = '71500030' AND TipoCompra = 1")));
             Assert.Equal(120d, Convert.ToDouble(Valor("SELECT SUM(LineaCredito) FROM ComisionLineaCDR WHERE DniCDR = '71500030'")));
+        }
+
+        [Fact]
+        public void ObtenerIDOP_DevuelveASuColaLaCompraPagadaCuyoPedidoFalla()
+        {
+            // A partner whose document has 7 characters: its order cannot be made (ObtenerIdopCompra takes 8).
+            Socio("7150060", "", "");
+            Compra("T1500060", "7150060", "04", 50);
+            Sitio.Sql("INSERT INTO DatosPagoEfectivo (Ticket, IdCliente, CIP, Monto) VALUES ('T1500060', '7150060', '1500060', 50)");
+            Assert.True(Notificacion(new { eventType = "cip.paid", operationNumber = "OP1500060", data = new { cip = "1500060", paymentDate = "2027-01-01 10:00:00", transactionCode = "T1500060" } }));
+            try
+            {
+                Assert.Equal(HttpStatusCode.InternalServerError, Servicio("ObtenerIDOP_Puntos_Comision", new { prueba = "" }).estado);
+                Assert.Equal(1L, Estado("T1500060"));
+            }
+            finally
+            {
+                Sitio.Sql("DELETE FROM DatosPagoEfectivo WHERE Ticket = 'T1500060'");
+            }
+        }
+
+        [Fact]
+        public void ProcesamientoComprasCDR_YPedidoReposicion_EnvianUnPrecioDeMilConUnSoloPunto()
+        {
+            Sitio.Sql("INSERT INTO Producto (IdProducto, UnidadPresentacion, precioCDR, LineaCDR) VALUES ('P1502', 1, 1500, '01');" +
+                "INSERT INTO ProductoPais (IdProductoxPais, IdProducto, Nombre, IdProductoPeruShop, Pais, Prod_Promo) VALUES ('PP1502', 'P1502', 'MACA', '1502', '01', 0)");
+            Cdr("71500050");
+            long pedido = Pedido("71500050", "1", 1, 1500, "1502");
+            Sitio.Sql($"INSERT INTO DatosPagoEfectivoCDR (IdDatos, DniCDR, CIP, Monto, Pagado, FechaExpiracion) VALUES ({pedido}, '71500050', '2{pedido}', 1500, 0, datetime('now', '+40 hours'))");
+            Assert.True(Notificacion(new { eventType = "cip.paid", operationNumber = "OP" + pedido, data = new { cip = "2" + pedido, paymentDate = "2027-01-01 10:00:00", transactionCode = pedido.ToString() } }));
+            Assert.Equal("OK", (string)Json("ProcesamientoComprasCDR", new { prueba = "" })["d"]);
+            // A restock of one unit at the same CDR price.
+            Cdr("00000017");
+            Sitio.Sql("INSERT INTO StockCDR (DNICDR, IDProducto, IDPS, Cantidad, IDProductoXPais) VALUES ('00000017', 'P1502', '1502', -1, 'PP1502');" +
+                "INSERT INTO LimiteSD (DNICDR, Limite, Estado) VALUES ('00000017', 0, 0);" +
+                "INSERT INTO ComisionLineaCDR (IDPeriodoCDR, DniCDR, Comision, LineaCredito) VALUES (1, '00000017', 0, 2000)");
+            Assert.Equal("OK", (string)Json("PedidoReposicion", new { prueba = "" })["d"]);
+            string[] pedidos = File.ReadAllLines(Path.Combine(Sitio.raiz, "pedidos", "recibidos.txt"));
+            foreach (string local in new[] { "PS71500050", "PS00000017" })
+                Assert.Contains(pedidos, l => l.Contains("\"localdst\":\"" + local + "\"") && l.Contains("[[\\\"1502\\\",\\\"1\\\",\\\"1500.00\\\","));
+        }
+
+        [Fact]
+        public void ProcesamientoComprasCDR_NoDaOKCuandoUnProductoNoTieneLineaDePrecio()
+        {
+            // Product P1503 has no line nor CDR price for its country: the credit line of a type 9 order cannot be counted.
+            Sitio.Sql("INSERT INTO Producto (IdProducto, UnidadPresentacion) VALUES ('P1503', 1)");
+            Cdr("71500051");
+            long pedido = Pedido("71500051", "9", 1, 30, "1503");
+            Sitio.Sql($"INSERT INTO DatosPagoEfectivoCDR (IdDatos, DniCDR, CIP, Monto, Pagado, FechaExpiracion) VALUES ({pedido}, '71500051', '2{pedido}', 30, 0, datetime('now', '+40 hours'))");
+            Assert.True(Notificacion(new { eventType = "cip.paid", operationNumber = "OP" + pedido, data = new { cip = "2" + pedido, paymentDate = "2027-01-01 10:00:00", transactionCode = pedido.ToString() } }));
+            Assert.Equal(HttpStatusCode.InternalServerError, Servicio("ProcesamientoComprasCDR", new { prueba = "" }).estado);
         }
 
         [Fact]

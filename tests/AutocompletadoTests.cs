@@ -140,11 +140,16 @@ namespace Tests
         [Fact]
         public void MasivoEntregaCadaMensajeAlServicioDeSms()
         {
-            Sitio.Sql("INSERT INTO MensajeMasivo (Numero, Mensaje) VALUES ('51911401440', 'Hola Ana 1440'), ('51911401441', 'Hola Beto 1441')");
+            Sitio.Sql("INSERT INTO MensajeMasivo (Numero, Mensaje) VALUES ('51911401440', 'Hola Ana 1440'), ('51911401441', 'Hola Beto 1441'), " +
+                "('51911401442', 'Dice \"pasa\" C:\\1442' || char(10) || 'hasta luego')");
             Llamar("Masivo", new { });
             string[] guardados = Directory.GetFiles(Path.Combine(Sitio.raiz, "sms")).Select(File.ReadAllText).ToArray();
             Assert.Contains(guardados, s => s.Contains("51911401440") && s.Contains("Hola Ana 1440"));
             Assert.Contains(guardados, s => s.Contains("51911401441") && s.Contains("Hola Beto 1441"));
+            // A message with quotes, a backslash and a line break reaches the service as it was written, from the account of the settings.
+            var sms = guardados.Select(JObject.Parse).Single(s => (string)s["destination"][0] == "51911401442");
+            Assert.Equal("Dice \"pasa\" C:\\1442\nhasta luego", (string)sms["msg"]);
+            Assert.Equal("sms.usuario@empresa.example", (string)sms["login"]);
         }
 
         [Fact]

@@ -515,6 +515,18 @@ namespace MelroNia
 
             var signatureHeader = HttpContext.Current.Request.Headers["PE-Signature"];
 
+            // PagoEfectivo signs the body it posts with the service's secret key (HMAC-SHA256, in hex); a notification
+            // without that signature did not come from it and marks nothing paid.
+            Stream cuerpo = HttpContext.Current.Request.InputStream;
+            cuerpo.Position = 0;
+            using (var hmac = new HMACSHA256(System.Text.Encoding.UTF8.GetBytes(System.Configuration.ConfigurationManager.AppSettings["PagoEfectivoSecretKey"])))
+            {
+                if (signatureHeader == null || !signatureHeader.Equals(BitConverter.ToString(hmac.ComputeHash(cuerpo)).Replace("-", ""), StringComparison.OrdinalIgnoreCase))
+                {
+                    return false;
+                }
+            }
+
             bool validarNumPedido = ValidacionNumero(data.transactionCode);
 
             if (validarNumPedido == false)

@@ -260,7 +260,7 @@ namespace MelroNia
                         if (idRango >= 2)
                         {
                             List<DirectCustumerStructure> Directos = new List<DirectCustumerStructure>();
-                            while (!Cumple)
+                            while (!Cumple && i < Rango.Count)
                             {
                                 Cumple = ObtenerRangoADO(Convert.ToDecimal(cliente.VPR), cliente.PP, cliente.idCliente, cliente.VP, IDP, cliente.numeroDoc, Rango[i], Directos);
                                 i++;

@@ -108,11 +108,12 @@ namespace MelroNia
 
                     using (var streamWriter = new StreamWriter(httpWebRequest.GetRequestStream()))
                     {
-                        string json = "{\"credentials\":{\"login\":\"sms.usuario@empresa.example\",\"passwd\":\"<SMS_PASSWORD>\"},";
+                        string json = "{\"credentials\":{\"login\":" + JsonConvert.ToString(System.Configuration.ConfigurationManager.AppSettings["SmsLogin"]) +
+                            ",\"passwd\":" + JsonConvert.ToString(System.Configuration.ConfigurationManager.AppSettings["SmsPasswd"]) + "},";
 
-                        json = json + " \"destination\":[\"" + item.Numero + "\"],";
+                        json = json + " \"destination\":[" + JsonConvert.ToString(item.Numero) + "],";
 
-                        json = json + " \"message\": {\"msg\":\"" + item.Mensaje + "\",\"concat\":\"true\"}}";
+                        json = json + " \"message\": {\"msg\":" + JsonConvert.ToString(item.Mensaje) + ",\"concat\":\"true\"}}";
 
                         streamWriter.Write(json);
                         streamWriter.Flush();
@@ -485,7 +486,7 @@ namespace MelroNia
             try
             {
 
-                string strToken = "<TOKEN_DESPACHOS>";
+                string strToken = System.Configuration.ConfigurationManager.AppSettings["TokenDespachos"];
                 WebRequest request = WebRequest.Create(System.Configuration.ConfigurationManager.AppSettings["UrlLogistica"] + "LDespachos");
                 request.Method = "POST";
                 request.ContentType = "application/json";
@@ -567,7 +568,7 @@ namespace MelroNia
             try
             {
 
-                string strToken = "<TOKEN_CONSULTA_OP>";
+                string strToken = System.Configuration.ConfigurationManager.AppSettings["TokenConsultaOp"];
                 WebRequest request = WebRequest.Create(System.Configuration.ConfigurationManager.AppSettings["UrlLogistica"] + "LConsultaOp");
                 request.Method = "POST";
                 request.ContentType = "application/json";

@@ -70,7 +70,7 @@ namespace MelroNia
                                 List<DirectCustumerStructure> lstStructure = new List<DirectCustumerStructure>();
 
                                 //Verificar Rango
-                                while (esRango == false)
+                                while (esRango == false && indexRango < listrango.Count)
                                 {
                                     esRango = ObtenerRangoADO(Convert.ToDecimal(item.VPR), item.PP, item.idCliente, item.VP, IDP, item.numeroDoc, listrango[indexRango], lstStructure);
                                     indexRango++;
@@ -198,7 +198,7 @@ namespace MelroNia
                             List<DirectCustumerStructure> lstStructure = new List<DirectCustumerStructure>();
 
                             //Verificar Rango
-                            while (esRango == false)
+                            while (esRango == false && indexRango < listrango.Count)
                             {
                                 esRango = ObtenerRangoDapper(Convert.ToDecimal(item.VG), Convert.ToDecimal(item.PP), item.idCliente, 
                                     Convert.ToDecimal(item.VP), IDP, item.numeroDoc, listrango[indexRango], lstStructure);

@@ -2,12 +2,16 @@
 // (POST v1/cips with "Authorization: Bearer <token>"), each with its payment URL (GET cip/<cip> shows it). A CIP stays
 // unpaid; only a test's own call POST cip/<cip>/pagar marks it paid, and, when that call's JSON names a "url", notifies
 // it as PagoEfectivo notifies a shop: {eventType, operationNumber, data: {cip, currency, amount, transactionCode,
-// paymentDate}}. What it issues is kept in <carpeta>/cips.txt and read back on start.
+// paymentDate}}, the body signed in the header PE-Signature (HMAC-SHA256 with the secret key, hex; the key is the
+// site's PagoEfectivoSecretKey setting). What it issues is kept in <carpeta>/cips.txt and read back on start.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Security.Cryptography;
+using System.Text;
+using System.Threading;
 using System.Web.Script.Serialization;
 
 namespace Servicios
@@ -18,6 +22,7 @@ namespace Servicios
         private readonly HashSet<string> tokens = new HashSet<string>();
         private readonly Dictionary<long, Dictionary<string, object>> cips = new Dictionary<long, Dictionary<string, object>>();
         private readonly string url;
+        private const string ClaveSecreta = "YOUR_PAGOEFECTIVO_SECRET_KEY";
 
         public PagoEfectivo(int puerto, string carpeta) : base(puerto, carpeta)
         {
@@ -70,7 +75,7 @@ namespace Servicios
                     var pago = string.IsNullOrEmpty(cuerpo) ? new Dictionary<string, object>() : json.Deserialize<Dictionary<string, object>>(cuerpo);
                     if (pago.ContainsKey("url"))
                     {
-                        Notificar((string)pago["url"], new { eventType = "cip.paid", operationNumber = (numero + 100000).ToString(), data = new { cip = numero.ToString(), currency = cip["currency"],
+                        NotificarFirmado((string)pago["url"], new { eventType = "cip.paid", operationNumber = (numero + 100000).ToString(), data = new { cip = numero.ToString(), currency = cip["currency"],
                             amount = cip["amount"], transactionCode = cip["transactionCode"], paymentDate = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") } });
                     }
                 }
@@ -78,6 +83,33 @@ namespace Servicios
             }
             estado = 404;
             return json.Serialize(new { code = "404", message = "No existe: " + ruta });
+        }
+
+        /// <summary>Posts the notification as PagoEfectivo does, its body signed in PE-Signature, once the request that caused
+        /// it is answered; what the shop answered is kept in notificaciones.txt.</summary>
+        private void NotificarFirmado(string destino, object aviso)
+        {
+            string cuerpo = json.Serialize(aviso), firma;
+            using (var hmac = new HMACSHA256(Encoding.UTF8.GetBytes(ClaveSecreta)))
+                firma = BitConverter.ToString(hmac.ComputeHash(Encoding.UTF8.GetBytes(cuerpo))).Replace("-", "").ToLowerInvariant();
+            new Thread(() =>
+            {
+                string respuesta;
+                try
+                {
+                    using (var cliente = new WebClient { Encoding = Encoding.UTF8 })
+                    {
+                        cliente.Headers[HttpRequestHeader.ContentType] = "application/json";
+                        cliente.Headers["PE-Signature"] = firma;
+                        respuesta = cliente.UploadString(destino, cuerpo);
+                    }
+                }
+                catch (WebException ex)
+                {
+                    respuesta = ex.Message;
+                }
+                lock (this) File.AppendAllText(Path.Combine(carpeta, "notificaciones.txt"), destino + " " + respuesta + "\n");
+            }) { IsBackground = true }.Start();
         }
 
         private string Error(ref int estado, int codigo, List<string> campos)
