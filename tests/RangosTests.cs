@@ -154,6 +154,23 @@ namespace Tests
         }
 
         [Fact]
+        public void CalculoIndividualRango_libera_su_tarea_aunque_falle()
+        {
+            // A partner to recalculate in a period where it has no points row: its rank cannot be read.
+            Sitio.Sql($"INSERT INTO DatosRangoIndividual (Documento, IdPeriodo) VALUES ('1620X', {Activo})");
+            try
+            {
+                using (var cliente = Sitio.Cliente())
+                    Assert.False(cliente.PostAsync("Autocompletado.asmx/CalculoIndividualRango", new StringContent("{\"prueba\":\"\"}", System.Text.Encoding.UTF8, "application/json")).Result.IsSuccessStatusCode);
+                Assert.Equal(0L, Valor("SELECT Estado FROM EstadoTarea WHERE Tarea = '5'"));
+            }
+            finally
+            {
+                Sitio.Sql("DELETE FROM DatosRangoIndividual WHERE Documento = '1620X'; UPDATE EstadoTarea SET Estado = 0 WHERE Tarea = '5'");
+            }
+        }
+
+        [Fact]
         public void ActualizarMaximoRango_guarda_el_mayor_rango_alcanzado()
         {
             Puntos(Activo - 2, "1606", "", 50, idRango: 3);

@@ -67,6 +67,7 @@ namespace MelroNia
                     }
                     catch (Exception e)
                     {
+                        bool ReestableceEstadoCompra = CompraNegocios.getInstance().ReestablecerEstadoPagoEfectivo(item.Ticket);
                         bool Registromodificacion = ClienteLN.getInstance().RegistroModificaciones("12345678", DateTime.Now.AddHours(-2), "Error Sistema" + item.Ticket, Convert.ToString(e));
                         CompraNegocios.getInstance().ActualizarEstadoTareaCompras(false);
                         throw e;
@@ -183,6 +184,7 @@ namespace MelroNia
                     }
                     catch (Exception e)
                     {
+                        bool ReestableceEstadoCompra = CompraNegocios.getInstance().ReestablecerEstadoPagoEfectivo(item.Ticket);
                         bool Registromodificacion = ClienteLN.getInstance().RegistroModificaciones("12345678", DateTime.Now.AddHours(-2), "Error Sistema" + item.Ticket, Convert.ToString(e));
                         CompraNegocios.getInstance().ActualizarEstadoTareaCompras(false);
                         throw e;
@@ -359,6 +361,7 @@ namespace MelroNia
             catch(Exception e)
             {
                 ClienteLN.getInstance().RegistroModificaciones("123456780", DateTime.Now.AddHours(-2), "Error ProcesamientoComprasCDR", e.Message);
+                throw;
             }
             return "OK";
         }
@@ -390,14 +393,19 @@ namespace MelroNia
             if (!TareaRango)
             {
                 PuntosNegocios.getInstance().ActualizarEstadoTareaRango(true);
-
-                List<Modelos.PuntosComisiones.DatosIndividualRango> ListaIndividualRango = PuntosNegocios.getInstance().ListaSociosRangoIndividual();
-
-                foreach (var item in ListaIndividualRango)
+                try
                 {
-                    GenerarRangoIndividual(item.Documento, item.IdPeriodo);
+                    List<Modelos.PuntosComisiones.DatosIndividualRango> ListaIndividualRango = PuntosNegocios.getInstance().ListaSociosRangoIndividual();
+
+                    foreach (var item in ListaIndividualRango)
+                    {
+                        GenerarRangoIndividual(item.Documento, item.IdPeriodo);
+                    }
                 }
-                PuntosNegocios.getInstance().ActualizarEstadoTareaRango(false);
+                finally
+                {
+                    PuntosNegocios.getInstance().ActualizarEstadoTareaRango(false);
+                }
             }
             return "2xx";
         }

@@ -114,10 +114,9 @@ namespace MelroNia
                     List<string> producto = new List<string>();
                     producto.Add(item.IDPS);
                     producto.Add(Convert.ToString(CantUnitaria));
-                    // N2 inserts group separators under the current culture, and they are then
-                    // turned into dots. Under a comma-group culture 1234.5 becomes "1,234.50" and
-                    // then "1.234.50", so only prices below 1000 come out with a single dot.
-                    producto.Add(precio_Actualizado.ToString("N2").Replace(",", "."));
+                    // F2 writes no group separators; a comma decimal separator is turned into a
+                    // dot, so 1234.5 is sent as "1234.50".
+                    producto.Add(precio_Actualizado.ToString("F2").Replace(",", "."));
                     producto.Add("0");
                     producto.Add("0");
                     producto.Add(item.IDPS);
@@ -172,9 +171,8 @@ namespace MelroNia
             }
             catch (WebException webex)
             {
-                // On a WebException the response is read but not kept, and _idop2 stays "".
-                // Callers then get an empty idop rather than an exception. Any non-web exception
-                // propagates.
+                // A failed order call reaches the caller as an exception, with the service's
+                // status and error body when it answered one; no empty idop is returned.
                 var response = webex.Response as HttpWebResponse;
                 if (webex.Status == WebExceptionStatus.ProtocolError)
                 {
@@ -185,7 +183,9 @@ namespace MelroNia
                         StatusDescription = response.StatusDescription,
                         Content = content
                     };
+                    throw new WebException((int)webResponse.StatusCode + " " + webResponse.StatusDescription + ": " + webResponse.Content, webex, webex.Status, webex.Response);
                 }
+                throw;
             }
             return _idop2;
         }
@@ -252,7 +252,7 @@ namespace MelroNia
                     List<string> producto = new List<string>();
                     producto.Add(item.IDPS);
                     producto.Add(Convert.ToString(CantUnitaria));
-                    producto.Add(precio_producto.ToString("N2").Replace(",", "."));
+                    producto.Add(precio_producto.ToString("F2").Replace(",", "."));
                     producto.Add("0");
                     producto.Add("0");
                     producto.Add(item.IDPS);
