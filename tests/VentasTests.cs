@@ -106,6 +106,12 @@ namespace Tests
 
             Assert.True((bool)Sitio.Metodo(admin, Reporte + "RetornarCompra", new { ticketS = "V1300002" }));
             Assert.Equal("", Sitio.Sql("SELECT IdopPeruShop FROM Compra WHERE Ticket = 'V1300002'"));
+
+            // A unit price of a thousand or more is sent with its decimal point alone.
+            Sitio.Sql("UPDATE DetalleCompra SET PrecioPS = 1500 WHERE Ticket = 'V1300002'");
+            Sitio.Metodo(admin, Reporte + "ReenviarCompra", new { ticketS = "V1300002" });
+            pedido = File.ReadAllLines(Path.Combine(Sitio.raiz, "pedidos", "recibidos.txt")).Select(JObject.Parse).Last(r => (string)r["a"] == "pCatalogo" && (string)r["ruc"] == "20601300002");
+            Assert.Equal("[[\"PS71300002\",\"3\",\"1500.00\",\"101\",\"0\",\"PS71300002\",\"0\"]]", (string)pedido["prod"]);
         }
 
         [Fact]

@@ -72,7 +72,7 @@ namespace MelroNia
                         // culture uses a comma as the decimal mark, Replace turns "6,00" into
                         // "6.00", so the text always carries a dot. For prices under 1000 no other
                         // comma appears.
-                        txsdC.Add(txsd.ToString("N2").Replace(",", "."));
+                        txsdC.Add(txsd.ToString("F2").Replace(",", "."));
                         txsdC.Add("1");
                         txsdC.Add("0");
                         txsdC.Add("2069");
@@ -86,7 +86,7 @@ namespace MelroNia
                         List<string> figoluC = new List<string>();
                         figoluC.Add("108683");
                         figoluC.Add(Convert.ToString(unidades));
-                        figoluC.Add(precioS.ToString("N2").Replace(",", "."));
+                        figoluC.Add(precioS.ToString("F2").Replace(",", "."));
                         figoluC.Add("2");
                         figoluC.Add("0");
                         figoluC.Add("108683");
@@ -107,7 +107,7 @@ namespace MelroNia
                         List<string> txsdC = new List<string>();
                         txsdC.Add("110107");
                         txsdC.Add(Convert.ToString(unidades));
-                        txsdC.Add(txsd.ToString("N2").Replace(",", "."));
+                        txsdC.Add(txsd.ToString("F2").Replace(",", "."));
                         txsdC.Add("3");
                         txsdC.Add("0");
                         txsdC.Add("110107");
@@ -125,7 +125,7 @@ namespace MelroNia
                         List<string> truD = new List<string>();
                         truD.Add("109949");
                         truD.Add(Convert.ToString(unidades));
-                        truD.Add(txsd.ToString("N2").Replace(",", "."));
+                        truD.Add(txsd.ToString("F2").Replace(",", "."));
                         truD.Add("4");
                         truD.Add("0");
                         truD.Add("109949");
@@ -141,7 +141,7 @@ namespace MelroNia
                         List<string> truD = new List<string>();
                         truD.Add("109948");
                         truD.Add(Convert.ToString(unidades));
-                        truD.Add(txsd.ToString("N2").Replace(",", "."));
+                        truD.Add(txsd.ToString("F2").Replace(",", "."));
                         truD.Add("5");
                         truD.Add("0");
                         truD.Add("109948");
@@ -164,7 +164,7 @@ namespace MelroNia
                         List<string> truD = new List<string>();
                         truD.Add("94");
                         truD.Add(Convert.ToString(unidades));
-                        truD.Add(txsd.ToString("N2").Replace(",", "."));
+                        truD.Add(txsd.ToString("F2").Replace(",", "."));
                         truD.Add("6");
                         truD.Add("0");
                         truD.Add("94");
@@ -184,7 +184,7 @@ namespace MelroNia
                         List<string> truD = new List<string>();
                         truD.Add("94");
                         truD.Add(Convert.ToString(unidades));
-                        truD.Add(txsd.ToString("N2").Replace(",", "."));
+                        truD.Add(txsd.ToString("F2").Replace(",", "."));
                         truD.Add("7");
                         truD.Add("0");
                         truD.Add("94");
@@ -204,7 +204,7 @@ namespace MelroNia
                         List<string> truD = new List<string>();
                         truD.Add("94");
                         truD.Add(Convert.ToString(unidades));
-                        truD.Add(txsd.ToString("N2").Replace(",", "."));
+                        truD.Add(txsd.ToString("F2").Replace(",", "."));
                         truD.Add("8");
                         truD.Add("0");
                         truD.Add("94");
@@ -224,7 +224,7 @@ namespace MelroNia
                         List<string> truD = new List<string>();
                         truD.Add("8606");
                         truD.Add(Convert.ToString(unidades));
-                        truD.Add(txsd.ToString("N2").Replace(",", "."));
+                        truD.Add(txsd.ToString("F2").Replace(",", "."));
                         truD.Add("9");
                         truD.Add("0");
                         truD.Add("8606");
@@ -244,7 +244,7 @@ namespace MelroNia
                         List<string> truD = new List<string>();
                         truD.Add("8606");
                         truD.Add(Convert.ToString(unidades));
-                        truD.Add(txsd.ToString("N2").Replace(",", "."));
+                        truD.Add(txsd.ToString("F2").Replace(",", "."));
                         truD.Add("10");
                         truD.Add("0");
                         truD.Add("8606");
@@ -262,7 +262,7 @@ namespace MelroNia
                         List<string> truD = new List<string>();
                         truD.Add("109645");
                         truD.Add(Convert.ToString(unidades));
-                        truD.Add(txsd.ToString("N2").Replace(",", "."));
+                        truD.Add(txsd.ToString("F2").Replace(",", "."));
                         truD.Add("11");
                         truD.Add("0");
                         truD.Add("109645");
@@ -280,7 +280,7 @@ namespace MelroNia
                         List<string> truD = new List<string>();
                         truD.Add("109645");
                         truD.Add(Convert.ToString(unidades));
-                        truD.Add(txsd.ToString("N2").Replace(",", "."));
+                        truD.Add(txsd.ToString("F2").Replace(",", "."));
                         truD.Add("12");
                         truD.Add("0");
                         truD.Add("109645");
@@ -301,7 +301,7 @@ namespace MelroNia
                         List<string> truD = new List<string>();
                         truD.Add("110208");
                         truD.Add(Convert.ToString(unidades));
-                        truD.Add(txsd.ToString("N2").Replace(",", "."));
+                        truD.Add(txsd.ToString("F2").Replace(",", "."));
                         truD.Add("13");
                         truD.Add("0");
                         truD.Add("110208");
@@ -322,7 +322,7 @@ namespace MelroNia
                         List<string> truD = new List<string>();
                         truD.Add("110208");
                         truD.Add(Convert.ToString(unidades));
-                        truD.Add(txsd.ToString("N2").Replace(",", "."));
+                        truD.Add(txsd.ToString("F2").Replace(",", "."));
                         truD.Add("14");
                         truD.Add("0");
                         truD.Add("110208");
@@ -343,7 +343,7 @@ namespace MelroNia
                         List<string> truD = new List<string>();
                         truD.Add("110249");
                         truD.Add(Convert.ToString(unidades));
-                        truD.Add(txsd.ToString("N2").Replace(",", "."));
+                        truD.Add(txsd.ToString("F2").Replace(",", "."));
                         truD.Add("15");
                         truD.Add("0");
                         truD.Add("110249");
@@ -364,7 +364,7 @@ namespace MelroNia
                         List<string> truD = new List<string>();
                         truD.Add("110249");
                         truD.Add(Convert.ToString(unidades));
-                        truD.Add(txsd.ToString("N2").Replace(",", "."));
+                        truD.Add(txsd.ToString("F2").Replace(",", "."));
                         truD.Add("16");
                         truD.Add("0");
                         truD.Add("110249");
@@ -385,7 +385,7 @@ namespace MelroNia
                         List<string> truD = new List<string>();
                         truD.Add("109986");
                         truD.Add(Convert.ToString(unidades));
-                        truD.Add(txsd.ToString("N2").Replace(",", "."));
+                        truD.Add(txsd.ToString("F2").Replace(",", "."));
                         truD.Add("17");
                         truD.Add("0");
                         truD.Add("109986");
@@ -406,7 +406,7 @@ namespace MelroNia
                         List<string> truD = new List<string>();
                         truD.Add("109986");
                         truD.Add(Convert.ToString(unidades));
-                        truD.Add(txsd.ToString("N2").Replace(",", "."));
+                        truD.Add(txsd.ToString("F2").Replace(",", "."));
                         truD.Add("18");
                         truD.Add("0");
                         truD.Add("109986");
@@ -420,7 +420,7 @@ namespace MelroNia
                         List<string> txsdC = new List<string>();
                         txsdC.Add("110301");
                         txsdC.Add("1");
-                        txsdC.Add(txsd.ToString("N2").Replace(",", "."));
+                        txsdC.Add(txsd.ToString("F2").Replace(",", "."));
                         txsdC.Add("19");
                         txsdC.Add("0");
                         txsdC.Add("110301");
@@ -430,7 +430,7 @@ namespace MelroNia
                         List<string> figoluC = new List<string>();
                         figoluC.Add("327");
                         figoluC.Add("2");
-                        figoluC.Add(precioS.ToString("N2").Replace(",", "."));
+                        figoluC.Add(precioS.ToString("F2").Replace(",", "."));
                         figoluC.Add("20");
                         figoluC.Add("0");
                         figoluC.Add("327");
@@ -444,7 +444,7 @@ namespace MelroNia
                         List<string> txsdC = new List<string>();
                         txsdC.Add("110301");
                         txsdC.Add("2");
-                        txsdC.Add(txsd.ToString("N2").Replace(",", "."));
+                        txsdC.Add(txsd.ToString("F2").Replace(",", "."));
                         txsdC.Add("21");
                         txsdC.Add("0");
                         txsdC.Add("110301");
@@ -454,7 +454,7 @@ namespace MelroNia
                         List<string> figoluC = new List<string>();
                         figoluC.Add("327");
                         figoluC.Add("4");
-                        figoluC.Add(precioS.ToString("N2").Replace(",", "."));
+                        figoluC.Add(precioS.ToString("F2").Replace(",", "."));
                         figoluC.Add("22");
                         figoluC.Add("0");
                         figoluC.Add("327");
@@ -468,7 +468,7 @@ namespace MelroNia
                         List<string> txsdC = new List<string>();
                         txsdC.Add("110301");
                         txsdC.Add("4");
-                        txsdC.Add(txsd.ToString("N2").Replace(",", "."));
+                        txsdC.Add(txsd.ToString("F2").Replace(",", "."));
                         txsdC.Add("23");
                         txsdC.Add("0");
                         txsdC.Add("110301");
@@ -478,7 +478,7 @@ namespace MelroNia
                         List<string> figoluC = new List<string>();
                         figoluC.Add("327");
                         figoluC.Add("8");
-                        figoluC.Add(precioS.ToString("N2").Replace(",", "."));
+                        figoluC.Add(precioS.ToString("F2").Replace(",", "."));
                         figoluC.Add("24");
                         figoluC.Add("0");
                         figoluC.Add("327");
@@ -496,7 +496,7 @@ namespace MelroNia
                         List<string> truD = new List<string>();
                         truD.Add("47");
                         truD.Add(Convert.ToString(unidades));
-                        truD.Add(txsd.ToString("N2").Replace(",", "."));
+                        truD.Add(txsd.ToString("F2").Replace(",", "."));
                         truD.Add("25");
                         truD.Add("0");
                         truD.Add("47");
@@ -515,7 +515,7 @@ namespace MelroNia
                         List<string> truD = new List<string>();
                         truD.Add("255");
                         truD.Add(Convert.ToString(listaDetalleCompra[i].CantiPS));
-                        truD.Add(txsd.ToString("N2").Replace(",", "."));
+                        truD.Add(txsd.ToString("F2").Replace(",", "."));
                         truD.Add("26");
                         truD.Add("0");
                         truD.Add("255");
@@ -530,7 +530,7 @@ namespace MelroNia
                         List<string> tru = new List<string>();
                         tru.Add("256");
                         tru.Add(Convert.ToString(listaDetalleCompra[i].CantiPS));
-                        tru.Add(txsth.ToString("N2").Replace(",", "."));
+                        tru.Add(txsth.ToString("F2").Replace(",", "."));
                         tru.Add("27");
                         tru.Add("0");
                         tru.Add("256");
@@ -547,7 +547,7 @@ namespace MelroNia
                         List<string> truD = new List<string>();
                         truD.Add("6295");
                         truD.Add(Convert.ToString(unidades));
-                        truD.Add(txsd.ToString("N2").Replace(",", "."));
+                        truD.Add(txsd.ToString("F2").Replace(",", "."));
                         truD.Add("28");
                         truD.Add("0");
                         truD.Add("6295");
@@ -560,7 +560,7 @@ namespace MelroNia
                         List<string> elementoA = new List<string>();
                         elementoA.Add("110242");
                         elementoA.Add(Convert.ToString(listaDetalleCompra[i].CantiPS));
-                        elementoA.Add(listaDetalleCompra[i].PrecioPS.ToString("N2").Replace(",", "."));
+                        elementoA.Add(listaDetalleCompra[i].PrecioPS.ToString("F2").Replace(",", "."));
                         elementoA.Add("29");
                         elementoA.Add("0");
                         elementoA.Add("110242");
@@ -571,7 +571,7 @@ namespace MelroNia
                         List<string> elementoB = new List<string>();
                         elementoB.Add("6063"); //ID DE FIUGLO
                         elementoB.Add(Convert.ToString(listaDetalleCompra[i].CantiPS)); //FIGULO CANTIDAD
-                        elementoB.Add(precioFiguloAdd1.ToString("N2").Replace(",", "."));
+                        elementoB.Add(precioFiguloAdd1.ToString("F2").Replace(",", "."));
                         elementoB.Add("30");
                         elementoB.Add("0");
                         elementoB.Add("6063");
@@ -589,7 +589,7 @@ namespace MelroNia
                         List<string> truD = new List<string>();
                         truD.Add("6295");
                         truD.Add(Convert.ToString(unidades));
-                        truD.Add(txsd.ToString("N2").Replace(",", "."));
+                        truD.Add(txsd.ToString("F2").Replace(",", "."));
                         truD.Add("31");
                         truD.Add("0");
                         truD.Add("6295");
@@ -611,7 +611,7 @@ namespace MelroNia
                         List<string> truD = new List<string>();
                         truD.Add("110324");
                         truD.Add(Convert.ToString(unidades));
-                        truD.Add(txsd.ToString("N2").Replace(",", "."));
+                        truD.Add(txsd.ToString("F2").Replace(",", "."));
                         truD.Add("32");
                         truD.Add("0");
                         truD.Add("110324");
@@ -623,7 +623,7 @@ namespace MelroNia
                         List<string> elementoA = new List<string>();
                         elementoA.Add("110245");
                         elementoA.Add(Convert.ToString(listaDetalleCompra[i].CantiPS));
-                        elementoA.Add(listaDetalleCompra[i].PrecioPS.ToString("N2").Replace(",", "."));
+                        elementoA.Add(listaDetalleCompra[i].PrecioPS.ToString("F2").Replace(",", "."));
                         elementoA.Add("33");
                         elementoA.Add("0");
                         elementoA.Add("110245");
@@ -634,7 +634,7 @@ namespace MelroNia
                         List<string> elementoB = new List<string>();
                         elementoB.Add("110342"); //ID DE FIUGLO
                         elementoB.Add(Convert.ToString(listaDetalleCompra[i].CantiPS)); //FIGULO CANTIDAD
-                        elementoB.Add(precioFiguloAdd1.ToString("N2").Replace(",", "."));
+                        elementoB.Add(precioFiguloAdd1.ToString("F2").Replace(",", "."));
                         elementoB.Add("34");
                         elementoB.Add("0");
                         elementoB.Add("110342");
@@ -652,7 +652,7 @@ namespace MelroNia
                         List<string> ts = new List<string>();
                         ts.Add("108954");
                         ts.Add(Convert.ToString(unidades));
-                        ts.Add(txsd.ToString("N2").Replace(",", "."));
+                        ts.Add(txsd.ToString("F2").Replace(",", "."));
                         ts.Add("52");
                         ts.Add("0");
                         ts.Add("108954");
@@ -662,7 +662,7 @@ namespace MelroNia
                         List<string> elementoB = new List<string>();
                         elementoB.Add("311"); //ID DE FIUGLO
                         elementoB.Add(Convert.ToString(listaDetalleCompra[i].CantiPS)); //FIGULO CANTIDAD
-                        elementoB.Add(precioFiguloAdd1.ToString("N2").Replace(",", "."));
+                        elementoB.Add(precioFiguloAdd1.ToString("F2").Replace(",", "."));
                         elementoB.Add("53");
                         elementoB.Add("0");
                         elementoB.Add("311");
@@ -679,7 +679,7 @@ namespace MelroNia
                         List<string> tru = new List<string>();
                         tru.Add("87");
                         tru.Add(Convert.ToString(unidades));
-                        tru.Add(txsd.ToString("N2").Replace(",", "."));
+                        tru.Add(txsd.ToString("F2").Replace(",", "."));
                         tru.Add("53");
                         tru.Add("0");
                         tru.Add("87");
@@ -694,7 +694,7 @@ namespace MelroNia
                         List<string> tru = new List<string>();
                         tru.Add("87");
                         tru.Add(Convert.ToString(unidades));
-                        tru.Add(txsd.ToString("N2").Replace(",", "."));
+                        tru.Add(txsd.ToString("F2").Replace(",", "."));
                         tru.Add("54");
                         tru.Add("0");
                         tru.Add("87");
@@ -706,7 +706,7 @@ namespace MelroNia
                         List<string> elementoA = new List<string>();
                         elementoA.Add("110239");
                         elementoA.Add(Convert.ToString(listaDetalleCompra[i].CantiPS));
-                        elementoA.Add(listaDetalleCompra[i].PrecioPS.ToString("N2").Replace(",", "."));
+                        elementoA.Add(listaDetalleCompra[i].PrecioPS.ToString("F2").Replace(",", "."));
                         elementoA.Add("55");
                         elementoA.Add("0");
                         elementoA.Add("110239");
@@ -717,7 +717,7 @@ namespace MelroNia
                         List<string> elementoB = new List<string>();
                         elementoB.Add("110395"); //ID DE FIUGLO
                         elementoB.Add(Convert.ToString(listaDetalleCompra[i].CantiPS)); //FIGULO CANTIDAD
-                        elementoB.Add(precioFiguloAdd1.ToString("N2").Replace(",", "."));
+                        elementoB.Add(precioFiguloAdd1.ToString("F2").Replace(",", "."));
                         elementoB.Add("56");
                         elementoB.Add("0");
                         elementoB.Add("110395");
@@ -735,7 +735,7 @@ namespace MelroNia
                         List<string> tru = new List<string>();
                         tru.Add("110393");
                         tru.Add(Convert.ToString(unidades));
-                        tru.Add(txsd.ToString("N2").Replace(",", "."));
+                        tru.Add(txsd.ToString("F2").Replace(",", "."));
                         tru.Add("57");
                         tru.Add("0");
                         tru.Add("110393");
@@ -750,7 +750,7 @@ namespace MelroNia
                         List<string> tru = new List<string>();
                         tru.Add("110393");
                         tru.Add(Convert.ToString(unidades));
-                        tru.Add(txsd.ToString("N2").Replace(",", "."));
+                        tru.Add(txsd.ToString("F2").Replace(",", "."));
                         tru.Add("58");
                         tru.Add("0");
                         tru.Add("110393");
@@ -765,7 +765,7 @@ namespace MelroNia
                         List<string> tru = new List<string>();
                         tru.Add("110393");
                         tru.Add(Convert.ToString(unidades));
-                        tru.Add(txsd.ToString("N2").Replace(",", "."));
+                        tru.Add(txsd.ToString("F2").Replace(",", "."));
                         tru.Add("59");
                         tru.Add("0");
                         tru.Add("110393");
@@ -782,7 +782,7 @@ namespace MelroNia
                         List<string> txD = new List<string>();
                         txD.Add("110243");
                         txD.Add(Convert.ToString(unidades));
-                        txD.Add(txsd.ToString("N2").Replace(",", "."));
+                        txD.Add(txsd.ToString("F2").Replace(",", "."));
                         txD.Add("60");
                         txD.Add("0");
                         txD.Add("110243");
@@ -799,7 +799,7 @@ namespace MelroNia
                         List<string> txD = new List<string>();
                         txD.Add("110100");
                         txD.Add(Convert.ToString(unidades));
-                        txD.Add(txsd.ToString("N2").Replace(",", "."));
+                        txD.Add(txsd.ToString("F2").Replace(",", "."));
                         txD.Add("61");
                         txD.Add("0");
                         txD.Add("110100");
@@ -817,7 +817,7 @@ namespace MelroNia
                         List<string> tu = new List<string>();
                         tu.Add("24");
                         tu.Add(Convert.ToString(unidades));
-                        tu.Add(txsd.ToString("N2").Replace(",", "."));
+                        tu.Add(txsd.ToString("F2").Replace(",", "."));
                         tu.Add("62");
                         tu.Add("0");
                         tu.Add("24");
@@ -829,7 +829,7 @@ namespace MelroNia
                         List<string> elementoA = new List<string>();
                         elementoA.Add("110241");
                         elementoA.Add(Convert.ToString(listaDetalleCompra[i].CantiPS));
-                        elementoA.Add(listaDetalleCompra[i].PrecioPS.ToString("N2").Replace(",", "."));
+                        elementoA.Add(listaDetalleCompra[i].PrecioPS.ToString("F2").Replace(",", "."));
                         elementoA.Add("63");
                         elementoA.Add("0");
                         elementoA.Add("110241");
@@ -840,7 +840,7 @@ namespace MelroNia
                         List<string> elementoB = new List<string>();
                         elementoB.Add("110415"); //ID DE FIUGLO
                         elementoB.Add(Convert.ToString(listaDetalleCompra[i].CantiPS)); //FIGULO CANTIDAD
-                        elementoB.Add(precioFiguloAdd1.ToString("N2").Replace(",", "."));
+                        elementoB.Add(precioFiguloAdd1.ToString("F2").Replace(",", "."));
                         elementoB.Add("64");
                         elementoB.Add("0");
                         elementoB.Add("110415");
@@ -856,7 +856,7 @@ namespace MelroNia
                         List<string> tru = new List<string>();
                         tru.Add("110397");
                         tru.Add(Convert.ToString(unidades));
-                        tru.Add(txsd.ToString("N2").Replace(",", "."));
+                        tru.Add(txsd.ToString("F2").Replace(",", "."));
                         tru.Add("65");
                         tru.Add("0");
                         tru.Add("110397");
@@ -871,7 +871,7 @@ namespace MelroNia
                         List<string> tru = new List<string>();
                         tru.Add("110397");
                         tru.Add(Convert.ToString(unidades));
-                        tru.Add(txsd.ToString("N2").Replace(",", "."));
+                        tru.Add(txsd.ToString("F2").Replace(",", "."));
                         tru.Add("66");
                         tru.Add("0");
                         tru.Add("110397");
@@ -888,7 +888,7 @@ namespace MelroNia
                         List<string> tu = new List<string>();
                         tu.Add("269");
                         tu.Add(Convert.ToString(unidades));
-                        tu.Add(txsd.ToString("N2").Replace(",", "."));
+                        tu.Add(txsd.ToString("F2").Replace(",", "."));
                         tu.Add("67");
                         tu.Add("0");
                         tu.Add("269");
@@ -906,7 +906,7 @@ namespace MelroNia
                         List<string> truD = new List<string>();
                         truD.Add("110240"); //PELOTON CHOCOLIMON
                         truD.Add(Convert.ToString(unidades));
-                        truD.Add(txsd.ToString("N2").Replace(",", "."));
+                        truD.Add(txsd.ToString("F2").Replace(",", "."));
                         truD.Add("68");
                         truD.Add("0");
                         truD.Add("110240");
@@ -917,7 +917,7 @@ namespace MelroNia
                         List<string> figoluC = new List<string>();
                         figoluC.Add("110191"); //ID DE FIUGLO
                         figoluC.Add(Convert.ToString(listaDetalleCompra[i].CantiPS)); //FIGULO CANTIDAD
-                        figoluC.Add(precioFiguloAdd1.ToString("N2").Replace(",", "."));
+                        figoluC.Add(precioFiguloAdd1.ToString("F2").Replace(",", "."));
                         figoluC.Add("69");
                         figoluC.Add("0");
                         figoluC.Add("110191");
@@ -934,7 +934,7 @@ namespace MelroNia
                         List<string> truD = new List<string>();
                         truD.Add("110301");
                         truD.Add(Convert.ToString(unidades));
-                        truD.Add(txsd.ToString("N2").Replace(",", "."));
+                        truD.Add(txsd.ToString("F2").Replace(",", "."));
                         truD.Add("70");
                         truD.Add("0");
                         truD.Add("110301");
@@ -949,7 +949,7 @@ namespace MelroNia
                         List<string> truD = new List<string>();
                         truD.Add("110301");
                         truD.Add(Convert.ToString(unidades));
-                        truD.Add(txsd.ToString("N2").Replace(",", "."));
+                        truD.Add(txsd.ToString("F2").Replace(",", "."));
                         truD.Add("71");
                         truD.Add("0");
                         truD.Add("110301");
@@ -964,7 +964,7 @@ namespace MelroNia
                         List<string> valT = new List<string>();
                         valT.Add("110301");
                         valT.Add(Convert.ToString(unidades));
-                        valT.Add(txsd.ToString("N2").Replace(",", "."));
+                        valT.Add(txsd.ToString("F2").Replace(",", "."));
                         valT.Add("72");
                         valT.Add("0");
                         valT.Add("110301");
@@ -982,7 +982,7 @@ namespace MelroNia
                         List<string> truD = new List<string>();
                         truD.Add("109645");
                         truD.Add(Convert.ToString(unidades));
-                        truD.Add(txsd.ToString("N2").Replace(",", "."));
+                        truD.Add(txsd.ToString("F2").Replace(",", "."));
                         truD.Add("73");
                         truD.Add("0");
                         truD.Add("109645");
@@ -1014,7 +1014,7 @@ namespace MelroNia
                         List<string> produPS = new List<string>();
                         produPS.Add(listaDetalleCompra[i].IdProductoPeruShop);
                         produPS.Add(Convert.ToString(listaDetalleCompra[i].CantiPS));
-                        produPS.Add(precioUnitario.ToString("N2").Replace(",", "."));
+                        produPS.Add(precioUnitario.ToString("F2").Replace(",", "."));
                         produPS.Add(lineaEfecti);
                         produPS.Add("0");
                         produPS.Add(listaDetalleCompra[i].IdProductoPeruShop);

@@ -462,7 +462,7 @@ namespace MelroNia
                         List<string> producto1 = new List<string>();
                         producto1.Add("2069");
                         producto1.Add(Convert.ToString(c.CantiPS));
-                        producto1.Add(totalreal.ToString("N2").Replace(",", "."));
+                        producto1.Add(totalreal.ToString("F2").Replace(",", "."));
                         producto1.Add("1");
                         producto1.Add("0");
                         producto1.Add("2069");
@@ -473,7 +473,7 @@ namespace MelroNia
                         List<string> producto2 = new List<string>();
                         producto2.Add("108683");
                         producto2.Add(Convert.ToString(cantidadAcompletar));
-                        producto2.Add(montooot.ToString("N2").Replace(",", "."));
+                        producto2.Add(montooot.ToString("F2").Replace(",", "."));
                         producto2.Add("2");
                         producto2.Add("0");
                         producto2.Add("108683");
@@ -488,7 +488,7 @@ namespace MelroNia
                         List<string> producto1 = new List<string>();
                         producto1.Add("110107");
                         producto1.Add(Convert.ToString(cantidadAcompletar));
-                        producto1.Add(importeregalo.ToString("N2").Replace(",", "."));
+                        producto1.Add(importeregalo.ToString("F2").Replace(",", "."));
                         producto1.Add("3");
                         producto1.Add("0");
                         producto1.Add("110107");
@@ -503,7 +503,7 @@ namespace MelroNia
                         List<string> producto1 = new List<string>();
                         producto1.Add("109949");
                         producto1.Add(Convert.ToString(cantidadAcompletar));
-                        producto1.Add(importeregalo.ToString("N2").Replace(",", "."));
+                        producto1.Add(importeregalo.ToString("F2").Replace(",", "."));
                         producto1.Add("4");
                         producto1.Add("0");
                         producto1.Add("109949");
@@ -518,7 +518,7 @@ namespace MelroNia
                         List<string> producto1 = new List<string>();
                         producto1.Add("109948");
                         producto1.Add(Convert.ToString(cantidadAcompletar));
-                        producto1.Add(importeregalo.ToString("N2").Replace(",", "."));
+                        producto1.Add(importeregalo.ToString("F2").Replace(",", "."));
                         producto1.Add("5");
                         producto1.Add("0");
                         producto1.Add("109948");
@@ -536,7 +536,7 @@ namespace MelroNia
                         List<string> producto1 = new List<string>();
                         producto1.Add("94");
                         producto1.Add(Convert.ToString(cantidadAcompletar));
-                        producto1.Add(importeregalo.ToString("N2").Replace(",", "."));
+                        producto1.Add(importeregalo.ToString("F2").Replace(",", "."));
                         producto1.Add("6");
                         producto1.Add("0");
                         producto1.Add("94");
@@ -554,7 +554,7 @@ namespace MelroNia
                         List<string> producto1 = new List<string>();
                         producto1.Add("94");
                         producto1.Add(Convert.ToString(cantidadAcompletar));
-                        producto1.Add(importeregalo.ToString("N2").Replace(",", "."));
+                        producto1.Add(importeregalo.ToString("F2").Replace(",", "."));
                         producto1.Add("7");
                         producto1.Add("0");
                         producto1.Add("94");
@@ -572,7 +572,7 @@ namespace MelroNia
                         List<string> producto1 = new List<string>();
                         producto1.Add("94");
                         producto1.Add(Convert.ToString(cantidadAcompletar));
-                        producto1.Add(importeregalo.ToString("N2").Replace(",", "."));
+                        producto1.Add(importeregalo.ToString("F2").Replace(",", "."));
                         producto1.Add("8");
                         producto1.Add("0");
                         producto1.Add("94");
@@ -590,7 +590,7 @@ namespace MelroNia
                         List<string> producto1 = new List<string>();
                         producto1.Add("8606");
                         producto1.Add(Convert.ToString(cantidadAcompletar));
-                        producto1.Add(importeregalo.ToString("N2").Replace(",", "."));
+                        producto1.Add(importeregalo.ToString("F2").Replace(",", "."));
                         producto1.Add("9");
                         producto1.Add("0");
                         producto1.Add("8606");
@@ -608,7 +608,7 @@ namespace MelroNia
                         List<string> producto1 = new List<string>();
                         producto1.Add("8606");
                         producto1.Add(Convert.ToString(cantidadAcompletar));
-                        producto1.Add(importeregalo.ToString("N2").Replace(",", "."));
+                        producto1.Add(importeregalo.ToString("F2").Replace(",", "."));
                         producto1.Add("10");
                         producto1.Add("0");
                         producto1.Add("8606");
@@ -623,7 +623,7 @@ namespace MelroNia
                         List<string> producto1 = new List<string>();
                         producto1.Add("109645");
                         producto1.Add(Convert.ToString(cantidadAcompletar));
-                        producto1.Add(importeregalo.ToString("N2").Replace(",", "."));
+                        producto1.Add(importeregalo.ToString("F2").Replace(",", "."));
                         producto1.Add("11");
                         producto1.Add("0");
                         producto1.Add("109645");
@@ -638,7 +638,7 @@ namespace MelroNia
                         List<string> producto1 = new List<string>();
                         producto1.Add("109645");
                         producto1.Add(Convert.ToString(cantidadAcompletar));
-                        producto1.Add(importeregalo.ToString("N2").Replace(",", "."));
+                        producto1.Add(importeregalo.ToString("F2").Replace(",", "."));
                         producto1.Add("12");
                         producto1.Add("0");
                         producto1.Add("109645");
@@ -656,7 +656,7 @@ namespace MelroNia
                         List<string> producto1 = new List<string>();
                         producto1.Add("110208");
                         producto1.Add(Convert.ToString(cantidadAcompletar));
-                        producto1.Add(importeregalo.ToString("N2").Replace(",", "."));
+                        producto1.Add(importeregalo.ToString("F2").Replace(",", "."));
                         producto1.Add("13");
                         producto1.Add("0");
                         producto1.Add("110208");
@@ -674,7 +674,7 @@ namespace MelroNia
                         List<string> producto1 = new List<string>();
                         producto1.Add("110208");
                         producto1.Add(Convert.ToString(cantidadAcompletar));
-                        producto1.Add(importeregalo.ToString("N2").Replace(",", "."));
+                        producto1.Add(importeregalo.ToString("F2").Replace(",", "."));
                         producto1.Add("14");
                         producto1.Add("0");
                         producto1.Add("110208");
@@ -692,7 +692,7 @@ namespace MelroNia
                         List<string> producto1 = new List<string>();
                         producto1.Add("110249");
                         producto1.Add(Convert.ToString(cantidadAcompletar));
-                        producto1.Add(importeregalo.ToString("N2").Replace(",", "."));
+                        producto1.Add(importeregalo.ToString("F2").Replace(",", "."));
                         producto1.Add("15");
                         producto1.Add("0");
                         producto1.Add("110249");
@@ -710,7 +710,7 @@ namespace MelroNia
                         List<string> producto1 = new List<string>();
                         producto1.Add("110249");
                         producto1.Add(Convert.ToString(cantidadAcompletar));
-                        producto1.Add(importeregalo.ToString("N2").Replace(",", "."));
+                        producto1.Add(importeregalo.ToString("F2").Replace(",", "."));
                         producto1.Add("16");
                         producto1.Add("0");
                         producto1.Add("110249");
@@ -728,7 +728,7 @@ namespace MelroNia
                         List<string> producto1 = new List<string>();
                         producto1.Add("109986");
                         producto1.Add(Convert.ToString(cantidadAcompletar));
-                        producto1.Add(importeregalo.ToString("N2").Replace(",", "."));
+                        producto1.Add(importeregalo.ToString("F2").Replace(",", "."));
                         producto1.Add("17");
                         producto1.Add("0");
                         producto1.Add("109986");
@@ -746,7 +746,7 @@ namespace MelroNia
                         List<string> producto1 = new List<string>();
                         producto1.Add("109986");
                         producto1.Add(Convert.ToString(cantidadAcompletar));
-                        producto1.Add(importeregalo.ToString("N2").Replace(",", "."));
+                        producto1.Add(importeregalo.ToString("F2").Replace(",", "."));
                         producto1.Add("18");
                         producto1.Add("0");
                         producto1.Add("109986");
@@ -759,7 +759,7 @@ namespace MelroNia
                         List<string> producto1 = new List<string>();
                         producto1.Add("110301");
                         producto1.Add(Convert.ToString(1));
-                        producto1.Add(totalreal.ToString("N2").Replace(",", "."));
+                        producto1.Add(totalreal.ToString("F2").Replace(",", "."));
                         producto1.Add("19");
                         producto1.Add("0");
                         producto1.Add("110301");
@@ -770,7 +770,7 @@ namespace MelroNia
                         List<string> producto2 = new List<string>();
                         producto2.Add("327");
                         producto2.Add(Convert.ToString(2));
-                        producto2.Add(montooot.ToString("N2").Replace(",", "."));
+                        producto2.Add(montooot.ToString("F2").Replace(",", "."));
                         producto2.Add("20");
                         producto2.Add("0");
                         producto2.Add("327");
@@ -783,7 +783,7 @@ namespace MelroNia
                         List<string> producto1 = new List<string>();
                         producto1.Add("110301");
                         producto1.Add(Convert.ToString(2));
-                        producto1.Add(totalreal.ToString("N2").Replace(",", "."));
+                        producto1.Add(totalreal.ToString("F2").Replace(",", "."));
                         producto1.Add("21");
                         producto1.Add("0");
                         producto1.Add("110301");
@@ -794,7 +794,7 @@ namespace MelroNia
                         List<string> producto2 = new List<string>();
                         producto2.Add("327");
                         producto2.Add(Convert.ToString(4));
-                        producto2.Add(montooot.ToString("N2").Replace(",", "."));
+                        producto2.Add(montooot.ToString("F2").Replace(",", "."));
                         producto2.Add("22");
                         producto2.Add("0");
                         producto2.Add("327");
@@ -807,7 +807,7 @@ namespace MelroNia
                         List<string> producto1 = new List<string>();
                         producto1.Add("110301");
                         producto1.Add(Convert.ToString(4));
-                        producto1.Add(totalreal.ToString("N2").Replace(",", "."));
+                        producto1.Add(totalreal.ToString("F2").Replace(",", "."));
                         producto1.Add("23");
                         producto1.Add("0");
                         producto1.Add("110301");
@@ -818,7 +818,7 @@ namespace MelroNia
                         List<string> producto2 = new List<string>();
                         producto2.Add("327");
                         producto2.Add(Convert.ToString(8));
-                        producto2.Add(montooot.ToString("N2").Replace(",", "."));
+                        producto2.Add(montooot.ToString("F2").Replace(",", "."));
                         producto2.Add("24");
                         producto2.Add("0");
                         producto2.Add("327");
@@ -833,7 +833,7 @@ namespace MelroNia
                         List<string> producto1 = new List<string>();
                         producto1.Add("47");
                         producto1.Add(Convert.ToString(cantidadAcompletar));
-                        producto1.Add(importeregalo.ToString("N2").Replace(",", "."));
+                        producto1.Add(importeregalo.ToString("F2").Replace(",", "."));
                         producto1.Add("25");
                         producto1.Add("0");
                         producto1.Add("47");
@@ -849,7 +849,7 @@ namespace MelroNia
                         List<string> producto1 = new List<string>();
                         producto1.Add("255");
                         producto1.Add(Convert.ToString(c.CantiPS));
-                        producto1.Add(importeregalo.ToString("N2").Replace(",", "."));
+                        producto1.Add(importeregalo.ToString("F2").Replace(",", "."));
                         producto1.Add("26");
                         producto1.Add("0");
                         producto1.Add("255");
@@ -862,7 +862,7 @@ namespace MelroNia
                         List<string> producto21 = new List<string>();
                         producto21.Add("256");
                         producto21.Add(Convert.ToString(c.CantiPS));
-                        producto21.Add(importeregalo1.ToString("N2").Replace(",", "."));
+                        producto21.Add(importeregalo1.ToString("F2").Replace(",", "."));
                         producto21.Add("27");
                         producto21.Add("0");
                         producto21.Add("256");
@@ -877,7 +877,7 @@ namespace MelroNia
                         List<string> producto1 = new List<string>();
                         producto1.Add("6295");
                         producto1.Add(Convert.ToString(cantidadAcompletar));
-                        producto1.Add(importeregalo.ToString("N2").Replace(",", "."));
+                        producto1.Add(importeregalo.ToString("F2").Replace(",", "."));
                         producto1.Add("28");
                         producto1.Add("0");
                         producto1.Add("6295");
@@ -889,7 +889,7 @@ namespace MelroNia
                         List<string> producto1 = new List<string>();
                         producto1.Add("110242");
                         producto1.Add(Convert.ToString(c.CantiPS));
-                        producto1.Add(c.PrecioPS.ToString("N2").Replace(",", "."));
+                        producto1.Add(c.PrecioPS.ToString("F2").Replace(",", "."));
                         producto1.Add("29");
                         producto1.Add("0");
                         producto1.Add("110242");
@@ -900,7 +900,7 @@ namespace MelroNia
                         List<string> producto2 = new List<string>();
                         producto2.Add("6063");
                         producto2.Add(Convert.ToString(c.CantiPS));
-                        producto2.Add(montooot.ToString("N2").Replace(",", "."));
+                        producto2.Add(montooot.ToString("F2").Replace(",", "."));
                         producto2.Add("30");
                         producto2.Add("0");
                         producto2.Add("6063");
@@ -915,7 +915,7 @@ namespace MelroNia
                         List<string> producto1 = new List<string>();
                         producto1.Add("6295");
                         producto1.Add(Convert.ToString(cantidadAcompletar));
-                        producto1.Add(importeregalo.ToString("N2").Replace(",", "."));
+                        producto1.Add(importeregalo.ToString("F2").Replace(",", "."));
                         producto1.Add("31");
                         producto1.Add("0");
                         producto1.Add("6295");
@@ -933,7 +933,7 @@ namespace MelroNia
                         List<string> producto1 = new List<string>();
                         producto1.Add("110324");
                         producto1.Add(Convert.ToString(cantidadAcompletar));
-                        producto1.Add(importeregalo.ToString("N2").Replace(",", "."));
+                        producto1.Add(importeregalo.ToString("F2").Replace(",", "."));
                         producto1.Add("32");
                         producto1.Add("0");
                         producto1.Add("110324");
@@ -945,7 +945,7 @@ namespace MelroNia
                         List<string> producto1 = new List<string>();
                         producto1.Add("110245");
                         producto1.Add(Convert.ToString(c.CantiPS));
-                        producto1.Add(c.PrecioPS.ToString("N2").Replace(",", "."));
+                        producto1.Add(c.PrecioPS.ToString("F2").Replace(",", "."));
                         producto1.Add("33");
                         producto1.Add("0");
                         producto1.Add("110245");
@@ -956,7 +956,7 @@ namespace MelroNia
                         List<string> producto2 = new List<string>();
                         producto2.Add("110342");
                         producto2.Add(Convert.ToString(c.CantiPS));
-                        producto2.Add(montooot.ToString("N2").Replace(",", "."));
+                        producto2.Add(montooot.ToString("F2").Replace(",", "."));
                         producto2.Add("34");
                         producto2.Add("0");
                         producto2.Add("110342");
@@ -971,7 +971,7 @@ namespace MelroNia
                         List<string> producto1 = new List<string>();
                         producto1.Add("110245");
                         producto1.Add(Convert.ToString(cantidadAcompletar));
-                        producto1.Add(importeregalo.ToString("N2").Replace(",", "."));
+                        producto1.Add(importeregalo.ToString("F2").Replace(",", "."));
                         producto1.Add("35");
                         producto1.Add("0");
                         producto1.Add("110245");
@@ -982,7 +982,7 @@ namespace MelroNia
                         List<string> producto2 = new List<string>();
                         producto2.Add("328");
                         producto2.Add(Convert.ToString(cantidadAcompletar1));
-                        producto2.Add(importeregalo.ToString("N2").Replace(",", "."));
+                        producto2.Add(importeregalo.ToString("F2").Replace(",", "."));
                         producto2.Add("36");
                         producto2.Add("0");
                         producto2.Add("328");
@@ -993,7 +993,7 @@ namespace MelroNia
                         List<string> producto3 = new List<string>();
                         producto3.Add("1750");
                         producto3.Add(Convert.ToString(cantidadAcompletar2));
-                        producto3.Add(importeregalo.ToString("N2").Replace(",", "."));
+                        producto3.Add(importeregalo.ToString("F2").Replace(",", "."));
                         producto3.Add("37");
                         producto3.Add("0");
                         producto3.Add("1750");
@@ -1004,7 +1004,7 @@ namespace MelroNia
                         List<string> producto4 = new List<string>();
                         producto4.Add("47");
                         producto4.Add(Convert.ToString(cantidadAcompletar3));
-                        producto4.Add(importeregalo.ToString("N2").Replace(",", "."));
+                        producto4.Add(importeregalo.ToString("F2").Replace(",", "."));
                         producto4.Add("38");
                         producto4.Add("0");
                         producto4.Add("47");
@@ -1015,7 +1015,7 @@ namespace MelroNia
                         List<string> producto5 = new List<string>();
                         producto5.Add("35");
                         producto5.Add(Convert.ToString(cantidadAcompletar4));
-                        producto5.Add(importeregalo.ToString("N2").Replace(",", "."));
+                        producto5.Add(importeregalo.ToString("F2").Replace(",", "."));
                         producto5.Add("39");
                         producto5.Add("0");
                         producto5.Add("35");
@@ -1026,7 +1026,7 @@ namespace MelroNia
                         List<string> producto6 = new List<string>();
                         producto6.Add("107");
                         producto6.Add(Convert.ToString(cantidadAcompletar5));
-                        producto6.Add(importeregalo.ToString("N2").Replace(",", "."));
+                        producto6.Add(importeregalo.ToString("F2").Replace(",", "."));
                         producto6.Add("40");
                         producto6.Add("0");
                         producto6.Add("107");
@@ -1037,7 +1037,7 @@ namespace MelroNia
                         List<string> producto7 = new List<string>();
                         producto7.Add("69");
                         producto7.Add(Convert.ToString(cantidadAcompletar6));
-                        producto7.Add(importeregalo.ToString("N2").Replace(",", "."));
+                        producto7.Add(importeregalo.ToString("F2").Replace(",", "."));
                         producto7.Add("41");
                         producto7.Add("0");
                         producto7.Add("69");
@@ -1048,7 +1048,7 @@ namespace MelroNia
                         List<string> producto8 = new List<string>();
                         producto8.Add("269");
                         producto8.Add(Convert.ToString(cantidadAcompletar7));
-                        producto8.Add(importeregalo.ToString("N2").Replace(",", "."));
+                        producto8.Add(importeregalo.ToString("F2").Replace(",", "."));
                         producto8.Add("42");
                         producto8.Add("0");
                         producto8.Add("269");
@@ -1059,7 +1059,7 @@ namespace MelroNia
                         List<string> producto9 = new List<string>();
                         producto9.Add("6");
                         producto9.Add(Convert.ToString(cantidadAcompletar8));
-                        producto9.Add(importeregalo.ToString("N2").Replace(",", "."));
+                        producto9.Add(importeregalo.ToString("F2").Replace(",", "."));
                         producto9.Add("43");
                         producto9.Add("0");
                         producto9.Add("6");
@@ -1070,7 +1070,7 @@ namespace MelroNia
                         List<string> producto10 = new List<string>();
                         producto10.Add("81");
                         producto10.Add(Convert.ToString(cantidadAcompletar9));
-                        producto10.Add(importeregalo.ToString("N2").Replace(",", "."));
+                        producto10.Add(importeregalo.ToString("F2").Replace(",", "."));
                         producto10.Add("44");
                         producto10.Add("0");
                         producto10.Add("81");
@@ -1085,7 +1085,7 @@ namespace MelroNia
                         List<string> producto1 = new List<string>();
                         producto1.Add("110245");
                         producto1.Add(Convert.ToString(cantidadAcompletar));
-                        producto1.Add(importeregalo.ToString("N2").Replace(",", "."));
+                        producto1.Add(importeregalo.ToString("F2").Replace(",", "."));
                         producto1.Add("45");
                         producto1.Add("0");
                         producto1.Add("110245");
@@ -1096,7 +1096,7 @@ namespace MelroNia
                         List<string> producto2 = new List<string>();
                         producto2.Add("108954");
                         producto2.Add(Convert.ToString(cantidadAcompletar1));
-                        producto2.Add(importeregalo.ToString("N2").Replace(",", "."));
+                        producto2.Add(importeregalo.ToString("F2").Replace(",", "."));
                         producto2.Add("46");
                         producto2.Add("0");
                         producto2.Add("108954");
@@ -1107,7 +1107,7 @@ namespace MelroNia
                         List<string> producto3 = new List<string>();
                         producto3.Add("110242");
                         producto3.Add(Convert.ToString(cantidadAcompletar2));
-                        producto3.Add(importeregalo.ToString("N2").Replace(",", "."));
+                        producto3.Add(importeregalo.ToString("F2").Replace(",", "."));
                         producto3.Add("47");
                         producto3.Add("0");
                         producto3.Add("110242");
@@ -1118,7 +1118,7 @@ namespace MelroNia
                         List<string> producto4 = new List<string>();
                         producto4.Add("47");
                         producto4.Add(Convert.ToString(cantidadAcompletar3));
-                        producto4.Add(importeregalo.ToString("N2").Replace(",", "."));
+                        producto4.Add(importeregalo.ToString("F2").Replace(",", "."));
                         producto4.Add("48");
                         producto4.Add("0");
                         producto4.Add("47");
@@ -1129,7 +1129,7 @@ namespace MelroNia
                         List<string> producto5 = new List<string>();
                         producto5.Add("311");
                         producto5.Add(Convert.ToString(cantidadAcompletar4));
-                        producto5.Add(importeregalo.ToString("N2").Replace(",", "."));
+                        producto5.Add(importeregalo.ToString("F2").Replace(",", "."));
                         producto5.Add("49");
                         producto5.Add("0");
                         producto5.Add("311");
@@ -1140,7 +1140,7 @@ namespace MelroNia
                         List<string> producto6 = new List<string>();
                         producto6.Add("21");
                         producto6.Add(Convert.ToString(cantidadAcompletar5));
-                        producto6.Add(importeregalo.ToString("N2").Replace(",", "."));
+                        producto6.Add(importeregalo.ToString("F2").Replace(",", "."));
                         producto6.Add("50");
                         producto6.Add("0");
                         producto6.Add("21");
@@ -1151,7 +1151,7 @@ namespace MelroNia
                         List<string> producto7 = new List<string>();
                         producto7.Add("35");
                         producto7.Add(Convert.ToString(cantidadAcompletar6));
-                        producto7.Add(importeregalo.ToString("N2").Replace(",", "."));
+                        producto7.Add(importeregalo.ToString("F2").Replace(",", "."));
                         producto7.Add("51");
                         producto7.Add("0");
                         producto7.Add("35");
@@ -1167,7 +1167,7 @@ namespace MelroNia
                         List<string> producto1 = new List<string>();
                         producto1.Add("108954");
                         producto1.Add(Convert.ToString(cantidadAcompletar));
-                        producto1.Add(importeregalo.ToString("N2").Replace(",", "."));
+                        producto1.Add(importeregalo.ToString("F2").Replace(",", "."));
                         producto1.Add("52");
                         producto1.Add("0");
                         producto1.Add("108954");
@@ -1179,7 +1179,7 @@ namespace MelroNia
                         List<string> producto2 = new List<string>();
                         producto2.Add("311");
                         producto2.Add(Convert.ToString(c.CantiPS));
-                        producto2.Add(montooot.ToString("N2").Replace(",", "."));
+                        producto2.Add(montooot.ToString("F2").Replace(",", "."));
                         producto2.Add("53");
                         producto2.Add("0");
                         producto2.Add("311");
@@ -1194,7 +1194,7 @@ namespace MelroNia
                         List<string> producto2 = new List<string>();
                         producto2.Add("87");
                         producto2.Add(Convert.ToString(cantidadAcompletar));
-                        producto2.Add(importeregalo.ToString("N2").Replace(",", "."));
+                        producto2.Add(importeregalo.ToString("F2").Replace(",", "."));
                         producto2.Add("53");
                         producto2.Add("0");
                         producto2.Add("87");
@@ -1209,7 +1209,7 @@ namespace MelroNia
                         List<string> producto2 = new List<string>();
                         producto2.Add("87");
                         producto2.Add(Convert.ToString(cantidadAcompletar));
-                        producto2.Add(importeregalo.ToString("N2").Replace(",", "."));
+                        producto2.Add(importeregalo.ToString("F2").Replace(",", "."));
                         producto2.Add("54");
                         producto2.Add("0");
                         producto2.Add("87");
@@ -1222,7 +1222,7 @@ namespace MelroNia
                         List<string> producto1 = new List<string>();
                         producto1.Add("110239");
                         producto1.Add(Convert.ToString(c.CantiPS));
-                        producto1.Add(c.PrecioPS.ToString("N2").Replace(",", "."));
+                        producto1.Add(c.PrecioPS.ToString("F2").Replace(",", "."));
                         producto1.Add("55");
                         producto1.Add("0");
                         producto1.Add("110239");
@@ -1233,7 +1233,7 @@ namespace MelroNia
                         List<string> producto2 = new List<string>();
                         producto2.Add("110395");
                         producto2.Add(Convert.ToString(c.CantiPS));
-                        producto2.Add(montooot.ToString("N2").Replace(",", "."));
+                        producto2.Add(montooot.ToString("F2").Replace(",", "."));
                         producto2.Add("56");
                         producto2.Add("0");
                         producto2.Add("110395");
@@ -1248,7 +1248,7 @@ namespace MelroNia
                         List<string> producto2 = new List<string>();
                         producto2.Add("110393");
                         producto2.Add(Convert.ToString(cantidadAcompletar));
-                        producto2.Add(importeregalo.ToString("N2").Replace(",", "."));
+                        producto2.Add(importeregalo.ToString("F2").Replace(",", "."));
                         producto2.Add("57");
                         producto2.Add("0");
                         producto2.Add("110393");
@@ -1263,7 +1263,7 @@ namespace MelroNia
                         List<string> producto2 = new List<string>();
                         producto2.Add("110393");
                         producto2.Add(Convert.ToString(cantidadAcompletar));
-                        producto2.Add(importeregalo.ToString("N2").Replace(",", "."));
+                        producto2.Add(importeregalo.ToString("F2").Replace(",", "."));
                         producto2.Add("58");
                         producto2.Add("0");
                         producto2.Add("110393");
@@ -1278,7 +1278,7 @@ namespace MelroNia
                         List<string> producto2 = new List<string>();
                         producto2.Add("110393");
                         producto2.Add(Convert.ToString(cantidadAcompletar));
-                        producto2.Add(importeregalo.ToString("N2").Replace(",", "."));
+                        producto2.Add(importeregalo.ToString("F2").Replace(",", "."));
                         producto2.Add("59");
                         producto2.Add("0");
                         producto2.Add("110393");
@@ -1293,7 +1293,7 @@ namespace MelroNia
                         List<string> producto1 = new List<string>();
                         producto1.Add("110243");
                         producto1.Add(Convert.ToString(cantidadAcompletar));
-                        producto1.Add(importeregalo.ToString("N2").Replace(",", "."));
+                        producto1.Add(importeregalo.ToString("F2").Replace(",", "."));
                         producto1.Add("60");
                         producto1.Add("0");
                         producto1.Add("110243");
@@ -1308,7 +1308,7 @@ namespace MelroNia
                         List<string> producto1 = new List<string>();
                         producto1.Add("110100");
                         producto1.Add(Convert.ToString(cantidadAcompletar));
-                        producto1.Add(importeregalo.ToString("N2").Replace(",", "."));
+                        producto1.Add(importeregalo.ToString("F2").Replace(",", "."));
                         producto1.Add("61");
                         producto1.Add("0");
                         producto1.Add("110100");
@@ -1323,7 +1323,7 @@ namespace MelroNia
                         List<string> producto1 = new List<string>();
                         producto1.Add("24");
                         producto1.Add(Convert.ToString(cantidadAcompletar));
-                        producto1.Add(importeregalo.ToString("N2").Replace(",", "."));
+                        producto1.Add(importeregalo.ToString("F2").Replace(",", "."));
                         producto1.Add("62");
                         producto1.Add("0");
                         producto1.Add("24");
@@ -1335,7 +1335,7 @@ namespace MelroNia
                         List<string> producto1 = new List<string>();
                         producto1.Add("110241");
                         producto1.Add(Convert.ToString(c.CantiPS));
-                        producto1.Add(c.PrecioPS.ToString("N2").Replace(",", "."));
+                        producto1.Add(c.PrecioPS.ToString("F2").Replace(",", "."));
                         producto1.Add("63");
                         producto1.Add("0");
                         producto1.Add("110241");
@@ -1347,7 +1347,7 @@ namespace MelroNia
                         List<string> producto2 = new List<string>();
                         producto2.Add("110415");
                         producto2.Add(Convert.ToString(c.CantiPS));
-                        producto2.Add(montooot.ToString("N2").Replace(",", "."));
+                        producto2.Add(montooot.ToString("F2").Replace(",", "."));
                         producto2.Add("64");
                         producto2.Add("0");
                         producto2.Add("110415");
@@ -1362,7 +1362,7 @@ namespace MelroNia
                         List<string> producto2 = new List<string>();
                         producto2.Add("110397");
                         producto2.Add(Convert.ToString(cantidadAcompletar));
-                        producto2.Add(importeregalo.ToString("N2").Replace(",", "."));
+                        producto2.Add(importeregalo.ToString("F2").Replace(",", "."));
                         producto2.Add("65");
                         producto2.Add("0");
                         producto2.Add("110397");
@@ -1377,7 +1377,7 @@ namespace MelroNia
                         List<string> producto2 = new List<string>();
                         producto2.Add("110397");
                         producto2.Add(Convert.ToString(cantidadAcompletar));
-                        producto2.Add(importeregalo.ToString("N2").Replace(",", "."));
+                        producto2.Add(importeregalo.ToString("F2").Replace(",", "."));
                         producto2.Add("66");
                         producto2.Add("0");
                         producto2.Add("110397");
@@ -1392,7 +1392,7 @@ namespace MelroNia
                         List<string> producto1 = new List<string>();
                         producto1.Add("269");
                         producto1.Add(Convert.ToString(cantidadAcompletar));
-                        producto1.Add(importeregalo.ToString("N2").Replace(",", "."));
+                        producto1.Add(importeregalo.ToString("F2").Replace(",", "."));
                         producto1.Add("67");
                         producto1.Add("0");
                         producto1.Add("269");
@@ -1407,7 +1407,7 @@ namespace MelroNia
                         List<string> producto1 = new List<string>();
                         producto1.Add("110240");
                         producto1.Add(Convert.ToString(cantidadAcompletar));
-                        producto1.Add(importeregalo.ToString("N2").Replace(",", "."));
+                        producto1.Add(importeregalo.ToString("F2").Replace(",", "."));
                         producto1.Add("68");
                         producto1.Add("0");
                         producto1.Add("110240");
@@ -1419,7 +1419,7 @@ namespace MelroNia
                         List<string> producto2 = new List<string>();
                         producto2.Add("110191");
                         producto2.Add(Convert.ToString(c.CantiPS));
-                        producto2.Add(montooot.ToString("N2").Replace(",", "."));
+                        producto2.Add(montooot.ToString("F2").Replace(",", "."));
                         producto2.Add("69");
                         producto2.Add("0");
                         producto2.Add("110191");
@@ -1433,7 +1433,7 @@ namespace MelroNia
                         List<string> producto2 = new List<string>();
                         producto2.Add("110301");
                         producto2.Add(Convert.ToString(cantidadAcompletar));
-                        producto2.Add(importeregalo.ToString("N2").Replace(",", "."));
+                        producto2.Add(importeregalo.ToString("F2").Replace(",", "."));
                         producto2.Add("70");
                         producto2.Add("0");
                         producto2.Add("110301");
@@ -1447,7 +1447,7 @@ namespace MelroNia
                         List<string> producto2 = new List<string>();
                         producto2.Add("110301");
                         producto2.Add(Convert.ToString(cantidadAcompletar));
-                        producto2.Add(importeregalo.ToString("N2").Replace(",", "."));
+                        producto2.Add(importeregalo.ToString("F2").Replace(",", "."));
                         producto2.Add("71");
                         producto2.Add("0");
                         producto2.Add("110301");
@@ -1461,7 +1461,7 @@ namespace MelroNia
                         List<string> producto2 = new List<string>();
                         producto2.Add("110301");
                         producto2.Add(Convert.ToString(cantidadAcompletar));
-                        producto2.Add(importeregalo.ToString("N2").Replace(",", "."));
+                        producto2.Add(importeregalo.ToString("F2").Replace(",", "."));
                         producto2.Add("72");
                         producto2.Add("0");
                         producto2.Add("110301");
@@ -1476,7 +1476,7 @@ namespace MelroNia
                         List<string> producto1 = new List<string>();
                         producto1.Add("109645");
                         producto1.Add(Convert.ToString(cantidadAcompletar));
-                        producto1.Add(importeregalo.ToString("N2").Replace(",", "."));
+                        producto1.Add(importeregalo.ToString("F2").Replace(",", "."));
                         producto1.Add("73");
                         producto1.Add("0");
                         producto1.Add("109645");
@@ -1505,7 +1505,7 @@ namespace MelroNia
                         List<string> producto1 = new List<string>();
                         producto1.Add(c.IdProductoPeruShop);
                         producto1.Add(Convert.ToString(c.CantiPS));
-                        producto1.Add(totalreal.ToString("N2").Replace(",", "."));
+                        producto1.Add(totalreal.ToString("F2").Replace(",", "."));
                         producto1.Add(lineaA);
                         producto1.Add("0");
                         producto1.Add(c.IdProductoPeruShop);
