@@ -77,8 +77,8 @@ namespace GarveLor
                 //comparar con calculo de porcentaje 
                 double porcentajeVQ = Convert.ToDecimal(_RPdatos[0].VQProximo) == 0 ? 0 : (VQActualPB * 100) / VQProximoPB;
 
-                PUNTOS_P = (Convert.ToDouble(_RangoProximo[0].PuntosPersonales) < _Datos[0].PP) ? 100 : Math.Round((_Datos[0].PP * 100) / Convert.ToDouble(_RangoProximo[0].PuntosPersonales), 0);
-                ACTIVOS_DIRECTOS_P = (Convert.ToDouble(_RangoProximo[0].ActivosDirectos) < _ActivoDirecto) ? 100 : Math.Round((_ActivoDirecto * 100) / Convert.ToDouble(_RangoProximo[0].ActivosDirectos), 0);
+                PUNTOS_P = (Convert.ToDouble(_RangoProximo[0].PuntosPersonales) <= _Datos[0].PP) ? 100 : Math.Round((_Datos[0].PP * 100) / Convert.ToDouble(_RangoProximo[0].PuntosPersonales), 0);
+                ACTIVOS_DIRECTOS_P = (Convert.ToDouble(_RangoProximo[0].ActivosDirectos) <= _ActivoDirecto) ? 100 : Math.Round((_ActivoDirecto * 100) / Convert.ToDouble(_RangoProximo[0].ActivosDirectos), 0);
                 LINEAS_CALIFICADAS_P = Convert.ToDouble(_TablaCalificada[0].Eval_Calificada) <= _TablaCalificada[0].Eval_Obtenida ? 100 : Math.Round((_TablaCalificada[0].Eval_Obtenida * 100) / Convert.ToDouble(_TablaCalificada[0].Eval_Calificada), 0);
                 VOLUMEN_P = (porcentajeVQ > 100) ? 100 : Math.Round(porcentajeVQ, 0);
 
