@@ -152,7 +152,8 @@ namespace MelroNia
 
             string vfecN = txtFecNac.Value;
             DateTime fechaActual = DateTime.Now;
-            DateTime fechaN = DateTime.ParseExact(vfecN, "d/M/yyyy", CultureInfo.InvariantCulture);
+            DateTime fechaN;
+            bool fechaValida = DateTime.TryParseExact(vfecN, "d/M/yyyy", CultureInfo.InvariantCulture, DateTimeStyles.None, out fechaN);
 
 
             if (txtUsuario.Text == "")
@@ -186,7 +187,7 @@ namespace MelroNia
                 ClientScript.RegisterStartupScript(GetType(), "myalert", "FaltaDocumento()", true);
                 return;
             }
-            if (fechaN.AddYears(18) >= fechaActual)
+            if (!fechaValida || fechaN.AddYears(18) >= fechaActual)
             {
                 ClientScript.RegisterStartupScript(GetType(), "myalert", "FaltaFechaNac()", true);
                 return;
