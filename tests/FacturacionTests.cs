@@ -70,6 +70,10 @@ namespace Tests
             Assert.Equal("20718000019", (string)factura["RUC"]);
             Assert.Equal("factura-socio-2.pdf", (string)factura["Archivo"]);
 
+            // without a session nothing is saved
+            Assert.False((bool)Sitio.Metodo(Sitio.Cliente(), Historial + "RegistrarFacturacionSocios", new { idPeriodoS = Anterior, tipoClienteS = "01", RucS = "20718000019", archivoS = "anonimo.pdf" }));
+            Assert.Equal(0L, Sitio.Sql("SELECT COUNT(*) FROM ControlCanjes WHERE Archivo = 'anonimo.pdf'"));
+
             // without a RUC, given or in the session, nothing is saved
             var sinRuc = Socio("18002");
             Assert.False((bool)Sitio.Metodo(sinRuc, Historial + "RegistrarFacturacionSocios", new { idPeriodoS = Anterior, tipoClienteS = "01", RucS = "", archivoS = "x.pdf" }));
@@ -90,9 +94,24 @@ namespace Tests
             Assert.Contains(Sitio.Metodo(admin, pagina + "ListaCanjesAbono", new { periodoS = 0 }), f => (int)f["Id_Datos"] == id);
             Assert.Equal(Anterior, (int)Sitio.Metodo(admin, pagina + "ListaPeriodoModalCanjesAbono", new { periodoS = 0 }).First()["idPeriodoComision"]);
 
-            Assert.True((bool)Sitio.Metodo(admin, pagina + "ActualizarDetalleCanjesAbono", new { idDatoS = id, idPeriodoS = Anterior, estadoSaldoDiS = "DISPONIBLE", solicitudCanjeS = "SI",
-                montoS = 120.5m, estadoCanjeS = "CANJEADO", ticketS = "T-1, T-2", observacionS = "ok", correcionS = "NO", idClienteS = "18001" }));
+            Func<HttpClient, bool> actualizar = cliente => (bool)Sitio.Metodo(cliente, pagina + "ActualizarDetalleCanjesAbono", new { idDatoS = id, idPeriodoS = Anterior, estadoSaldoDiS = "DISPONIBLE",
+                solicitudCanjeS = "SI", montoS = 120.5m, estadoCanjeS = "CANJEADO", ticketS = "T-1, T-2", observacionS = "ok", correcionS = "NO", idClienteS = "18001" });
             Func<JToken> detalle = () => Sitio.Metodo(admin, pagina + "ListaDatalleCanjesAbono", new { idDatos = id }).SingleOrDefault();
+
+            // Neither an anonymous caller nor a partner lists, updates, seals or deletes anything.
+            foreach (var ajeno in new[] { Sitio.Cliente(), Socio("18001") })
+            {
+                Assert.Equal(JTokenType.Null, Sitio.Metodo(ajeno, pagina + "ListaCanjesAbono", new { periodoS = 0 }).Type);
+                Assert.False(actualizar(ajeno));
+                Assert.False((bool)Sitio.Metodo(ajeno, pagina + "SellarRegistro_ControlCanjes", new { idDatoS = id }));
+                Assert.False((bool)Sitio.Metodo(ajeno, pagina + "EliminarArchivo", new { archivo, idDatoS = id }));
+            }
+            Assert.True(File.Exists(Path.Combine(Sitio.raiz, "site", "facturacion", archivo)));
+            Assert.Equal(archivo, (string)detalle()["Archivo"]);
+            Assert.NotEqual(true, (bool?)detalle()["Sellado"]);
+            Assert.NotEqual("T-1, T-2", (string)detalle()["Tickets"]);
+
+            Assert.True(actualizar(admin));
             Assert.Equal(120.5m, (decimal)detalle()["MontoCanje"]);
             Assert.True((bool)detalle()["SolicitudCanje"]);
             Assert.Equal("T-1, T-2", (string)detalle()["Tickets"]);
@@ -123,6 +142,7 @@ namespace Tests
             Assert.Equal(80d, (double)socio["Comision"]);
             Assert.Equal("PENDIENTE SOCIO", (string)socio["Nombres"]);
             Assert.DoesNotContain(pendientes, p => (string)p["DniCliente"] == "71800002");
+            Assert.Equal(JTokenType.Null, Sitio.Metodo(Sitio.Cliente(), "ListaSociosFacturacionPendiente.aspx/ListaSociosPendientes", new { periodoS = 0 }).Type);
         }
     }
 }

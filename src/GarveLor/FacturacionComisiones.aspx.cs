@@ -51,9 +51,16 @@ namespace GarveLor
             }
         }
 
+        // What Page_Load admits, for the page methods.
+        private static bool Autorizado()
+        {
+            return Acceso.Admite("10", "10000001", "10000002", "10000003", "10000004", "10000005", "10000006");
+        }
+
         [WebMethod]
         public static List<Modelos.Compra.Facturacion> ListaCanjesAbono(int periodoS)
         {
+            if (!Autorizado()) return null;
 
             List<Modelos.Compra.Facturacion> SalidaChi = null;
             try
@@ -76,6 +83,7 @@ namespace GarveLor
         [WebMethod]
         public static List<Modelos.Compra.Facturacion> ListaDatalleCanjesAbono(int idDatos)
         {
+            if (!Autorizado()) return null;
 
             List<Modelos.Compra.Facturacion> SalidaChi = null;
             try
@@ -94,6 +102,7 @@ namespace GarveLor
         [WebMethod]
         public static List<PeriodoComision> ListaPeriodoModalCanjesAbono(int periodoS)
         {
+            if (!Autorizado()) return null;
             List<PeriodoComision> SalidaChi = null;
             try
             {
@@ -111,6 +120,7 @@ namespace GarveLor
         [WebMethod]
         public static bool ActualizarDetalleCanjesAbono(int idDatoS, int idPeriodoS, string estadoSaldoDiS, string solicitudCanjeS, decimal montoS, string estadoCanjeS, string ticketS, string observacionS, string correcionS, string idClienteS)
         {
+            if (!Autorizado()) return false;
             bool SalidaChi = false;
             bool parametro = solicitudCanjeS == "SI" ? true : false;
             try
@@ -142,6 +152,7 @@ namespace GarveLor
         [WebMethod]
         public static bool EliminarArchivo(string archivo, int idDatoS)
         {
+            if (!Autorizado()) return false;
             bool resultado = false;
 
             string rutaCompleta = HttpContext.Current.Server.MapPath("~/facturacion/" + archivo);
@@ -165,6 +176,7 @@ namespace GarveLor
         [WebMethod]
         public static bool SellarRegistro_ControlCanjes(int idDatoS)
         {
+            if (!Autorizado()) return false;
             bool SalidaChi = false;
 
             try
@@ -184,6 +196,7 @@ namespace GarveLor
         [WebMethod]
         public static bool EliminarRegistro_ControlCanjes(string archivoS, int idDatoS)
         {
+            if (!Autorizado()) return false;
             bool SalidaChi = false;
 
             try

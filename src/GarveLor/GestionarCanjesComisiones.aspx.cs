@@ -39,9 +39,16 @@ namespace GarveLor
             }
         }
 
+        // What Page_Load admits, for the page methods.
+        private static bool Autorizado()
+        {
+            return Acceso.Admite("10", "10000001", "10000002", "10000003", "10000004", "10000005", "10000006");
+        }
+
         [WebMethod]
         public static List<Facturacion> ListaCanjesAbono(int periodoS)
         {
+            if (!Autorizado()) return null;
             List<Facturacion> lista = null;
             try
             {    
@@ -63,6 +70,7 @@ namespace GarveLor
         [WebMethod]
         public static List<Facturacion> ListaDatalleCanjesAbono(int idDatos)
         {
+            if (!Autorizado()) return null;
             List<Facturacion> lista = null;
 
             try
@@ -80,6 +88,7 @@ namespace GarveLor
         [WebMethod]
         public static List<PeriodoComision> ListaPeriodoModalCanjesAbono(int periodoS)
         {
+            if (!Autorizado()) return null;
             List<PeriodoComision> lista = null;
 
             try
@@ -102,6 +111,7 @@ namespace GarveLor
         [WebMethod]
         public static bool ActualizarDetalleCanjesAbono(int idDatoS, int idPeriodoS, string estadoSaldoDiS, string solicitudCanjeS, decimal montoS, string estadoCanjeS, string ticketS, string observacionS, string correcionS, string idClienteS)
         {
+            if (!Autorizado()) return false;
             bool respuesta = false;
             bool solicitudCanjeNuevo = (solicitudCanjeS == "SI") ? true : false;
 
@@ -133,6 +143,7 @@ namespace GarveLor
         [WebMethod]
         public static bool EliminarArchivo(string archivo, int idDatoS)
         {
+            if (!Autorizado()) return false;
             String path = RutaDentroDeCarpeta("~/facturacion/", archivo);
             if (path != null && System.IO.File.Exists(path))
             {
@@ -156,6 +167,7 @@ namespace GarveLor
         [WebMethod]
         public static bool SellarRegistro_ControlCanjes(int idDatoS)
         {
+            if (!Autorizado()) return false;
             bool respuesta = false;
 
             try 
@@ -174,6 +186,7 @@ namespace GarveLor
         [WebMethod]
         public static bool EliminarRegistro_ControlCanjes(string archivoS, int idDatoS)
         {
+            if (!Autorizado()) return false;
             bool respuesta = false;
             try
             {

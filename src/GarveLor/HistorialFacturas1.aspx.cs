@@ -41,9 +41,16 @@ namespace GarveLor
             }
         }
 
+        // What Page_Load admits, for the page methods.
+        private static bool Autorizado()
+        {
+            return Acceso.Excluye("", "10");
+        }
+
         [System.Web.Services.WebMethod]
         public static List<PeriodoComision> ListaPeriodoComisionFacturacion()
         {
+            if (!Autorizado()) return null;
             string cliente = Convert.ToString(HttpContext.Current.Session["IdCliente"]);
             List<PeriodoComision> listaPeriodo = PeriodoComisionLN.getInstance().ListaPeriodoComisionFacturacion(cliente);
             return listaPeriodo;
@@ -52,6 +59,7 @@ namespace GarveLor
         [System.Web.Services.WebMethod]
         public static List<Facturacion> ListaFacturacionSocios()
         {
+            if (!Autorizado()) return null;
             string cliente = Convert.ToString(HttpContext.Current.Session["IdCliente"]);
             List<Facturacion> listaFacturacion = null;
             try
@@ -68,6 +76,7 @@ namespace GarveLor
         [System.Web.Services.WebMethod]
         public static List<PeriodoComision> ListaPeriodoComisionFacturacionModal(int idPeriodoS)
         {
+            if (!Autorizado()) return null;
             string cliente = Convert.ToString(HttpContext.Current.Session["IdCliente"]);
             List<PeriodoComision> listaPeriodo = PeriodoComisionLN.getInstance().ListaPeriodoComisionFacturacionModal(cliente, idPeriodoS);
             return listaPeriodo;
@@ -77,6 +86,7 @@ namespace GarveLor
         [System.Web.Services.WebMethod]
         public static bool RegistrarFacturacionSocios(int idPeriodoS, string tipoClienteS, string RucS, string archivoS)
         {
+            if (!Autorizado()) return false;
             string cliente = Convert.ToString(HttpContext.Current.Session["IdCliente"]);
             string documento = Convert.ToString(HttpContext.Current.Session["NumDocCliente"]);
             string nombres = Convert.ToString(HttpContext.Current.Session["Nombre_Completo"]);
@@ -119,6 +129,7 @@ namespace GarveLor
         [System.Web.Services.WebMethod]
         public static bool ActualizarFacturacionSocios(int idDatos, int idPeriodoS, string tipoClienteS, string RucS, string archivoS)
         {
+            if (!Autorizado()) return false;
             string cliente = Convert.ToString(HttpContext.Current.Session["IdCliente"]);
 
             if (RucS == "")

@@ -36,6 +36,7 @@ namespace GarveLor
         [System.Web.Services.WebMethod]
         public static List<PendienteFacturacion> ListaSociosPendientes(int periodoS)
         {
+            if (!Acceso.Admite("10", "10000001", "10000002", "10000007", "10000008", "10000009")) return null;
             List<PendienteFacturacion> ListaFacturacion = null;
             try
             {
