@@ -99,6 +99,9 @@ namespace Tests
             Func<string, string> campo = id => Regex.Match(pagina, "<span id=\"" + id + "\">([^<]*)</span>").Groups[1].Value;
             Assert.Equal(new[] { "BRONCE", "PLATA", "100", "2", "2 de 0", "375", "62", "600", "90.5" },
                 new[] { "RANGO", "RANGOPROXIMO", "PUNTOS", "ACTIVOS_DIRECTOS", "LINEAS_CALIFICADAS", "VOLUMEN", "VOLUMEN_P", "VOLUMEN_R", "PORCENTAJE" }.Select(campo));
+            // A partner without rank and without active directs meets the zero directs EMPRENDEDOR asks for.
+            pagina = Socio("red1703", "x").GetStringAsync("CabinaCalificacion.aspx").Result;
+            Assert.Equal(new[] { "EMPRENDEDOR", "0", "100", "50" }, new[] { "RANGOPROXIMO", "PUNTOS_P", "ACTIVOS_DIRECTOS_P", "PORCENTAJE" }.Select(campo));
         }
 
         [Fact]
@@ -128,6 +131,8 @@ namespace Tests
             Assert.Equal(new[] { "71700000", "71700001", "71700002" }, Documentos(propio));
             Assert.Equal(new[] { 100, 60, 50.0 }, propio.Select(f => (double)f["PP"]));
             Assert.Equal("71700003", (string)Sitio.Metodo(socio, "MapaPatrocinio.aspx/ListarEstructuraRed", new { idClienteS = "1701", idPeriodoS = P }).Single()["Documento"]);
+            // A partner outside one's own network is not shown.
+            Assert.Equal(JTokenType.Null, Sitio.Metodo(Socio("red1701", "x"), "MapaPatrocinio.aspx/ListarEstructuraRed", new { idClienteS = "1702", idPeriodoS = P }).Type);
             // Up to the last closed period the tree comes from the closed periods.
             Assert.Equal(70, (double)Sitio.Metodo(socio, "MapaPatrocinio.aspx/ListarEstructuraPropio", new { idPeriodoS = P - 2 }).Single()["PP"]);
         }
@@ -198,6 +203,10 @@ namespace Tests
             Assert.Equal(new[] { "ANA RED", "BETO RED", "CARLA RED" }, lineas.Select(l => (string)l[0]));
             Assert.Equal(new[] { 80, 100.0 }, lineas[0].Skip(5).Select(v => (double)v));
             Assert.Equal("EVA RED", (string)Sitio.Metodo(socio, "ListadoActividad.aspx/getDataActivityByIdSocioRed", new { idClienteS = "1702" }).Single()[0]);
+            // Another partner's line is shown only to partners above it.
+            Assert.Equal("DANI RED", (string)Sitio.Metodo(socio, "ListadoActividad.aspx/getDataActivityByIdSocioRed", new { idClienteS = "1701" }).Single()[0]);
+            foreach (var ajeno in new[] { Sitio.Cliente(), Socio("red1701", "x") })
+                Assert.Equal(JTokenType.Null, Sitio.Metodo(ajeno, "ListadoActividad.aspx/getDataActivityByIdSocioRed", new { idClienteS = "1702" }).Type);
             var admin = Sitio.Administrador("admin1");
             Assert.EndsWith("InicioAdmin.aspx", admin.GetAsync("ListadoActividad.aspx").Result.Headers.Location.ToString());
             Assert.Equal(HttpStatusCode.OK, admin.GetAsync("InicioAdmin.aspx").Result.StatusCode);
@@ -213,6 +222,9 @@ namespace Tests
             Assert.Equal(150.5, (double)linea[1]["Comision"]);
             Assert.Equal(new[] { "71700002", "71700000" }, Documentos(Sitio.Metodo(admin, "LineaMultinivelControlAbono.aspx/ListaLineaMultinivelPatrocinio",
                 new { periodoS = C, idClienteS = "1704", variableS = "upline" })));
+            // Only the administrators the page admits see it.
+            foreach (var ajeno in new[] { Sitio.Cliente(), Sitio.Administrador("admin2"), Socio() })
+                Assert.Equal(JTokenType.Null, Sitio.Metodo(ajeno, "LineaMultinivelControlAbono.aspx/ListaLineaMultinivelPatrocinio", new { periodoS = C, idClienteS = "1703", variableS = "patrocinio" }).Type);
         }
 
         [Fact]

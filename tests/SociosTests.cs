@@ -124,6 +124,20 @@ namespace Tests
             Assert.Equal("71000300", Sitio.Sql("SELECT patrocinador FROM Cliente WHERE idCliente = '" + id + "'"));
             Assert.Equal(1L, Contar("Cliente", "72000311-CI"));
 
+            // Without the administrator's session nothing is changed, deleted or listed.
+            var anonimo = Sitio.Cliente();
+            cambio["claveUd"] = "otra";
+            Assert.False((bool)Sitio.Metodo(anonimo, "SociosRed1.aspx/ActualizarCliente", cambio));
+            Assert.False((bool)Sitio.Metodo(anonimo, "SociosRed1.aspx/EliminarFilaCliente", new { id, idpaquete = 3, nombreS = "SOCIO", documentoS = "74000312" }));
+            Assert.Equal("Clave74000312", Sitio.Sql("SELECT clave FROM Cliente WHERE idCliente = '" + id + "'"));
+            Assert.Equal(JTokenType.Null, Sitio.Metodo(anonimo, "SociosRed1.aspx/ListarClienteFiltrado", new { documento = "74000312", datos = "" }).Type);
+            string carpeta = Path.Combine(Sitio.raiz, "site", "uploads");
+            Directory.CreateDirectory(carpeta);
+            File.WriteAllText(Path.Combine(carpeta, "foto311.png"), "PNG");
+            Assert.False((bool)Sitio.Metodo(anonimo, "SociosRed1.aspx/EliminarImagen", new { imagen = "foto311.png" }));
+            Assert.True((bool)Sitio.Metodo(admin, "SociosRed1.aspx/EliminarImagen", new { imagen = "foto311.png" }));
+            Assert.False(File.Exists(Path.Combine(carpeta, "foto311.png")));
+
             Sitio.Sql("INSERT INTO Compra (Ticket, IdCliente) VALUES ('T311', '" + id + "')");
             Assert.True((bool)Sitio.Metodo(admin, "SociosRed1.aspx/EliminarFilaCliente", new { id, idpaquete = 3, nombreS = "SOCIO", documentoS = "74000312" }));
             Assert.Equal(new long[] { 0, 0, 0 }, new[] { "Cliente", "PeriodoCliente", "Compra" }.Select(t => (long)Sitio.Sql("SELECT COUNT(*) FROM " + t + " WHERE idCliente = '" + id + "'")));
@@ -151,6 +165,9 @@ namespace Tests
             foreach (var k in new[] { "apodoUd", "tipoClienteUd", "idPeruShop", "codigoPackete", "ubigeo" }) nuevo.Remove(k);
             foreach (var k in new[] { "cdrPremioUd", "establecimientoUd" }) nuevo[k] = "0";
             nuevo["uplineUd"] = "0"; nuevo["paqueteUd"] = "05"; nuevo["CodigoPostalUd"] = ""; nuevo["archivoDNIUd"] = ""; nuevo["archivoDireccionUd"] = ""; nuevo["Ubigeo"] = "150122";
+            // Without a session nothing is registered.
+            Assert.Equal(JTokenType.Null, Sitio.Metodo(Sitio.Cliente(), "PreRegistroSocio.aspx/PreRegistro", nuevo).Type);
+            Assert.Equal(0L, Contar("Cliente", "75000321"));
             Assert.Equal("", (string)Sitio.Metodo(socio, "PreRegistroSocio.aspx/PreRegistro", nuevo));
             Assert.Equal(HttpStatusCode.Found, Sitio.IniciarSesion(Sitio.Cliente(), "nuevo321", "Clave75000321").StatusCode);
             Assert.Equal("1,3,0", Filas("75000321"));
@@ -161,6 +178,15 @@ namespace Tests
             var pre = Sitio.Metodo(socio, "CompletarPregistro.aspx/ListarPreRegistro", new { }).Single();
             Assert.Equal("05", (string)pre["IdPaquete"]);
             string id = (string)pre["IdCliente"];
+            // Neither an anonymous caller nor another partner reads or completes the newcomer.
+            var otro = Sitio.Cliente();
+            Sitio.IniciarSesion(otro, "BASE300", "x");
+            foreach (var ajeno in new[] { Sitio.Cliente(), otro })
+            {
+                Assert.Equal(JTokenType.Null, Sitio.Metodo(ajeno, "CompletarPregistro.aspx/ListarActualizacionDatosPreregistro", new { idcliente = id }).Type);
+                Sitio.Metodo(ajeno, "CompletarPregistro.aspx/ActualizarDatosPreregistro", new { idCliente = id, upline = "71000300", tipoCliente = "01" });
+            }
+            Assert.Equal("05", Sitio.Sql("SELECT tipoCliente FROM Cliente WHERE idCliente = '" + id + "'"));
             Assert.Equal("05", (string)Sitio.Metodo(socio, "CompletarPregistro.aspx/ListarActualizacionDatosPreregistro", new { idcliente = id }).Single()["tipoCliente"]);
             Sitio.Metodo(socio, "CompletarPregistro.aspx/GuardarDatosPreRegis", new { idCliente = id });
             Sitio.Metodo(socio, "CompletarPregistro.aspx/ActualizarDatosPreregistro", new { idCliente = id, upline = "74000321", tipoCliente = "03" });
@@ -195,8 +221,12 @@ namespace Tests
             Sitio.Sql("INSERT INTO Cliente (idCliente, numeroDoc, usuario, clave, nombre, tipoCliente) VALUES ('331', '74000331', 'SOCIO331', 'c331', 'ANA', '01')");
             var socio = Sitio.Cliente();
             Sitio.IniciarSesion(socio, "socio331", "c331");
-            Assert.True((bool)Sitio.Metodo(socio, "atc.aspx/EnviarCorreo", new { nombreS = "Ana Rojas", documentoS = "74000331", telefonoS = "912345331", emailS = "ana@gmail.com",
-                empresarioS = "Socio", temaS = "Pedidos", temaEspecificoS = "Demora", detalleS = "Mi pedido no llegó", correoS = new[] { "soporte@correo.example" } }));
+            Func<HttpClient, string, bool> enviar = (cliente, para) => (bool)Sitio.Metodo(cliente, "atc.aspx/EnviarCorreo", new { nombreS = "Ana Rojas", documentoS = "74000331",
+                telefonoS = "912345331", emailS = "ana@gmail.com", empresarioS = "Socio", temaS = "Pedidos", temaEspecificoS = "Demora", detalleS = "Mi pedido no llegó", correoS = new[] { para } });
+            // Without a session no mail leaves.
+            Assert.False(enviar(Sitio.Cliente(), "anonimo331@correo.example"));
+            Assert.True(enviar(socio, "soporte@correo.example"));
+            Assert.DoesNotContain(Directory.GetFiles(Path.Combine(Sitio.raiz, "correo")), f => File.ReadAllText(f).Contains("anonimo331@correo.example"));
             string correo = File.ReadAllText(Directory.GetFiles(Path.Combine(Sitio.raiz, "correo")).Single(f => File.ReadAllText(f).Contains("X-Envelope-To: soporte@correo.example")));
             Assert.Contains("From: \"Soporte ATC\" <atc@correo.example>", correo);
             string cuerpo = Encoding.UTF8.GetString(Convert.FromBase64String(correo.Substring(correo.IndexOf("\r\n\r\n")).Trim()));
@@ -210,11 +240,12 @@ namespace Tests
         {
             var cliente = Sitio.Cliente();
             var campos = new Dictionary<string, string> { ["txtUsuario"] = "", ["cboTipoCliente"] = "01", ["txtNombres"] = "Luis", ["txtApPat"] = "Diaz", ["txtApMat"] = "Soto",
-                ["cboTipoDoc"] = "1", ["txtNroDoc"] = "76000341", ["txtFecNac"] = "1/1/1990", ["cboSexo"] = "1", ["txtCorreo"] = "l@gmail.com", ["txtxDireccion"] = "calle 1",
+                ["cboTipoDoc"] = "1", ["txtNroDoc"] = "76000341", ["txtFecNac"] = "", ["cboSexo"] = "1", ["txtCorreo"] = "l@gmail.com", ["txtxDireccion"] = "calle 1",
                 ["cboTipoEstablecimiento"] = "0", ["btnRegistrarCliente"] = "Registrar" };
             Func<HttpResponseMessage, string> texto = r => r.Content.ReadAsStringAsync().Result;
             Assert.Contains("FaltaUsuario()", texto(Enviar(cliente, "EditarSocio.aspx", campos)));
             campos["txtUsuario"] = "luis";
+            Assert.Contains("FaltaFechaNac()", texto(Enviar(cliente, "EditarSocio.aspx", campos)));
             campos["txtFecNac"] = DateTime.Now.AddYears(-17).ToString("d/M/yyyy");
             Assert.Contains("FaltaFechaNac()", texto(Enviar(cliente, "EditarSocio.aspx", campos)));
             campos["txtFecNac"] = "1/1/1990";

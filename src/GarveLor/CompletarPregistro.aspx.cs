@@ -50,15 +50,24 @@ namespace GarveLor
             ddlUpline.Items.Insert(0, new ListItem("Seleccione", "0"));
         }
 
+        // What Page_Load admits, for the page methods; idCliente, when given, must be one of the session partner's pre-registered (ListarPreRegistro).
+        private static bool Autorizado(string idCliente = null)
+        {
+            return Acceso.Excluye("03", "05", "10") && (idCliente == null || ClienteLN.getInstance()
+                .ListarClientesPreRegistro(Convert.ToString(HttpContext.Current.Session["NumDocCliente"]).Trim()).Any(datos => datos.IdCliente == idCliente));
+        }
+
         [WebMethod]
         public static List<Cliente> ListarActualizacionDatosPreregistro(string idcliente)
         {
+            if (!Autorizado(idcliente ?? "")) return null;
             return SocioLN.getInstance().ListarActualizacionDatosPreregistro(idcliente);
         }
 
         [WebMethod]
         public static List<Cliente.ClientePreRegistro> ListarPreRegistro()
         {
+            if (!Autorizado()) return null;
             List<Cliente.ClientePreRegistro> _Datos = null;
             try
             {
@@ -92,6 +101,7 @@ namespace GarveLor
         [WebMethod]
         public static void ActualizarDatosPreregistro(string idCliente, string upline, string tipoCliente)
         {
+            if (!Autorizado(idCliente ?? "")) return;
             string idClienteCorporativo = "05";
             if (tipoCliente == "01")
             {

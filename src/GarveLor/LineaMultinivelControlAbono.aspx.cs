@@ -34,6 +34,7 @@ namespace GarveLor
         [System.Web.Services.WebMethod]
         public static List<Modelos.PuntosComisiones> ListaLineaMultinivelPatrocinio(int periodoS, string idClienteS, string variableS)
         {
+            if (!Acceso.Admite("10", "10000001", "10000002")) return null;
             List<Modelos.PuntosComisiones> ListaMultinivelPatrocinio = null;
             try
             {

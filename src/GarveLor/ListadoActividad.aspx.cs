@@ -1,6 +1,7 @@
 using Negocios;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Web;
 using System.Web.UI;
 
@@ -33,6 +34,25 @@ namespace GarveLor
 
         }
 
+        // What Page_Load admits, for the page methods.
+        private static bool Autorizado()
+        {
+            return Acceso.Excluye("03", "05", "10");
+        }
+
+        // A partner of the session partner's sponsorship network: the session partner is up its chain of sponsors.
+        private static bool EnLaRed(string idCliente)
+        {
+            string documento = Convert.ToString(HttpContext.Current.Session["NumDocCliente"]).Trim();
+            Modelos.Cliente socio = ClienteLN.getInstance().ListarClientePorIdCliente(idCliente).FirstOrDefault();
+            for (int nivel = 0; socio != null && nivel < 50; nivel++)
+            {
+                if (Convert.ToString(socio.numeroDoc).Trim() == documento) return true;
+                socio = ClienteLN.getInstance().DNIEXISTE(Convert.ToString(socio.patrocinador)).FirstOrDefault();
+            }
+            return false;
+        }
+
         [System.Web.Services.WebMethod]
         public static List<String> getHeadersActivity()
         {
@@ -45,6 +65,7 @@ namespace GarveLor
         [System.Web.Services.WebMethod]
         public static List<Object> getDataActivityByIdSocio()
         {
+            if (!Autorizado()) return null;
 
             var idCliente = Convert.ToString(HttpContext.Current.Session["IdCliente"]);
             return PuntosNegocios.getInstance().getDataActivityByIdSocio(idCliente);
@@ -54,6 +75,7 @@ namespace GarveLor
         [System.Web.Services.WebMethod]
         public static List<Object> getDataActivityByIdSocioRed(String idClienteS)
         {
+            if (!Autorizado() || !EnLaRed(idClienteS)) return null;
             return PuntosNegocios.getInstance().getDataActivityByIdSocioRed(idClienteS);
         }
     }

@@ -100,9 +100,16 @@ namespace GarveLor
             CboUpLine.Items.Insert(0, new System.Web.UI.WebControls.ListItem("Seleccione", "0"));
         }
 
+        // What Page_Load admits, for the page methods.
+        private static bool Autorizado()
+        {
+            return Acceso.Excluye("03", "05", "10");
+        }
+
         [System.Web.Services.WebMethod]
         public static string ValidarDatos(string correoS, string documento, string usuario , string celular)
         {          
+            if (!Autorizado()) return null;
             try{
 
                 int validacionUsuario = ClienteLN.getInstance().ValidarCantidadUsuario(usuario.Trim());
@@ -157,6 +164,7 @@ namespace GarveLor
         string imagenUd, string fecharegistro,string CodigoPostalUd,string archivoDNIUd, string archivoDireccionUd, string Ubigeo
         )
         {
+            if (!Autorizado()) return null;
             
             string factorComision = ""; 
             string tipoCliente = "";

@@ -65,6 +65,7 @@ namespace GarveLor
         [System.Web.Services.WebMethod]
         public static bool EnviarCorreo(string nombreS, string documentoS, string telefonoS, string emailS, string empresarioS, string temaS, string temaEspecificoS, string detalleS, List<string> correoS)
         {
+            if (!Acceso.Excluye("", "03", "05", "10")) return false;
 
             string errorString;
             string mensaje = "";

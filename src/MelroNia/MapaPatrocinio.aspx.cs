@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
@@ -56,9 +57,29 @@ namespace MelroNia
             }
         }
 
+        // What Page_Load admits, for the page methods.
+        private static bool Autorizado()
+        {
+            return GarveLor.Acceso.Excluye("03", "05", "10");
+        }
+
+        // A partner of the session partner's sponsorship network: the session partner is up its chain of sponsors.
+        private static bool EnLaRed(string idCliente)
+        {
+            string documento = Convert.ToString(HttpContext.Current.Session["NumDocCliente"]).Trim();
+            Modelos.Cliente socio = ClienteLN.getInstance().ListarClientePorIdCliente(idCliente).FirstOrDefault();
+            for (int nivel = 0; socio != null && nivel < 50; nivel++)
+            {
+                if (Convert.ToString(socio.numeroDoc).Trim() == documento) return true;
+                socio = ClienteLN.getInstance().DNIEXISTE(Convert.ToString(socio.patrocinador)).FirstOrDefault();
+            }
+            return false;
+        }
+
         [WebMethod]
         public static List<ElementosTreeGrid> ListarEstructuraPropio(int idPeriodoS)
         {
+            if (!Autorizado()) return null;
             string idClienteS = Convert.ToString(HttpContext.Current.Session["IdCliente"]);
             List<ElementosTreeGrid> ListaEstructura = null;
             try
@@ -88,6 +109,7 @@ namespace MelroNia
         [WebMethod]
         public static List<ElementosTreeGrid> ListarEstructuraRed(string idClienteS,int idPeriodoS)
         {
+            if (!Autorizado() || !EnLaRed(idClienteS)) return null;
             List<ElementosTreeGrid> ListaEstructura = null;
             try
             {

@@ -64,10 +64,17 @@ namespace MelroNia
             cboTipoEstablecimiento.Items.Insert(0, new ListItem("SELECCIONE", "0"));
         }
 
+        // What Page_Load admits, for the page methods.
+        private static bool Autorizado()
+        {
+            return GarveLor.Acceso.Admite("10", "10000001", "100000002", "10000003", "10000004");
+        }
+
         /*PARA       ABRIR         EL       MODAL*/
         [System.Web.Services.WebMethod]
         public static List<Modelos.Cliente> ListarCliente()
         {
+            if (!Autorizado()) return null;
             List<Modelos.Cliente> listaCliente = null;
             try
             {
@@ -83,6 +90,7 @@ namespace MelroNia
         [System.Web.Services.WebMethod]
         public static List<Modelos.Cliente> ListarCliente100()
         {
+            if (!Autorizado()) return null;
             List<Modelos.Cliente> listaCliente = null;
             try
             {
@@ -99,6 +107,7 @@ namespace MelroNia
         [System.Web.Services.WebMethod]
         public static List<Modelos.Cliente> ListarClienteFiltrado(String documento, String datos)
         {
+            if (!Autorizado()) return null;
 
             List<Modelos.Cliente> list = null;
             try
@@ -117,6 +126,7 @@ namespace MelroNia
         public static String ValidarDatosUpdate(String correoS, string documento,
             String usuario, String idCliente)
         {
+            if (!Autorizado()) return null;
             string expresion = "\\A(([a-zA-Z0-9])((\\.|\\-|_)?[a-zA-Z0-9])*)+(\\@)(gmail|hotmail|outlook|yahoo)(\\.)(com|net|es)\\Z";
             if (!Regex.IsMatch(correoS.Trim(), expresion))
             {
@@ -152,6 +162,7 @@ namespace MelroNia
                 String depositoUd, String interbancariaUd, String tipoClienteUd, string patrocinadorUd, String uplineUd, string establecimientoUd,
                 String imagenUd, String idPeruShop, String idPackete, String idDescuento, String fechaPackete, String paisTienda, String ubigeo)
         {
+            if (!Autorizado()) return false;
             string factorComision = "";
             if (uplineUd == "" & (tipoClienteUd == "03" | tipoClienteUd == "05"))
             {
@@ -237,6 +248,7 @@ namespace MelroNia
             String depositoUd, String interbancariaUd, String tipoClienteUd, string patrocinadorUd, String uplineUd, string establecimientoUd,
             String imagenUd, String fecharegistro, string idPeruShop, string codigoPackete, String ubigeo)
         {
+            if (!Autorizado()) return false;
             string factorComision = "";
             if (uplineUd == "" & (tipoClienteUd == "03" | tipoClienteUd == "05"))
             {
@@ -427,6 +439,7 @@ namespace MelroNia
         [System.Web.Services.WebMethod]
         public static Boolean EliminarFilaCliente(string id, int idpaquete, string nombreS, string documentoS)
         {
+            if (!Autorizado()) return false;
 
             List<Modelos.Compra> listTicket = Negocios.CompraNegocios.getInstance().ListaTicketXCliente(id);
             foreach (Modelos.Compra ticket in listTicket)
@@ -446,6 +459,7 @@ namespace MelroNia
         [System.Web.Services.WebMethod]
         public static string EXISTEDNI(string doc)
         {
+            if (!Autorizado()) return null;
             List<Modelos.Cliente> listaDoc = Negocios.ClienteLN.getInstance().DNIEXISTE(doc);
             if (listaDoc.Any(x => x.numeroDoc.Trim() == doc.ToString().Trim()))
             {
@@ -460,6 +474,7 @@ namespace MelroNia
         [System.Web.Services.WebMethod]
         public static string VALIDARPATROCINADOR(string patro)
         {
+            if (!Autorizado()) return null;
             var comoProvee = Negocios.ClienteLN.getInstance().ValidarPatrocinador(patro);
             if (comoProvee.numeroDoc != "")
             {
@@ -476,6 +491,7 @@ namespace MelroNia
         [System.Web.Services.WebMethod]
         public static string EXISTEUSUARIO(string usu)
         {
+            if (!Autorizado()) return null;
             List<Modelos.Cliente> listaUsu = Negocios.ClienteLN.getInstance().UsuarioExiste(usu);
             if (listaUsu.Any(x => x.usuario.Trim() == usu.ToString().Trim()))
             {
@@ -491,6 +507,7 @@ namespace MelroNia
         [System.Web.Services.WebMethod]
         public static Boolean EliminarImagen(string imagen)
         {
+            if (!Autorizado()) return false;
             Boolean status = false;
             string carpeta = System.IO.Path.GetFullPath(HttpContext.Current.Server.MapPath("~/uploads/"));
             string prefijo = carpeta.TrimEnd(System.IO.Path.DirectorySeparatorChar, System.IO.Path.AltDirectorySeparatorChar)
@@ -527,6 +544,7 @@ namespace MelroNia
         [System.Web.Services.WebMethod]
         public static void ComprimirCliente(string documentoC, string tipoClienteC, string idClienteC)
         {
+            if (!Autorizado()) return;
             string usur = Convert.ToString(HttpContext.Current.Session["NumDocCliente"]);
             List<Modelos.Cliente.Compresion.Directos> Directos = Negocios.ClienteLN.getInstance().ListarDirectoSocios(documentoC);
 
