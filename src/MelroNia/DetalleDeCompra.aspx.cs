@@ -187,14 +187,14 @@ namespace MelroNia
             // Amount due plus delivery, e.g. 150.00 + 12.50 = 162.50.
             double YaConDelivery = jalarDelivery + precioPagar;
 
-            // N2 gives two decimals. Any comma the current culture writes is turned into a dot.
-            LbCorazones.Text = corazonesCompra.ToString("N2").Replace(",", ".");
-            LbPuntosCompra.Text = puntosCompra.ToString("N2").Replace(",", ".");
-            LbPuntosRango.Text = puntosRangoCompra.ToString("N2").Replace(",", ".");
-            LbPrecioTotal.Text = "S/. " + totalCompra.ToString("N2").Replace(",", ".");
-            LbPrecioPagar.Text = "S/. " + precioPagar.ToString("N2").Replace(",", ".");
+            // F2 gives two decimals and no group separator. Any comma the current culture writes is turned into a dot.
+            LbCorazones.Text = corazonesCompra.ToString("F2").Replace(",", ".");
+            LbPuntosCompra.Text = puntosCompra.ToString("F2").Replace(",", ".");
+            LbPuntosRango.Text = puntosRangoCompra.ToString("F2").Replace(",", ".");
+            LbPrecioTotal.Text = "S/. " + totalCompra.ToString("F2").Replace(",", ".");
+            LbPrecioPagar.Text = "S/. " + precioPagar.ToString("F2").Replace(",", ".");
             lblDelivery.Text = "S/. " + Session["PrecioDelivery"];
-            lblNetoConDelivery.Text = "S/. " + YaConDelivery.ToString("N2").Replace(",", ".");
+            lblNetoConDelivery.Text = "S/. " + YaConDelivery.ToString("F2").Replace(",", ".");
 
             DataDelivery data = Session["DataDelivery"] as DataDelivery;
             // Delivery details are optional. Without them the address and recipient boxes keep
@@ -217,14 +217,14 @@ namespace MelroNia
             // SelectedIndex is never below zero here, because each select gets a "Seleccione" item
             // at index 0 before a value is set.
             lbTCompra2.Text = STipoCompra.Items[STipoCompra.SelectedIndex].Text;
-            lbPuntosRango2.Text = puntosRangoCompra.ToString("N2").Replace(",", ".");
-            lblPuntos2.Text = puntosCompra.ToString("N2").Replace(",", ".");
-            lblPTotal2.Text = "S/. " + totalCompra.ToString("N2").Replace(",", ".");
-            lblPPagar2.Text = "S/. " + precioPagar.ToString("N2").Replace(",", ".");
+            lbPuntosRango2.Text = puntosRangoCompra.ToString("F2").Replace(",", ".");
+            lblPuntos2.Text = puntosCompra.ToString("F2").Replace(",", ".");
+            lblPTotal2.Text = "S/. " + totalCompra.ToString("F2").Replace(",", ".");
+            lblPPagar2.Text = "S/. " + precioPagar.ToString("F2").Replace(",", ".");
             lbTienda2.Text = ComboTienda.Items[ComboTienda.SelectedIndex].Text;
             lbMPago2.Text = SMedioPago.Items[SMedioPago.SelectedIndex].Text;
-            lblDelivery2.Text = "S/. " + jalarDelivery.ToString("N2").Replace(",", ".");
-            lblNetoConDelivery2.Text = "S/. " + YaConDelivery.ToString("N2").Replace(",", ".");
+            lblDelivery2.Text = "S/. " + jalarDelivery.ToString("F2").Replace(",", ".");
+            lblNetoConDelivery2.Text = "S/. " + YaConDelivery.ToString("F2").Replace(",", ".");
 
         }
 
@@ -334,7 +334,8 @@ namespace MelroNia
 
             // "Consumo" purchases match on the package name. Others match on a discount equal to
             // the user's, parsed with the invariant culture so "0.25" reads as 0.25 under any
-            // locale. No match leaves null, and the select then keeps only the placeholder chosen.
+            // locale. No match leaves null, and the select then keeps only the placeholder chosen;
+            // the session then keeps "", the value LimpiarSession gives it.
             string tipocompra = getUserDiscount.TyePurchase == "Consumo" ? lstpacks.Where(x => x._Packete == getUserDiscount.TyePurchase).Select(x => x.Codigo).FirstOrDefault() : lstpacks.Where(x => Convert.ToDouble(x.Descuento, System.Globalization.CultureInfo.InvariantCulture) == getUserDiscount.Discount).Select(x => x.Codigo).FirstOrDefault();
 
             STipoCompra.DataSource = lstpacks;
@@ -346,7 +347,7 @@ namespace MelroNia
             STipoCompra.Value = tipocompra;
             // Overwrites whatever the earlier step stored, so later reads see the package computed
             // here.
-            Session["sTipoCompraSelect"] = tipocompra;
+            Session["sTipoCompraSelect"] = tipocompra ?? "";
         }
 
         /// <summary>
