@@ -94,7 +94,7 @@ namespace MelroNia
                     List<Packete> newListPackages = PacketeNegocios.getInstance().NewListPackages();
                     string sPacketeSocio = getUserDiscount.TyePurchase == "Consumo" ?
                         newListPackages.Where(x => x._Packete == getUserDiscount.TyePurchase).Select(x => x.Codigo).FirstOrDefault() :
-                        newListPackages.Where(x => Convert.ToDouble(x.Descuento) == getUserDiscount.Discount).Select(x => x.Codigo).FirstOrDefault();
+                        newListPackages.Where(x => Convert.ToDouble(x.Descuento, CultureInfo.InvariantCulture) == getUserDiscount.Discount).Select(x => x.Codigo).FirstOrDefault();
                     HttpContext.Current.Session["sTipoCompraSelect"] = sPacketeSocio;
                 }
 
@@ -163,7 +163,8 @@ namespace MelroNia
 
             List<Packete> packeteList = PacketeNegocios.getInstance().ListarPacketes_Calculo(packeteSocio, tipoCliente);
 
-            double SubTotalNeto = 0;
+            // Without a matching package the price has no discount.
+            double SubTotalNeto = subTotal;
 
 
             if (tipoCompraSeleccionado == "07") //GUARANI SHOP
