@@ -145,7 +145,8 @@ namespace MelroNia
                 {
                     _Data = Negocios.ClienteLN.getInstance().DataForDelivery(IdCliente);
                     _Data.peso = CarritoProducto.Sum(x => x.Peso * x.Cantidad);
-                    CarritoProducto.Add(AddDelivery(_Data));
+                    // Added to a copy, so the session cart gets no delivery line that a retry would add again.
+                    CarritoProducto = new List<ProductoCarrito>(CarritoProducto) { AddDelivery(_Data) };
                 }
 
                 double MontoAPagar = 0;
@@ -328,13 +329,15 @@ namespace MelroNia
                 string CompraHecha = Negocios.CompraNegocios.getInstance().RegistrarCompraAndDetalle(Compra, CarritoProducto);
 
 
-                if (cTipoPago == "10")
+                if (cTipoPago == "10" && CompraHecha != null)
                 {
                     return CompletedPayTupay(MontoAPagar, cNumDoc, CompraHecha, IdCliente, horas);
                 }
 
                 if (CompraHecha == null)
                 {
+                    // The purchase was not saved: the units taken above go back to the stock.
+                    foreach (ProductoCarrito dtsProducto in CarritoProducto) DescontarStockProducto(cTienda, dtsProducto.IdProdPeruShop, -dtsProducto.cantidadPeruShop, dtsProducto.Codigo);
                     return new Modelos.ProductoV2.RetornarDatosCarrito()
                     {
                         Mensaje = "Ocurrió un error inesperado, porfavor actualice la página y vuelva a dar click en Comprar"
@@ -409,7 +412,7 @@ namespace MelroNia
 
             string UrlTupay = new PurchaseContext().PurchaseTupay(depositRequest, ticket, idCliente, horasAdd, "", false);
 
-            if (UrlTupay != "101" && UrlTupay != "102")
+            if (UrlTupay != "101" && UrlTupay != "102" && UrlTupay != "103" && !string.IsNullOrEmpty(UrlTupay))
             {
                 retorna = new Modelos.ProductoV2.RetornarDatosCarrito()
                 {
@@ -423,7 +426,7 @@ namespace MelroNia
 
             LimpiarSession();
 
-            if (UrlTupay == "103")
+            if (UrlTupay == "102" || UrlTupay == "103")
             {
                 retorna = new Modelos.ProductoV2.RetornarDatosCarrito()
                 {
@@ -431,7 +434,7 @@ namespace MelroNia
                 };
             }
 
-            if (UrlTupay == "")
+            if (UrlTupay == "101" || string.IsNullOrEmpty(UrlTupay))
             {
                 retorna = new Modelos.ProductoV2.RetornarDatosCarrito()
                 {

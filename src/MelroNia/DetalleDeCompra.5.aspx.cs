@@ -196,7 +196,8 @@ namespace MelroNia
                     data = ClienteLN.getInstance().DataForDelivery(idCliente);
                     data.peso = carritoGuardado.Sum(x => x.Peso * x.Cantidad);
 
-                    carritoGuardado.Add(AddDelivery(data));
+                    // Added to a copy, so the session cart gets no delivery line that a retry would add again.
+                    carritoGuardado = new List<ProductoCarrito>(carritoGuardado) { AddDelivery(data) };
                 }
 
                 #region "Suma Total"
@@ -432,6 +433,8 @@ namespace MelroNia
                     }
                     else
                     {
+                        // No purchase of the partner was saved: the units taken above go back to the stock.
+                        foreach (var item in carritoGuardado) DescontarStockProducto(cTienda, item.IdProdPeruShop, -item.cantidadPeruShop, item.Codigo);
                         info = new RetornarDatosCarrito
                         {
                             Mensaje = "Ocurrió un error inesperado, porfavor vuelva a dar click en Comprar"
@@ -441,6 +444,8 @@ namespace MelroNia
                 }
                 else
                 {
+                    // The purchase was not saved: the units taken above go back to the stock.
+                    foreach (var item in carritoGuardado) DescontarStockProducto(cTienda, item.IdProdPeruShop, -item.cantidadPeruShop, item.Codigo);
                     info = new RetornarDatosCarrito
                     {
                         Mensaje = "Ocurrió un error inesperado, porfavor actualice la página y vuelva a dar click en Comprar"
