@@ -176,7 +176,7 @@ namespace MelroNia
                         }
                         if (item.Linea == "07" || item.Linea == "09")
                         {
-                            montoC = (montoC + item.SubTotalNeto) / 2;
+                            montoC += item.SubTotalNeto / 2;
                         }
 
                         item.montoSend = item.SubTotalNeto / item.cantidadPeruShop;
@@ -241,7 +241,18 @@ namespace MelroNia
                     oCompra.PaqueteSocio = docSocio.Substring(12, docSocio.Length - 12);
                     oCompra.IDP = PeriodoLN.getInstance().ObtenerIdperiodoRango_Fecha(fechaCompra);
 
-                    CompraNegocios.getInstance().RegistrarCompraAndDetalle(oCompra, oCarrito);
+                    string ResultadoCompra = CompraNegocios.getInstance().RegistrarCompraAndDetalle(oCompra, oCarrito);
+
+                    if (ResultadoCompra == "" || ResultadoCompra == null)
+                    {
+                        // The purchase was not saved: the units taken above go back to the stock, and the new partner goes.
+                        foreach (ProductoCarrito item in oCarrito) DescontarStockProducto(cTienda, item.IdProdPeruShop, -item.cantidadPeruShop, item.Codigo);
+                        ClienteLN.getInstance().Eliminarcliente_DPE(oAfiliacion.IdCliente);
+                        return new RetornarDatosCarrito()
+                        {
+                            Mensaje = "Ocurrió un error inesperado, porfavor vuelva a dar click en Comprar"
+                        };
+                    }
 
                     LimpiarSession();
                     rD = new RetornarDatosCarrito()
@@ -608,6 +619,8 @@ namespace MelroNia
                         }
                     }
 
+                    // No purchase of the new partner was saved: the units taken above go back to the stock.
+                    foreach (ProductoCarrito item in oCarrito) DescontarStockProducto(cTienda, item.IdProdPeruShop, -item.cantidadPeruShop, item.Codigo);
                     ClienteLN.getInstance().Eliminarcliente_DPE(oAfiliacion.IdCliente);
                     rD = new RetornarDatosCarrito()
                     {

@@ -51,7 +51,7 @@ namespace MelroNia
                 }
                 else
                 {
-                    tContador = "Stock total separado (" + totalStockSeparado + " unds). En caso de no finalizarse la compra, en " + Convert.ToString(diferencia.Hours) + "h. y " + Convert.ToString(diferencia.Minutes) + " m. se podrán habilitar " + ListaStock_Horas[0].cantidad + " unds";
+                    tContador = "Stock total separado (" + totalStockSeparado + " unds). En caso de no finalizarse la compra, en " + Convert.ToString((int)diferencia.TotalHours) + "h. y " + Convert.ToString(diferencia.Minutes) + " m. se podrán habilitar " + ListaStock_Horas[0].cantidad + " unds";
                 }
             }
             else
@@ -235,14 +235,16 @@ namespace MelroNia
 
                 foreach (Modelos.Periodo periodito in lista_periodos)
                 {
-                    bool num = Negocios.PeriodoLN.getInstance().RegistroClientePeriodoMultiple(txDocumento, objCliente.factorComision, periodito.idPeriodo, objCliente.tipoCliente, objCliente.patrocinador);
+                    bool num = Negocios.PeriodoLN.getInstance().RegistroClientePeriodoMultiple(objCliente.numeroDoc, objCliente.factorComision, periodito.idPeriodo, objCliente.tipoCliente, objCliente.patrocinador);
+                    if (!num) throw new InvalidOperationException("Periodo " + periodito.idPeriodo);
                 }
 
                 foreach (Modelos.Periodo periodoc in lista_periodos_comision)
                 {
-                    bool num1 = Negocios.PeriodoLN.getInstance().RegistroClientePeriodoMultipleComision(txDocumento, objCliente.factorComision, patrocinador, periodoc.idPeriodoComision, objCliente.tipoCliente);
-                    bool num2 = Negocios.PeriodoLN.getInstance().RegistroCLientePeriodoMultipleComision_EEUU(txDocumento, objCliente.factorComision, patrocinador, periodoc.idPeriodoComision, objCliente.tipoCliente);
-                    bool num3 = Negocios.PeriodoLN.getInstance().RegistroSocioRetencionXPeriodo(txDocumento, periodoc.idPeriodoComision);
+                    bool num1 = Negocios.PeriodoLN.getInstance().RegistroClientePeriodoMultipleComision(objCliente.numeroDoc, objCliente.factorComision, patrocinador, periodoc.idPeriodoComision, objCliente.tipoCliente);
+                    bool num2 = Negocios.PeriodoLN.getInstance().RegistroCLientePeriodoMultipleComision_EEUU(objCliente.numeroDoc, objCliente.factorComision, patrocinador, periodoc.idPeriodoComision, objCliente.tipoCliente);
+                    bool num3 = Negocios.PeriodoLN.getInstance().RegistroSocioRetencionXPeriodo(objCliente.numeroDoc, periodoc.idPeriodoComision);
+                    if (!(num1 && num2 && num3)) throw new InvalidOperationException("Periodo de comisión " + periodoc.idPeriodoComision);
                 }
 
                 lista = new Modelos.Cliente.RetornarDatosAfiliacion
@@ -255,6 +257,7 @@ namespace MelroNia
             }
             catch (Exception)
             {
+                // The caller deletes the partner whose registration did not complete (IdCliente).
                 lista = new Modelos.Cliente.RetornarDatosAfiliacion
                 {
                     Mensaje = "Ocurrió un error en el registro del socio, porfavor vuelva a dar click en comprar",
