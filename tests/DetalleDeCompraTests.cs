@@ -13,16 +13,20 @@ namespace Tests
 
         static DetalleDeCompraTests()
         {
-            // The store PS121 served by CDR 71212001, with PP12101 (line 02, S/100, 20 pts) and PP12102 (line 03, S/50, 10 pts), 10 of each.
+            // The store PS121 served by CDR 71212001, with PP12101 (line 02, S/100, 20 pts) and PP12102 (line 03, S/50, 10 pts), 10 of each;
+            // also PP12104 (line 03, S/1500, 20 pts) and PP12105 (line 07, S/40, 5 pts).
             Sitio.CDR("71212001");
             Sitio.Sql("UPDATE Cliente SET IdPeruShop = 'PS121' WHERE numeroDoc = '71212001';" +
                 "INSERT INTO Establecimiento (IdPeruShop, apodo, numeroDoc, ruc, Premio, Delivery) VALUES ('PS121', 'TIENDA 121', '71212001', '20100000121', 0, 1);" +
                 "INSERT INTO Producto (IdProducto, Linea, PrecioUnitario, Puntos, PuntosPromocion, Corazones, Paquete, Peso) VALUES " +
-                "('P12101', '02', 100, 20, 2, 1, '00', 1), ('P12102', '03', 50, 10, 1, 0, '00', 1), ('P12103', '03', 10, 0, 0, 0, '00', 0);" +
+                "('P12101', '02', 100, 20, 2, 1, '00', 1), ('P12102', '03', 50, 10, 1, 0, '00', 1), ('P12103', '03', 10, 0, 0, 0, '00', 0), " +
+                "('P12104', '03', 1500, 20, 2, 0, '00', 1), ('P12105', '07', 40, 5, 1, 0, '00', 1);" +
                 "INSERT INTO ProductoPais (IdProductoxPais, IdProducto, Nombre, IdProductoPeruShop, Pais) VALUES ('PP12101', 'P12101', 'Colageno 121', '12101', '01'), " +
-                "('PP12102', 'P12102', 'Te 121', '12102', '01'), ('PP12103', 'P12103', 'Regalo 121', '12103', '01');" +
+                "('PP12102', 'P12102', 'Te 121', '12102', '01'), ('PP12103', 'P12103', 'Regalo 121', '12103', '01'), " +
+                "('PP12104', 'P12104', 'Equipo 121', '12104', '01'), ('PP12105', 'P12105', 'Batido 121', '12105', '01');" +
                 "INSERT INTO StockCDR (DNICDR, IDProducto, IDPS, Cantidad, IDProductoXPais, ControlStock, Pais) VALUES ('71212001', 'P12101', '12101', 10, 'PP12101', 1, '01'), " +
-                "('71212001', 'P12102', '12102', 10, 'PP12102', 1, '01'), ('71212001', 'P12103', '12103', 10, 'PP12103', 1, '01')");
+                "('71212001', 'P12102', '12102', 10, 'PP12102', 1, '01'), ('71212001', 'P12103', '12103', 10, 'PP12103', 1, '01'), " +
+                "('71212001', 'P12104', '12104', 10, 'PP12104', 1, '01'), ('71212001', 'P12105', '12105', 10, 'PP12105', 1, '01')");
         }
 
         /// <summary>A signed-in partner of type 01 in store PS121 with the "Consumo" purchase type and the given products (code, units) in the cart.</summary>
@@ -57,7 +61,7 @@ namespace Tests
         private static JToken Afiliar(HttpClient cliente, string metodo, string usuario, string documento, string fechaNac = "1990-05-10")
         {
             return Sitio.Metodo(cliente, Pagina + metodo, new { cTienda = "PS121", txTienda = "TIENDA 121", cComprobante = "1", txComprobante = "BOLETA", cTitularRUC = "0",
-                idTCompra = "01", txTCompra = "Afiliación: BASICO", cTipoPago = "04", txCorreo = "nuevo" + documento + "@correo.example", txDocumento = documento, txUsuario = usuario,
+                idTCompra = "01", txTCompra = "Afiliación: BASICO", cTipoPago = "04", txCorreo = "nuevo" + documento.Trim() + "@correo.example", txDocumento = documento, txUsuario = usuario,
                 txFechaNac = fechaNac, txCDRPreferido = "PS121", txCDRPremio = "PS121", txClave = "Clave2027", txNombre = "Nuevo", txApellidoPat = "Socio", txApellidoMat = "Red",
                 txSexo = "M", txTipoDoc = "DNI", txTelefono = "", txCelular = "999000111", cPais = "01", cDepartamento = "0115", cProvincia = "011501", cDistrito = "01150101",
                 txDireccion = "Av. Uno 1", txReferencia = "", txDetraccion = "", txRUC = "", txBanco = "", txNumCuenta = "", txInterbancaria = "", cTCliente = "01", txUpline = "",
@@ -199,6 +203,42 @@ namespace Tests
 
             var pequeno = ConCarrito("71210009", ("PP12103", 1));
             Assert.StartsWith("La compra debe tener un monto mínimo de S/.30", (string)Comprar(pequeno, "01")["Mensaje"]);
+        }
+
+        [Fact]
+        public void DetalleMuestraElTotalYElCarritoTomaElDescuentoDeSusPuntos()
+        {
+            // A total of S/1500 reads "1500.00", not "1.500.00".
+            var grande = ConCarrito("71210010", ("PP12104", 1));
+            string pagina = grande.GetAsync("DetalleDeCompra.aspx").Result.Content.ReadAsStringAsync().Result;
+            Assert.Contains(">S/. 1500.00<", pagina);
+            Assert.DoesNotContain("1.500", pagina);
+
+            // 6 units reach the 100 points of "Paquete 20%": the purchase type follows and the page still opens.
+            var cliente = ConCarrito("71210011", ("PP12101", 1));
+            var actualizado = Sitio.Metodo(cliente, Pagina + "ActualizarProducto", new { idProdPais = "PP12101", nuevaCantidad = "6", tipCompra = "30", reenviarActualizar = false });
+            Assert.Equal("OK", (string)actualizado["Mensaje"]);
+            Assert.Equal("41", (string)actualizado["TypePurchase"]);
+            Assert.Equal(HttpStatusCode.OK, cliente.GetAsync("DetalleDeCompra.aspx").Result.StatusCode);
+
+            // A purchase type without a package ("0", nothing chosen) gives no discount, not a free product.
+            var sinTipo = ConCarrito("71210012", ("PP12101", 1));
+            Assert.Equal(200d, (double)Sitio.Metodo(sinTipo, Pagina + "ActualizarProducto", new { idProdPais = "PP12101", nuevaCantidad = "2", tipCompra = "0", reenviarActualizar = false })["Monto"]);
+        }
+
+        [Fact]
+        public void AfiliacionCanjeCuentaMedioBatidoEnLaComisionYRegistraLosPeriodosDelSocio()
+        {
+            // A document typed with a trailing space, a cart of line 02 and line 07.
+            var cliente = ConCarrito("71210013", ("PP12101", 1), ("PP12105", 1));
+            Assert.Equal("OK", (string)Afiliar(cliente, "RealizarCompraAfiliacionCanje", "NUEVO71219913", "71219913 ")["Mensaje"]);
+
+            string idNuevo = (string)Sitio.Sql("SELECT idCliente FROM Cliente WHERE numeroDoc = '71219913'");
+            Assert.True((long)Sitio.Sql("SELECT COUNT(*) FROM PeriodoCliente WHERE idCliente = '" + idNuevo + "'") > 0);
+            Assert.True((long)Sitio.Sql("SELECT COUNT(*) FROM PeriodoComisionCliente WHERE idCliente = '" + idNuevo + "'") > 0);
+            // Line 02 counts whole, line 07 half.
+            Assert.Equal(1L, Sitio.Sql("SELECT COUNT(*) FROM Compra c WHERE c.IdCliente = '" + idNuevo + "' AND c.montoComision > 0 AND ABS(c.montoComision - (SELECT SUM(d.PrecioPS * d.CantiPS * " +
+                "CASE d.LineaSend WHEN '02' THEN 1 WHEN '07' THEN 0.5 ELSE 0 END) FROM DetalleCompra d WHERE d.Ticket = c.Ticket)) < 0.01"));
         }
     }
 }
