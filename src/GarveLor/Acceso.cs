@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Web;
+using Negocios;
 
 namespace GarveLor
 {
@@ -28,6 +29,19 @@ namespace GarveLor
         public static bool Excluye(params string[] tipos)
         {
             return Conectado() && !tipos.Contains(Convert.ToString(HttpContext.Current.Session["TipoCliente"]));
+        }
+
+        /// <summary>A partner of the session partner's sponsorship network: the session partner is up its chain of sponsors.</summary>
+        public static bool EnLaRed(string idCliente)
+        {
+            string documento = Convert.ToString(HttpContext.Current.Session["NumDocCliente"]).Trim();
+            Modelos.Cliente socio = ClienteLN.getInstance().ListarClientePorIdCliente(idCliente).FirstOrDefault();
+            for (int nivel = 0; socio != null && nivel < 50; nivel++)
+            {
+                if (Convert.ToString(socio.numeroDoc).Trim() == documento) return true;
+                socio = ClienteLN.getInstance().DNIEXISTE(Convert.ToString(socio.patrocinador)).FirstOrDefault();
+            }
+            return false;
         }
     }
 }

@@ -40,19 +40,6 @@ namespace GarveLor
             return Acceso.Excluye("03", "05", "10");
         }
 
-        // A partner of the session partner's sponsorship network: the session partner is up its chain of sponsors.
-        private static bool EnLaRed(string idCliente)
-        {
-            string documento = Convert.ToString(HttpContext.Current.Session["NumDocCliente"]).Trim();
-            Modelos.Cliente socio = ClienteLN.getInstance().ListarClientePorIdCliente(idCliente).FirstOrDefault();
-            for (int nivel = 0; socio != null && nivel < 50; nivel++)
-            {
-                if (Convert.ToString(socio.numeroDoc).Trim() == documento) return true;
-                socio = ClienteLN.getInstance().DNIEXISTE(Convert.ToString(socio.patrocinador)).FirstOrDefault();
-            }
-            return false;
-        }
-
         [System.Web.Services.WebMethod]
         public static List<String> getHeadersActivity()
         {
@@ -75,7 +62,7 @@ namespace GarveLor
         [System.Web.Services.WebMethod]
         public static List<Object> getDataActivityByIdSocioRed(String idClienteS)
         {
-            if (!Autorizado() || !EnLaRed(idClienteS)) return null;
+            if (!Autorizado() || !Acceso.EnLaRed(idClienteS)) return null;
             return PuntosNegocios.getInstance().getDataActivityByIdSocioRed(idClienteS);
         }
     }

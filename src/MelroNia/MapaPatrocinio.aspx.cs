@@ -63,19 +63,6 @@ namespace MelroNia
             return GarveLor.Acceso.Excluye("03", "05", "10");
         }
 
-        // A partner of the session partner's sponsorship network: the session partner is up its chain of sponsors.
-        private static bool EnLaRed(string idCliente)
-        {
-            string documento = Convert.ToString(HttpContext.Current.Session["NumDocCliente"]).Trim();
-            Modelos.Cliente socio = ClienteLN.getInstance().ListarClientePorIdCliente(idCliente).FirstOrDefault();
-            for (int nivel = 0; socio != null && nivel < 50; nivel++)
-            {
-                if (Convert.ToString(socio.numeroDoc).Trim() == documento) return true;
-                socio = ClienteLN.getInstance().DNIEXISTE(Convert.ToString(socio.patrocinador)).FirstOrDefault();
-            }
-            return false;
-        }
-
         [WebMethod]
         public static List<ElementosTreeGrid> ListarEstructuraPropio(int idPeriodoS)
         {
@@ -109,7 +96,7 @@ namespace MelroNia
         [WebMethod]
         public static List<ElementosTreeGrid> ListarEstructuraRed(string idClienteS,int idPeriodoS)
         {
-            if (!Autorizado() || !EnLaRed(idClienteS)) return null;
+            if (!Autorizado() || !GarveLor.Acceso.EnLaRed(idClienteS)) return null;
             List<ElementosTreeGrid> ListaEstructura = null;
             try
             {
