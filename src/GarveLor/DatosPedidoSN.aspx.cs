@@ -26,14 +26,16 @@ namespace GarveLor
         #region Pantalla
 
         /// <summary>
-        /// This page runs no sign-in or password check before loading packages, and it reloads them
-        /// on every request, postbacks included.
+        /// This page runs no sign-in or password check before loading packages; it loads them on the
+        /// first request only, so a postback keeps the user's selection.
         /// </summary>
         protected void Page_Load(object sender, EventArgs e)
         {
           
-
-            LlenarPackete();
+            if (!IsPostBack)
+            {
+                LlenarPackete();
+            }
 
         }
 
@@ -45,9 +47,7 @@ namespace GarveLor
         {
             string _TipoCliente = Convert.ToString(Session["TipoCliente"]);
             string _PacketeSocio = Convert.ToString(Session["PacketeSocio"]);
-            // ToString() throws when sTipoCompraSelect is missing from session, unlike the
-            // Convert.ToString reads around it.
-            string _TipoCompraSelect = Session["sTipoCompraSelect"].ToString();
+            string _TipoCompraSelect = Convert.ToString(Session["sTipoCompraSelect"]);
             string _IdCliente = Convert.ToString(Session["IdCliente"]);
             int _PreRegistro =  Convert.ToInt32(Session["PreRegistro"]);
 
