@@ -202,7 +202,7 @@ namespace GarveLor
 
             if (controlStock)
             {
-                int totalCantidadProducto = productos.Where(c => c.IdProdPeruShop.Trim() == IDPS.Trim()).Select(c => c.Cantidad).FirstOrDefault();
+                int totalCantidadProducto = productos.Where(c => c.IdProdPeruShop.Trim() == IDPS.Trim()).Sum(c => c.Cantidad);
                 int nCantidad = StockLN.getInstance().CantidadStockCDR(establecimientoACarar, IDPS, "01", idProdPais);
                 sCantidad = nCantidad.ToString();
 
@@ -245,7 +245,7 @@ namespace GarveLor
             if (controlStock)
             {
 
-                int totalCantidadProducto = productos.Where(c => c.IdProdPeruShop.Trim() == IDPS.Trim()).Select(c => c.Cantidad).FirstOrDefault();
+                int totalCantidadProducto = productos.Where(c => c.IdProdPeruShop.Trim() == IDPS.Trim()).Sum(c => c.Cantidad);
 
                 int nCantidad = StockLN.getInstance().CantidadStockCDR(establecimientoACarar, IDPS, "01", IDPP);
 
@@ -567,8 +567,8 @@ namespace GarveLor
 
                 int cantidadAnterior = productos.Where(c => c.Codigo.Trim() == IdPPxPromo.Trim()).Select(c => c.Cantidad).FirstOrDefault();
 
-                if (tipoCompraSeleccionado != "01" | tipoCompraSeleccionado != "02" | tipoCompraSeleccionado != "03" | tipoCompraSeleccionado != "04"
-                   | tipoCompraSeleccionado != "05" | tipoCompraSeleccionado != "06" | tipoCompraSeleccionado != "13")
+                if (tipoCompraSeleccionado != "01" & tipoCompraSeleccionado != "02" & tipoCompraSeleccionado != "03" & tipoCompraSeleccionado != "04"
+                   & tipoCompraSeleccionado != "05" & tipoCompraSeleccionado != "06" & tipoCompraSeleccionado != "13")
                 {
                     cantidadAdelantadaPromocion = PromocionUnicaLN.getInstance().ListaEvaluarCantProductosPromocionUnica(idCliente);
                 }
@@ -596,7 +596,10 @@ namespace GarveLor
                         int nCantidad = intCantidad * obj.cantidadGeneral;
 
                         objPeintemporal = VerificarSiHayStock3(IDPS, nCantidad, IDPP);
-                        Establecimiento = objPeintemporal.CantidadExistente;
+                        if (objResponse.Stock)
+                        {
+                            Establecimiento = objPeintemporal.CantidadExistente;
+                        }
                         bool estado = objPeintemporal.Estado;
 
                         if (estado)
