@@ -538,7 +538,7 @@ namespace MelroNia
                 };
             }
 
-            if (idProdPais == "PP00704" && listaProdC.Count(x => x.Codigo.Contains("PP00704")) > 0 || idProdPais == "PP00704" && cantidadProductos == "2")
+            if (idProdPais == "PP00704" && listaProdC.Count(x => x.Codigo.Contains("PP00704")) > 0 || idProdPais == "PP00704" && cantidadXProducto > 1)
             {
                 return new RetornarDatosCarrito()
                 {
@@ -999,7 +999,7 @@ namespace MelroNia
                 string IdPPxPromo = dataPromoUnica.ProductoPais;
                 int cantidadSeleccionable = dataPromoUnica.Cantidad;
                 int existenciaPromoU = listaProdC.Where(c => c.Codigo.Trim() == IdPPxPromo.Trim()).Select(c => c.Cantidad).FirstOrDefault();
-                if (TipoCompra != "01" | TipoCompra != "02" | TipoCompra != "03" | TipoCompra != "04" | TipoCompra != "05" | TipoCompra != "06" | TipoCompra != "13")
+                if (TipoCompra != "01" & TipoCompra != "02" & TipoCompra != "03" & TipoCompra != "04" & TipoCompra != "05" & TipoCompra != "06" & TipoCompra != "13")
                 {
                     validPromoUnica = PromocionUnicaLN.getInstance().ListaEvaluarCantProductosPromocionUnica(idCliente);
                 }
@@ -1675,7 +1675,7 @@ namespace MelroNia
             if (ControlStock == true)
             {
 
-                int CantidadSeleccionada2 = productosCarrito.Where(c => c.IdProdPeruShop.Trim() == IDPS.Trim()).Select(c => c.Cantidad).FirstOrDefault();
+                int CantidadSeleccionada2 = productosCarrito.Where(c => c.IdProdPeruShop.Trim() == IDPS.Trim()).Sum(c => c.Cantidad);
                 int maximoAlmacen = StockLN.getInstance().CantidadStockCDR(DNI, IDPS, idLugarRecojo, idProdPais);
                 CantidadExis = maximoAlmacen.ToString();
 
@@ -1719,7 +1719,7 @@ namespace MelroNia
             if (ControlStock == true)
             {
 
-                int CantidadSeleccionada2 = productosCarrito.Where(c => c.IdProdPeruShop.Trim() == IDPS.Trim()).Select(c => c.Cantidad).FirstOrDefault();
+                int CantidadSeleccionada2 = productosCarrito.Where(c => c.IdProdPeruShop.Trim() == IDPS.Trim()).Sum(c => c.Cantidad);
                 int maximoAlmacen = StockLN.getInstance().CantidadStockCDR(DNI, IDPS, idLugarRecojo, IDPP);
                 CantidadExis = maximoAlmacen.ToString();
 
