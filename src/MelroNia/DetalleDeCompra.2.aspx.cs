@@ -154,9 +154,8 @@ namespace MelroNia
                 // off the allowance. For example, with an allowance of 2 and 1 unit recorded, 1
                 // more may be added.
                 var unidadesMaximasCrearBD = alExceder - unidadesDisponiblesBD;
-                // Only an exact zero produces "Eliminar". A negative result is smaller than any
-                // positive cart quantity, so it falls to "Actualizar" with a negative maximum.
-                if (unidadesMaximasCrearBD==0)
+                // Zero or less (more units recorded than the allowance) produces "Eliminar".
+                if (unidadesMaximasCrearBD<=0)
                 {
                    productoAccion = "Eliminar";
                     productoProblema = ProductoxPais_Promo;
@@ -268,7 +267,7 @@ namespace MelroNia
                 else if(((PuntosCarrito+puntos)< 110)){alExceder= 2;} 
                 else {alExceder= 3;}
                 var unidadesMaximasCrearBD = alExceder - unidadesDisponiblesBD;
-                if (unidadesMaximasCrearBD==0)
+                if (unidadesMaximasCrearBD<=0)
                 {
                    productoAccion = "Eliminar";
                     productoProblema = ProductoxPais_Promo;
@@ -351,7 +350,7 @@ namespace MelroNia
                 else if(((PuntosCarrito+puntos)< 110)){alExceder= 2;} 
                 else {alExceder= 3;}
                 var unidadesMaximasCrearBD = alExceder - unidadesDisponiblesBD;
-                if (unidadesMaximasCrearBD==0)
+                if (unidadesMaximasCrearBD<=0)
                 {
                     productoAccion = "Eliminar";
                     productoProblema = ProductoxPais_Promo;
@@ -434,7 +433,7 @@ namespace MelroNia
                 else if(((PuntosCarrito+puntos)< 110)){alExceder= 2;} 
                 else {alExceder= 3;}
                 var unidadesMaximasCrearBD = alExceder - unidadesDisponiblesBD;
-                if (unidadesMaximasCrearBD==0)
+                if (unidadesMaximasCrearBD<=0)
                 {
                    productoAccion = "Eliminar";
                     productoProblema = ProductoxPais_Promo;
@@ -452,10 +451,8 @@ namespace MelroNia
             // limit of 3 units under promotion 114.
             if (productosEnCarrito.Select(x => x.Linea).Contains("11") || productosEnCarrito.Select(x => x.Linea).Contains("12"))
             {
-                // The code checked is the first row in the cart, not necessarily a row on line 11
-                // or 12. The cart is non-empty here because the condition above found at least one
-                // row.
-                var ProductoxPais_Promo = productosEnCarrito.Select(x => x.Codigo).FirstOrDefault();
+                // The code checked is the first cart row on line 11 or 12.
+                var ProductoxPais_Promo = productosEnCarrito.Where(x => x.Linea == "11" || x.Linea == "12").Select(x => x.Codigo).FirstOrDefault();
                 var idpromocion = 114;
               
                 var unidadesDisponiblesBD = CompraNegocios.getInstance().UnidadesProductoPromoBD2(id, ProductoxPais_Promo, idpromocion);
@@ -477,17 +474,15 @@ namespace MelroNia
            
                 
             }
-            // Any one of these codes triggers a limit of 1 unit under promotion 114. Like the
-            // block above, it checks the first cart row's code.
+            // Any one of these codes triggers a limit of 1 unit under promotion 114, checked on
+            // the first cart row holding one of them.
             if (productosEnCarrito.Select(x => x.Codigo).Contains("PP01221") || productosEnCarrito.Select(x => x.Codigo).Contains("PP01222")
                 || productosEnCarrito.Select(x => x.Codigo).Contains("PP01223") || productosEnCarrito.Select(x => x.Codigo).Contains("PP01224")
                 || productosEnCarrito.Select(x => x.Codigo).Contains("PP01225") || productosEnCarrito.Select(x => x.Codigo).Contains("PP01226")
                 || productosEnCarrito.Select(x => x.Codigo).Contains("PP01227") || productosEnCarrito.Select(x => x.Codigo).Contains("PP01228")
                 || productosEnCarrito.Select(x => x.Codigo).Contains("PP01229"))
             {
-                // As above, the first cart row's code is used, whichever of the listed codes
-                // matched.
-                var ProductoxPais_Promo = productosEnCarrito.Select(x => x.Codigo).FirstOrDefault();
+                var ProductoxPais_Promo = productosEnCarrito.Select(x => x.Codigo).FirstOrDefault(c => new[] { "PP01221", "PP01222", "PP01223", "PP01224", "PP01225", "PP01226", "PP01227", "PP01228", "PP01229" }.Contains(c));
                 var idpromocion = 114;
               
                 var unidadesDisponiblesBD = CompraNegocios.getInstance().UnidadesProductoPromoBD2(id, ProductoxPais_Promo, idpromocion);

@@ -509,11 +509,11 @@ namespace MelroNia
             }
 
             //conjutos
-            if (listProdCarritoSession.Select(x => x.Linea).Contains("11") && reenviarActualizar == false ||
-               listProdCarritoSession.Select(x => x.Linea).Contains("12") && reenviarActualizar == false)
+            if (listProdCarritoSession.Where(x => x.Codigo == idProdPais).Select(x => x.Linea).Contains("11") && reenviarActualizar == false ||
+               listProdCarritoSession.Where(x => x.Codigo == idProdPais).Select(x => x.Linea).Contains("12") && reenviarActualizar == false)
             {
                 {
-                    string productoxpais_promo = listProdCarritoSession.Select(x => x.Codigo).FirstOrDefault();
+                    string productoxpais_promo = idProdPais;
                     int idtipCompra = 114;
                     int cantidadUnidadesPromo = CompraNegocios.getInstance().UnidadesProductoPromoBD2(idCliente, productoxpais_promo, idtipCompra);
                     int cantidadProductoSolicitado = listProdCarritoSession.Where(x => x.Codigo == productoxpais_promo).Select(x => x.Cantidad).FirstOrDefault();
@@ -539,7 +539,7 @@ namespace MelroNia
                 || idProdPais == "PP01226" && reenviarActualizar == false || idProdPais == "PP01227" && reenviarActualizar == false
                 || idProdPais == "PP01228" && reenviarActualizar == false || idProdPais == "PP01229" && reenviarActualizar == false)
             {
-                string productoxpais_promo = listProdCarritoSession.Select(x => x.Codigo).FirstOrDefault();
+                string productoxpais_promo = idProdPais;
                 int idtipCompra = 114;
                 int cantidadUnidadesPromo = CompraNegocios.getInstance().UnidadesProductoPromoBD2(idCliente, productoxpais_promo, idtipCompra);
                 int cantidadProductoSolicitado = listProdCarritoSession.Where(x => x.Codigo == productoxpais_promo).Select(x => x.Cantidad).FirstOrDefault();
@@ -743,7 +743,7 @@ namespace MelroNia
                 //para evitar que se entre en loop de restriccion se le resta las unidades de este pais
                 int cantPermitidaPromoPaisReal = cantPermitidaPromoPais - cantidadUnidadesPromo;
 
-                if (cantPermitidaPromoPaisReal == 0)
+                if (cantPermitidaPromoPaisReal <= 0)
                 { // eliminar
                     accionPromocion = "Eliminar";
                     productoAccion = productoxpais_promo;
@@ -871,7 +871,7 @@ namespace MelroNia
                 //para evitar que se entre en loop de restriccion se le resta las unidades de este pais
                 int cantPermitidaPromoPaisReal = cantPermitidaPromoPais - cantidadUnidadesPromo;
 
-                if (cantPermitidaPromoPaisReal == 0)
+                if (cantPermitidaPromoPaisReal <= 0)
                 { // eliminar
                     accionPromocion = "Eliminar";
                     productoAccion = productoxpais_promo;
@@ -972,7 +972,7 @@ namespace MelroNia
                 int cantPermitidaPromoPaisReal = cantPermitidaPromoPais - cantidadUnidadesPromo;
 
 
-                if (cantPermitidaPromoPaisReal == 0)
+                if (cantPermitidaPromoPaisReal <= 0)
                 { // eliminar
                     accionPromocion = "Eliminar";
                     productoAccion = productoxpais_promo;
@@ -1071,7 +1071,7 @@ namespace MelroNia
                 //para evitar que se entre en loop de restriccion se le resta las unidades de este pais
                 int cantPermitidaPromoPaisReal = cantPermitidaPromoPais - cantidadUnidadesPromo;
 
-                if (cantPermitidaPromoPaisReal == 0)
+                if (cantPermitidaPromoPaisReal <= 0)
                 { // eliminar
                     accionPromocion = "Eliminar";
                     productoAccion = productoxpais_promo;
@@ -1090,7 +1090,7 @@ namespace MelroNia
             if (listProdCarritoSession.Select(x => x.Linea).Contains("11") || listProdCarritoSession.Select(x => x.Linea).Contains("12"))
             {
                 {
-                    string productoxpais_promo = listProdCarritoSession.Select(x => x.Codigo).FirstOrDefault();
+                    string productoxpais_promo = listProdCarritoSession.Where(x => x.Linea == "11" || x.Linea == "12").Select(x => x.Codigo).FirstOrDefault();
 
                     int idtipCompra = 114;
                     int cantidadUnidadesPromo = CompraNegocios.getInstance().UnidadesProductoPromoBD2(idCliente, productoxpais_promo, idtipCompra);
@@ -1123,7 +1123,7 @@ namespace MelroNia
 
             {
                 {
-                    string productoxpais_promo = listProdCarritoSession.Select(x => x.Codigo).FirstOrDefault();
+                    string productoxpais_promo = listProdCarritoSession.Select(x => x.Codigo).FirstOrDefault(c => new[] { "PP01221", "PP01222", "PP01223", "PP01224", "PP01225", "PP01226", "PP01227", "PP01228", "PP01229" }.Contains(c));
 
                     int idtipCompra = 114;
                     int cantidadUnidadesPromo = CompraNegocios.getInstance().UnidadesProductoPromoBD2(idCliente, productoxpais_promo, idtipCompra);
