@@ -16,17 +16,22 @@ namespace Tests
         static TiendaTests()
         {
             // A store of these tests, the CDR that serves it, and products: PP09101 (line 02, stock 5 controlled),
-            // PP09102 (line 03, stock not controlled), PP09103 (line 02, capped by a package promotion), PP00704 (the insurance).
+            // PP09102 (line 03, stock not controlled), PP09103 (line 02, capped by a package promotion), PP00704 (the insurance);
+            // the packages PP09106 (2 PP09102 + 1 PP09101) and PP09107 (2 PP09101 + 1 PP09102); the promotions PP01307 (stepped),
+            // PP01221 (aromatherapy kit) and PP09111 (line 11).
             Sitio.CDR("71119001");
             Sitio.Sql("UPDATE Cliente SET IdPeruShop = 'PS91' WHERE numeroDoc = '71119001';" +
                 "INSERT INTO Establecimiento (IdPeruShop, apodo, numeroDoc, ruc, Premio, Delivery) VALUES ('PS91', 'TIENDA PRUEBA', '71119001', '20100000091', 0, 1);" +
                 "INSERT INTO Producto (IdProducto, Linea, PrecioUnitario, Puntos, PuntosPromocion, Corazones, Paquete, Peso) VALUES " +
                 "('P9101', '02', 100, 20, 2, 1, '00', 1.5), ('P9102', '03', 50, 10, 1, 0, '00', 2), ('P9103', '02', 40, 5, 0, 0, '00', 1), ('P9704', '02', 30, 0, 0, 0, '00', 0), " +
-                "('P9105', '03', 10, 0, 0, 0, '00', 0), ('P9313', '03', 5, 0, 0, 0, '00', 0), ('P9106', '03', 0, 0, 0, 0, '02', 0);" +
-                "INSERT INTO PaqueteNaturaDetalle (idPaquete, idProductoGeneral, cantidadGeneral) VALUES ('02', 'P9102', 2), ('02', 'P9101', 1);" +
+                "('P9105', '03', 10, 0, 0, 0, '00', 0), ('P9313', '03', 5, 0, 0, 0, '00', 0), ('P9106', '03', 0, 0, 0, 0, '02', 0), ('P9107', '03', 0, 0, 0, 0, '91', 0), " +
+                "('P9307', '03', 5, 0, 0, 0, '00', 0), ('P9221', '03', 5, 0, 0, 0, '00', 0), ('P9111', '11', 20, 0, 0, 0, '00', 0);" +
+                "INSERT INTO PaqueteNaturaDetalle (idPaquete, idProductoGeneral, cantidadGeneral) VALUES ('02', 'P9102', 2), ('02', 'P9101', 1), ('91', 'P9101', 2), ('91', 'P9102', 1);" +
                 "INSERT INTO ProductoPais (IdProductoxPais, IdProducto, Nombre, IdProductoPeruShop, Pais) VALUES ('PP09101', 'P9101', 'Colageno Tienda', '91001', '01'), " +
                 "('PP09102', 'P9102', 'Te Verde Tienda', '91002', '01'), ('PP09103', 'P9103', 'Crema Promo Tienda', '91003', '01'), ('PP00704', 'P9704', 'Seguro Tienda', '91704', '01'), " +
-                "('PP09105', 'P9105', 'Regalo Unico', '91005', '01'), ('PP01313', 'P9313', 'Promo Puntos', '91313', '01'), ('PP09106', 'P9106', 'Paquete Tienda', '91006', '01');" +
+                "('PP09105', 'P9105', 'Regalo Unico', '91005', '01'), ('PP01313', 'P9313', 'Promo Puntos', '91313', '01'), ('PP09106', 'P9106', 'Paquete Tienda', '91006', '01'), " +
+                "('PP09107', 'P9107', 'Paquete Dos', '91007', '01'), ('PP01307', 'P9307', 'Promo Escalonada', '91307', '01'), ('PP01221', 'P9221', 'Kit Aroma', '91221', '01'), " +
+                "('PP09111', 'P9111', 'Conjunto Once', '91111', '01');" +
                 "INSERT INTO StockCDR (DNICDR, IDProducto, IDPS, Cantidad, IDProductoXPais, ControlStock, Pais) VALUES ('71119001', 'P9101', '91001', 5, 'PP09101', 1, '01'), " +
                 "('71119001', 'P9102', '91002', 0, 'PP09102', 0, '01'), ('71119001', 'P9103', '91003', 9, 'PP09103', 1, '01');" +
                 "INSERT INTO PromoUnica_Paquete (IdProductoXPais, Pais, Maximo_uni, Obligatorio, Estado) VALUES ('PP09103', '01', 2, 0, 1)");
@@ -123,6 +128,12 @@ namespace Tests
             var paquete = Agregar(cliente, "PP09106", 2);
             Assert.Equal(new object[] { "OK", 360d, 80d }, new object[] { (string)paquete["Mensaje"], (double)paquete["Monto"], (double)paquete["Puntos"] });
             Assert.Equal(120d, (double)Agregar(cliente, "PP09106", 1)["Puntos"]);
+
+            // PP09101 on its own line and inside the package: stock counts both (2 + 3 units, 5 in stock).
+            var otro = EnTienda("71110011");
+            Agregar(otro, "PP09101", 2);
+            Assert.Equal("OK", (string)Agregar(otro, "PP09106", 1)["Mensaje"]);
+            Assert.StartsWith("Stock insuficiente", (string)Agregar(otro, "PP09101", 3)["Mensaje"]);
         }
 
         [Fact]
@@ -147,6 +158,7 @@ namespace Tests
 
             Assert.StartsWith("No has logrado superar el primer requisito", (string)Agregar(cliente, "PP00704", 1)["Mensaje"]);
             Compra("T911005", "71110004", 2, "PP09101", "91001", 2, 40, 200, "datetime('now', '-2 hours', 'start of month', '-1 month', '+1 day')");
+            Assert.Equal("Solo puede solicitar comprar 1 Seguro MLM de Salud y Vida SN", (string)Agregar(cliente, "PP00704", 3)["Mensaje"]);
             Assert.Equal("OK", (string)Agregar(cliente, "PP00704", 1)["Mensaje"]);
             Assert.Equal("Solo puede solicitar comprar 1 Seguro MLM de Salud y Vida SN", (string)Agregar(cliente, "PP00704", 1)["Mensaje"]);
         }
@@ -168,6 +180,16 @@ namespace Tests
             {
                 Assert.Equal("Ha superado la cantidad máxima de esta promoción", (string)Agregar(cliente, "PP09105", 2)["Mensaje"]);
                 Assert.Equal("OK", (string)Agregar(cliente, "PP09105", 1)["Mensaje"]);
+
+                // Purchase type 01 does not count the units bought before, in the shop and on the product page.
+                var tienda = EnTienda("71110012");
+                Compra("T911012", "71110012", 2, "PP09105", "91005", 1, 0, 10);
+                Sitio.Metodo(tienda, Tienda + "GuardarIDCombos", new { comboS = "TCompra", idComboS = "01", nameComboS = "" });
+                Assert.Equal("OK", (string)Agregar(tienda, "PP09105", 2)["Mensaje"]);
+                var detalle = EnTienda("71110013");
+                Compra("T911013", "71110013", 2, "PP09105", "91005", 1, 0, 10);
+                Sitio.Metodo(detalle, "DetalleProducto.aspx/GuardarIDCombos", new { comboS = "TCompra", idComboS = "01" });
+                Assert.Equal("OK", (string)Sitio.Metodo(detalle, "DetalleProducto.aspx/AgregarProducto", new { codProductoCarrito = "PP09105", cantidadProductos = "2" })["Mensaje"]);
             }
             finally
             {
@@ -234,6 +256,74 @@ namespace Tests
             Assert.Equal(new[] { "OK", "100" }, new[] { (string)agregado["Mensaje"], ((double)agregado["Monto"]).ToString() });
             Assert.Equal("Stock insuficiente en el Establecimiento TIENDA PRUEBA. Actualmente contamos con 5",
                 (string)Sitio.Metodo(cliente, "DetalleProducto.aspx/AgregarProducto", new { codProductoCarrito = "PP09101", cantidadProductos = "9" })["Mensaje"]);
+            // A package whose first part lacks stock and whose last part has no stock control answers the first part's stock.
+            Assert.Equal("Stock insuficiente en el Establecimiento TIENDA PRUEBA. Actualmente contamos con 5",
+                (string)Sitio.Metodo(cliente, "DetalleProducto.aspx/AgregarProducto", new { codProductoCarrito = "PP09107", cantidadProductos = "3" })["Mensaje"]);
+            // Stock counts PP09101 on its own line and inside the package (2 + 2 units, 5 in stock).
+            Assert.Equal("OK", (string)Sitio.Metodo(cliente, "DetalleProducto.aspx/AgregarProducto", new { codProductoCarrito = "PP09101", cantidadProductos = "2" })["Mensaje"]);
+            Assert.Equal("OK", (string)Sitio.Metodo(cliente, "DetalleProducto.aspx/AgregarProducto", new { codProductoCarrito = "PP09107", cantidadProductos = "1" })["Mensaje"]);
+            Assert.StartsWith("Stock insuficiente",
+                (string)Sitio.Metodo(cliente, "DetalleProducto.aspx/AgregarProducto", new { codProductoCarrito = "PP09101", cantidadProductos = "2" })["Mensaje"]);
+        }
+
+        [Fact]
+        public void DatosPedidoSinTipoDeCompraYPostbackConservaElPaquete()
+        {
+            Assert.Equal(HttpStatusCode.OK, Sitio.Cliente().GetAsync("DatosPedidoSN.aspx").Result.StatusCode);
+
+            var cliente = Socio("71110014");
+            string pagina = cliente.GetStringAsync("DatosPedidoSN.aspx").Result;
+            var campos = Regex.Matches(pagina, "<input type=\"hidden\" name=\"([^\"]+)\" id=\"[^\"]+\" value=\"([^\"]*)\"")
+                .Cast<Match>().ToDictionary(m => m.Groups[1].Value, m => WebUtility.HtmlDecode(m.Groups[2].Value));
+            campos["selectTipoCliente"] = "43";
+            string resultado = cliente.PostAsync("DatosPedidoSN.aspx", new FormUrlEncodedContent(campos)).Result.Content.ReadAsStringAsync().Result;
+            Assert.Matches("<option (selected=\"selected\" value=\"43\"|value=\"43\" selected=\"selected\")>", resultado);
+        }
+
+        private static JToken Detalle(HttpClient cliente, string metodo, object parametros)
+        {
+            return Sitio.Metodo(cliente, "DetalleDeCompra.aspx/" + metodo, parametros);
+        }
+
+        [Fact]
+        public void CarritoEliminarAplicaLosTopesAlProductoDeCadaPromocion()
+        {
+            // PP09102 is the first row; 80 points let one unit of the stepped promotion in.
+            var cliente = EnTienda("71110015");
+            foreach (var (codigo, cantidad) in new[] { ("PP09102", 4), ("PP09101", 2), ("PP01307", 1), ("PP09111", 1), ("PP01221", 1) })
+            {
+                Assert.Equal("OK", (string)Agregar(cliente, codigo, cantidad)["Mensaje"]);
+            }
+            Compra("T911015", "71110015", 2, "PP01307", "91307", 3, 0, 15);
+            Compra("T911016", "71110015", 2, "PP09111", "91111", 3, 0, 60);
+            Compra("T911017", "71110015", 2, "PP01221", "91221", 1, 0, 5);
+
+            var kit = Detalle(cliente, "EliminarProducto", new { idProdPais = "PP09101" });
+            Assert.Equal(new[] { "Actualizar", "PP01221", "1" }, new[] { (string)kit["AccionPromocion"], (string)kit["ProductoAccion"], (string)kit["CantidadMaximaAccion"] });
+            var conjunto = Detalle(cliente, "EliminarProducto", new { idProdPais = "PP01221" });
+            Assert.Equal(new[] { "Actualizar", "PP09111", "3" }, new[] { (string)conjunto["AccionPromocion"], (string)conjunto["ProductoAccion"], (string)conjunto["CantidadMaximaAccion"] });
+            // More units recorded than the 40 points allow: the stepped promotion leaves the cart.
+            var escalonada = Detalle(cliente, "EliminarProducto", new { idProdPais = "PP09111" });
+            Assert.Equal(new[] { "Eliminar", "PP01307" }, new[] { (string)escalonada["AccionPromocion"], (string)escalonada["ProductoAccion"] });
+        }
+
+        [Fact]
+        public void CarritoActualizarAplicaLosTopesAlProductoQueCambia()
+        {
+            var cliente = EnTienda("71110017");
+            foreach (var (codigo, cantidad) in new[] { ("PP09102", 1), ("PP09101", 2), ("PP01307", 1), ("PP09111", 1), ("PP01221", 1) })
+            {
+                Assert.Equal("OK", (string)Agregar(cliente, codigo, cantidad)["Mensaje"]);
+            }
+            Compra("T911018", "71110017", 2, "PP01307", "91307", 3, 0, 15);
+            Compra("T911019", "71110017", 2, "PP01221", "91221", 1, 0, 5);
+
+            // A line 11 product in the cart does not cap another product at three; the stepped promotion, over its allowance, is removed.
+            var te = Detalle(cliente, "ActualizarProducto", new { idProdPais = "PP09102", nuevaCantidad = "4", tipCompra = "30", reenviarActualizar = false });
+            Assert.Equal(new[] { "OK", "Eliminar", "PP01307" }, new[] { (string)te["Mensaje"], (string)te["AccionPromocion"], (string)te["ProductoAccion"] });
+            // The aromatherapy kit is limited by its own units bought.
+            Assert.Equal("No cumple con los requisitos para aumentar la promoción", (string)Detalle(cliente, "ActualizarProducto",
+                new { idProdPais = "PP01221", nuevaCantidad = "1", tipCompra = "30", reenviarActualizar = false })["Mensaje"]);
         }
 
         [Fact]
