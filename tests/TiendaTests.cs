@@ -123,6 +123,8 @@ namespace Tests
         {
             var cliente = EnTienda("71110010");
             Assert.StartsWith("Stock insuficiente", (string)Agregar(cliente, "PP09106", 6)["Mensaje"]);
+            // The first part lacks stock, the last has no stock control: the message answers the first part's stock.
+            Assert.Equal("Stock insuficiente en el Establecimiento TIENDA PRUEBA. Actualmente contamos con 5", (string)Agregar(cliente, "PP09107", 3)["Mensaje"]);
             // Four units of PP09102 (line 03, in full) and two of PP09101 (line 02): the points reached at the second part take the
             // line 02 discount to 20%.
             var paquete = Agregar(cliente, "PP09106", 2);

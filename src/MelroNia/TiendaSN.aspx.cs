@@ -1031,7 +1031,10 @@ namespace MelroNia
                         string IDPP = ideProductos.Where(c => c.IdProducto.Trim() == item2.idProductoGeneral.Trim()).Select(c => c.ProductoPais.Trim()).FirstOrDefault();
                         int cantidadAgreg = Convert.ToInt32(cantidadProductos) * item2.cantidadGeneral;
                         estadoCarrilloN = VerificarSiHayStock3(IDPS, cantidadAgreg, IDPP);
-                        cantidadExistente = estadoCarrilloN.Estado == true ? "0" : estadoCarrilloN.CantidadExistente;
+                        if (stocksResp.Stock)
+                        {
+                            cantidadExistente = estadoCarrilloN.Estado == true ? "0" : estadoCarrilloN.CantidadExistente;
+                        }
                         if (estadoCarrilloN.Estado)
                         {
                             stocksResp.Stock = stocksResp.Stock ? true : false;
