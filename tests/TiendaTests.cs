@@ -136,6 +136,8 @@ namespace Tests
             Agregar(otro, "PP09101", 2);
             Assert.Equal("OK", (string)Agregar(otro, "PP09106", 1)["Mensaje"]);
             Assert.StartsWith("Stock insuficiente", (string)Agregar(otro, "PP09101", 3)["Mensaje"]);
+            // Removing the single PP09101 keeps the package's own PP09101 line.
+            Assert.Equal("2", (string)Sitio.Metodo(otro, "DetalleDeCompra.aspx/EliminarProducto", new { idProdPais = "PP09101" })["Mensaje"]);
         }
 
         [Fact]

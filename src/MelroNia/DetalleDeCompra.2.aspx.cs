@@ -84,7 +84,7 @@ namespace MelroNia
             //Eliminando del Session y del carrito::
             if (idPaqueteU == "0") {
                 productosEnCarritoEnPaquete.RemoveAll(x => x.Codigo == idProdPais);
-                productosEnCarrito.RemoveAll(x => x.Codigo == idProdPais);
+                productosEnCarrito.RemoveAll(x => x.Codigo == idProdPais && x.idPaquete == "0");
             } else {
                 // The bundle-detail list is matched on CodigoValidar against the product id, while
                 // the main cart is matched on idPaquete. The two lists use different keys.
