@@ -49,6 +49,12 @@ namespace Tests
             return cliente;
         }
 
+        /// <summary>An anonymous caller and a consultant (type 05, whom the partner pages send away).</summary>
+        private static HttpClient[] Ajenos()
+        {
+            return new[] { Sitio.Cliente(), Socio("red1702", "x") };
+        }
+
         private static string[] Documentos(JToken lista, string campo = "Documento")
         {
             return lista.Select(f => (string)f[campo]).ToArray();
@@ -80,6 +86,12 @@ namespace Tests
             Assert.Equal(new[] { "01", "03", "05" }, Documentos(directos, "TipoCliente"));
             Assert.Equal(12, (double)Sitio.Metodo(socio, "Bonificaciones.aspx/ListarCantidadDirectosXPeriodo", new { IDP = C }).Single()["Retencion"]);
             Assert.Equal(12, (double)Sitio.Metodo(socio, "Bonificaciones.aspx/ListarCantidadDirectosGenerado", new { }).Single()["Retencion"]);
+            // Neither of those the page sends away reads its partners or commissions.
+            foreach (var ajeno in Ajenos().Append(Socio("red1799", "Clave1799")))
+            {
+                Assert.Equal(JTokenType.Null, Sitio.Metodo(ajeno, "Bonificaciones.aspx/ComboSocios", new { }).Type);
+                Assert.Equal(JTokenType.Null, Sitio.Metodo(ajeno, "Bonificaciones.aspx/ListaComisionesXPeriodo", new { IDP = C, Pais = "01" }).Type);
+            }
         }
 
         [Fact]
@@ -90,6 +102,8 @@ namespace Tests
             Assert.Equal(30, (double)Sitio.Metodo(socio, "ComisionesMLM2.aspx/ListaComisionesXPeriodo", new { IDP = C, Pais = "03" }).Single()["AFI1"]);
             Assert.Equal(161, (double)Sitio.Metodo(socio, "ComisionesMLM2.aspx/ListaComisionesExtra", new { })["Total"]);
             Assert.Equal(3, Sitio.Metodo(socio, "ComisionesMLM2.aspx/ListarCantidadDirectos", new { documentoSend = "" }).Count());
+            foreach (var ajeno in Ajenos().Append(Socio("red1799", "Clave1799")))
+                Assert.Equal(JTokenType.Null, Sitio.Metodo(ajeno, "ComisionesMLM2.aspx/ComboSocios", new { }).Type);
         }
 
         [Fact]
@@ -111,6 +125,13 @@ namespace Tests
             Assert.Equal(HttpStatusCode.OK, socio.GetAsync("MapaRed.aspx").Result.StatusCode);
             Assert.Equal("71700000", (string)Sitio.Metodo(socio, "MapaRed.aspx/CapturarDNI", new { }));
             Assert.Equal(P, (long)Sitio.Metodo(socio, "MapaRed.aspx/ListaPeriodos", new { })[0]["idPeriodo"]);
+            // Those the page sends away neither read the network nor recalculate its VQ.
+            foreach (var ajeno in Ajenos())
+            {
+                Assert.Equal(JTokenType.Null, Sitio.Metodo(ajeno, "MapaRed.aspx/ListarEstructura", new { }).Type);
+                Assert.False((bool)Sitio.Metodo(ajeno, "MapaRed.aspx/GenerarVQ", new { }));
+            }
+            Assert.Equal(999.0, Convert.ToDouble(Sitio.Sql($"SELECT VQ FROM PeriodoCliente WHERE numeroDoc = '71700002' AND idPeriodo = {P}")));
             Assert.True((bool)Sitio.Metodo(socio, "MapaRed.aspx/GenerarVQ", new { }));
 
             var red = Sitio.Metodo(socio, "MapaRed.aspx/ListarEstructura", new { });
@@ -153,6 +174,8 @@ namespace Tests
             Assert.Equal(new[] { "71700000", "71700001", "71700002" }, Documentos(comisiones).Take(3));
             Assert.Equal(150.5, (double)comisiones[0]["Comision"]);
             Assert.Equal(5, Sitio.Metodo(centro, "Top10.aspx/ListaTop10ComisionesFiltro", new { IDPPuntos = C }).Count());
+            foreach (var ajeno in Ajenos())
+                Assert.Equal(JTokenType.Null, Sitio.Metodo(ajeno, "Top10.aspx/ListaTop10VQActual", new { }).Type);
         }
 
         [Fact]
@@ -167,6 +190,7 @@ namespace Tests
             Assert.Single(Sitio.Metodo(socio, "ResumenVentas.aspx/Lista_TopInactivos_By_Periodo", new { idp = 0 }));
             var extra = Sitio.Metodo(socio, "ResumenVentas.aspx/Lista_Datos_Extras", new { });
             Assert.Equal(new[] { 4, 3, 1, 4, 155.0 }, new[] { "TotalRed", "Activos", "Inactivos", "Nuevos", "VolumenRed" }.Select(k => (double)extra[k]));
+            Assert.Equal(JTokenType.Null, Sitio.Metodo(Sitio.Cliente(), "ResumenVentas.aspx/Lista_TopVentasActual", new { }).Type);
         }
 
         [Fact]
@@ -179,6 +203,7 @@ namespace Tests
             Assert.Equal(3, Sitio.Metodo(socio, "HistoricoDeTopYVentasPorNivel.aspx/Lista_TopEmperadorHistorico", new { idp = P }).Count());
             Assert.Single(Sitio.Metodo(socio, "HistoricoDeTopYVentasPorNivel.aspx/Lista_TopInactivosHistorico", new { idp = P }));
             Assert.Equal(0, (int)Sitio.Metodo(socio, "HistoricoDeTopYVentasPorNivel.aspx/Lista_Datos_ExtrasHistorico", new { idp = P - 1 })["TotalRed"]);
+            Assert.Equal(JTokenType.Null, Sitio.Metodo(Sitio.Cliente(), "HistoricoDeTopYVentasPorNivel.aspx/Lista_TopVentasHistorico", new { idp = P }).Type);
         }
 
         [Fact]
@@ -189,6 +214,8 @@ namespace Tests
             Assert.Equal("BRONCE", (string)Sitio.Metodo(socio, "PremioSocios.aspx/ListaGanadoresPremio", new { }).Single()["Rango"]);
             Assert.Equal("PLATA", (string)Sitio.Metodo(socio, "PremioSocios.aspx/ListaGanadoresPremioFiltro", new { IDPPuntos = P - 1 }).Single()["Rango"]);
             Assert.Equal("71700003", (string)Sitio.Metodo(socio, "PremioSocios.aspx/ListaSociosCompresion", new { }).Single()["Documento"]);
+            foreach (var ajeno in Ajenos())
+                Assert.Equal(JTokenType.Null, Sitio.Metodo(ajeno, "PremioSocios.aspx/ListaGanadoresPremio", new { }).Type);
         }
 
         [Fact]
@@ -237,6 +264,8 @@ namespace Tests
             Assert.Equal(new[] { "71700001", "71700004" }, Documentos(Sitio.Metodo(socio, "Estad_sticas.aspx/ListaEstadisticaSocio", new { })));
             Assert.Equal("71700002", (string)Sitio.Metodo(socio, "Estad_sticas.aspx/ListaEstadisticaConsultor", new { }).Single()["Documento"]);
             Assert.Equal("71700003", (string)Sitio.Metodo(socio, "Estad_sticas.aspx/ListaEstadisticaCCI", new { }).Single()["Documento"]);
+            foreach (var ajeno in Ajenos())
+                Assert.Equal(JTokenType.Null, Sitio.Metodo(ajeno, "Estad_sticas.aspx/ListaEstadisticaSocio", new { }).Type);
         }
     }
 }

@@ -192,6 +192,9 @@ namespace Tests
             Sitio.Metodo(socio, "CompletarPregistro.aspx/ActualizarDatosPreregistro", new { idCliente = id, upline = "74000321", tipoCliente = "03" });
             var completado = Sitio.Metodo(socio, "GestionMonedero.aspx/ListaNombresClienteByIdCliente", new { idCliente = id }).Single();
             Assert.Equal(new[] { "03", "74000321", "06" }, new[] { "tipoCliente", "upline", "Packete" }.Select(k => (string)completado[k]));
+            // Nor does GestionMonedero show a client to an anonymous caller, or a client outside the partner's own network.
+            Assert.Equal(JTokenType.Null, Sitio.Metodo(Sitio.Cliente(), "GestionMonedero.aspx/ListaNombresClienteByIdCliente", new { idCliente = id }).Type);
+            Assert.Equal(JTokenType.Null, Sitio.Metodo(socio, "GestionMonedero.aspx/ListaNombresClienteByIdCliente", new { idCliente = "300" }).Type);
 
             // A password chosen over six months ago has expired again.
             Sitio.Sql("UPDATE Cliente SET FechaClave = '2020-01-01 00:00:00' WHERE numeroDoc = '74000321'");

@@ -66,8 +66,8 @@ namespace GarveLor
 
         protected void Page_Load(object sender, EventArgs e)
         {
-            // Access checks run only on the first GET. Postbacks and the static WebMethods below
-            // do not repeat them.
+            // Access checks run only on the first GET. Postbacks do not repeat them; the static
+            // WebMethods below ask the same through Autorizado().
             if (!this.Page.IsPostBack)
             {
                 if (!HttpContext.Current.Request.IsAuthenticated)
@@ -124,9 +124,16 @@ namespace GarveLor
 
         }
 
+        /// <summary>What Page_Load asks, for the page methods: Page_Load never runs for them.</summary>
+        private static bool Autorizado()
+        {
+            return Acceso.Excluye("03", "05", "10") && Convert.ToString(HttpContext.Current.Session["NumDocCliente"]).Trim() != "99999999";
+        }
+
         [WebMethod]
         public static List<DatosSocios> ComboSocios()
         {
+            if (!Autorizado()) return null;
             // "0" is passed as the sponsor code, so the list does not depend on the signed-in
             // member.
             List<DatosSocios> _datos = SocioLN.getInstance().ListarUpline("0");//Codigo de Socio sponsor
@@ -145,6 +152,7 @@ namespace GarveLor
         [WebMethod]
         public static List<PeriodoComision> ListaComisionesLinea()
         {
+            if (!Autorizado()) return null;
             List<PeriodoComision> datos = null;
 
             //sCodigo de Socio qque busca sus comisiones
@@ -167,6 +175,7 @@ namespace GarveLor
         [WebMethod]
         public static List<PeriodoComision> ListaComisionesXPeriodo(int IDP, string Pais)
         {
+            if (!Autorizado()) return null;
             List<PeriodoComision> datos = null;
             //El código de socio que busca sus comisiones
             string documentoSend = Convert.ToString(HttpContext.Current.Session["NumDocCliente"]);
@@ -191,6 +200,7 @@ namespace GarveLor
         [WebMethod]
         public static PuntosComisiones.ComisionNuevoPlan GetComisionNuevoPlan(int IDP)
         {
+            if (!Autorizado()) return null;
             PuntosComisiones.ComisionNuevoPlan comisoinesplanNuevo = null;
             //El código de cliente que busca sus comisiones
             string documentoSend = Convert.ToString(HttpContext.Current.Session["IdCliente"]);
@@ -218,6 +228,7 @@ namespace GarveLor
         [WebMethod]
         public static MomentaneoComi ListaComisionesExtra()
         {
+            if (!Autorizado()) return new MomentaneoComi("", "", 0.00, 0.00, 0.00, 0.00, 0.00, 0.00, 0.00, 0.00, 0.00);
             //Para las comisiones EXTRAS
 
             MomentaneoComi datosMomenta = new MomentaneoComi();
@@ -244,6 +255,7 @@ namespace GarveLor
         [WebMethod]
         public static List<DatosSocios> ListarCantidadDirectos(string documentoSend)
         {
+            if (!Autorizado()) return null;
             List<DatosSocios> _lista = null;
 
             //El código de socio que busca sus directos
@@ -266,6 +278,7 @@ namespace GarveLor
         [WebMethod]
         public static List<DatosSocios> ListarCantidadDirectosXPeriodo(int IDP)
         {
+            if (!Autorizado()) return null;
             List<DatosSocios> _lista = null;
 
             //El código de socio que busca sus comisiones
@@ -287,6 +300,7 @@ namespace GarveLor
         [WebMethod]
         public static List<DatosSocios> ListarCantidadDirectosGenerado()
         {
+            if (!Autorizado()) return null;
             List<DatosSocios> _lista = null;
 
             //El código de socio que busca sus comisiones

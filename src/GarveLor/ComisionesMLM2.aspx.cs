@@ -18,7 +18,8 @@ namespace GarveLor
     {
         protected void Page_Load(object sender, EventArgs e)
         {
-            // Checks run only on the first load. Postbacks and the static WebMethods skip them.
+            // Checks run only on the first load. Postbacks skip them; the static WebMethods ask
+            // the same through Autorizado().
             if (!this.Page.IsPostBack)
             {
                 if (!HttpContext.Current.Request.IsAuthenticated)
@@ -71,6 +72,12 @@ namespace GarveLor
                     Response.Redirect("EditarPerfil.aspx");
                 }
             }
+        }
+
+        /// <summary>What Page_Load asks, for the page methods: Page_Load never runs for them.</summary>
+        private static bool Autorizado()
+        {
+            return Acceso.Excluye("03", "05", "10") && Convert.ToString(HttpContext.Current.Session["NumDocCliente"]).Trim() != "99999999";
         }
 
         #region Controles de la Vista Nueva de Comisiones
@@ -210,6 +217,7 @@ namespace GarveLor
         [WebMethod]
         public static List<DatosSocios> ComboSocios()
         {
+            if (!Autorizado()) return null;
             // "0" is the sponsor code, so the list is the same for every member.
             List<DatosSocios> _datos = SocioLN.getInstance().ListarUpline("0");//Codigo de Socio sponsor
             var lista = _datos.Select(item => item);
@@ -227,6 +235,7 @@ namespace GarveLor
         [WebMethod]
         public static List<PeriodoComision> ListaComisionesLinea()
         {
+            if (!Autorizado()) return null;
             List<PeriodoComision> datos = null;
 
             //sCodigo de Socio qque busca sus comisiones
@@ -249,6 +258,7 @@ namespace GarveLor
         [WebMethod]
         public static List<PeriodoComision> ListaComisionesXPeriodo(int IDP, string Pais)
         {
+            if (!Autorizado()) return null;
             List<PeriodoComision> datos = null;
             //El código de socio que busca sus comisiones
             string documentoSend = Convert.ToString(HttpContext.Current.Session["NumDocCliente"]);
@@ -274,6 +284,7 @@ namespace GarveLor
         [WebMethod]
         public static MomentaneoComi ListaComisionesExtra()
         {
+            if (!Autorizado()) return new MomentaneoComi("", "", 0.00, 0.00, 0.00, 0.00, 0.00, 0.00, 0.00, 0.00, 0.00);
             //Para las comisiones EXTRAS
 
             MomentaneoComi datosMomenta = new MomentaneoComi();
@@ -302,6 +313,7 @@ namespace GarveLor
         [WebMethod]
         public static List<DatosSocios> ListarCantidadDirectos(string documentoSend)
         {
+            if (!Autorizado()) return null;
             List<DatosSocios> _lista = null;
 
             //El código de socio que busca sus directos
@@ -324,6 +336,7 @@ namespace GarveLor
         [WebMethod]
         public static List<DatosSocios> ListarCantidadDirectosXPeriodo(int IDP)
         {
+            if (!Autorizado()) return null;
             List<DatosSocios> _lista = null;
 
             //El código de socio que busca sus comisiones
@@ -344,6 +357,7 @@ namespace GarveLor
         [WebMethod]
         public static List<DatosSocios> ListarCantidadDirectosGenerado()
         {
+            if (!Autorizado()) return null;
             List<DatosSocios> _lista = null;
 
             //El código de socio que busca sus comisiones

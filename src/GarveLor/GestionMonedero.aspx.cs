@@ -17,6 +17,7 @@ namespace GarveLor
         [System.Web.Services.WebMethod]
         public static List<Modelos.Cliente> ListaNombresClienteByIdCliente(string idCliente)
         {
+            if (!Acceso.Conectado() || !Acceso.EnLaRed(idCliente)) return null;
             List<Modelos.Cliente> SalidaChi = null;
             try
             {

@@ -34,12 +34,19 @@ namespace GarveLor
                 }                
             }            
         }
+
+        /// <summary>What Page_Load asks, for the page methods: Page_Load never runs for them.</summary>
+        private static bool Autorizado()
+        {
+            return Acceso.Excluye("", "03", "05", "10");
+        }
          
 
         [WebMethod]
 
         public static List<PuntosComisiones> ListaGanadoresPremio()
         {
+            if (!Autorizado()) return null;
             int periodo = Convert.ToInt32(PeriodoLN.getInstance().ListarCodigoPeriodoActivaComision());
             string dni = System.Convert.ToString(System.Web.HttpContext.Current.Session["NumDocCliente"]);
             var L = new List<PuntosComisiones>();
@@ -58,6 +65,7 @@ namespace GarveLor
         [System.Web.Services.WebMethod]
         public static List<PuntosComisiones> ListaSociosCompresion()
         {
+            if (!Autorizado()) return null;
             int periodo = Convert.ToInt32(PeriodoLN.getInstance().ListarCodigoPeriodoActivaComision());
             string dni = System.Convert.ToString(System.Web.HttpContext.Current.Session["NumDocCliente"]);
             var L = new List<PuntosComisiones>();
@@ -75,6 +83,7 @@ namespace GarveLor
         [System.Web.Services.WebMethod]    
         public static List<PuntosComisiones> ListaGanadoresPremioFiltro(int IDPPuntos)
         {          
+            if (!Autorizado()) return null;
            string dni = System.Convert.ToString(System.Web.HttpContext.Current.Session["NumDocCliente"]);
             var L = new List<PuntosComisiones>();
             try

@@ -15,9 +15,16 @@ namespace GarveLor
 
         }
 
+        /// <summary>The page methods read the session partner's own network: they ask that one is signed in.</summary>
+        private static bool Autorizado()
+        {
+            return Acceso.Conectado();
+        }
+
         [WebMethod]
         public static List<TopVentas> Lista_TopVentasActual()
         {
+            if (!Autorizado()) return null;
             string idCliente = Convert.ToString(HttpContext.Current.Session["IdCliente"]);
             int idPeriodo = PuntosNegocios.getInstance().MostrarIdPeriodoPuntosActivo();
             List<TopVentas> _TopVentas;
@@ -28,6 +35,7 @@ namespace GarveLor
         [WebMethod]
         public static List<TopPatrocinio> Lista_TopPatrocinioActual()
         {
+            if (!Autorizado()) return null;
             string idCliente = Convert.ToString(HttpContext.Current.Session["IdCliente"]);
             int idPeriodo = PuntosNegocios.getInstance().MostrarIdPeriodoPuntosActivo();
             List<TopPatrocinio> _TopPatrocinio;
@@ -38,6 +46,7 @@ namespace GarveLor
         [WebMethod]
         public static List<TopEmperador> Lista_TopEmperadorActual()
         {
+            if (!Autorizado()) return null;
             string idCliente = Convert.ToString(HttpContext.Current.Session["IdCliente"]);
             int idPeriodo = PuntosNegocios.getInstance().MostrarIdPeriodoPuntosActivo();
                 List<TopEmperador> _TopEmperador;
@@ -49,6 +58,7 @@ namespace GarveLor
         [WebMethod]
         public static List<TopInactivos> Lista_TopInactivosActual()
         {
+            if (!Autorizado()) return null;
             string idCliente = Convert.ToString(HttpContext.Current.Session["IdCliente"]);
             int idPeriodo = PuntosNegocios.getInstance().MostrarIdPeriodoPuntosActivo();
             List<TopInactivos> _TopInactivos;
@@ -59,6 +69,7 @@ namespace GarveLor
         [WebMethod]
         public static Object Lista_Filtro_Periodos_Inactividad()
         {
+            if (!Autorizado()) return null;
             string idCliente = Convert.ToString(HttpContext.Current.Session["IdCliente"]);
             int idPeriodo = PuntosNegocios.getInstance().MostrarIdPeriodoPuntosActivo();
             List<TopInactivos> _TopInactivos;
@@ -73,6 +84,7 @@ namespace GarveLor
         [WebMethod]
         public static List<TopInactivos> Lista_TopInactivos_By_Periodo(int idp)
         {
+            if (!Autorizado()) return null;
             string idCliente = Convert.ToString(HttpContext.Current.Session["IdCliente"]);
             int idPeriodo = PuntosNegocios.getInstance().MostrarIdPeriodoPuntosActivo();
             List<TopInactivos> _TopInactivos;
@@ -85,6 +97,7 @@ namespace GarveLor
         [WebMethod]
         public static DataExtraResumen Lista_Datos_Extras()
         {
+            if (!Autorizado()) return null;
             string idCliente = Convert.ToString(HttpContext.Current.Session["IdCliente"]);
             int idPeriodo = PuntosNegocios.getInstance().MostrarIdPeriodoPuntosActivo();
             DataExtraResumen _DataExtra;

@@ -57,9 +57,16 @@ namespace GarveLor
             }
         }
 
+        /// <summary>What Page_Load asks, for the page methods: Page_Load never runs for them.</summary>
+        private static bool Autorizado()
+        {
+            return Acceso.Excluye("", "03", "05", "10");
+        }
+
         [WebMethod]
         public static List<PuntosComisiones> ListaTop10VQActual()
         {
+            if (!Autorizado()) return null;
             int puntosPeriodoActual = PuntosNegocios.getInstance().MostrarIdPeriodoPuntosActivo();
 
             string id = Convert.ToString(HttpContext.Current.Session["NumDocCliente"]);
@@ -78,6 +85,7 @@ namespace GarveLor
         [WebMethod]
         public static List<PuntosComisiones> ListaTop10VQFiltro(int IDPPuntos)
         {
+            if (!Autorizado()) return null;
             string id = Convert.ToString(HttpContext.Current.Session["NumDocCliente"]);
 
             List<PuntosComisiones> lista = null;
@@ -94,6 +102,7 @@ namespace GarveLor
         [WebMethod]
         public static List<PuntosComisiones> ListaTop10ComisionesActual()
         {
+            if (!Autorizado()) return null;
             int idPeriodoActual = Convert.ToInt32(PeriodoLN.getInstance().ListarCodigoPeriodoActivaComision());
             string id = Convert.ToString(HttpContext.Current.Session["NumDocCliente"]);
             //comprobar si es distribuidora centro cercano
@@ -118,6 +127,7 @@ namespace GarveLor
         [WebMethod]
         public static List<PuntosComisiones> ListaTop10ComisionesFiltro(int IDPPuntos)
         {
+            if (!Autorizado()) return null;
             string id = Convert.ToString(HttpContext.Current.Session["NumDocCliente"]);
             //comprobar si es distribuidora centro cercano
             List<PuntosComisiones> lista = null;

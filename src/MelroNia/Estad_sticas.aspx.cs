@@ -48,9 +48,16 @@ namespace MelroNia
             //Si esta logeado y tambien las preguntas de seguridad no existen, lo envian para que registre sus respuestas
         }
 
+        /// <summary>What Page_Load asks, for the page methods: Page_Load never runs for them.</summary>
+        private static bool Autorizado()
+        {
+            return GarveLor.Acceso.Excluye("", "03", "05", "10");
+        }
+
         [System.Web.Services.WebMethod]
         public static List<ElementosTreeGrid> ListaEstadisticaSocio()
         {
+            if (!Autorizado()) return null;
             List<ElementosTreeGrid> lista = null;
             string numDoc = Convert.ToString(HttpContext.Current.Session["NumDocCliente"]);
             try
@@ -68,6 +75,7 @@ namespace MelroNia
         [System.Web.Services.WebMethod]
         public static List<ElementosTreeGrid> ListaEstadisticaConsultor()
         {
+            if (!Autorizado()) return null;
             List<ElementosTreeGrid> lista = null;
             string numDoc = Convert.ToString(HttpContext.Current.Session["NumDocCliente"]);
             try
@@ -85,6 +93,7 @@ namespace MelroNia
         [System.Web.Services.WebMethod]
         public static List<ElementosTreeGrid> ListaEstadisticaCCI()
         {
+            if (!Autorizado()) return null;
             List<ElementosTreeGrid> lista = null;
             string numDoc = Convert.ToString(HttpContext.Current.Session["NumDocCliente"]);
             try

@@ -37,9 +37,16 @@ namespace MelroNia
             }
         }
 
+        /// <summary>What Page_Load asks, for the page methods: Page_Load never runs for them.</summary>
+        private static bool Autorizado()
+        {
+            return GarveLor.Acceso.Excluye("03", "05", "10");
+        }
+
         [WebMethod]
         public static List<ElementosTreeGrid> ListarEstructura()
         {
+            if (!Autorizado()) return null;
             string sDocCli = Convert.ToString(HttpContext.Current.Session["NumDocCliente"]);
             List<ElementosTreeGrid> ListaEstructura = null;
             try
@@ -57,6 +64,7 @@ namespace MelroNia
         [WebMethod]
         public static List<ElementosTreeGrid> ListarEstructurabyPeriodo(int IDP)
         {
+            if (!Autorizado()) return null;
             string sDocCli = Convert.ToString(HttpContext.Current.Session["NumDocCliente"]);
             List<ElementosTreeGrid> ListaEstructura = null;
             try
@@ -73,6 +81,7 @@ namespace MelroNia
         [WebMethod]
         public static string CapturarDNI()
         {
+            if (!Autorizado()) return "";
             string sDocCli = "";
             try
             {
@@ -88,6 +97,7 @@ namespace MelroNia
         [WebMethod]
         public static bool GenerarVQ()
         {
+            if (!Autorizado()) return false;
             string sDocCli = Convert.ToString(HttpContext.Current.Session["NumDocCliente"]);
             List<Cliente> ListaRedAfi = ClienteLN.getInstance().ListarClienteRedVQ(sDocCli);
             List<PuntosComisiones> Directos = new List<PuntosComisiones>();
