@@ -32,6 +32,8 @@ namespace Tests
         {
             Sitio.CDR("70005001"); Sitio.CDR("70005002");
             var admin = Pagina("admin1", "GestionSerieCDR.aspx");
+            Assert.False((bool)Ajeno("GestionSerieCDR.aspx/InicioSerieCDR", new { }));
+            Assert.Equal(0L, Sitio.Sql("SELECT COUNT(*) FROM SerieCDR WHERE DNICDR LIKE '7000500%'"));
             Assert.True((bool)Sitio.Metodo(admin, "GestionSerieCDR.aspx/InicioSerieCDR", new { }));
             var series = Sitio.Metodo(admin, "GestionSerieCDR.aspx/ListaSerieCDR", new { }).Where(s => ((string)s["DNICDR"]).StartsWith("7000500")).ToList();
             Assert.Equal(new[] { "70005001", "70005002" }, series.Select(s => (string)s["DNICDR"]).OrderBy(d => d));
@@ -43,6 +45,11 @@ namespace Tests
             var lista = Sitio.Metodo(admin, "GestionSerieCDR.aspx/ListaSerieCDR", new { });
             Assert.Equal("B001", (string)lista.Single(s => (string)s["DNICDR"] == "70005001")["Serie"]);
             Assert.Equal("B002", (string)lista.Single(s => (int)s["IdSerie"] == (int)series[1]["IdSerie"])["Serie"]);
+
+            Assert.False((bool)Ajeno("GestionSerieCDR.aspx/RegistrarSerieDR", new { dniCDRSend = "70005002", serieSend = "X001" }));
+            Assert.False((bool)Ajeno("GestionSerieCDR.aspx/ActualizarSerieCDR", new { idSerieSend = (int)series[1]["IdSerie"], serieSend = "X002" }, "admin2"));
+            Assert.Equal(JTokenType.Null, Ajeno("GestionSerieCDR.aspx/ListaSerieCDR", new { }).Type);
+            Assert.Equal(0L, Sitio.Sql("SELECT COUNT(*) FROM SerieCDR WHERE Serie LIKE 'X00%'"));
         }
 
         [Fact]

@@ -65,6 +65,17 @@ namespace Tests
             Assert.True((bool)Sitio.Metodo(admin, "GestionarPremios.aspx/ActualizarPremiosPDF", new { nombreS = "Viaje a Cusco", vigenciaS = "31/12/2027", archivoS = nombre, idS = id, paisS = "01" }));
             Assert.Equal("Viaje a Cusco", (string)Sitio.Metodo(admin, "GestionarPremios.aspx/ListarPremiosPDF", new { }).Single(p => (int)p["Id"] == id)["Nombre"]);
 
+            // someone whom Page_Load sends away registers, updates, deletes and lists nothing
+            foreach (var ajeno in new[] { Sitio.Cliente(), Sitio.Administrador("admin2") })
+            {
+                Assert.False((bool)Sitio.Metodo(ajeno, "GestionarPremios.aspx/RegistroPremiosPDF", new { nombreS = "Otro", vigenciaS = "31/12/2027", archivoS = nombre, paisS = "01" }));
+                Assert.False((bool)Sitio.Metodo(ajeno, "GestionarPremios.aspx/ActualizarPremiosPDF", new { nombreS = "Otro", vigenciaS = "31/12/2027", archivoS = nombre, idS = id, paisS = "01" }));
+                Assert.False((bool)Sitio.Metodo(ajeno, "GestionarPremios.aspx/EliminarArchivo", new { archivo = nombre }));
+                Assert.Equal(JTokenType.Null, Sitio.Metodo(ajeno, "GestionarPremios.aspx/ListarPremiosPDF", new { }).Type);
+            }
+            Assert.True(File.Exists(EnSitio("premios", nombre)));
+            Assert.Equal("Viaje a Cusco", (string)Sitio.Metodo(admin, "GestionarPremios.aspx/ListarPremiosPDF", new { }).Single(p => (string)p["Archivo"] == nombre)["Nombre"]);
+
             Assert.True((bool)Sitio.Metodo(admin, "GestionarPremios.aspx/EliminarArchivo", new { archivo = nombre }));
             Assert.False(File.Exists(EnSitio("premios", nombre)));
             Assert.False((bool)Sitio.Metodo(admin, "GestionarPremios.aspx/EliminarArchivo", new { archivo = nombre }));
@@ -81,6 +92,16 @@ namespace Tests
             Assert.True((bool)Sitio.Metodo(admin, "GestionarPromociones.aspx/ActualizarPromocionPDF", new { nombreS = "3x2", vigenciaS = "31/07/2027", archivoS = nombre, idS = id, paisS = "02" }));
             var promo = Sitio.Metodo(admin, "GestionarPromociones.aspx/ListarPromocionesPDF", new { }).Single(p => (int)p["Id"] == id);
             Assert.Equal("3x2 31/07/2027", promo["Nombre"] + " " + promo["Vigencia"]);
+
+            foreach (var ajeno in new[] { Sitio.Cliente(), Sitio.Administrador("admin2") })
+            {
+                Assert.False((bool)Sitio.Metodo(ajeno, "GestionarPromociones.aspx/RegistroPromocionPDF", new { nombreS = "Otra", vigenciaS = "30/06/2027", archivoS = nombre, paisS = "02" }));
+                Assert.False((bool)Sitio.Metodo(ajeno, "GestionarPromociones.aspx/ActualizarPromocionPDF", new { nombreS = "Otra", vigenciaS = "30/06/2027", archivoS = nombre, idS = id, paisS = "02" }));
+                Assert.False((bool)Sitio.Metodo(ajeno, "GestionarPromociones.aspx/EliminarArchivo", new { archivo = nombre }));
+                Assert.Equal(JTokenType.Null, Sitio.Metodo(ajeno, "GestionarPromociones.aspx/ListarPromocionesPDF", new { }).Type);
+            }
+            Assert.True(File.Exists(EnSitio("promociones", nombre)));
+            Assert.Equal("3x2", (string)Sitio.Metodo(admin, "GestionarPromociones.aspx/ListarPromocionesPDF", new { }).Single(p => (string)p["Archivo"] == nombre)["Nombre"]);
 
             // a name that climbs out of ~/promociones/ deletes nothing
             File.WriteAllText(EnSitio("", "fuera.pdf"), "x");

@@ -73,6 +73,15 @@ namespace Tests
             Assert.Equal(new[] { 7, 3 }, new[] { a, b }.Select(p => Cantidad(admin, "70009001", p)));
             Assert.True((bool)Sitio.Metodo(admin, Stock + "ActualizarStock", new { prueba = new[] { Fila(a, 12), new { codigo = "T9002", cantidad = (string)null, idProductoPais = b } }, CDR = "70009001" }));
             Assert.Equal(new[] { 12, 3 }, new[] { a, b }.Select(p => Cantidad(admin, "70009001", p)));
+
+            foreach (var ajeno in new[] { Sitio.Cliente(), Sitio.Administrador("admin2") })
+            {
+                Assert.False((bool)Sitio.Metodo(ajeno, Stock + "RegistrarStock", new { prueba = new[] { Fila(b, 40) }, CDR = "70009001" }));
+                Assert.False((bool)Sitio.Metodo(ajeno, Stock + "ActualizarStock", new { prueba = new[] { Fila(a, 90) }, CDR = "70009001" }));
+                foreach (var (metodo, parametros) in new (string, object)[] { ("ListarCDRStock", new { }), ("ListarProductosxStock", new { dniCDR = "70009001" }), ("RellenarStockPS", new { cdrPS = "TIENDA70009001" }) })
+                    Assert.Equal(JTokenType.Null, Sitio.Metodo(ajeno, Stock + metodo, parametros).Type);
+            }
+            Assert.Equal(new[] { 12, 3 }, new[] { a, b }.Select(p => Cantidad(admin, "70009001", p)));
             Assert.Equal(1L, Sitio.Sql("SELECT COUNT(*) FROM Modificaciones WHERE Accion = 'Actualizar Stock' AND Detalle = 'CDR: 70009001'"));
         }
 

@@ -32,9 +32,16 @@ namespace GarveLor
             }
         }
 
+        /// <summary>What Page_Load asks, for the page methods: Page_Load never runs for them.</summary>
+        private static bool Autorizado()
+        {
+            return Acceso.Admite("10", "10000001", "10000002", "10000003");
+        }
+
         [System.Web.Services.WebMethod]
         public static List<SerieCDR> ListaSerieCDR()
         {
+            if (!Autorizado()) return null;
             List<SerieCDR> ListaCompras = CdrLN.getInstance().ListaSerieCDR();
 
             var query = from item in ListaCompras
@@ -46,6 +53,7 @@ namespace GarveLor
         [System.Web.Services.WebMethod]
         public static bool RegistrarSerieDR(string dniCDRSend, string serieSend)
         {
+            if (!Autorizado()) return false;
             try
             {
                 bool response = CdrLN.getInstance().RegistroSeriePuntoVenta(dniCDRSend, serieSend.Trim());
@@ -61,6 +69,7 @@ namespace GarveLor
         [System.Web.Services.WebMethod]
         public static bool ActualizarSerieCDR(int idSerieSend, string serieSend)
         {
+            if (!Autorizado()) return false;
             try
             {
                 bool response = CdrLN.getInstance().ActualizarSeriePuntoVenta(idSerieSend, serieSend.Trim());
@@ -76,6 +85,7 @@ namespace GarveLor
         [System.Web.Services.WebMethod]
         public static bool InicioSerieCDR()
         {
+            if (!Autorizado()) return false;
             bool response;
 
             try

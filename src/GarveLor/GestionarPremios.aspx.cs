@@ -38,9 +38,16 @@ namespace GarveLor
             }
         }
 
+        /// <summary>What Page_Load asks, for the page methods: Page_Load never runs for them.</summary>
+        private static bool Autorizado()
+        {
+            return Acceso.Admite("10", "10000001", "10000002");
+        }
+
         [WebMethod]
         public static List<Modelos.ArchivosPDF> ListarPremiosPDF()
         {
+            if (!Autorizado()) return null;
             List<Modelos.ArchivosPDF> Titulo = Negocios.ArchivosLN.getInstance().ListarPremiosPDF();
             var lis = Titulo.Select(item => item);
 
@@ -51,6 +58,7 @@ namespace GarveLor
         [WebMethod]
         public static bool RegistroPremiosPDF(string nombreS, string vigenciaS, string archivoS, string paisS)
         {
+            if (!Autorizado()) return false;
             try
             {               
                 Negocios.ArchivosLN.getInstance().RegistroPremioPDF(nombreS, vigenciaS, archivoS, paisS);
@@ -65,6 +73,7 @@ namespace GarveLor
         [WebMethod]
         public static bool EliminarArchivo(String archivo)
         {
+            if (!Autorizado()) return false;
             String path = RutaDentroDeCarpeta("~/premios/", archivo);
             if (path != null && System.IO.File.Exists(path))
             {
@@ -85,6 +94,7 @@ namespace GarveLor
         [WebMethod]
         public static bool ActualizarPremiosPDF(string nombreS, string vigenciaS, string archivoS, int idS, string paisS)
         {
+            if (!Autorizado()) return false;
             try
             {
                 Negocios.ArchivosLN.getInstance().ActualizarPremioPDF(nombreS, vigenciaS, archivoS, idS, paisS);

@@ -51,9 +51,16 @@ namespace GarveLor
             }
         }
 
+        /// <summary>What Page_Load asks, for the page methods: Page_Load never runs for them.</summary>
+        private static bool Autorizado()
+        {
+            return Acceso.Admite("10", "10000001", "10000002");
+        }
+
         [WebMethod]
         public static List<Modelos.ArchivosPDF> ListarPromocionesPDF()
         {
+            if (!Autorizado()) return null;
             List<Modelos.ArchivosPDF> Titulo = Negocios.ArchivosLN.getInstance().ListarPromocionesPDF();
             var lis = Titulo.Select(item => item);
 
@@ -64,6 +71,7 @@ namespace GarveLor
         [WebMethod]
         public static bool RegistroPromocionPDF(string nombreS, string vigenciaS, string archivoS, string paisS)
         {
+            if (!Autorizado()) return false;
             try
             {               
                 Negocios.ArchivosLN.getInstance().RegistroPromocionPDF(nombreS, vigenciaS, archivoS, paisS);
@@ -78,6 +86,7 @@ namespace GarveLor
         [WebMethod]
         public static bool EliminarArchivo(String archivo)
         {
+            if (!Autorizado()) return false;
             String path = RutaDentroDeCarpeta("~/promociones/", archivo);
             if (path != null && System.IO.File.Exists(path))
             {
@@ -98,6 +107,7 @@ namespace GarveLor
         [WebMethod]
         public static bool ActualizarPromocionPDF(string nombreS, string vigenciaS, string archivoS, int idS, string paisS)
         {
+            if (!Autorizado()) return false;
             try
             {
                 Negocios.ArchivosLN.getInstance().ActualizarPromocionPDF(nombreS, vigenciaS, archivoS, idS, paisS);

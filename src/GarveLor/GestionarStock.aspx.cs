@@ -45,6 +45,12 @@ namespace GarveLor
             }
         }
 
+        /// <summary>What Page_Load asks, for the page methods: Page_Load never runs for them.</summary>
+        private static bool Autorizado()
+        {
+            return Acceso.Admite("10", "10000001", "10000002", "10000003", "10000004", "10000005", "10000006");
+        }
+
         private void WriteContent(HttpWebRequest request, string body)
         {
             Encoding encoding = Encoding.UTF8;
@@ -79,6 +85,7 @@ namespace GarveLor
         [System.Web.Services.WebMethod]
         public static List<ProductosCantidad> RellenarStockPS(string cdrPS)
         {
+            if (!Autorizado()) return null;
             var results = new List<ProductosCantidad>();
 
             string URL1 = System.Configuration.ConfigurationManager.AppSettings["UrlPedidos"];
@@ -120,6 +127,7 @@ namespace GarveLor
         [System.Web.Services.WebMethod]
         public static List<StockCDR> ListarCDRStock()
         {
+            if (!Autorizado()) return null;
             List<StockCDR> ListaProductos = null;
             try
             {
@@ -151,6 +159,7 @@ namespace GarveLor
         [System.Web.Services.WebMethod]
         public static List<StockCDR> ListarProductosxStock(string dniCDR)
         {
+            if (!Autorizado()) return null;
             List<StockCDR> ListaProductosPais = null;
             try
             {
@@ -167,6 +176,7 @@ namespace GarveLor
         [System.Web.Services.WebMethod]
         public static bool RegistrarStock(List<StockProductosRegistro> prueba, string CDR)
         {
+            if (!Autorizado()) return false;
             StockCDR stock;
 
             bool reponse;
@@ -200,6 +210,7 @@ namespace GarveLor
         [System.Web.Services.WebMethod]
         public static bool ActualizarStock(List<StockProductosRegistro> prueba, string CDR)
         {
+            if (!Autorizado()) return false;
             StockCDR stock;
 
             bool reponse;
