@@ -78,7 +78,7 @@ namespace Tests
             {
                 Assert.False((bool)Sitio.Metodo(ajeno, Stock + "RegistrarStock", new { prueba = new[] { Fila(b, 40) }, CDR = "70009001" }));
                 Assert.False((bool)Sitio.Metodo(ajeno, Stock + "ActualizarStock", new { prueba = new[] { Fila(a, 90) }, CDR = "70009001" }));
-                foreach (var (metodo, parametros) in new (string, object)[] { ("ListarCDRStock", new { }), ("ListarProductosxStock", new { dniCDR = "70009001" }), ("RellenarStockPS", new { cdrPS = "TIENDA70009001" }) })
+                foreach (var (metodo, parametros) in new (string, object)[] { ("ListarCDRStock", new { }), ("ListadoCDRCombo", new { }), ("ListarProductosxStock", new { dniCDR = "70009001" }), ("RellenarStockPS", new { cdrPS = "TIENDA70009001" }) })
                     Assert.Equal(JTokenType.Null, Sitio.Metodo(ajeno, Stock + metodo, parametros).Type);
             }
             Assert.Equal(new[] { 12, 3 }, new[] { a, b }.Select(p => Cantidad(admin, "70009001", p)));

@@ -116,6 +116,7 @@ namespace GarveLor
         [System.Web.Services.WebMethod]
         public static List<StockCDR> ListadoCDRCombo()
         {
+            if (!Autorizado()) return null;
             List<StockCDR> ListaCDR = StockLN.getInstance().ListarCDR();
 
             var query = from item in ListaCDR
