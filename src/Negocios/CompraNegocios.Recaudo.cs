@@ -175,10 +175,11 @@ namespace Negocios
             Estado(ticket, 2);
         }
 
-        // The order web service gave no order number: a PagoEfectivo or Tupay purchase goes back to its queue (a bank's stays in its own).
+        // The order web service gave no order number: a PagoEfectivo or Tupay purchase goes back to its queue (a bank's stays in its own);
+        // one whose order was already sent keeps its state.
         public bool ReestablecerEstadoPagoEfectivo(string ticket)
         {
-            return Ejecutar("UPDATE Compra SET Estado = 1 WHERE Ticket = @ticket AND TipoPago <> '01'", new { ticket }) > 0;
+            return Ejecutar("UPDATE Compra SET Estado = 1 WHERE Ticket = @ticket AND TipoPago <> '01' AND IFNULL(IdopPeruShop, '') = ''", new { ticket }) > 0;
         }
 
         public void ActualizarFecha_Envio_PS(string ticket, DateTime fecha)
