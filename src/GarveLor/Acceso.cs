@@ -31,6 +31,13 @@ namespace GarveLor
             return Conectado() && !tipos.Contains(Convert.ToString(HttpContext.Current.Session["TipoCliente"]));
         }
 
+        /// <summary>Signed in as a CDR (type 07) and idPedido one of its own orders.</summary>
+        public static bool PedidoPropio(int idPedido)
+        {
+            return Admite("07") && StockLN.getInstance().ListarSolicitudesGeneradas(Convert.ToString(HttpContext.Current.Session["NumDocCliente"]).Trim())
+                .Exists(s => s.IdSolicitud == idPedido);
+        }
+
         /// <summary>A partner of the session partner's sponsorship network: the session partner is up its chain of sponsors.</summary>
         public static bool EnLaRed(string idCliente)
         {

@@ -54,8 +54,7 @@ namespace GarveLor
         {
             try
             {
-                string documento = Convert.ToString(System.Web.HttpContext.Current.Session["NumDocCliente"]);
-                if (!Acceso.Admite("07") || !StockLN.getInstance().ListarSolicitudesGeneradas(documento.Trim()).Exists(s => s.IdSolicitud == idPedido)) return false;
+                if (!Acceso.PedidoPropio(idPedido)) return false;
                 ArchivosLN.getInstance().RegistroVoucher(idPedido, archivoS);
                 return true;
             }

@@ -706,7 +706,7 @@ namespace GarveLor
             List<StockCDR> lstPedido = null;
             try
             {
-                if (!Autorizado() || !StockLN.getInstance().ListarSolicitudesGeneradas(Convert.ToString(HttpContext.Current.Session["NumDocCliente"]).Trim()).Any(s => s.IdSolicitud == idSol)) return null;
+                if (!Acceso.PedidoPropio(idSol)) return null;
                 lstPedido = StockLN.getInstance().ListarProductosxSolicitud(idSol);//Lista de Los productos que están dentro del Pedido
             }
             catch (Exception)
