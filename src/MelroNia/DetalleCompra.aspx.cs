@@ -337,7 +337,7 @@ namespace MelroNia
                 if (CompraHecha == null)
                 {
                     // The purchase was not saved: the units taken above go back to the stock.
-                    foreach (ProductoCarrito dtsProducto in CarritoProducto) DescontarStockProducto(cTienda, dtsProducto.IdProdPeruShop, -dtsProducto.cantidadPeruShop, dtsProducto.Codigo);
+                    DevolverStock(cTienda, CarritoProducto);
                     return new Modelos.ProductoV2.RetornarDatosCarrito()
                     {
                         Mensaje = "Ocurrió un error inesperado, porfavor actualice la página y vuelva a dar click en Comprar"

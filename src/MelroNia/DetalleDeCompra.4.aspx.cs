@@ -278,6 +278,12 @@ namespace MelroNia
             bool estado = StockLN.getInstance().DescontarStock(dniCDR, idProPais, cantidad);
         }
 
+        /// <summary>The units of a cart whose purchase was not saved go back to the store's stock.</summary>
+        private static void DevolverStock(string cdr, List<ProductoCarrito> carrito)
+        {
+            foreach (ProductoCarrito item in carrito) DescontarStockProducto(cdr, item.IdProdPeruShop, -item.cantidadPeruShop, item.Codigo);
+        }
+
         private static ProductoV2.AgregarCarrito VerificarSiHayStock2(string IDPS, int cantidad, string idProdPais)
         {
             List<StockCDR> listaCDRStock = StockLN.getInstance().ListarCDRStock();

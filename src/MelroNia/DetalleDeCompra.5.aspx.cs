@@ -434,7 +434,7 @@ namespace MelroNia
                     else
                     {
                         // No purchase of the partner was saved: the units taken above go back to the stock.
-                        foreach (var item in carritoGuardado) DescontarStockProducto(cTienda, item.IdProdPeruShop, -item.cantidadPeruShop, item.Codigo);
+                        DevolverStock(cTienda, carritoGuardado);
                         info = new RetornarDatosCarrito
                         {
                             Mensaje = "Ocurrió un error inesperado, porfavor vuelva a dar click en Comprar"
@@ -445,7 +445,7 @@ namespace MelroNia
                 else
                 {
                     // The purchase was not saved: the units taken above go back to the stock.
-                    foreach (var item in carritoGuardado) DescontarStockProducto(cTienda, item.IdProdPeruShop, -item.cantidadPeruShop, item.Codigo);
+                    DevolverStock(cTienda, carritoGuardado);
                     info = new RetornarDatosCarrito
                     {
                         Mensaje = "Ocurrió un error inesperado, porfavor actualice la página y vuelva a dar click en Comprar"

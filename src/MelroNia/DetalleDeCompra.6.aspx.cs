@@ -246,7 +246,7 @@ namespace MelroNia
                     if (ResultadoCompra == "" || ResultadoCompra == null)
                     {
                         // The purchase was not saved: the units taken above go back to the stock, and the new partner goes.
-                        foreach (ProductoCarrito item in oCarrito) DescontarStockProducto(cTienda, item.IdProdPeruShop, -item.cantidadPeruShop, item.Codigo);
+                        DevolverStock(cTienda, oCarrito);
                         ClienteLN.getInstance().Eliminarcliente_DPE(oAfiliacion.IdCliente);
                         return new RetornarDatosCarrito()
                         {
@@ -620,7 +620,7 @@ namespace MelroNia
                     }
 
                     // No purchase of the new partner was saved: the units taken above go back to the stock.
-                    foreach (ProductoCarrito item in oCarrito) DescontarStockProducto(cTienda, item.IdProdPeruShop, -item.cantidadPeruShop, item.Codigo);
+                    DevolverStock(cTienda, oCarrito);
                     ClienteLN.getInstance().Eliminarcliente_DPE(oAfiliacion.IdCliente);
                     rD = new RetornarDatosCarrito()
                     {
