@@ -9,9 +9,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Security.Cryptography;
-using System.Text;
-using System.Threading;
 using System.Web.Script.Serialization;
 
 namespace Servicios
@@ -75,41 +72,14 @@ namespace Servicios
                     var pago = string.IsNullOrEmpty(cuerpo) ? new Dictionary<string, object>() : json.Deserialize<Dictionary<string, object>>(cuerpo);
                     if (pago.ContainsKey("url"))
                     {
-                        NotificarFirmado((string)pago["url"], new { eventType = "cip.paid", operationNumber = (numero + 100000).ToString(), data = new { cip = numero.ToString(), currency = cip["currency"],
-                            amount = cip["amount"], transactionCode = cip["transactionCode"], paymentDate = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") } });
+                        Notificar((string)pago["url"], new { eventType = "cip.paid", operationNumber = (numero + 100000).ToString(), data = new { cip = numero.ToString(), currency = cip["currency"],
+                            amount = cip["amount"], transactionCode = cip["transactionCode"], paymentDate = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") } }, ClaveSecreta);
                     }
                 }
                 return json.Serialize(cips[numero]);
             }
             estado = 404;
             return json.Serialize(new { code = "404", message = "No existe: " + ruta });
-        }
-
-        /// <summary>Posts the notification as PagoEfectivo does, its body signed in PE-Signature, once the request that caused
-        /// it is answered; what the shop answered is kept in notificaciones.txt.</summary>
-        private void NotificarFirmado(string destino, object aviso)
-        {
-            string cuerpo = json.Serialize(aviso), firma;
-            using (var hmac = new HMACSHA256(Encoding.UTF8.GetBytes(ClaveSecreta)))
-                firma = BitConverter.ToString(hmac.ComputeHash(Encoding.UTF8.GetBytes(cuerpo))).Replace("-", "").ToLowerInvariant();
-            new Thread(() =>
-            {
-                string respuesta;
-                try
-                {
-                    using (var cliente = new WebClient { Encoding = Encoding.UTF8 })
-                    {
-                        cliente.Headers[HttpRequestHeader.ContentType] = "application/json";
-                        cliente.Headers["PE-Signature"] = firma;
-                        respuesta = cliente.UploadString(destino, cuerpo);
-                    }
-                }
-                catch (WebException ex)
-                {
-                    respuesta = ex.Message;
-                }
-                lock (this) File.AppendAllText(Path.Combine(carpeta, "notificaciones.txt"), destino + " " + respuesta + "\n");
-            }) { IsBackground = true }.Start();
         }
 
         private string Error(ref int estado, int codigo, List<string> campos)

@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Security.Cryptography;
 using System.Text;
 using System.Threading;
 
@@ -70,21 +71,26 @@ namespace Servicios
         }
 
         /// <summary>Posts a notification (JSON) to the shop, as a payment service does, once the request that caused it is
-        /// answered (the shop may call back); what the shop answered is kept in notificaciones.txt.</summary>
-        protected void Notificar(string url, object aviso)
+        /// answered (the shop may call back); with a key, the body is signed in the header PE-Signature (HMAC-SHA256, hex).
+        /// What the shop answered is kept in notificaciones.txt.</summary>
+        protected void Notificar(string url, object aviso, string clave = null)
         {
-            new Thread(() => Avisar(url, aviso)) { IsBackground = true }.Start();
+            new Thread(() => Avisar(url, aviso, clave)) { IsBackground = true }.Start();
         }
 
-        private void Avisar(string url, object aviso)
+        private void Avisar(string url, object aviso, string clave)
         {
             string respuesta;
             try
             {
                 using (var cliente = new WebClient { Encoding = Encoding.UTF8 })
                 {
+                    string cuerpo = new System.Web.Script.Serialization.JavaScriptSerializer().Serialize(aviso);
                     cliente.Headers[HttpRequestHeader.ContentType] = "application/json";
-                    respuesta = cliente.UploadString(url, new System.Web.Script.Serialization.JavaScriptSerializer().Serialize(aviso));
+                    if (clave != null)
+                        using (var hmac = new HMACSHA256(Encoding.UTF8.GetBytes(clave)))
+                            cliente.Headers["PE-Signature"] = BitConverter.ToString(hmac.ComputeHash(Encoding.UTF8.GetBytes(cuerpo))).Replace("-", "").ToLowerInvariant();
+                    respuesta = cliente.UploadString(url, cuerpo);
                 }
             }
             catch (WebException ex)
