@@ -12,6 +12,9 @@ namespace MelroNia
 {
     public partial class DetalleDeCompra : System.Web.UI.Page
     {
+        /// <summary>The codes limited to one unit under promotion 114 (the aromatherapy kits).</summary>
+        private static readonly string[] CodigosPromocion114 = { "PP01221", "PP01222", "PP01223", "PP01224", "PP01225", "PP01226", "PP01227", "PP01228", "PP01229" };
+
         [WebMethod]
         public static RetornarDatosCarrito EliminarProducto(string idProdPais)
         {
@@ -482,7 +485,7 @@ namespace MelroNia
                 || productosEnCarrito.Select(x => x.Codigo).Contains("PP01227") || productosEnCarrito.Select(x => x.Codigo).Contains("PP01228")
                 || productosEnCarrito.Select(x => x.Codigo).Contains("PP01229"))
             {
-                var ProductoxPais_Promo = productosEnCarrito.Select(x => x.Codigo).FirstOrDefault(c => new[] { "PP01221", "PP01222", "PP01223", "PP01224", "PP01225", "PP01226", "PP01227", "PP01228", "PP01229" }.Contains(c));
+                var ProductoxPais_Promo = productosEnCarrito.Select(x => x.Codigo).FirstOrDefault(c => CodigosPromocion114.Contains(c));
                 var idpromocion = 114;
               
                 var unidadesDisponiblesBD = CompraNegocios.getInstance().UnidadesProductoPromoBD2(id, ProductoxPais_Promo, idpromocion);

@@ -1123,7 +1123,7 @@ namespace MelroNia
 
             {
                 {
-                    string productoxpais_promo = listProdCarritoSession.Select(x => x.Codigo).FirstOrDefault(c => new[] { "PP01221", "PP01222", "PP01223", "PP01224", "PP01225", "PP01226", "PP01227", "PP01228", "PP01229" }.Contains(c));
+                    string productoxpais_promo = listProdCarritoSession.Select(x => x.Codigo).FirstOrDefault(c => CodigosPromocion114.Contains(c));
 
                     int idtipCompra = 114;
                     int cantidadUnidadesPromo = CompraNegocios.getInstance().UnidadesProductoPromoBD2(idCliente, productoxpais_promo, idtipCompra);
