@@ -39,7 +39,7 @@ namespace GarveLor
             }
         }
 
-        // What Page_Load admits, for the page methods.
+        /// <summary>What Page_Load asks, for the page methods: Page_Load never runs for them.</summary>
         private static bool Autorizado()
         {
             return Acceso.Admite("10", "10000001", "10000002", "10000003", "10000004", "10000005", "10000006");

@@ -39,7 +39,7 @@ namespace GarveLor
             { Response.Redirect("Principal.aspx"); }
         }
 
-        // What Page_Load asks, for the page methods (Page_Load never runs for them).
+        /// <summary>What Page_Load asks, for the page methods: Page_Load never runs for them.</summary>
         private static bool Autorizado()
         {
             return Acceso.Admite("10", "10000001", "10000002");

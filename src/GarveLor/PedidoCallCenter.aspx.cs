@@ -43,7 +43,7 @@ namespace GarveLor
             }
         }
 
-        // What Page_Load asks, for the page methods (Page_Load never runs for them).
+        /// <summary>What Page_Load asks, for the page methods: Page_Load never runs for them.</summary>
         private static bool Autorizado()
         {
             return Acceso.Admite("10", "00000001", "000000002");

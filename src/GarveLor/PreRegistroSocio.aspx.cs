@@ -100,7 +100,7 @@ namespace GarveLor
             CboUpLine.Items.Insert(0, new System.Web.UI.WebControls.ListItem("Seleccione", "0"));
         }
 
-        // What Page_Load admits, for the page methods.
+        /// <summary>What Page_Load asks, for the page methods: Page_Load never runs for them.</summary>
         private static bool Autorizado()
         {
             return Acceso.Excluye("03", "05", "10");

@@ -26,7 +26,7 @@ namespace GarveLor
             }
         }
 
-        // Lo que pide Page_Load, para los métodos de página (Page_Load no corre para ellos).
+        /// <summary>What Page_Load asks, for the page methods: Page_Load never runs for them.</summary>
         private static bool Autorizado()
         {
             return Acceso.Admite("10", "40000001", "700000002", "00000003");

@@ -35,7 +35,7 @@ namespace GarveLor
             }
         }
 
-        // Lo que pide Page_Load, para los métodos de página (Page_Load no corre para ellos).
+        /// <summary>What Page_Load asks, for the page methods: Page_Load never runs for them.</summary>
         private static bool Autorizado()
         {
             return Acceso.Admite("10", "10000001", "100000002", "10000003");

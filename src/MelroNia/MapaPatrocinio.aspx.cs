@@ -57,7 +57,7 @@ namespace MelroNia
             }
         }
 
-        // What Page_Load admits, for the page methods.
+        /// <summary>What Page_Load asks, for the page methods: Page_Load never runs for them.</summary>
         private static bool Autorizado()
         {
             return GarveLor.Acceso.Excluye("03", "05", "10");

@@ -49,7 +49,7 @@ namespace MelroNia
             }
         }
 
-        // What Page_Load asks, for the page methods (Page_Load never runs for them).
+        /// <summary>What Page_Load asks, for the page methods: Page_Load never runs for them.</summary>
         private static bool Autorizado()
         {
             return GarveLor.Acceso.Admite("10", "10000001", "10000002", "10000003", "10000004", "10000005", "10000006", "10000007");

@@ -64,7 +64,7 @@ namespace MelroNia
             cboTipoEstablecimiento.Items.Insert(0, new ListItem("SELECCIONE", "0"));
         }
 
-        // What Page_Load admits, for the page methods.
+        /// <summary>What Page_Load asks, for the page methods: Page_Load never runs for them.</summary>
         private static bool Autorizado()
         {
             return GarveLor.Acceso.Admite("10", "10000001", "100000002", "10000003", "10000004");
