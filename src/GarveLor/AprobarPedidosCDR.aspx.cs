@@ -313,8 +313,7 @@ namespace GarveLor
 
                 }
 
-                string s = JsonConvert.SerializeObject(ListaProductos);
-                string productos = s;
+                string productos = JsonConvert.SerializeObject(ListaProductos);
                 string urlFinal = System.Configuration.ConfigurationManager.AppSettings["UrlPedidos"];
                 using (var webClient = new WebClient())
                 {
@@ -397,8 +396,7 @@ namespace GarveLor
 
                 }
 
-                string s = JsonConvert.SerializeObject(ListaProductos);
-                string productos = s;
+                string productos = JsonConvert.SerializeObject(ListaProductos);
                 string urlFinal = System.Configuration.ConfigurationManager.AppSettings["UrlPedidos"];
                 using (var webClient = new WebClient())
                 {

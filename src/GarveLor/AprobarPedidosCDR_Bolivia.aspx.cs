@@ -297,8 +297,7 @@ namespace GarveLor
                     list.Add(p_list);
                 }
 
-                string result = JsonConvert.SerializeObject(list);
-                string data = result;
+                string data = JsonConvert.SerializeObject(list);
                 string uri = System.Configuration.ConfigurationManager.AppSettings["UrlPedidos"];
 
                 using (WebClient wb = new WebClient())
@@ -334,8 +333,7 @@ namespace GarveLor
 
 
                     byte[] responsebytes = wb.UploadValues(uri, "POST", col);
-                    string responsebody = Encoding.UTF8.GetString(responsebytes);
-                    string idop = responsebody;
+                    string idop = Encoding.UTF8.GetString(responsebytes);
                     res = idop == "" ? "8989898" : idop;
                 }
             }
@@ -377,8 +375,7 @@ namespace GarveLor
                     list.Add(p_list);
                 }
 
-                string result = JsonConvert.SerializeObject(list);
-                string data = result;
+                string data = JsonConvert.SerializeObject(list);
                 string uri = System.Configuration.ConfigurationManager.AppSettings["UrlPedidos"];
 
                 using (WebClient wb = new WebClient())
@@ -405,8 +402,7 @@ namespace GarveLor
                     col.Add("prod", data);
 
                     byte[] responsebytes = wb.UploadValues(uri, "POST", col);
-                    string responsebody = Encoding.UTF8.GetString(responsebytes);
-                    string idop = responsebody;
+                    string idop = Encoding.UTF8.GetString(responsebytes);
                     res = idop == "" ? "8989898" : idop;
                 }
             }

@@ -212,8 +212,7 @@ namespace GarveLor.Context
 
                 var response = restClient.Execute(request);
 
-                var respuesta = JsonConvert.DeserializeObject<ValidationResponse>(response.Content);
-                return respuesta;
+                return JsonConvert.DeserializeObject<ValidationResponse>(response.Content);
             }
             catch (Exception ex)
             {

@@ -18,10 +18,8 @@ namespace GarveLor.Dapper
 
         public SqlConnection Conectar()
         {
-            var connection = new SqlConnection();
-            connection = new SqlConnection(
+            return new SqlConnection(
                 System.Configuration.ConfigurationManager.AppSettings["ConexionStoreDb"]);
-            return connection;
         }
     }
 }
