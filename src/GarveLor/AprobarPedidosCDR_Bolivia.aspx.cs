@@ -265,12 +265,12 @@ namespace GarveLor
             string localDestino = dniComprador == "759124444" ? "RedAndina" : datosCDR[0].IdPS;
             string canalP = dniComprador == "759124444" ? "DISTRIBUIDORAS" : "RED2";
             string formaPago = dniComprador == "759124444" ? "EFECTIVO" : "";
-            string idpuntov = "";
-            string idruc =  "";
+            string idruc = "";
+            string idpuntov =  "";
             if(localPedido == "AlmacenBSF")
             {
-                idpuntov = "286587";
-                idruc = "1836";
+                idruc = "286587";
+                idpuntov = "1836";
             } 
             try
             {
@@ -325,8 +325,8 @@ namespace GarveLor
                     if (localPedido == "AlmacenBSF")
                     {
                         col.Add("comprobante", "1");
-                        col.Add("idpuntov", idruc);
-                        col.Add("idruc", idpuntov);
+                        col.Add("idpuntov", idpuntov);
+                        col.Add("idruc", idruc);
                         col.Add("fpagodet", "");
                     }
 
