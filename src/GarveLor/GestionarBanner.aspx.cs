@@ -53,8 +53,8 @@ namespace GarveLor
         public static List<ImagenesBanners> ListarImagenesBanner()
         {
             if (!Autorizado()) return null;
-            List<ImagenesBanners> Titulo = Negocios.ArchivosLN.getInstance().ListarImagenesBanners();
-            var lis = Titulo.Select(item => item);
+            List<ImagenesBanners> banners = Negocios.ArchivosLN.getInstance().ListarImagenesBanners();
+            var lis = banners.Select(item => item);
 
             return lis.ToList();
         }

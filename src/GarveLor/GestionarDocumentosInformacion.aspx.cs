@@ -61,8 +61,8 @@ namespace GarveLor
         public static List<DocumentosInformacion> ListarDocumentosInformacion()
         {
             if (!Autorizado()) return null;
-            List<DocumentosInformacion> Titulo = Negocios.ArchivosLN.getInstance().ListarDocumentosInformacion();
-            var lis = Titulo.Select(item => item);
+            List<DocumentosInformacion> documentos = Negocios.ArchivosLN.getInstance().ListarDocumentosInformacion();
+            var lis = documentos.Select(item => item);
 
             return lis.ToList();
         }

@@ -47,8 +47,8 @@ namespace GarveLor
         public static List<DocumentosMarketing> ListarDocumentosMarketing()
         {
             if (!Autorizado()) return null;
-            List<DocumentosMarketing> Titulo = Negocios.ArchivosLN.getInstance().ListarDocumentosMarketing();
-            var lis = Titulo.Select(item => item);
+            List<DocumentosMarketing> documentos = Negocios.ArchivosLN.getInstance().ListarDocumentosMarketing();
+            var lis = documentos.Select(item => item);
 
             return lis.ToList();
         }
@@ -57,8 +57,8 @@ namespace GarveLor
         public static List<DocumentosMarketing> ListarDetallesDocumentosMarketing(int idDatos)
         {
             if (!Autorizado()) return null;
-            List<DocumentosMarketing> Titulo = Negocios.ArchivosLN.getInstance().ListarDetallesDocumentosMarketing(idDatos);
-            var lis = Titulo.Select(item => item);
+            List<DocumentosMarketing> documentos = Negocios.ArchivosLN.getInstance().ListarDetallesDocumentosMarketing(idDatos);
+            var lis = documentos.Select(item => item);
 
             return lis.ToList();
         }

@@ -48,8 +48,8 @@ namespace GarveLor
         public static List<Modelos.ArchivosPDF> ListarPremiosPDF()
         {
             if (!Autorizado()) return null;
-            List<Modelos.ArchivosPDF> Titulo = Negocios.ArchivosLN.getInstance().ListarPremiosPDF();
-            var lis = Titulo.Select(item => item);
+            List<Modelos.ArchivosPDF> premios = Negocios.ArchivosLN.getInstance().ListarPremiosPDF();
+            var lis = premios.Select(item => item);
 
             return lis.ToList();
         }

@@ -61,8 +61,8 @@ namespace GarveLor
         public static List<Modelos.ArchivosPDF> ListarPromocionesPDF()
         {
             if (!Autorizado()) return null;
-            List<Modelos.ArchivosPDF> Titulo = Negocios.ArchivosLN.getInstance().ListarPromocionesPDF();
-            var lis = Titulo.Select(item => item);
+            List<Modelos.ArchivosPDF> promociones = Negocios.ArchivosLN.getInstance().ListarPromocionesPDF();
+            var lis = promociones.Select(item => item);
 
             return lis.ToList();
         }
