@@ -506,7 +506,7 @@ namespace GarveLor
             string establecimiento = ListEstablecimiento.Where(c => c.IdPeruShop.Trim() == idCDR).Select(c => c.apodo.Trim()).FirstOrDefault();
             string tipoPago = HttpContext.Current.Session["TipoPago"].ToString();
             string tipoCompraSeleccionado = HttpContext.Current.Session["sTipoCompraSelect"].ToString();
-            string Establecimiento = "";
+            string cantidadExistente = "";
 
             HttpContext.Current.Session["TiendaAyuda"] = establecimiento;
             HttpContext.Current.Session["TipoPago"] = tipoPago;
@@ -598,7 +598,7 @@ namespace GarveLor
                         objPeintemporal = VerificarSiHayStock3(IDPS, nCantidad, IDPP);
                         if (objResponse.Stock)
                         {
-                            Establecimiento = objPeintemporal.CantidadExistente;
+                            cantidadExistente = objPeintemporal.CantidadExistente;
                         }
                         bool estado = objPeintemporal.Estado;
 
@@ -835,18 +835,18 @@ namespace GarveLor
                     }
                     else
                     {
-                        string tiempo = objResponse.Establecimiento;
+                        string nombreEstablecimiento = objResponse.Establecimiento;
                         string objHoraCompra = HorasRestantes(idPP);
                         if (objHoraCompra == "0")
                         {
-                            if (Convert.ToDouble(Establecimiento) < 0)
+                            if (Convert.ToDouble(cantidadExistente) < 0)
                             {
-                                Establecimiento = "0";
+                                cantidadExistente = "0";
                             }
 
                             objCarrito = new Modelos.ProductoV2.RetornarDatosCarrito()
                             {
-                                Mensaje = "Stock insuficiente en el Establecimiento " + tiempo + ". Actualmente contamos con " + Establecimiento,
+                                Mensaje = "Stock insuficiente en el Establecimiento " + nombreEstablecimiento + ". Actualmente contamos con " + cantidadExistente,
 
                             };
                             return objCarrito;
@@ -868,7 +868,7 @@ namespace GarveLor
                     {
                         idPP = "2069";
                         objPeintemporal = VerificarSiHayStock2(idPP, intCantidad, codeMercaderia);
-                        Establecimiento = objPeintemporal.CantidadExistente;
+                        cantidadExistente = objPeintemporal.CantidadExistente;
                         bool estado = objPeintemporal.Estado;
 
                         if (estado == true)
@@ -877,7 +877,7 @@ namespace GarveLor
                             cantidadFinal = intCantidad * 2;
 
                             objPeintemporal = VerificarSiHayStock2(idPP, cantidadFinal, codeMercaderia);
-                            Establecimiento = objPeintemporal.CantidadExistente;
+                            cantidadExistente = objPeintemporal.CantidadExistente;
                             estado = objPeintemporal.Estado;
                             if (estado == true)
                             {
@@ -903,7 +903,7 @@ namespace GarveLor
                         cantidadFinal = intCantidad * 6;
 
                         objPeintemporal = VerificarSiHayStock2(idPP, cantidadFinal, codeMercaderia);
-                        Establecimiento = objPeintemporal.CantidadExistente;
+                        cantidadExistente = objPeintemporal.CantidadExistente;
                         bool estado = objPeintemporal.Estado;
                         if (estado == true)
                         {
@@ -922,7 +922,7 @@ namespace GarveLor
                         cantidadFinal = intCantidad * 12;
 
                         objPeintemporal = VerificarSiHayStock2(idPP, cantidadFinal, codeMercaderia);
-                        Establecimiento = objPeintemporal.CantidadExistente;
+                        cantidadExistente = objPeintemporal.CantidadExistente;
                         bool estado = objPeintemporal.Estado;
                         if (estado == true)
                         {
@@ -941,7 +941,7 @@ namespace GarveLor
                         cantidadFinal = intCantidad * 50;
 
                         objPeintemporal = VerificarSiHayStock2(idPP, cantidadFinal, codeMercaderia);
-                        Establecimiento = objPeintemporal.CantidadExistente;
+                        cantidadExistente = objPeintemporal.CantidadExistente;
                         bool estado = objPeintemporal.Estado;
                         if (estado == true)
                         {
@@ -960,7 +960,7 @@ namespace GarveLor
                         cantidadFinal = intCantidad * 50;
 
                         objPeintemporal = VerificarSiHayStock2(idPP, cantidadFinal, codeMercaderia);
-                        Establecimiento = objPeintemporal.CantidadExistente;
+                        cantidadExistente = objPeintemporal.CantidadExistente;
                         bool estado = objPeintemporal.Estado;
                         if (estado == true)
                         {
@@ -976,7 +976,7 @@ namespace GarveLor
                     else
                     {
                         objPeintemporal = VerificarSiHayStock2(idPP, intCantidad, codeMercaderia);
-                        Establecimiento = objPeintemporal.CantidadExistente;
+                        cantidadExistente = objPeintemporal.CantidadExistente;
                         bool estado = objPeintemporal.Estado;
                         if (estado == true)
                         {
@@ -1165,18 +1165,18 @@ namespace GarveLor
                     }
                     else
                     {
-                        string tiempo = objResponse.Establecimiento;
+                        string nombreEstablecimiento = objResponse.Establecimiento;
                         string objHoraCompra = HorasRestantes(idPP);
                         if (objHoraCompra == "0")
                         {
-                            if (Convert.ToDouble(Establecimiento) < 0)
+                            if (Convert.ToDouble(cantidadExistente) < 0)
                             {
-                                Establecimiento = "0";
+                                cantidadExistente = "0";
                             }
 
                             objCarrito = new Modelos.ProductoV2.RetornarDatosCarrito()
                             {
-                                Mensaje = "Stock insuficiente en el Establecimiento " + tiempo + ". Actualmente contamos con " + Establecimiento,
+                                Mensaje = "Stock insuficiente en el Establecimiento " + nombreEstablecimiento + ". Actualmente contamos con " + cantidadExistente,
 
                             };
 
