@@ -65,7 +65,7 @@ namespace GarveLor
             {
                 string DocumentoCliente = Convert.ToString(HttpContext.Current.Session["NumDocCliente"]);
                 ArchivosLN.getInstance().RegistroArchivosRecaudo(objDatos);
-                bool registroMinhuancayo = ClienteLN.getInstance().RegistroModificaciones(DocumentoCliente.Trim(), DateTime.Now.AddHours(-2), objDatos.Accion + " Archivo Recaudo", objDatos.ID.ToString());
+                bool registro = ClienteLN.getInstance().RegistroModificaciones(DocumentoCliente.Trim(), DateTime.Now.AddHours(-2), objDatos.Accion + " Archivo Recaudo", objDatos.ID.ToString());
                 return true;
             }
             catch (Exception ex)
@@ -93,7 +93,7 @@ namespace GarveLor
                     return false;
                 }
 
-                bool registroMinhuancayo = ClienteLN.getInstance().RegistroModificaciones(DocumentoCliente.Trim(), DateTime.Now.AddHours(-2), "Eliminado Archivo Recaudo", id.ToString());
+                bool registro = ClienteLN.getInstance().RegistroModificaciones(DocumentoCliente.Trim(), DateTime.Now.AddHours(-2), "Eliminado Archivo Recaudo", id.ToString());
                 if (File.Exists(ruta))
                 {
                     File.Delete(ruta);
