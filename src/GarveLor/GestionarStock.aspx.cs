@@ -88,13 +88,13 @@ namespace GarveLor
             if (!Autorizado()) return null;
             var results = new List<ProductosCantidad>();
 
-            string URL1 = System.Configuration.ConfigurationManager.AppSettings["UrlPedidos"];
+            string urlPedidos = System.Configuration.ConfigurationManager.AppSettings["UrlPedidos"];
 
             WebClient cliente = new WebClient();
             NameValueCollection postData = new NameValueCollection();
             postData.Add("a", "stock_local");
             postData.Add("local", cdrPS.Trim());
-            byte[] bytes = cliente.UploadValues(URL1, "POST", postData);
+            byte[] bytes = cliente.UploadValues(urlPedidos, "POST", postData);
             var jsonData = System.Text.Encoding.UTF8.GetString(bytes);
 
             var json_serializer = new System.Web.Script.Serialization.JavaScriptSerializer();
@@ -102,11 +102,11 @@ namespace GarveLor
             dynamic JSresult = json_serializer.Deserialize<object>(jsonData);
             foreach (var res in JSresult)
             {
-                string key = res[1];
+                string cantidadTexto = res[1];
 
                 results.Add(new ProductosCantidad
                 {
-                    cantidad = key.Substring(0, key.Length - 4),
+                    cantidad = cantidadTexto.Substring(0, cantidadTexto.Length - 4),
                     IDPPS = res[0]
                 });
             }
