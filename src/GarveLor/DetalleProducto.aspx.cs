@@ -55,11 +55,11 @@ namespace GarveLor
 
         private void LlenarPackete()
         {
-            string cpriorTipo = Convert.ToString(Session["TipoCliente"]);
+            string tipoCliente = Convert.ToString(Session["TipoCliente"]);
             string packeteSocio = Convert.ToString(Session["PacketeSocio"]);
             string tipocompras = Session["sTipoCompraSelect"].ToString();
 
-            List<Packete> listPaquete = PacketeNegocios.getInstance().ListarPackete(packeteSocio, cpriorTipo, "", 0);
+            List<Packete> listPaquete = PacketeNegocios.getInstance().ListarPackete(packeteSocio, tipoCliente, "", 0);
             cboTCompra.DataSource = listPaquete;
             cboTCompra.DataTextField = "_Packete";
             cboTCompra.DataValueField = "Codigo";
@@ -498,7 +498,7 @@ namespace GarveLor
 
             List<Cliente> ListEstablecimiento = ClienteLN.getInstance().ListaEstable();
 
-            Modelos.ProductoV2.AgregarCarrito objPeintemporal = null;
+            Modelos.ProductoV2.AgregarCarrito objStock = null;
 
             Modelos.ProductoV2.RetornarDatosCarrito objCarrito = null;
 
@@ -595,12 +595,12 @@ namespace GarveLor
 
                         int nCantidad = intCantidad * obj.cantidadGeneral;
 
-                        objPeintemporal = VerificarSiHayStock3(IDPS, nCantidad, IDPP);
+                        objStock = VerificarSiHayStock3(IDPS, nCantidad, IDPP);
                         if (objResponse.Stock)
                         {
-                            cantidadExistente = objPeintemporal.CantidadExistente;
+                            cantidadExistente = objStock.CantidadExistente;
                         }
-                        bool estado = objPeintemporal.Estado;
+                        bool estado = objStock.Estado;
 
                         if (estado)
                         {
@@ -867,18 +867,18 @@ namespace GarveLor
                     if (idPP == "110038")
                     {
                         idPP = "2069";
-                        objPeintemporal = VerificarSiHayStock2(idPP, intCantidad, codeMercaderia);
-                        cantidadExistente = objPeintemporal.CantidadExistente;
-                        bool estado = objPeintemporal.Estado;
+                        objStock = VerificarSiHayStock2(idPP, intCantidad, codeMercaderia);
+                        cantidadExistente = objStock.CantidadExistente;
+                        bool estado = objStock.Estado;
 
                         if (estado == true)
                         {
                             idPP = "108683";
                             cantidadFinal = intCantidad * 2;
 
-                            objPeintemporal = VerificarSiHayStock2(idPP, cantidadFinal, codeMercaderia);
-                            cantidadExistente = objPeintemporal.CantidadExistente;
-                            estado = objPeintemporal.Estado;
+                            objStock = VerificarSiHayStock2(idPP, cantidadFinal, codeMercaderia);
+                            cantidadExistente = objStock.CantidadExistente;
+                            estado = objStock.Estado;
                             if (estado == true)
                             {
                                 objResponse.Stock = true;
@@ -902,9 +902,9 @@ namespace GarveLor
                         idPP = "110100";
                         cantidadFinal = intCantidad * 6;
 
-                        objPeintemporal = VerificarSiHayStock2(idPP, cantidadFinal, codeMercaderia);
-                        cantidadExistente = objPeintemporal.CantidadExistente;
-                        bool estado = objPeintemporal.Estado;
+                        objStock = VerificarSiHayStock2(idPP, cantidadFinal, codeMercaderia);
+                        cantidadExistente = objStock.CantidadExistente;
+                        bool estado = objStock.Estado;
                         if (estado == true)
                         {
                             objResponse.Stock = true;
@@ -921,9 +921,9 @@ namespace GarveLor
                         idPP = "110107";
                         cantidadFinal = intCantidad * 12;
 
-                        objPeintemporal = VerificarSiHayStock2(idPP, cantidadFinal, codeMercaderia);
-                        cantidadExistente = objPeintemporal.CantidadExistente;
-                        bool estado = objPeintemporal.Estado;
+                        objStock = VerificarSiHayStock2(idPP, cantidadFinal, codeMercaderia);
+                        cantidadExistente = objStock.CantidadExistente;
+                        bool estado = objStock.Estado;
                         if (estado == true)
                         {
                             objResponse.Stock = true;
@@ -940,9 +940,9 @@ namespace GarveLor
                         idPP = "109949";
                         cantidadFinal = intCantidad * 50;
 
-                        objPeintemporal = VerificarSiHayStock2(idPP, cantidadFinal, codeMercaderia);
-                        cantidadExistente = objPeintemporal.CantidadExistente;
-                        bool estado = objPeintemporal.Estado;
+                        objStock = VerificarSiHayStock2(idPP, cantidadFinal, codeMercaderia);
+                        cantidadExistente = objStock.CantidadExistente;
+                        bool estado = objStock.Estado;
                         if (estado == true)
                         {
                             objResponse.Stock = true;
@@ -959,9 +959,9 @@ namespace GarveLor
                         idPP = "109948";
                         cantidadFinal = intCantidad * 50;
 
-                        objPeintemporal = VerificarSiHayStock2(idPP, cantidadFinal, codeMercaderia);
-                        cantidadExistente = objPeintemporal.CantidadExistente;
-                        bool estado = objPeintemporal.Estado;
+                        objStock = VerificarSiHayStock2(idPP, cantidadFinal, codeMercaderia);
+                        cantidadExistente = objStock.CantidadExistente;
+                        bool estado = objStock.Estado;
                         if (estado == true)
                         {
                             objResponse.Stock = true;
@@ -975,9 +975,9 @@ namespace GarveLor
                     }
                     else
                     {
-                        objPeintemporal = VerificarSiHayStock2(idPP, intCantidad, codeMercaderia);
-                        cantidadExistente = objPeintemporal.CantidadExistente;
-                        bool estado = objPeintemporal.Estado;
+                        objStock = VerificarSiHayStock2(idPP, intCantidad, codeMercaderia);
+                        cantidadExistente = objStock.CantidadExistente;
+                        bool estado = objStock.Estado;
                         if (estado == true)
                         {
                             objResponse.Stock = true;
