@@ -264,7 +264,7 @@ namespace GarveLor
                     var listado = new List<StockCDR.CodigoRespuesta>();
 
                     Cliente cliente;
-                    cliente = cliente = (Cliente)HttpContext.Current.Session["ObjCliente"];
+                    cliente = (Cliente)HttpContext.Current.Session["ObjCliente"];
 
                     if (ok == "1")
                     {
