@@ -62,7 +62,7 @@ namespace GarveLor
             {
                 if (item.Pais == "01") 
                 {
-                    bool registro_clc = CdrLN.getInstance().RegistroInicial_CLC_CDR(registro, (string)item.DNICDR);
+                    bool registro_clc = CdrLN.getInstance().RegistroInicial_CLC_CDR(registro, item.DNICDR);
                 }  
             }
             return true;
