@@ -55,8 +55,7 @@ namespace GarveLor
             if (!Autorizado()) return null;
             List<ProductoV2> lstProductos = ProductoLN.getInstance().ListaProductoReglasVD();
             lstProductos = lstProductos.FindAll(delegate (ProductoV2 a) { return a.Pais == Pais; });
-            IEnumerable<ProductoV2> only01p02 = lstProductos.Select(item => item);                    
-            return only01p02.ToList();
+            return lstProductos.Select(item => item).ToList();
         }
 
         [WebMethod]
@@ -64,8 +63,7 @@ namespace GarveLor
         {
             if (!Autorizado()) return null;
             List<ProductoV2.PromoUnica_TC_X_Producto> lstProductos = ProductoLN.getInstance().Lista_Promo_Unica_TC_X_Productos();
-            IEnumerable<ProductoV2.PromoUnica_TC_X_Producto> only01p02 = lstProductos.Select(item => item);
-            return only01p02.ToList();
+            return lstProductos.Select(item => item).ToList();
         }
 
         [WebMethod]
@@ -111,8 +109,7 @@ namespace GarveLor
         {
             if (!Autorizado()) return null;
             List<ProductoV2.PromoUnica_Paquete> lstPromos = ProductoLN.getInstance().Lista_PromoUnica_Paquetes();
-            IEnumerable<ProductoV2.PromoUnica_Paquete> only01p02 = lstPromos.Select(item => item);
-            return only01p02.ToList();
+            return lstPromos.Select(item => item).ToList();
         }
 
         [WebMethod]
@@ -120,8 +117,7 @@ namespace GarveLor
         {
             if (!Autorizado()) return null;
             List<ProductoV2.PromoUnica_Paquete> lstDetallePromoU = ProductoLN.getInstance().Lista_Detalle_PromoU_Paquetes(idPromoU);
-            IEnumerable<ProductoV2.PromoUnica_Paquete> only01p02 = lstDetallePromoU.Select(item => item);
-            return only01p02.ToList();
+            return lstDetallePromoU.Select(item => item).ToList();
         }
 
         [WebMethod]
