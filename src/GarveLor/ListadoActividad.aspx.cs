@@ -27,9 +27,6 @@ namespace GarveLor
                 {
                     Response.Redirect("InicioAdmin.aspx");
                 }
-
-            var idCliente = Convert.ToString(Session["IdCliente"]);
-                var Calendario = "";
             }
 
         }
