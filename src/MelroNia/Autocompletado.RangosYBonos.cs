@@ -40,8 +40,8 @@ namespace MelroNia
             int diaLimiteActualAyB = LimiteAyB[0].numeroDias - 1;
             int diaLimiteActual = LimiteEtP[0].numeroDias - 1;
 
-            LimiteDias OEySubTotal = new LimiteDias { idLimite = 3, numeroDias = Convert.ToInt32(diaLimiteActual) };
-            LimiteDias ArmSubTotal = new LimiteDias { idLimite = 9, numeroDias = Convert.ToInt32(diaLimiteActualAyB) };
+            LimiteDias OEySubTotal = new LimiteDias { idLimite = 3, numeroDias = diaLimiteActual };
+            LimiteDias ArmSubTotal = new LimiteDias { idLimite = 9, numeroDias = diaLimiteActualAyB };
 
             FechasLimiteLN.getInstance().ActualizarLimiteAutomático(OEySubTotal);
             FechasLimiteLN.getInstance().ActualizarLimiteAutomático(ArmSubTotal);
@@ -60,8 +60,8 @@ namespace MelroNia
             int diaLimiteActualAyB = LimiteAyB[0].numeroDias - 1;
             int diaLimiteActual = LimiteEtP[0].numeroDias - 1;
 
-            Modelos.LimiteDias OEySubTotal = new Modelos.LimiteDias { idLimite = 4, numeroDias = Convert.ToInt32(diaLimiteActual) };
-            Modelos.LimiteDias ArmSubTotal = new Modelos.LimiteDias { idLimite = 10, numeroDias = Convert.ToInt32(diaLimiteActualAyB) };
+            Modelos.LimiteDias OEySubTotal = new Modelos.LimiteDias { idLimite = 4, numeroDias = diaLimiteActual };
+            Modelos.LimiteDias ArmSubTotal = new Modelos.LimiteDias { idLimite = 10, numeroDias = diaLimiteActualAyB };
 
             FechasLimiteLN.getInstance().ActualizarLimiteAutomático(OEySubTotal);
             FechasLimiteLN.getInstance().ActualizarLimiteAutomático(ArmSubTotal);
@@ -147,7 +147,7 @@ namespace MelroNia
             foreach (Cliente cliente in listaCliente)
             {
                 count++;
-                int idRango = 0;
+                int cuentaDirectosCalificados = 0;
                 double VPR = cliente.VPR;
                 double PP = cliente.PP;
                 double VP = cliente.VP;
@@ -157,11 +157,11 @@ namespace MelroNia
                 bool Cumple = false;
 
                 Directos = PuntosNegocios.getInstance().ListaDirectosVPRPeriodo(cliente.numeroDoc, IDP);
-                idRango = PuntosNegocios.getInstance().ListaGenerarPPDirectosPeriodo(cliente.numeroDoc, IDP);
+                cuentaDirectosCalificados = PuntosNegocios.getInstance().ListaGenerarPPDirectosPeriodo(cliente.numeroDoc, IDP);
 
                 if (PP >= 40)
                 {
-                    if (idRango >= 2)
+                    if (cuentaDirectosCalificados >= 2)
                     {
                         while (!Cumple && i < Rango.Count())
                         {
@@ -249,15 +249,15 @@ namespace MelroNia
                 {
                     count++;
 
-                    int idRango = 0;
+                    int cuentaDirectosCalificados = 0;
                     bool Cumple = false;
                     int i = 0;
-                    idRango = PuntosNegocios.getInstance().ListaGenerarPPDirectosPeriodo(cliente.numeroDoc, IDP);
+                    cuentaDirectosCalificados = PuntosNegocios.getInstance().ListaGenerarPPDirectosPeriodo(cliente.numeroDoc, IDP);
 
 
                     if (cliente.PP >= 40)
                     {
-                        if (idRango >= 2)
+                        if (cuentaDirectosCalificados >= 2)
                         {
                             List<DirectCustumerStructure> Directos = new List<DirectCustumerStructure>();
                             while (!Cumple && i < Rango.Count)
