@@ -32,7 +32,6 @@ namespace MelroNia
         {
             List<List<string>> productosSaidsa = new List<List<string>>();
 
-            string resultado;
             string ListaProductosPC;
             string urlSaidsa;
 
@@ -49,11 +48,11 @@ namespace MelroNia
             // that order, as the human-readable trace of the order.
             string notas = datosCompraPeIdop[0].IdPeruShop + " - " + datosCompraPeIdop[0].FechaPedido + " - " + TipoPago + " - " + CIP + " " + tipoCompra;
 
-            string _idop2 = "";
+            string idop = "";
             // Types "9" and "18" use the centre's own IdPeruShop as the local and channel RED3.
             // Every other type is sent from RedCovina on RED2, and only those also send localdst.
-            string canal = tipoCompra == "9" || tipoCompra == "18" ? datosCompraPeIdop[0].IdPeruShop : "RedCovina";
-            string canal2 = tipoCompra == "9" || tipoCompra == "18" ? "RED3" : "RED2";
+            string local = tipoCompra == "9" || tipoCompra == "18" ? datosCompraPeIdop[0].IdPeruShop : "RedCovina";
+            string canal = tipoCompra == "9" || tipoCompra == "18" ? "RED3" : "RED2";
 
             //Sacar el id del ruc del extorno
 
@@ -62,7 +61,7 @@ namespace MelroNia
             // The buyer's personal name and address are replaced by the reversal company name and
             // address, so the invoice goes out under the RUC taken from DocExtorno.
             string idRuc = ObtenerIdRUC(doExt, "Factura", datosCompraPeIdop[0].RazonExtorno, datosCompraPeIdop[0].DirExtorno, datosCompraPeIdop[0].DirExtorno, "yw");
-            string idPuntoVenta = ObtenerIdPuntoVenta(canal, "Factura");
+            string idPuntoVenta = ObtenerIdPuntoVenta(local, "Factura");
             nombreCompleto = datosCompraPeIdop[0].RazonExtorno;
             direccion = datosCompraPeIdop[0].DirExtorno;
 
@@ -126,20 +125,19 @@ namespace MelroNia
 
                 ListaProductosPC = Newtonsoft.Json.JsonConvert.SerializeObject(productosSaidsa);
 
-                resultado = ListaProductosPC;
                 urlSaidsa = System.Configuration.ConfigurationManager.AppSettings["UrlPedidos"];
 
                 WebClient client = new WebClient();
                 NameValueCollection postData = new NameValueCollection()
                 {
                     { "a", "pCatalogo" },
-                    { "canal", canal2 },
+                    { "canal", canal },
                     { "tipo", "2" },
                     { "fpago", "ECOMERCIO" },
                     { "pagado", "1" },
                     { "ruc", doExt },
-                    { "local", canal },
-                    { "localorg", canal },
+                    { "local", local },
+                    { "localorg", local },
                 };
 
                 if (tipoCompra != "9" && tipoCompra != "18")
@@ -156,7 +154,7 @@ namespace MelroNia
                 postData.Add("ubi", "");
                 postData.Add("ref", "");
                 postData.Add("moneda", "PEN");
-                postData.Add("prod", resultado);
+                postData.Add("prod", ListaProductosPC);
                 postData.Add("comprobante", "1");
                 postData.Add("idpuntov", idPuntoVenta);
                 postData.Add("idruc", idRuc);
@@ -167,7 +165,7 @@ namespace MelroNia
 
                 // An empty reply becomes "8989898" so that callers always receive a non-empty
                 // idop. They cannot tell this sentinel from a real id without checking for it.
-                _idop2 = result != "" ? result : "8989898";
+                idop = result != "" ? result : "8989898";
             }
             catch (WebException webex)
             {
@@ -187,7 +185,7 @@ namespace MelroNia
                 }
                 throw;
             }
-            return _idop2;
+            return idop;
         }
 
         /// <summary>
@@ -200,10 +198,9 @@ namespace MelroNia
 
             List<List<string>> productosSaidsa = new List<List<string>>();
 
-            string resultado;
             string ListaProductosPC;
             string urlSaidsa;
-            string _idop2 = "";
+            string idop = "";
 
             List<DatosPersonalesCDR> datosCDR = CdrLN.getInstance().ListaDatosPersonalesCDR(dniComprador);
             List<ProductoV2> ListaUnidadPresentacion = ProductoLN.getInstance().ListaUP_Producto();
@@ -213,15 +210,15 @@ namespace MelroNia
 
             string notas = datosCDR[0].IdPS + " - " + fecha + "- Reposición";
 
-            string canal = dniComprador == "759124444" ? "AlmacenBSF" : "RedCovina";
-            string canal2 = dniComprador == "759124444" ? "RedCovina" : datosCDR[0].IdPS;
-            string canal3 = dniComprador == "759124444" ? "DISTRIBUIDORAS" : "RED2";
+            string local = dniComprador == "759124444" ? "AlmacenBSF" : "RedCovina";
+            string localDestino = dniComprador == "759124444" ? "RedCovina" : datosCDR[0].IdPS;
+            string canal = dniComprador == "759124444" ? "DISTRIBUIDORAS" : "RED2";
 
             string fpago = dniComprador == "759124444" ? "EFECTIVO" : "";
 
             string idRuc = "";
             string idPuntoVenta = "";
-            if (canal == "AlmacenBSF")
+            if (local == "AlmacenBSF")
             {
                 idRuc = "286587";
                 idPuntoVenta = "1836";
@@ -235,7 +232,7 @@ namespace MelroNia
                     int CantUnitaria = 0;
                     double precio_producto = 0;
 
-                    if (canal == "AlmacenBSF")
+                    if (local == "AlmacenBSF")
                     {
                         int UnidadPresentacion = ListaUnidadPresentacion.Where(up => up.IdProducto.Equals(item.IDProducto)).Select(up => up.UnidadPresentacion).FirstOrDefault();
                         CantUnitaria = item.Cantidad;
@@ -262,21 +259,20 @@ namespace MelroNia
 
                 ListaProductosPC = Newtonsoft.Json.JsonConvert.SerializeObject(productosSaidsa);
 
-                resultado = ListaProductosPC;
                 urlSaidsa = System.Configuration.ConfigurationManager.AppSettings["UrlPedidos"];
 
                 WebClient client = new WebClient();
                 NameValueCollection postData = new NameValueCollection()
                 {
                     { "a", "pCatalogo" },
-                    { "canal", canal3 },
+                    { "canal", canal },
                     { "tipo", "2" },
                     { "fpago", fpago },
                     { "pagado", "1" },
                     { "ruc", datosCDR[0].Documento },
-                    { "local", canal },
-                    { "localorg", canal },
-                    { "localdst", canal2 },
+                    { "local", local },
+                    { "localorg", local },
+                    { "localdst", localDestino },
                 };
 
                 postData.Add("razon", nombreCompleto);
@@ -288,10 +284,10 @@ namespace MelroNia
                 postData.Add("ubi", "");
                 postData.Add("ref", "");
                 postData.Add("moneda", "PEN");
-                postData.Add("prod", resultado);
+                postData.Add("prod", ListaProductosPC);
                 // Invoice fields are sent only for the AlmacenBSF route. The RedCovina route
                 // leaves comprobante, idpuntov and idruc out of the request entirely.
-                if (canal == "AlmacenBSF")
+                if (local == "AlmacenBSF")
                 {
                     postData.Add("comprobante", "1");
                     postData.Add("idpuntov", idPuntoVenta);
@@ -302,7 +298,7 @@ namespace MelroNia
                 byte[] response = client.UploadValues(urlSaidsa, "POST", postData);
                 string result = System.Text.Encoding.UTF8.GetString(response);
 
-                _idop2 = result != "" ? result : "8989898";
+                idop = result != "" ? result : "8989898";
 
             }
             catch (Exception ex)
@@ -310,7 +306,7 @@ namespace MelroNia
                 // Rethrowing with "throw ex" resets the stack trace to this method.
                 throw ex;
             }
-            return _idop2;
+            return idop;
         }
         /// <summary>
         /// Registers a deposit and returns the idmove from the JSON reply. The image is encoded but
@@ -319,7 +315,7 @@ namespace MelroNia
         /// </summary>
         private string ObtenerIdMove(string numOperacion, string fechaOperacion, string monto, string idLocal)
         {
-            string _idMove = "";
+            string respuesta = "";
 
             string pathDefault = Server.MapPath("~/imagenes/CONCENTRADO_DE_NONI.png");
             string image = Conversor(pathDefault);
@@ -342,13 +338,13 @@ namespace MelroNia
             };
 
             byte[] responseIDMOVE = client.UploadValues(urlSaidsa, "POST", postData);
-            _idMove = System.Text.Encoding.UTF8.GetString(responseIDMOVE);
+            respuesta = System.Text.Encoding.UTF8.GetString(responseIDMOVE);
 
             var js = new System.Web.Script.Serialization.JavaScriptSerializer();
             // A reply that is not JSON throws here. A reply without idmove returns null.
-            var research = js.Deserialize<Compra.GetIdMove>(_idMove);
+            var datos = js.Deserialize<Compra.GetIdMove>(respuesta);
 
-            return research.idmove;
+            return datos.idmove;
         }
         private string Conversor(string Path)
         {
