@@ -32,14 +32,14 @@ namespace MelroNia
         {
             try
             {
-                List<StockCDR> cod = Negocios.StockLN.getInstance().ListaCDR_Reposicion();
+                List<StockCDR> listaCDR = Negocios.StockLN.getInstance().ListaCDR_Reposicion();
                 
-                foreach (StockCDR cdr in cod)
+                foreach (StockCDR cdr in listaCDR)
                 {
                     List<StockCDR.Reposicion> listaProducto = Negocios.StockLN.getInstance().ListaProductos_Reposicion(cdr.DNICDR);
                     List<ComisionLineaCDR> listaComisionesLC = Negocios.CdrLN.getInstance().ListaComisionLineaByCDR(cdr.DNICDR);
-                    List<SustraccionComisionesLC> listaComisionesLC2 = Negocios.CdrLN.getInstance().ListaSustraccionComisionLineaByCDR(cdr.DNICDR);
-                    double lineaCredito = listaComisionesLC[0].LineaCredito - listaComisionesLC2[0].Monto_LC;
+                    List<SustraccionComisionesLC> listaSustraccionesLC = Negocios.CdrLN.getInstance().ListaSustraccionComisionLineaByCDR(cdr.DNICDR);
+                    double lineaCredito = listaComisionesLC[0].LineaCredito - listaSustraccionesLC[0].Monto_LC;
 
                     List<LimiteSD> listaLimite = Negocios.CdrLN.getInstance().ListaLimite_DNICDR(cdr.DNICDR);
 
@@ -106,9 +106,9 @@ namespace MelroNia
 
                     //Actualizar estado y mensajes solicitud YW
 
-                    string codigo19 = "";
+                    string saldoLC = "";
 
-                    bool actualizarSoYW = Negocios.StockLN.getInstance().ActualizarEstadoSolicitud(Convert.ToInt32(Idsolicitud), Idopc, codigo19, DateTime.Now.AddHours(-2).ToString(("dd/MM/yyyy")));
+                    bool actualizarSoYW = Negocios.StockLN.getInstance().ActualizarEstadoSolicitud(Convert.ToInt32(Idsolicitud), Idopc, saldoLC, DateTime.Now.AddHours(-2).ToString(("dd/MM/yyyy")));
 
                     SustraccionComisionesLC registroSutraccionLC = new SustraccionComisionesLC
                     {
@@ -165,32 +165,32 @@ namespace MelroNia
             textCentro.SpacingBefore = 200;
             textCentro.SpacingAfter = 0;
 
-            textCentro.Alignment = 1;
+            textCentro.Alignment = Element.ALIGN_CENTER;
 
             doc.Add(textCentro);
 
             doc.Add(Chunk.Newline);
 
             // Texto Derecho
-            Paragraph text2 = new Paragraph(DateTime.Now.AddHours(-2).ToString());
+            Paragraph textDerecho = new Paragraph(DateTime.Now.AddHours(-2).ToString());
 
-            text2.Alignment = 2;
+            textDerecho.Alignment = Element.ALIGN_RIGHT;
 
-            text2.Font.Size = 12;
+            textDerecho.Font.Size = 12;
 
-            doc.Add(text2);
+            doc.Add(textDerecho);
 
             doc.Add(new Paragraph("\n", fuente));
 
-            doc.Add(new Paragraph(String.Format("Yachai Wasi: " + yachai), new Font(Font.COURIER, 13f, 1)));
+            doc.Add(new Paragraph(String.Format("Yachai Wasi: " + yachai), new Font(Font.COURIER, 13f, Font.BOLD)));
 
             doc.Add(new Paragraph("\n\n", fuente));
 
-            doc.Add(new Paragraph(String.Format("Monto Neto: " + monto), new Font(Font.COURIER, 13f, 1)));
+            doc.Add(new Paragraph(String.Format("Monto Neto: " + monto), new Font(Font.COURIER, 13f, Font.BOLD)));
 
             doc.Add(new Paragraph("\n\n", fuente));
 
-            doc.Add(new Paragraph(String.Format("Tipo de Pedido: " + tipoPedido), new Font(Font.COURIER, 13f, 1)));
+            doc.Add(new Paragraph(String.Format("Tipo de Pedido: " + tipoPedido), new Font(Font.COURIER, 13f, Font.BOLD)));
 
             doc.Add(new Paragraph("\n\n", fuente));
 
@@ -296,22 +296,22 @@ namespace MelroNia
             {
 
                 /*CASO UTILIZADO PARA ENVIAR EL TICKET DE PAGO Y RESPUESTA PARA BBVA EN MODELOS (NO HAY ERROR)*/
-                List<Compra> navigationsCompra = Negocios.CompraNegocios.getInstance().ListaDatosComprasRecaudo(codigoReferencia);
+                List<Compra> datosCompra = Negocios.CompraNegocios.getInstance().ListaDatosComprasRecaudo(codigoReferencia);
 
                 List<Modelos.RecaudoBBVA.DocumentoArrayResponse> listDocumentoArray = new List<Modelos.RecaudoBBVA.DocumentoArrayResponse>();
     
 
-                string fechaFEXP = navigationsCompra[0].FechaExpiracionRecaudo.ToString("yyyy/MM/dd").Replace("/", "");
-                string fechaFPago = navigationsCompra[0].FechaPago.ToString("yyyy/MM/dd").Replace("/", "");
+                string fechaFEXP = datosCompra[0].FechaExpiracionRecaudo.ToString("yyyy/MM/dd").Replace("/", "");
+                string fechaFPago = datosCompra[0].FechaPago.ToString("yyyy/MM/dd").Replace("/", "");
                 
-                string nombreLimpio = Regex.Replace(navigationsCompra[0].NombreCliente, @"[^\w\s.!@$%^&*()\-\/]+", " ");
+                string nombreLimpio = Regex.Replace(datosCompra[0].NombreCliente, @"[^\w\s.!@$%^&*()\-\/]+", " ");
 
                 Modelos.RecaudoBBVA.DocumentoArrayResponse listDocumento = new Modelos.RecaudoBBVA.DocumentoArrayResponse(codigoReferencia,
-                                                                                                                            navigationsCompra[0].TipoCompra,
+                                                                                                                            datosCompra[0].TipoCompra,
                                                                                                                             fechaFPago,
                                                                                                                             fechaFEXP,
-                                                                                                                            (navigationsCompra[0].MontoAPagar).ToString().Replace(',','.'),
-                                                                                                                            (navigationsCompra[0].MontoAPagar).ToString().Replace(',', '.'),
+                                                                                                                            (datosCompra[0].MontoAPagar).ToString().Replace(',','.'),
+                                                                                                                            (datosCompra[0].MontoAPagar).ToString().Replace(',', '.'),
                                                                                                                             "0", 
                                                                                                                             "0");
 
@@ -321,7 +321,7 @@ namespace MelroNia
                 Modelos.RecaudoBBVA.DocumentoObjectResponse documentoObject = new Modelos.RecaudoBBVA.DocumentoObjectResponse(listDocumentoArray);
 
                 Modelos.RecaudoBBVA.transaccionResponse transaccion = new Modelos.RecaudoBBVA.transaccionResponse(codigoReferencia, 
-                                                                                                                   navigationsCompra[0].NombreCliente, "", "0", "1", "",
+                                                                                                                   datosCompra[0].NombreCliente, "", "0", "1", "",
                                                                                                                    documentoObject);
 
                  
@@ -393,7 +393,7 @@ namespace MelroNia
             {
                 /*CASO UTILIZADO PARA ENVIAR EL TICKET DE PAGO Y RESPUESTA PARA BBVA EN MODELOS (NO HAY ERROR)*/
 
-                List<Compra> navigationsCompra = Negocios.CompraNegocios.getInstance().ListaDatosComprasRecaudo(codigoReferencia);
+                List<Compra> datosCompra = Negocios.CompraNegocios.getInstance().ListaDatosComprasRecaudo(codigoReferencia);
 
                 Modelos.RecaudoBBVA.transaccionPagoResponse transaccion = new Modelos.RecaudoBBVA.transaccionPagoResponse(codigoReferencia, "", "");
 
@@ -470,7 +470,7 @@ namespace MelroNia
 
                 /*CASO UTILIZADO PARA ENVIAR EL TICKET DE PAGO Y RESPUESTA PARA BBVA EN MODELOS (NO HAY ERROR)*/
 
-                List<Compra> navigationsCompra = Negocios.CompraNegocios.getInstance().ListaDatosComprasRecaudo(codigoReferencia);
+                List<Compra> datosCompra = Negocios.CompraNegocios.getInstance().ListaDatosComprasRecaudo(codigoReferencia);
 
                 Modelos.RecaudoBBVA.transaccionPagoResponse transaccion = new Modelos.RecaudoBBVA.transaccionPagoResponse(codigoReferencia, "", "");
 
