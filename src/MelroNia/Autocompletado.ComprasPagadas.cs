@@ -286,16 +286,16 @@ namespace MelroNia
                     StockLN.getInstance().ActualizarEstadoSolicitudTupay(item.IdPedido, IdOp);
                     if (item.TipoCompra != "18")
                     {
-                        string id_inicial1 = "0";
-                        Modelos.Cliente.CDR.InversionCDR inversion1 = new Modelos.Cliente.CDR.InversionCDR()
+                        string id_inicial = "0";
+                        Modelos.Cliente.CDR.InversionCDR inversion = new Modelos.Cliente.CDR.InversionCDR()
                         {
                             Fecha = DateTime.Now.AddHours(-2),
                             Monto = Convert.ToDecimal(item.Monto),
                             DNICDR = item.DniCDR,
-                            IdInicial = id_inicial1,
+                            IdInicial = id_inicial,
                             TipoCompra = Convert.ToInt32(item.TipoCompra)
                         };
-                        bool ResultInversionTupay = CdrLN.getInstance().RegistroInversionCDR(inversion1);
+                        bool ResultInversionTupay = CdrLN.getInstance().RegistroInversionCDR(inversion);
 
                         foreach (var item2 in ListaProductos)
                         {
@@ -313,8 +313,8 @@ namespace MelroNia
                     }
                     else
                     {
-                        int IDPeriodo1 = 0;
-                        int contPeriodo1 = 0;
+                        int IDPeriodo = 0;
+                        int contPeriodo = 0;
                         bool BanderaPeriodoTupay = false;
 
                         //Obtenemos la lista de los productos y sus respectivas comisiones, despues se crea un objeto con esta
@@ -323,14 +323,14 @@ namespace MelroNia
                         List<Modelos.Cliente.CDR.ComisionLineaCDR> ListaComLinea = new List<Modelos.Cliente.CDR.ComisionLineaCDR>();
                         List<Modelos.Cliente.CDR.PERIODOCDR> ListPeriodoCDRTupay = CdrLN.getInstance().ListaPeriodoCDR();
 
-                        for (; !BanderaPeriodoTupay && contPeriodo1 < ListPeriodoCDRTupay.Count(); contPeriodo1++)
+                        for (; !BanderaPeriodoTupay && contPeriodo < ListPeriodoCDRTupay.Count(); contPeriodo++)
                         {
-                            DateTime fecha1 = DateTime.ParseExact(ListPeriodoCDRTupay[contPeriodo1].FechaInicio, "d/M/yyyy", System.Globalization.CultureInfo.InvariantCulture);
-                            DateTime fecha2 = DateTime.ParseExact(ListPeriodoCDRTupay[contPeriodo1].FechaFin, "d/M/yyyy", System.Globalization.CultureInfo.InvariantCulture).AddDays(1); //Aumentamos un día para que se tome en cuenta la última fecha.
+                            DateTime fecha1 = DateTime.ParseExact(ListPeriodoCDRTupay[contPeriodo].FechaInicio, "d/M/yyyy", System.Globalization.CultureInfo.InvariantCulture);
+                            DateTime fecha2 = DateTime.ParseExact(ListPeriodoCDRTupay[contPeriodo].FechaFin, "d/M/yyyy", System.Globalization.CultureInfo.InvariantCulture).AddDays(1); //Aumentamos un día para que se tome en cuenta la última fecha.
                             if (item.Fecha >= fecha1 && item.Fecha < fecha2)
                             {
                                 BanderaPeriodoTupay = true;
-                                IDPeriodo1 = ListPeriodoCDRTupay[contPeriodo1].IdPeriodo;
+                                IDPeriodo = ListPeriodoCDRTupay[contPeriodo].IdPeriodo;
                             }
                         }
 
@@ -344,7 +344,7 @@ namespace MelroNia
                             {
                                 Comision = 0,
                                 LineaCredito = item2.Cantidad * ObtenerComision[0].PrecioCDR,
-                                IDPeriodoCDR = IDPeriodo1,
+                                IDPeriodoCDR = IDPeriodo,
                                 DniCDR = item.DniCDR
                             };
                             ListaComLinea.Add(comision);
