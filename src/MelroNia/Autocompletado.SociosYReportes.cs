@@ -81,8 +81,8 @@ namespace MelroNia
         [WebMethod]
         public string ActualizarIdPatrocinio(string prueba)
         {
-            List<Cliente> ListContactoMasivo = ClienteLN.getInstance().ListarClientePeriodo();
-            foreach (var item in ListContactoMasivo)
+            List<Cliente> ListaClientes = ClienteLN.getInstance().ListarClientePeriodo();
+            foreach (var item in ListaClientes)
             {
                 string idsocio = PuntosNegocios.getInstance().ObtenerIdSocioByDocumento(item.patrocinador);
                 PuntosNegocios.getInstance().ActualizarIdSocioUplinePuntos(item.idCliente, idsocio);
@@ -578,8 +578,8 @@ namespace MelroNia
                 {
                     Model_ReporteLogistico.Idop item = new Model_ReporteLogistico.Idop(idop);
 
-                    string contacto = JsonConvert.SerializeObject(item);
-                    sw.Write(contacto);
+                    string json = JsonConvert.SerializeObject(item);
+                    sw.Write(json);
                 }
 
                 HttpWebResponse response = (HttpWebResponse)request.GetResponse();
