@@ -64,7 +64,7 @@ namespace MelroNia
             JavaScriptSerializer js = new JavaScriptSerializer();
 
             Cliente.CDR.ListaCDRPuntoVenta listaPS = js.Deserialize<Cliente.CDR.ListaCDRPuntoVenta>(responserequest);
-            foreach (System.Collections.IList c in (List<object>)listaPS.puntos)
+            foreach (System.Collections.IList c in listaPS.puntos)
             {
 
                 var puntoVenta = new Cliente.CDR.DatoSeriePS();
@@ -190,26 +190,26 @@ namespace MelroNia
         public static int getPeriodoRango_Comision(DateTime fechaSimple)
         {
             int i = 0;
-            bool bf = false;
-            int ip = 0;
+            bool encontrado = false;
+            int idPeriodoComision = 0;
             DateTime dtInicio = DateTime.Now;
             DateTime dtFin = DateTime.Now;
             List<Periodo> LP = PeriodoLN.getInstance().ListarPeriodoComisionTop3();
 
 
-            while (!bf && i < LP.Count())
+            while (!encontrado && i < LP.Count())
             {
                 dtInicio = DateTime.ParseExact(LP[i].fechaInicio, "d/M/yyyy", CultureInfo.InvariantCulture);
                 dtFin = DateTime.ParseExact(LP[i].fechaFin, "d/M/yyyy", CultureInfo.InvariantCulture);
                 dtFin = dtFin.AddDays(1);
                 if (fechaSimple >= dtInicio && fechaSimple < dtFin)
                 {
-                    bf = true;
-                    ip = LP[i].idPeriodoComision;
+                    encontrado = true;
+                    idPeriodoComision = LP[i].idPeriodoComision;
                 }
                 i++;
             }
-            int idPC = PeriodoLN.getInstance().ObtenerIdperiodoRango_Comi(ip);
+            int idPC = PeriodoLN.getInstance().ObtenerIdperiodoRango_Comi(idPeriodoComision);
             return idPC;
         }
     }
