@@ -1,5 +1,5 @@
-// What the purchase pages (ReporteCompras, DetalleDeCompra) and the Autocompletado web service share: moved here from
-// ReporteCompras and DetalleDeCompra so that each caller uses the one copy (callers import it with "using static").
+// What the purchase pages (ReporteCompras, DetalleDeCompra) and the Autocompletado web service share (callers import it
+// with "using static").
 using Modelos;
 using Negocios;
 using Newtonsoft.Json;
