@@ -68,10 +68,9 @@ namespace MelroNia
                         List<string> txsdC = new List<string>();
                         txsdC.Add("2069");
                         txsdC.Add(Convert.ToString(listaDetalleCompra[i].CantiPS));
-                        // With N2 the price is always written with two decimals. Where the current
-                        // culture uses a comma as the decimal mark, Replace turns "6,00" into
-                        // "6.00", so the text always carries a dot. For prices under 1000 no other
-                        // comma appears.
+                        // With F2 the price is always written with two decimals and no group
+                        // separator. Where the current culture uses a comma as the decimal mark,
+                        // Replace turns "6,00" into "6.00", so the text always carries a dot.
                         txsdC.Add(txsd.ToString("F2").Replace(",", "."));
                         txsdC.Add("1");
                         txsdC.Add("0");
@@ -1026,7 +1025,6 @@ namespace MelroNia
                 // The rows become a JSON array of string arrays, one inner array of 7 values per
                 // row, in the order they were added.
                 string productosPS = JsonConvert.SerializeObject(listaProductosPS);
-                string productosLimpio = productosPS;
 
                 // A "Boleta" receipt goes to the 8-character document number. Any other receipt
                 // type goes to rucS.
@@ -1076,7 +1074,7 @@ namespace MelroNia
                     _NameValueCollection.Add("ubi", ubi);
                     _NameValueCollection.Add("ref", refe);
                     _NameValueCollection.Add("moneda", "PEN");
-                    _NameValueCollection.Add("prod", productosLimpio);
+                    _NameValueCollection.Add("prod", productosPS);
                     _NameValueCollection.Add("comprobante", comprobanteEfecti);
                     _NameValueCollection.Add("idpuntov", PV);
                     _NameValueCollection.Add("idruc", idRUC);
