@@ -56,22 +56,22 @@ namespace MelroNia
                     int unidades = 0;
                     string unidadMedida = "0";
                     double precioUnitario = 0;
-                    // unidades, unidadMedida, precioUnitario and txsd are declared inside the
+                    // unidades, unidadMedida, precioUnitario and precioPorPieza are declared inside the
                     // loop. A unit flag of "1" set for one cart line therefore never carries over
                     // to the next.
-                    double txsd = 0;
+                    double precioPorPieza = 0;
 
                     if (listaDetalleCompra[i].IdProductoPeruShop == "110038")
                     {
                         //pack dos lacunarey y figolu
-                        txsd = 6;
+                        precioPorPieza = 6;
                         List<string> txsdC = new List<string>();
                         txsdC.Add("2069");
                         txsdC.Add(Convert.ToString(listaDetalleCompra[i].CantiPS));
                         // With F2 the price is always written with two decimals and no group
                         // separator. Where the current culture uses a comma as the decimal mark,
                         // Replace turns "6,00" into "6.00", so the text always carries a dot.
-                        txsdC.Add(txsd.ToString("F2").Replace(",", "."));
+                        txsdC.Add(precioPorPieza.ToString("F2").Replace(",", "."));
                         txsdC.Add("1");
                         txsdC.Add("0");
                         txsdC.Add("2069");
@@ -101,12 +101,12 @@ namespace MelroNia
                         // division is 0 / 0 and gives NaN rather than throwing, so the price text
                         // is not a number.
                         precioUnitario = listaDetalleCompra[i].PrecioPS * listaDetalleCompra[i].CantiPS;
-                        txsd = precioUnitario / unidades;
+                        precioPorPieza = precioUnitario / unidades;
 
                         List<string> txsdC = new List<string>();
                         txsdC.Add("110107");
                         txsdC.Add(Convert.ToString(unidades));
-                        txsdC.Add(txsd.ToString("F2").Replace(",", "."));
+                        txsdC.Add(precioPorPieza.ToString("F2").Replace(",", "."));
                         txsdC.Add("3");
                         txsdC.Add("0");
                         txsdC.Add("110107");
@@ -119,12 +119,12 @@ namespace MelroNia
                         // and CantiPS 1 give 100 / 50, which is 2.00 per unit.
                         unidades = listaDetalleCompra[i].CantiPS * 50;
                         precioUnitario = listaDetalleCompra[i].PrecioPS * listaDetalleCompra[i].CantiPS;
-                        txsd = precioUnitario / unidades;
+                        precioPorPieza = precioUnitario / unidades;
 
                         List<string> truD = new List<string>();
                         truD.Add("109949");
                         truD.Add(Convert.ToString(unidades));
-                        truD.Add(txsd.ToString("F2").Replace(",", "."));
+                        truD.Add(precioPorPieza.ToString("F2").Replace(",", "."));
                         truD.Add("4");
                         truD.Add("0");
                         truD.Add("109949");
@@ -135,12 +135,12 @@ namespace MelroNia
                     {
                         unidades = listaDetalleCompra[i].CantiPS * 50;
                         precioUnitario = listaDetalleCompra[i].PrecioPS * listaDetalleCompra[i].CantiPS;
-                        txsd = precioUnitario / unidades;
+                        precioPorPieza = precioUnitario / unidades;
 
                         List<string> truD = new List<string>();
                         truD.Add("109948");
                         truD.Add(Convert.ToString(unidades));
-                        truD.Add(txsd.ToString("F2").Replace(",", "."));
+                        truD.Add(precioPorPieza.ToString("F2").Replace(",", "."));
                         truD.Add("5");
                         truD.Add("0");
                         truD.Add("109948");
@@ -152,18 +152,18 @@ namespace MelroNia
                         // This promotional item always sends 2 units, whatever CantiPS is. The
                         // line price is split between those 2 units.
                         unidades = 2;
-                        txsd = listaDetalleCompra[i].PrecioPS / unidades;
+                        precioPorPieza = listaDetalleCompra[i].PrecioPS / unidades;
                         // A unit price of 0.05 or less marks the row with unit flag "1". For
                         // example, PrecioPS 0.10 over 2 units gives 0.05, so the row is flagged.
                         // PrecioPS 0.12 gives 0.06, so it is not flagged.
-                        if (txsd <= 0.05)
+                        if (precioPorPieza <= 0.05)
                         {
                             unidadMedida = "1";
                         }
                         List<string> truD = new List<string>();
                         truD.Add("94");
                         truD.Add(Convert.ToString(unidades));
-                        truD.Add(txsd.ToString("F2").Replace(",", "."));
+                        truD.Add(precioPorPieza.ToString("F2").Replace(",", "."));
                         truD.Add("6");
                         truD.Add("0");
                         truD.Add("94");
@@ -175,15 +175,15 @@ namespace MelroNia
                         // This item always sends a fixed 3 units, whatever CantiPS is. A PrecioPS
                         // of 0.15 gives 0.05 per unit, which sets the flag.
                         unidades = 3;
-                        txsd = listaDetalleCompra[i].PrecioPS / unidades;
-                        if (txsd <= 0.05)
+                        precioPorPieza = listaDetalleCompra[i].PrecioPS / unidades;
+                        if (precioPorPieza <= 0.05)
                         {
                             unidadMedida = "1";
                         }
                         List<string> truD = new List<string>();
                         truD.Add("94");
                         truD.Add(Convert.ToString(unidades));
-                        truD.Add(txsd.ToString("F2").Replace(",", "."));
+                        truD.Add(precioPorPieza.ToString("F2").Replace(",", "."));
                         truD.Add("7");
                         truD.Add("0");
                         truD.Add("94");
@@ -195,15 +195,15 @@ namespace MelroNia
                         // This item always sends a fixed 5 units. The 0.05 threshold is applied to
                         // PrecioPS / 5.
                         unidades = 5;
-                        txsd = listaDetalleCompra[i].PrecioPS / unidades;
-                        if (txsd <= 0.05)
+                        precioPorPieza = listaDetalleCompra[i].PrecioPS / unidades;
+                        if (precioPorPieza <= 0.05)
                         {
                             unidadMedida = "1";
                         }
                         List<string> truD = new List<string>();
                         truD.Add("94");
                         truD.Add(Convert.ToString(unidades));
-                        truD.Add(txsd.ToString("F2").Replace(",", "."));
+                        truD.Add(precioPorPieza.ToString("F2").Replace(",", "."));
                         truD.Add("8");
                         truD.Add("0");
                         truD.Add("94");
@@ -215,15 +215,15 @@ namespace MelroNia
                         // This item always sends a fixed 5 units of product 8606, and the
                         // threshold is applied to PrecioPS / 5.
                         unidades = 5;
-                        txsd = listaDetalleCompra[i].PrecioPS / unidades;
-                        if (txsd <= 0.05)
+                        precioPorPieza = listaDetalleCompra[i].PrecioPS / unidades;
+                        if (precioPorPieza <= 0.05)
                         {
                             unidadMedida = "1";
                         }
                         List<string> truD = new List<string>();
                         truD.Add("8606");
                         truD.Add(Convert.ToString(unidades));
-                        truD.Add(txsd.ToString("F2").Replace(",", "."));
+                        truD.Add(precioPorPieza.ToString("F2").Replace(",", "."));
                         truD.Add("9");
                         truD.Add("0");
                         truD.Add("8606");
@@ -235,15 +235,15 @@ namespace MelroNia
                         // This item shares product 8606 with code "0007" but sends a fixed 10
                         // units. It keeps its own line number, so the two rows stay apart.
                         unidades = 10;
-                        txsd = listaDetalleCompra[i].PrecioPS / unidades;
-                        if (txsd <= 0.05)
+                        precioPorPieza = listaDetalleCompra[i].PrecioPS / unidades;
+                        if (precioPorPieza <= 0.05)
                         {
                             unidadMedida = "1";
                         }
                         List<string> truD = new List<string>();
                         truD.Add("8606");
                         truD.Add(Convert.ToString(unidades));
-                        truD.Add(txsd.ToString("F2").Replace(",", "."));
+                        truD.Add(precioPorPieza.ToString("F2").Replace(",", "."));
                         truD.Add("10");
                         truD.Add("0");
                         truD.Add("8606");
@@ -256,12 +256,12 @@ namespace MelroNia
                         // example, PrecioPS 4 gives 0.20 per piece.
                         unidades = listaDetalleCompra[i].CantiPS * 20;
                         precioUnitario = listaDetalleCompra[i].PrecioPS * listaDetalleCompra[i].CantiPS;
-                        txsd = precioUnitario / unidades;
+                        precioPorPieza = precioUnitario / unidades;
 
                         List<string> truD = new List<string>();
                         truD.Add("109645");
                         truD.Add(Convert.ToString(unidades));
-                        truD.Add(txsd.ToString("F2").Replace(",", "."));
+                        truD.Add(precioPorPieza.ToString("F2").Replace(",", "."));
                         truD.Add("11");
                         truD.Add("0");
                         truD.Add("109645");
@@ -274,12 +274,12 @@ namespace MelroNia
                         // PrecioPS 4 gives 0.40 per piece.
                         unidades = listaDetalleCompra[i].CantiPS * 10;
                         precioUnitario = listaDetalleCompra[i].PrecioPS * listaDetalleCompra[i].CantiPS;
-                        txsd = precioUnitario / unidades;
+                        precioPorPieza = precioUnitario / unidades;
 
                         List<string> truD = new List<string>();
                         truD.Add("109645");
                         truD.Add(Convert.ToString(unidades));
-                        truD.Add(txsd.ToString("F2").Replace(",", "."));
+                        truD.Add(precioPorPieza.ToString("F2").Replace(",", "."));
                         truD.Add("12");
                         truD.Add("0");
                         truD.Add("109645");
@@ -291,8 +291,8 @@ namespace MelroNia
                         // This item always sends a single unit at the full PrecioPS. The flag
                         // threshold is applied to PrecioPS directly.
                         unidades = 1;
-                        txsd = listaDetalleCompra[i].PrecioPS / unidades;
-                        if (txsd <= 0.05)
+                        precioPorPieza = listaDetalleCompra[i].PrecioPS / unidades;
+                        if (precioPorPieza <= 0.05)
                         {
                             unidadMedida = "1";
                         }
@@ -300,7 +300,7 @@ namespace MelroNia
                         List<string> truD = new List<string>();
                         truD.Add("110208");
                         truD.Add(Convert.ToString(unidades));
-                        truD.Add(txsd.ToString("F2").Replace(",", "."));
+                        truD.Add(precioPorPieza.ToString("F2").Replace(",", "."));
                         truD.Add("13");
                         truD.Add("0");
                         truD.Add("110208");
@@ -312,8 +312,8 @@ namespace MelroNia
                         // This uses the same product as "0011" but always sends 2 units, each at
                         // half of PrecioPS.
                         unidades = 2;
-                        txsd = listaDetalleCompra[i].PrecioPS / unidades;
-                        if (txsd <= 0.05)
+                        precioPorPieza = listaDetalleCompra[i].PrecioPS / unidades;
+                        if (precioPorPieza <= 0.05)
                         {
                             unidadMedida = "1";
                         }
@@ -321,7 +321,7 @@ namespace MelroNia
                         List<string> truD = new List<string>();
                         truD.Add("110208");
                         truD.Add(Convert.ToString(unidades));
-                        truD.Add(txsd.ToString("F2").Replace(",", "."));
+                        truD.Add(precioPorPieza.ToString("F2").Replace(",", "."));
                         truD.Add("14");
                         truD.Add("0");
                         truD.Add("110208");
@@ -331,10 +331,10 @@ namespace MelroNia
                     else if (listaDetalleCompra[i].IdProductoPeruShop == "0013") //BANDANA CLARA
                     {
                         unidades = 2;
-                        txsd = listaDetalleCompra[i].PrecioPS / unidades;
+                        precioPorPieza = listaDetalleCompra[i].PrecioPS / unidades;
                         // This group uses a threshold of 0.06 instead of 0.05. A unit price of
                         // exactly 0.06 is therefore still flagged.
-                        if (txsd <= 0.06)
+                        if (precioPorPieza <= 0.06)
                         {
                             unidadMedida = "1";
                         }
@@ -342,7 +342,7 @@ namespace MelroNia
                         List<string> truD = new List<string>();
                         truD.Add("110249");
                         truD.Add(Convert.ToString(unidades));
-                        truD.Add(txsd.ToString("F2").Replace(",", "."));
+                        truD.Add(precioPorPieza.ToString("F2").Replace(",", "."));
                         truD.Add("15");
                         truD.Add("0");
                         truD.Add("110249");
@@ -354,8 +354,8 @@ namespace MelroNia
                         // This always sends one unit of the same product as "0013", using the 0.06
                         // threshold.
                         unidades = 1;
-                        txsd = listaDetalleCompra[i].PrecioPS / unidades;
-                        if (txsd <= 0.06)
+                        precioPorPieza = listaDetalleCompra[i].PrecioPS / unidades;
+                        if (precioPorPieza <= 0.06)
                         {
                             unidadMedida = "1";
                         }
@@ -363,7 +363,7 @@ namespace MelroNia
                         List<string> truD = new List<string>();
                         truD.Add("110249");
                         truD.Add(Convert.ToString(unidades));
-                        truD.Add(txsd.ToString("F2").Replace(",", "."));
+                        truD.Add(precioPorPieza.ToString("F2").Replace(",", "."));
                         truD.Add("16");
                         truD.Add("0");
                         truD.Add("110249");
@@ -375,8 +375,8 @@ namespace MelroNia
                         // This always sends one unit at the full PrecioPS, using the 0.06
                         // threshold.
                         unidades = 1;
-                        txsd = listaDetalleCompra[i].PrecioPS / unidades;
-                        if (txsd <= 0.06)
+                        precioPorPieza = listaDetalleCompra[i].PrecioPS / unidades;
+                        if (precioPorPieza <= 0.06)
                         {
                             unidadMedida = "1";
                         }
@@ -384,7 +384,7 @@ namespace MelroNia
                         List<string> truD = new List<string>();
                         truD.Add("109986");
                         truD.Add(Convert.ToString(unidades));
-                        truD.Add(txsd.ToString("F2").Replace(",", "."));
+                        truD.Add(precioPorPieza.ToString("F2").Replace(",", "."));
                         truD.Add("17");
                         truD.Add("0");
                         truD.Add("109986");
@@ -396,8 +396,8 @@ namespace MelroNia
                         // This always sends 2 units of the same product as "0015", each at half of
                         // PrecioPS.
                         unidades = 2;
-                        txsd = listaDetalleCompra[i].PrecioPS / unidades;
-                        if (txsd <= 0.06)
+                        precioPorPieza = listaDetalleCompra[i].PrecioPS / unidades;
+                        if (precioPorPieza <= 0.06)
                         {
                             unidadMedida = "1";
                         }
@@ -405,7 +405,7 @@ namespace MelroNia
                         List<string> truD = new List<string>();
                         truD.Add("109986");
                         truD.Add(Convert.ToString(unidades));
-                        truD.Add(txsd.ToString("F2").Replace(",", "."));
+                        truD.Add(precioPorPieza.ToString("F2").Replace(",", "."));
                         truD.Add("18");
                         truD.Add("0");
                         truD.Add("109986");
@@ -415,11 +415,11 @@ namespace MelroNia
                     else if (listaDetalleCompra[i].IdProductoPeruShop == "0017")
                     {
                         //pack dos lacunarey y figolu
-                        txsd = 0.05;
+                        precioPorPieza = 0.05;
                         List<string> txsdC = new List<string>();
                         txsdC.Add("110301");
                         txsdC.Add("1");
-                        txsdC.Add(txsd.ToString("F2").Replace(",", "."));
+                        txsdC.Add(precioPorPieza.ToString("F2").Replace(",", "."));
                         txsdC.Add("19");
                         txsdC.Add("0");
                         txsdC.Add("110301");
@@ -439,11 +439,11 @@ namespace MelroNia
                     else if (listaDetalleCompra[i].IdProductoPeruShop == "0018")
                     {
                         //pack dos lacunarey y figolu
-                        txsd = 0.05;
+                        precioPorPieza = 0.05;
                         List<string> txsdC = new List<string>();
                         txsdC.Add("110301");
                         txsdC.Add("2");
-                        txsdC.Add(txsd.ToString("F2").Replace(",", "."));
+                        txsdC.Add(precioPorPieza.ToString("F2").Replace(",", "."));
                         txsdC.Add("21");
                         txsdC.Add("0");
                         txsdC.Add("110301");
@@ -463,11 +463,11 @@ namespace MelroNia
                     else if (listaDetalleCompra[i].IdProductoPeruShop == "0019")
                     {
                         //pack dos lacunarey y figolu
-                        txsd = 0.05;
+                        precioPorPieza = 0.05;
                         List<string> txsdC = new List<string>();
                         txsdC.Add("110301");
                         txsdC.Add("4");
-                        txsdC.Add(txsd.ToString("F2").Replace(",", "."));
+                        txsdC.Add(precioPorPieza.ToString("F2").Replace(",", "."));
                         txsdC.Add("23");
                         txsdC.Add("0");
                         txsdC.Add("110301");
@@ -490,12 +490,12 @@ namespace MelroNia
                         // unit flag here is always "0".
                         unidades = listaDetalleCompra[i].CantiPS * 3;
                         precioUnitario = listaDetalleCompra[i].PrecioPS * listaDetalleCompra[i].CantiPS;
-                        txsd = precioUnitario / unidades;
+                        precioPorPieza = precioUnitario / unidades;
 
                         List<string> truD = new List<string>();
                         truD.Add("47");
                         truD.Add(Convert.ToString(unidades));
-                        truD.Add(txsd.ToString("F2").Replace(",", "."));
+                        truD.Add(precioPorPieza.ToString("F2").Replace(",", "."));
                         truD.Add("25");
                         truD.Add("0");
                         truD.Add("47");
@@ -509,12 +509,12 @@ namespace MelroNia
                         // units at 5.00 each.
                         unidades = listaDetalleCompra[i].CantiPS * 2;
                         precioUnitario = listaDetalleCompra[i].PrecioPS * listaDetalleCompra[i].CantiPS;
-                        txsd = precioUnitario / unidades;
+                        precioPorPieza = precioUnitario / unidades;
 
                         List<string> truD = new List<string>();
                         truD.Add("255");
                         truD.Add(Convert.ToString(listaDetalleCompra[i].CantiPS));
-                        truD.Add(txsd.ToString("F2").Replace(",", "."));
+                        truD.Add(precioPorPieza.ToString("F2").Replace(",", "."));
                         truD.Add("26");
                         truD.Add("0");
                         truD.Add("255");
@@ -524,12 +524,12 @@ namespace MelroNia
                         // same half price as the first.
                         unidades = listaDetalleCompra[i].CantiPS * 2;
                         precioUnitario = listaDetalleCompra[i].PrecioPS * listaDetalleCompra[i].CantiPS;
-                        double txsth = precioUnitario / unidades;
+                        double precioSegundaFila = precioUnitario / unidades;
 
                         List<string> tru = new List<string>();
                         tru.Add("256");
                         tru.Add(Convert.ToString(listaDetalleCompra[i].CantiPS));
-                        tru.Add(txsth.ToString("F2").Replace(",", "."));
+                        tru.Add(precioSegundaFila.ToString("F2").Replace(",", "."));
                         tru.Add("27");
                         tru.Add("0");
                         tru.Add("256");
@@ -541,12 +541,12 @@ namespace MelroNia
                         // Each cart unit holds 6 pieces, so PrecioPS 12 gives 2.00 per piece.
                         unidades = listaDetalleCompra[i].CantiPS * 6;
                         precioUnitario = listaDetalleCompra[i].PrecioPS * listaDetalleCompra[i].CantiPS;
-                        txsd = precioUnitario / unidades;
+                        precioPorPieza = precioUnitario / unidades;
 
                         List<string> truD = new List<string>();
                         truD.Add("6295");
                         truD.Add(Convert.ToString(unidades));
-                        truD.Add(txsd.ToString("F2").Replace(",", "."));
+                        truD.Add(precioPorPieza.ToString("F2").Replace(",", "."));
                         truD.Add("28");
                         truD.Add("0");
                         truD.Add("6295");
@@ -583,12 +583,12 @@ namespace MelroNia
                         // number.
                         unidades = listaDetalleCompra[i].CantiPS * 6;
                         precioUnitario = listaDetalleCompra[i].PrecioPS * listaDetalleCompra[i].CantiPS;
-                        txsd = precioUnitario / unidades;
+                        precioPorPieza = precioUnitario / unidades;
 
                         List<string> truD = new List<string>();
                         truD.Add("6295");
                         truD.Add(Convert.ToString(unidades));
-                        truD.Add(txsd.ToString("F2").Replace(",", "."));
+                        truD.Add(precioPorPieza.ToString("F2").Replace(",", "."));
                         truD.Add("31");
                         truD.Add("0");
                         truD.Add("6295");
@@ -601,8 +601,8 @@ namespace MelroNia
                         // as "1" regardless of the threshold result, so the comparison has no
                         // effect on this row.
                         unidades = 2;
-                        txsd = listaDetalleCompra[i].PrecioPS / unidades;
-                        if (txsd <= 0.06)
+                        precioPorPieza = listaDetalleCompra[i].PrecioPS / unidades;
+                        if (precioPorPieza <= 0.06)
                         {
                             unidadMedida = "1";
                         }
@@ -610,7 +610,7 @@ namespace MelroNia
                         List<string> truD = new List<string>();
                         truD.Add("110324");
                         truD.Add(Convert.ToString(unidades));
-                        truD.Add(txsd.ToString("F2").Replace(",", "."));
+                        truD.Add(precioPorPieza.ToString("F2").Replace(",", "."));
                         truD.Add("32");
                         truD.Add("0");
                         truD.Add("110324");
@@ -646,12 +646,12 @@ namespace MelroNia
                         // follows at 0.05, using the plain CantiPS as its quantity.
                         unidades = listaDetalleCompra[i].CantiPS * 2;
                         precioUnitario = listaDetalleCompra[i].PrecioPS * listaDetalleCompra[i].CantiPS;
-                        txsd = precioUnitario / unidades;
+                        precioPorPieza = precioUnitario / unidades;
 
                         List<string> ts = new List<string>();
                         ts.Add("108954");
                         ts.Add(Convert.ToString(unidades));
-                        ts.Add(txsd.ToString("F2").Replace(",", "."));
+                        ts.Add(precioPorPieza.ToString("F2").Replace(",", "."));
                         ts.Add("52");
                         ts.Add("0");
                         ts.Add("108954");
@@ -673,12 +673,12 @@ namespace MelroNia
                         // These gift rows send a fixed quantity at 0.05 with flag "1", ignoring
                         // CantiPS and PrecioPS. Code "0030" sends 3 units and "0031" sends 5.
                         unidades = 3;
-                        txsd = 0.05;
+                        precioPorPieza = 0.05;
 
                         List<string> tru = new List<string>();
                         tru.Add("87");
                         tru.Add(Convert.ToString(unidades));
-                        tru.Add(txsd.ToString("F2").Replace(",", "."));
+                        tru.Add(precioPorPieza.ToString("F2").Replace(",", "."));
                         tru.Add("53");
                         tru.Add("0");
                         tru.Add("87");
@@ -688,12 +688,12 @@ namespace MelroNia
                     else if (listaDetalleCompra[i].IdProductoPeruShop == "0031") //SUBWAY 5PAQ
                     {
                         unidades = 5;
-                        txsd = 0.05;
+                        precioPorPieza = 0.05;
 
                         List<string> tru = new List<string>();
                         tru.Add("87");
                         tru.Add(Convert.ToString(unidades));
-                        tru.Add(txsd.ToString("F2").Replace(",", "."));
+                        tru.Add(precioPorPieza.ToString("F2").Replace(",", "."));
                         tru.Add("54");
                         tru.Add("0");
                         tru.Add("87");
@@ -729,12 +729,12 @@ namespace MelroNia
                         // These send fixed quantities of the same product at 0.05: 2 for "0033", 4
                         // for "0034" and 6 for "0035". Each keeps its own line number.
                         unidades = 2;
-                        txsd = 0.05;
+                        precioPorPieza = 0.05;
 
                         List<string> tru = new List<string>();
                         tru.Add("110393");
                         tru.Add(Convert.ToString(unidades));
-                        tru.Add(txsd.ToString("F2").Replace(",", "."));
+                        tru.Add(precioPorPieza.ToString("F2").Replace(",", "."));
                         tru.Add("57");
                         tru.Add("0");
                         tru.Add("110393");
@@ -744,12 +744,12 @@ namespace MelroNia
                     else if (listaDetalleCompra[i].IdProductoPeruShop == "0034") //4 lacunar de chocolate
                     {
                         unidades = 4;
-                        txsd = 0.05;
+                        precioPorPieza = 0.05;
 
                         List<string> tru = new List<string>();
                         tru.Add("110393");
                         tru.Add(Convert.ToString(unidades));
-                        tru.Add(txsd.ToString("F2").Replace(",", "."));
+                        tru.Add(precioPorPieza.ToString("F2").Replace(",", "."));
                         tru.Add("58");
                         tru.Add("0");
                         tru.Add("110393");
@@ -759,12 +759,12 @@ namespace MelroNia
                     else if (listaDetalleCompra[i].IdProductoPeruShop == "0035") //6 lacunar de chocolate
                     {
                         unidades = 6;
-                        txsd = 0.05;
+                        precioPorPieza = 0.05;
 
                         List<string> tru = new List<string>();
                         tru.Add("110393");
                         tru.Add(Convert.ToString(unidades));
-                        tru.Add(txsd.ToString("F2").Replace(",", "."));
+                        tru.Add(precioPorPieza.ToString("F2").Replace(",", "."));
                         tru.Add("59");
                         tru.Add("0");
                         tru.Add("110393");
@@ -776,12 +776,12 @@ namespace MelroNia
                         // Each cart unit holds 2 pieces, so PrecioPS 8 gives 4.00 per piece.
                         unidades = listaDetalleCompra[i].CantiPS * 2;
                         precioUnitario = listaDetalleCompra[i].PrecioPS * listaDetalleCompra[i].CantiPS;
-                        txsd = precioUnitario / unidades;
+                        precioPorPieza = precioUnitario / unidades;
 
                         List<string> txD = new List<string>();
                         txD.Add("110243");
                         txD.Add(Convert.ToString(unidades));
-                        txD.Add(txsd.ToString("F2").Replace(",", "."));
+                        txD.Add(precioPorPieza.ToString("F2").Replace(",", "."));
                         txD.Add("60");
                         txD.Add("0");
                         txD.Add("110243");
@@ -793,12 +793,12 @@ namespace MelroNia
                         // Each cart unit holds 2 pieces, and the unit flag is always "0".
                         unidades = listaDetalleCompra[i].CantiPS * 2;
                         precioUnitario = listaDetalleCompra[i].PrecioPS * listaDetalleCompra[i].CantiPS;
-                        txsd = precioUnitario / unidades;
+                        precioPorPieza = precioUnitario / unidades;
 
                         List<string> txD = new List<string>();
                         txD.Add("110100");
                         txD.Add(Convert.ToString(unidades));
-                        txD.Add(txsd.ToString("F2").Replace(",", "."));
+                        txD.Add(precioPorPieza.ToString("F2").Replace(",", "."));
                         txD.Add("61");
                         txD.Add("0");
                         txD.Add("110100");
@@ -811,12 +811,12 @@ namespace MelroNia
                         // Each cart unit holds 3 pieces, so PrecioPS 6 gives 2.00 per piece.
                         unidades = listaDetalleCompra[i].CantiPS * 3;
                         precioUnitario = listaDetalleCompra[i].PrecioPS * listaDetalleCompra[i].CantiPS;
-                        txsd = precioUnitario / unidades;
+                        precioPorPieza = precioUnitario / unidades;
 
                         List<string> tu = new List<string>();
                         tu.Add("24");
                         tu.Add(Convert.ToString(unidades));
-                        tu.Add(txsd.ToString("F2").Replace(",", "."));
+                        tu.Add(precioPorPieza.ToString("F2").Replace(",", "."));
                         tu.Add("62");
                         tu.Add("0");
                         tu.Add("24");
@@ -850,12 +850,12 @@ namespace MelroNia
                     {
                         // These send fixed quantities at 0.05: 1 for "0040" and 2 for "0041".
                         unidades = 1;
-                        txsd = 0.05;
+                        precioPorPieza = 0.05;
 
                         List<string> tru = new List<string>();
                         tru.Add("110397");
                         tru.Add(Convert.ToString(unidades));
-                        tru.Add(txsd.ToString("F2").Replace(",", "."));
+                        tru.Add(precioPorPieza.ToString("F2").Replace(",", "."));
                         tru.Add("65");
                         tru.Add("0");
                         tru.Add("110397");
@@ -865,12 +865,12 @@ namespace MelroNia
                     else if (listaDetalleCompra[i].IdProductoPeruShop == "0041") //2 LACUNAR DE QUINUA
                     {
                         unidades = 2;
-                        txsd = 0.05;
+                        precioPorPieza = 0.05;
 
                         List<string> tru = new List<string>();
                         tru.Add("110397");
                         tru.Add(Convert.ToString(unidades));
-                        tru.Add(txsd.ToString("F2").Replace(",", "."));
+                        tru.Add(precioPorPieza.ToString("F2").Replace(",", "."));
                         tru.Add("66");
                         tru.Add("0");
                         tru.Add("110397");
@@ -882,12 +882,12 @@ namespace MelroNia
                         // Each cart unit holds 3 pieces, and the unit flag is "0".
                         unidades = listaDetalleCompra[i].CantiPS * 3;
                         precioUnitario = listaDetalleCompra[i].PrecioPS * listaDetalleCompra[i].CantiPS;
-                        txsd = precioUnitario / unidades;
+                        precioPorPieza = precioUnitario / unidades;
 
                         List<string> tu = new List<string>();
                         tu.Add("269");
                         tu.Add(Convert.ToString(unidades));
-                        tu.Add(txsd.ToString("F2").Replace(",", "."));
+                        tu.Add(precioPorPieza.ToString("F2").Replace(",", "."));
                         tu.Add("67");
                         tu.Add("0");
                         tu.Add("269");
@@ -900,12 +900,12 @@ namespace MelroNia
                         // 0.05 follows, using the plain CantiPS as its quantity.
                         unidades = listaDetalleCompra[i].CantiPS * 2;
                         precioUnitario = listaDetalleCompra[i].PrecioPS * listaDetalleCompra[i].CantiPS;
-                        txsd = precioUnitario / unidades;
+                        precioPorPieza = precioUnitario / unidades;
 
                         List<string> truD = new List<string>();
                         truD.Add("110240"); //PELOTON CHOCOLIMON
                         truD.Add(Convert.ToString(unidades));
-                        truD.Add(txsd.ToString("F2").Replace(",", "."));
+                        truD.Add(precioPorPieza.ToString("F2").Replace(",", "."));
                         truD.Add("68");
                         truD.Add("0");
                         truD.Add("110240");
@@ -928,12 +928,12 @@ namespace MelroNia
                         // These send fixed quantities of one product at 0.05 with flag "1": 1 for
                         // "0044", 2 for "0045" and 4 for "0046".
                         unidades = 1;
-                        txsd = 0.05;
+                        precioPorPieza = 0.05;
 
                         List<string> truD = new List<string>();
                         truD.Add("110301");
                         truD.Add(Convert.ToString(unidades));
-                        truD.Add(txsd.ToString("F2").Replace(",", "."));
+                        truD.Add(precioPorPieza.ToString("F2").Replace(",", "."));
                         truD.Add("70");
                         truD.Add("0");
                         truD.Add("110301");
@@ -943,12 +943,12 @@ namespace MelroNia
                     else if (listaDetalleCompra[i].IdProductoPeruShop == "0045")
                     {
                         unidades = 2;
-                        txsd = 0.05;
+                        precioPorPieza = 0.05;
 
                         List<string> truD = new List<string>();
                         truD.Add("110301");
                         truD.Add(Convert.ToString(unidades));
-                        truD.Add(txsd.ToString("F2").Replace(",", "."));
+                        truD.Add(precioPorPieza.ToString("F2").Replace(",", "."));
                         truD.Add("71");
                         truD.Add("0");
                         truD.Add("110301");
@@ -958,12 +958,12 @@ namespace MelroNia
                     else if (listaDetalleCompra[i].IdProductoPeruShop == "0046")
                     {
                         unidades = 4;
-                        txsd = 0.05;
+                        precioPorPieza = 0.05;
 
                         List<string> valT = new List<string>();
                         valT.Add("110301");
                         valT.Add(Convert.ToString(unidades));
-                        valT.Add(txsd.ToString("F2").Replace(",", "."));
+                        valT.Add(precioPorPieza.ToString("F2").Replace(",", "."));
                         valT.Add("72");
                         valT.Add("0");
                         valT.Add("110301");
@@ -976,12 +976,12 @@ namespace MelroNia
                         // row sends flag "0".
                         unidades = listaDetalleCompra[i].CantiPS * 20;
                         precioUnitario = listaDetalleCompra[i].PrecioPS * listaDetalleCompra[i].CantiPS;
-                        txsd = precioUnitario / unidades;
+                        precioPorPieza = precioUnitario / unidades;
 
                         List<string> truD = new List<string>();
                         truD.Add("109645");
                         truD.Add(Convert.ToString(unidades));
-                        truD.Add(txsd.ToString("F2").Replace(",", "."));
+                        truD.Add(precioPorPieza.ToString("F2").Replace(",", "."));
                         truD.Add("73");
                         truD.Add("0");
                         truD.Add("109645");
