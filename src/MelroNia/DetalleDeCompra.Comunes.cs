@@ -29,13 +29,13 @@ namespace MelroNia
         { 
             string tContador="";
 
-            int numeroDias = 0;
+            int idLimite = 0;
             string tipoPP = "";
             tipoPP = HttpContext.Current.Session["TipoPago"].ToString();
-            if (tipoPP == "04") { numeroDias = 2; } else { numeroDias = 1; }
+            if (tipoPP == "04") { idLimite = 2; } else { idLimite = 1; }
             List<Modelos.HoraCantidad> ListaStock_Horas;
             ListaStock_Horas = Negocios.CompraNegocios.getInstance().ObtenerHoraCompraStock(IDPPS);
-            List<Modelos.LimiteDias> objListaLimiteDias = Negocios.FechasLimiteLN.getInstance().ListaLimite(numeroDias);
+            List<Modelos.LimiteDias> objListaLimiteDias = Negocios.FechasLimiteLN.getInstance().ListaLimite(idLimite);
             int cantidadDiasHoras = objListaLimiteDias[0].numeroDias;
 
             if (ListaStock_Horas[0].fecha != "0")
@@ -235,16 +235,16 @@ namespace MelroNia
 
                 foreach (Modelos.Periodo periodito in lista_periodos)
                 {
-                    bool num = Negocios.PeriodoLN.getInstance().RegistroClientePeriodoMultiple(objCliente.numeroDoc, objCliente.factorComision, periodito.idPeriodo, objCliente.tipoCliente, objCliente.patrocinador);
-                    if (!num) throw new InvalidOperationException("Periodo " + periodito.idPeriodo);
+                    bool registrado = Negocios.PeriodoLN.getInstance().RegistroClientePeriodoMultiple(objCliente.numeroDoc, objCliente.factorComision, periodito.idPeriodo, objCliente.tipoCliente, objCliente.patrocinador);
+                    if (!registrado) throw new InvalidOperationException("Periodo " + periodito.idPeriodo);
                 }
 
                 foreach (Modelos.Periodo periodoc in lista_periodos_comision)
                 {
-                    bool num1 = Negocios.PeriodoLN.getInstance().RegistroClientePeriodoMultipleComision(objCliente.numeroDoc, objCliente.factorComision, patrocinador, periodoc.idPeriodoComision, objCliente.tipoCliente);
-                    bool num2 = Negocios.PeriodoLN.getInstance().RegistroCLientePeriodoMultipleComision_EEUU(objCliente.numeroDoc, objCliente.factorComision, patrocinador, periodoc.idPeriodoComision, objCliente.tipoCliente);
-                    bool num3 = Negocios.PeriodoLN.getInstance().RegistroSocioRetencionXPeriodo(objCliente.numeroDoc, periodoc.idPeriodoComision);
-                    if (!(num1 && num2 && num3)) throw new InvalidOperationException("Periodo de comisión " + periodoc.idPeriodoComision);
+                    bool registradoComision = Negocios.PeriodoLN.getInstance().RegistroClientePeriodoMultipleComision(objCliente.numeroDoc, objCliente.factorComision, patrocinador, periodoc.idPeriodoComision, objCliente.tipoCliente);
+                    bool registradoComisionEEUU = Negocios.PeriodoLN.getInstance().RegistroCLientePeriodoMultipleComision_EEUU(objCliente.numeroDoc, objCliente.factorComision, patrocinador, periodoc.idPeriodoComision, objCliente.tipoCliente);
+                    bool registradoRetencion = Negocios.PeriodoLN.getInstance().RegistroSocioRetencionXPeriodo(objCliente.numeroDoc, periodoc.idPeriodoComision);
+                    if (!(registradoComision && registradoComisionEEUU && registradoRetencion)) throw new InvalidOperationException("Periodo de comisión " + periodoc.idPeriodoComision);
                 }
 
                 lista = new Modelos.Cliente.RetornarDatosAfiliacion
