@@ -67,23 +67,19 @@ namespace MelroNia
             var customCulture = (CultureInfo)System.Globalization.CultureInfo.InvariantCulture.Clone();
             customCulture.NumberFormat.NumberDecimalSeparator = ",";
             customCulture.NumberFormat.NumberGroupSeparator = ".";
-            decimal decValue = decimal.Parse(numero, customCulture);
-            return decValue;
+            return decimal.Parse(numero, customCulture);
         }
 
         [System.Web.Services.WebMethod]
         public static Modelos.ProductoV2.RetornarDatosInicio ObtenerRUC_Perfil()
         {
-            Modelos.ProductoV2.RetornarDatosInicio lista = null;
-
-            lista = new RetornarDatosInicio
+            return new RetornarDatosInicio
             {
                 RUC = HttpContext.Current.Session["RUCSocio"].ToString(),
                 montoTotalPagar = Math.Round(Convert.ToDouble(HttpContext.Current.Session["MontoAPagar"]), 2),
                 puntosTotal = Math.Round(Convert.ToDouble(HttpContext.Current.Session["SubTotalPuntos"]), 2),
                 PreRegistro = Convert.ToInt32(HttpContext.Current.Session["PreRegistro"])
             };
-            return lista;
         }
 
         private static bool ValidarPromocion()
@@ -136,7 +132,7 @@ namespace MelroNia
 
         private static Modelos.Cliente.RetornarDatosAfiliacion RegistrarAfiliacion(string txDocumento, string txFechaNac, string txCDRPreferido, string txCDRPremio, string txUsuario, string txClave, string txNombre, string txApellidoPat, string txApellidoMat, string txSexo, string txTDoc, string txCorreo, string txTelefono, string txCelular, string cPais, string cDepartamento, string cProvincia, string cDistrito, string txDireccion, string txReferencia, string txDetraccion, string txRUC, string txBanco, string txNumCuenta, string txInterbancaria, string cTCliente, string txUpline, string cTCompra)
         {
-            Modelos.Cliente.RetornarDatosAfiliacion lista = null;
+            Modelos.Cliente.RetornarDatosAfiliacion respuesta = null;
 
             DateTime fechaNac = Convert.ToDateTime(txFechaNac, CultureInfo.InvariantCulture);
             int cantidadDocumentos = Negocios.ClienteLN.getInstance().ValidarCantidadDocumento(txDocumento.Trim());
@@ -144,30 +140,30 @@ namespace MelroNia
             string idSocio = "";
             if (cantidadDocumentos > 0)
             {
-                lista = new Modelos.Cliente.RetornarDatosAfiliacion
+                respuesta = new Modelos.Cliente.RetornarDatosAfiliacion
                 {
                     Mensaje = "El DNI ya existe",
                     Estado = false
                 };
-                return lista;
+                return respuesta;
             }
             else if(fechaNac > DateTime.Now)
             {
-                lista = new Modelos.Cliente.RetornarDatosAfiliacion
+                respuesta = new Modelos.Cliente.RetornarDatosAfiliacion
                 {
                     Mensaje = "Tiene que escoger una fecha no mayor a la actual",
                     Estado = false
                 };
-                return lista;
+                return respuesta;
             }
             else if(fechaNac.AddYears(18) >= DateTime.Now)
             {
-                lista = new Modelos.Cliente.RetornarDatosAfiliacion
+                respuesta = new Modelos.Cliente.RetornarDatosAfiliacion
                 {
                     Mensaje = "Tiene que ser mayor de edad",
                     Estado = false
                 };
-                return lista;
+                return respuesta;
             }
             // Procedemos a registrar al cliente en la base de datos
             var StockCDR_lista = Negocios.StockLN.getInstance().ListarCDRStock();
@@ -247,25 +243,25 @@ namespace MelroNia
                     if (!(registradoComision && registradoComisionEEUU && registradoRetencion)) throw new InvalidOperationException("Periodo de comisión " + periodoc.idPeriodoComision);
                 }
 
-                lista = new Modelos.Cliente.RetornarDatosAfiliacion
+                respuesta = new Modelos.Cliente.RetornarDatosAfiliacion
                 {
                     Estado = true,
                     IdCliente = idSocio
                 };
 
-                return lista;
+                return respuesta;
             }
             catch (Exception)
             {
                 // The caller deletes the partner whose registration did not complete (IdCliente).
-                lista = new Modelos.Cliente.RetornarDatosAfiliacion
+                respuesta = new Modelos.Cliente.RetornarDatosAfiliacion
                 {
                     Mensaje = "Ocurrió un error en el registro del socio, porfavor vuelva a dar click en comprar",
                     Estado = false,
                     IdCliente = idSocio
                 };
 
-                return lista;
+                return respuesta;
             }
         }
         #endregion
