@@ -240,29 +240,29 @@ namespace MelroNia
             string tipoCliente = Convert.ToString(HttpContext.Current.Session["TipoCliente"]);
             double MontoAPagar = 0;
 
-            foreach (ProductoCarrito cantP in ListaPaquetes)
-                cantP.SubTotalNeto = 0;
+            foreach (ProductoCarrito paquete in ListaPaquetes)
+                paquete.SubTotalNeto = 0;
 
-            foreach (ProductoCarrito cant in Carrito)
+            foreach (ProductoCarrito producto in Carrito)
             {
-                cant.SubTotalNeto = ObtenerSubTotalNeto(sTipoCom, PacketeSocio, cant.SubTotal, tipoCliente, cant.Linea, 0, 0);
+                producto.SubTotalNeto = ObtenerSubTotalNeto(sTipoCom, PacketeSocio, producto.SubTotal, tipoCliente, producto.Linea, 0, 0);
 
-                foreach (ProductoCarrito perC in ListaPaquetes)
+                foreach (ProductoCarrito paquete in ListaPaquetes)
                 {
-                    if (cant.idPaquete != "0" && perC.idPaquete == cant.idPaquete)
+                    if (producto.idPaquete != "0" && paquete.idPaquete == producto.idPaquete)
                     {
-                        perC.SubTotalNeto += cant.SubTotalNeto;
+                        paquete.SubTotalNeto += producto.SubTotalNeto;
                     }
-                    else if (perC.idPaquete == "0" && cant.idPaquete == "0")
+                    else if (paquete.idPaquete == "0" && producto.idPaquete == "0")
                     {
-                        perC.SubTotalNeto = ObtenerSubTotalNeto(sTipoCom, PacketeSocio, perC.SubTotal, tipoCliente, perC.Linea, 0, 0);
+                        paquete.SubTotalNeto = ObtenerSubTotalNeto(sTipoCom, PacketeSocio, paquete.SubTotal, tipoCliente, paquete.Linea, 0, 0);
                     }
 
                     HttpContext.Current.Session["CarritoProductoPaquete2"] = ListaPaquetes;
                 }
 
                 HttpContext.Current.Session["CarritoProducto"] = Carrito;
-                MontoAPagar += cant.SubTotalNeto;
+                MontoAPagar += producto.SubTotalNeto;
             }
 
             HttpContext.Current.Session["MontoAPagar"] = MontoAPagar;
@@ -295,9 +295,9 @@ namespace MelroNia
             string cantS = "";
             string tiendaSeleccionada = HttpContext.Current.Session["comboTiendaSelect"].ToString();
             string puntoControl = listaCDRStock.Where(c => c.CDRPS.Trim() == tiendaSeleccionada.Trim()).Select(c => c.DNICDR.Trim()).FirstOrDefault();
-            bool alguienTieneStock = StockLN.getInstance().ObtenerControlStockXIDPP(idProdPais, puntoControl);
+            bool controlaStock = StockLN.getInstance().ObtenerControlStockXIDPP(idProdPais, puntoControl);
 
-            if (alguienTieneStock)
+            if (controlaStock)
             {
                 int cantidadOriginal = ListaCarrito.Where(c => c.IdProdPeruShop.Trim() == IDPS.Trim()).Select(c => c.Cantidad).FirstOrDefault();
                 int cantidadDB = StockLN.getInstance().CantidadStockCDR(puntoControl, IDPS, "01", idProdPais);
