@@ -24,13 +24,13 @@ namespace MelroNia
             DateTime fechaActual = DateTime.Now.AddHours(-2);
             List<Packete> packeteList = PacketeNegocios.getInstance().ListarPacketes_Calculo("", "");
             double valorVD = CompraNegocios.getInstance().MontoPorcentajeVD(fechaActual, idCliente, MontoTotalSoloProductosNormales);
-            string obtenerDescuentoMillonario = packeteList.Where(d => d._Packete == "Afiliación: Consultor MLM").Select(d => d.Descuento).SingleOrDefault();
+            string obtenerDescuentoConsultor = packeteList.Where(d => d._Packete == "Afiliación: Consultor MLM").Select(d => d.Descuento).SingleOrDefault();
             string obtenerDescuentoPacketeSocio = packeteList.Where(d => d.Codigo == patrocinadorPackete).Select(d => d.Descuento).SingleOrDefault();
             string currentPackage = packeteList.Where(d => d.Codigo == packeteSocio).Select(d => d.Descuento).SingleOrDefault();
             string ObtenerDescuentoBasico = packeteList.Where(d => d._Packete == "Afiliación: Básico").Select(d => d.Descuento).SingleOrDefault();
             string ObtenerDescuentoProfesional = packeteList.Where(d => d._Packete == "Afiliación: Profesional").Select(d => d.Descuento).SingleOrDefault();
             string ObtenerDescuentoEmpresarial = packeteList.Where(d => d._Packete == "Afiliación: Empresarial").Select(d => d.Descuento).SingleOrDefault();
-            string ObtenerDescuentoMillionaire = packeteList.Where(d => d._Packete == "Afiliación: Millonario").Select(d => d.Descuento).SingleOrDefault();
+            string ObtenerDescuentoMillonario = packeteList.Where(d => d._Packete == "Afiliación: Millonario").Select(d => d.Descuento).SingleOrDefault();
             string ObtenerDescuentoImperial = packeteList.Where(d => d._Packete == "Afiliación: Imperial").Select(d => d.Descuento).SingleOrDefault();
             UserDiscount getUserDiscount = PacketeNegocios.getInstance().GetUserDiscounts(pointsPurchase, idCliente);
             string codigoPacketeNetsShop = "0";
@@ -42,14 +42,14 @@ namespace MelroNia
                 {
                     if (tipCliente == "03")// Elite = descuento del 20% 
                     {
-                        var descuentoMillonario = Convert.ToDouble(obtenerDescuentoPacketeSocio, CultureInfo.InvariantCulture);
-                        HttpContext.Current.Session["descuentoCI"] = descuentoMillonario;
+                        var descuentoCI = Convert.ToDouble(obtenerDescuentoPacketeSocio, CultureInfo.InvariantCulture);
+                        HttpContext.Current.Session["descuentoCI"] = descuentoCI;
                         SubTotalNeto = (subTotal) * 0.80;
                     }
                     else if (tipCliente == "05")// Consultor
                     {
-                        var descuentoMillonario = Convert.ToDouble(obtenerDescuentoMillonario, CultureInfo.InvariantCulture);
-                        SubTotalNeto = (subTotal) * (1 - descuentoMillonario);
+                        var descuentoConsultor = Convert.ToDouble(obtenerDescuentoConsultor, CultureInfo.InvariantCulture);
+                        SubTotalNeto = (subTotal) * (1 - descuentoConsultor);
                     }
                     else if (tipCliente == "11")// Anfitrione
                     {
