@@ -21,7 +21,6 @@ namespace MelroNia
         {
 
             string tipoCliente = Convert.ToString(HttpContext.Current.Session["TipoCliente"]);
-            string tipCompraCombo = Convert.ToString(tipCompra);
             string activoPaquete = Convert.ToString(HttpContext.Current.Session["PacketeSocio"]);
            
             var idCliente = Convert.ToString(HttpContext.Current.Session["IdCliente"]);
@@ -45,12 +44,12 @@ namespace MelroNia
             listProdCarritoSession = (List<ProductoCarrito>)HttpContext.Current.Session["CarritoProducto"];
             listProdCarritoSessionPaquete = (List<ProductoCarrito>)HttpContext.Current.Session["CarritoProductoPaquete2"];
 
-            string tipCompraSelect = HttpContext.Current.Session["comboTiendaSelect"].ToString();
+            string tiendaSelect = HttpContext.Current.Session["comboTiendaSelect"].ToString();
 
             // obtiene el delivery
             Data_For_Delivery_Calculation data_for_delivery = ClienteLN.getInstance().DataForDelivery(idCliente);
             data_for_delivery.peso = listProdCarritoSession.Sum(x => x.Peso * x.Cantidad);
-            double descPrecio = tipCompraSelect != "DeliveryCovina" ? 0 : CompraNegocios.getInstance().GetPriceDeliveryVD(data_for_delivery);
+            double descPrecio = tiendaSelect != "DeliveryCovina" ? 0 : CompraNegocios.getInstance().GetPriceDeliveryVD(data_for_delivery);
 
             // la cantidad debe ser de al menos 1 unidad
             if (Convert.ToInt32(nuevaCantidad) < 1)
@@ -73,11 +72,11 @@ namespace MelroNia
             // promo unica si es mayor a 1 el minimo de productos per promo unica se retorna
             if ((listaPromosUnicasTipoCompraProducto.Where(x => x.IdProductoXPais == idProdPais)).Count(x => x.Estado == true) > 0 & nuevaCantidad != "1")
             {
-                int idMaximo = listaPromosUnicasTipoCompraProducto.Where(lst => lst.IdProductoXPais == idProdPais).Select(lst => lst.Maximo_uni).FirstOrDefault();
+                int cantidadMaxima = listaPromosUnicasTipoCompraProducto.Where(lst => lst.IdProductoXPais == idProdPais).Select(lst => lst.Maximo_uni).FirstOrDefault();
 
                 datosRetorno = new RetornarDatosCarrito()
                 {
-                    Mensaje = "La cantidad máxima seleccionable es de " + idMaximo.ToString() + " unidades",
+                    Mensaje = "La cantidad máxima seleccionable es de " + cantidadMaxima.ToString() + " unidades",
                     Total = HttpContext.Current.Session["SubTotal"].ToString(),
                     Monto = Math.Round(Convert.ToDouble(HttpContext.Current.Session["MontoAPagar"]), 2),
                     Puntos = Math.Round(Convert.ToDouble(HttpContext.Current.Session["SubTotalPuntos"]), 2),
@@ -566,7 +565,7 @@ namespace MelroNia
             double puntosPaqTotal = 0;
             double precioPaqTotal = 0;
             double puntosPromocionTotal = 0;
-            double levelsTotal = 0;
+            double corazonesTotal = 0;
             double puntosPaqueteTotal = 0;
             double precioSocioTotal = 0;
 
@@ -643,7 +642,7 @@ namespace MelroNia
                     }
                 }
 
-                levelsTotal += product.SubTotalCorazones;
+                corazonesTotal += product.SubTotalCorazones;
                 puntosPaqTotal += product.SubTotalPuntos;
                 puntosPromocionTotal += product.SubTotalPuntosPromocion;
                 precioSocioTotal += product.SubTotalNeto;
@@ -671,7 +670,7 @@ namespace MelroNia
 
             HttpContext.Current.Session["CarritoProductoPaquete2"] = listProdCarritoSessionPaquete;
             HttpContext.Current.Session["SubTotalPuntos"] = puntosPaqTotal;
-            HttpContext.Current.Session["SubTotalCorazones"] = levelsTotal;
+            HttpContext.Current.Session["SubTotalCorazones"] = corazonesTotal;
             HttpContext.Current.Session["SubTotalPuntosPromocion"] = puntosPromocionTotal;
             HttpContext.Current.Session["SubTotal"] = precioUnitarioTotal;
             HttpContext.Current.Session["MontoAPagar"] = precioSocioTotal;
