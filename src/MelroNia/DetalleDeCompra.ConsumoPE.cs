@@ -100,11 +100,10 @@ namespace MelroNia
                 var lstCarrito = carritoPromocionAutomatica.Select(x => x.Codigo).ToList();
                 var noCarrito = ListaObligatorios.Where(x => !lstCarrito.Contains(x.IdProductoXPais)).ToList();
                 var nombre = noCarrito.Select(x => x.NombreProducto).First().ToString();
-                RetornarDatosCarrito info2 = new RetornarDatosCarrito
+                info = new RetornarDatosCarrito
                 {
                     Mensaje = "El producto " + nombre + " es obligatorio para las compras de tipo " + txTCompra + ". Porfavor agregue dicho producto al carrito."
                 };
-                info = info2;
                 return info;
             }
             else if (CompraNegocios.getInstance().MontoComprasPeriodo(idCliente) + carritoGuardado.Where(x => x.Codigo != "PP00704").Sum(x => x.SubTotalNeto) < 150.00)
@@ -364,15 +363,15 @@ namespace MelroNia
                     {
                         DateTime FechaActual = DateTime.Now;
                         DateTime FHA = TimeZoneInfo.ConvertTime(FechaActual, TimeZoneInfo.FindSystemTimeZoneById("SA Pacific Standard Time"));
-                        DateTime FechaActualMas4 = FHA.AddHours(tiempoLimite);
-                        string FHA2 = Convert.ToString((FHA.ToString("yyyy-MM-ddTHH:mm:sszzz"))).Replace("-03:00", "-05:00");
-                        string FHA4 = Convert.ToString((FechaActualMas4.ToString("yyyy-MM-ddTHH:mm:sszzz"))).Replace("-03:00", "-05:00");
+                        DateTime fechaExpiracion = FHA.AddHours(tiempoLimite);
+                        string dateCreacion = Convert.ToString((FHA.ToString("yyyy-MM-ddTHH:mm:sszzz"))).Replace("-03:00", "-05:00");
+                        string dateExpiracion = Convert.ToString((fechaExpiracion.ToString("yyyy-MM-ddTHH:mm:sszzz"))).Replace("-03:00", "-05:00");
                         string Nombres = Convert.ToString(HttpContext.Current.Session["Nombres"]).Trim();
                         string Apellidos = Convert.ToString(HttpContext.Current.Session["Apellidos_Full"]).Trim();
                         string Correo = Convert.ToString(HttpContext.Current.Session["Correo"]).Trim();
                         decimal Pe_MontoTotal = TextoDecimal(Convert.ToString(Math.Round(subTotalNeto, 2)));
 
-                        object token = CompraNegocios.getInstance().getTokenPE("<PAYMENT_SERVICE_ACCESS_KEY>", "<PAYMENT_SERVICE_ID>", "<PAYMENT_SERVICE_SECRET_KEY>", FHA2);
+                        object token = CompraNegocios.getInstance().getTokenPE("<PAYMENT_SERVICE_ACCESS_KEY>", "<PAYMENT_SERVICE_ID>", "<PAYMENT_SERVICE_SECRET_KEY>", dateCreacion);
 
                         Modelos.Authenticate.Data oData = new Modelos.Authenticate.Data
                         {
@@ -380,7 +379,7 @@ namespace MelroNia
                             amount = Pe_MontoTotal,
                             transactionCode = IdDocumentoPE,
                             adminEmail = "pagos@tienda.example",
-                            dateExpiry = FHA4,
+                            dateExpiry = dateExpiracion,
                             paymentConcept = "Compra " + txTCompra,
                             additionalData = "Datos adicionales",
                             userEmail = Correo,
@@ -404,7 +403,7 @@ namespace MelroNia
                                 Ticket = IdDocumentoPE,
                                 IdCliente = idCliente,
                                 FechaCreacion = FHA,
-                                FechaExpiracion = FechaActualMas4,
+                                FechaExpiracion = fechaExpiracion,
                                 CIP = Convert.ToString(peObj.cip),
                                 Monto = subTotalNeto,
                                 CodeStatus = peObj.code
