@@ -153,7 +153,7 @@ namespace MelroNia
                         ruc = txRUCCOM;
                     }
 
-                    string docSocio = ClienteLN.getInstance().ObtenerPaqueteSocio(txDocumento.Trim());
+                    string paqueteSocio = ClienteLN.getInstance().ObtenerPaqueteSocio(txDocumento.Trim());
 
                     double montoA = 0d;
                     if (oCarrito != null)
@@ -166,7 +166,7 @@ namespace MelroNia
 
                     double montoC = 0;
                     double montoCIns = 0;
-                    double montoPrG = 0;
+                    double puntosGratis = 0;
 
                     foreach (ProductoCarrito item in oCarrito)
                     {
@@ -190,7 +190,7 @@ namespace MelroNia
 
                     if (idTCompra == "23")
                     {
-                        montoPrG = montoPrG + 500;
+                        puntosGratis = puntosGratis + 500;
                     }
 
                     DateTime fechaCompra = DateTime.Now;
@@ -203,7 +203,7 @@ namespace MelroNia
                     oCompra.MontoTotal = (double)HttpContext.Current.Session["SubTotal"];
                     oCompra.Corazones = Convert.ToDouble(HttpContext.Current.Session["SubTotalCorazones"]);
                     oCompra.PuntosTotal = Convert.ToDouble(HttpContext.Current.Session["SubTotalPuntos"]);
-                    oCompra.PuntosTotalPromo = Convert.ToDouble(HttpContext.Current.Session["SubTotalPuntosPromocion"]) + montoPrG;
+                    oCompra.PuntosTotalPromo = Convert.ToDouble(HttpContext.Current.Session["SubTotalPuntosPromocion"]) + puntosGratis;
                     oCompra.MontoAPagar = montoA;
                     oCompra.FechaPago = fechaCompra;
                     oCompra.Estado = 2;
@@ -238,7 +238,7 @@ namespace MelroNia
                     oCompra.Comprobante = txComprobante;
                     oCompra.Ruc = ruc;
 
-                    oCompra.PaqueteSocio = docSocio.Substring(12, docSocio.Length - 12);
+                    oCompra.PaqueteSocio = paqueteSocio.Substring(12, paqueteSocio.Length - 12);
                     oCompra.IDP = PeriodoLN.getInstance().ObtenerIdperiodoRango_Fecha(fechaCompra);
 
                     string ResultadoCompra = CompraNegocios.getInstance().RegistrarCompraAndDetalle(oCompra, oCarrito);
@@ -429,7 +429,7 @@ namespace MelroNia
                 if (oAfiliacion.Estado)
                 {
                     double puntosGastados = 0;
-                    double descuentoNeto = Convert.ToDouble(HttpContext.Current.Session["descuentoCI"]);
+                    double descuentoCI = Convert.ToDouble(HttpContext.Current.Session["descuentoCI"]);
                     string ruc = "";
                     string idOp = "";
 
@@ -442,7 +442,7 @@ namespace MelroNia
                         ruc = txRUCCOM;
                     }
 
-                    string docSocio = ClienteLN.getInstance().ObtenerPaqueteSocio(txDocumento.Trim());
+                    string paqueteSocio = ClienteLN.getInstance().ObtenerPaqueteSocio(txDocumento.Trim());
 
                     double montoA = 0d;
                     if (oCarrito != null)
@@ -455,7 +455,7 @@ namespace MelroNia
 
                     double montoC = 0;
                     double montoCIns = 0;
-                    double montoPrG = 0;
+                    double puntosGratis = 0;
 
                     foreach (ProductoCarrito item in oCarrito)
                     {
@@ -474,12 +474,12 @@ namespace MelroNia
 
                     if (idTCompra == "06")
                     {
-                        montoCIns = montoC / (1 - descuentoNeto / 2) * (descuentoNeto / 2);
+                        montoCIns = montoC / (1 - descuentoCI / 2) * (descuentoCI / 2);
                     }
 
                     if (idTCompra == "23")
                     {
-                        montoPrG = montoPrG + 500;
+                        puntosGratis = puntosGratis + 500;
                     }
 
                     DateTime fechaCompra = DateTime.Now;
@@ -492,7 +492,7 @@ namespace MelroNia
                     oCompra.MontoTotal = (double)HttpContext.Current.Session["SubTotal"];
                     oCompra.PuntosTotal = Convert.ToDouble(HttpContext.Current.Session["SubTotalPuntos"]);
                     oCompra.Corazones = Convert.ToDouble(HttpContext.Current.Session["SubTotalCorazones"]);
-                    oCompra.PuntosTotalPromo = Convert.ToDouble(HttpContext.Current.Session["SubTotalPuntosPromocion"]) + montoPrG;
+                    oCompra.PuntosTotalPromo = Convert.ToDouble(HttpContext.Current.Session["SubTotalPuntosPromocion"]) + puntosGratis;
                     oCompra.MontoAPagar = montoA;
                     oCompra.FechaPago = fechaCompra;
                     oCompra.Estado = 1;
@@ -527,7 +527,7 @@ namespace MelroNia
                     oCompra.Comprobante = txComprobante;
                     oCompra.Ruc = ruc;
 
-                    oCompra.PaqueteSocio = docSocio.Substring(12, docSocio.Length - 12);
+                    oCompra.PaqueteSocio = paqueteSocio.Substring(12, paqueteSocio.Length - 12);
                     oCompra.IDP = PeriodoLN.getInstance().ObtenerIdperiodoRango_Fecha(fechaCompra);
 
                     string ResultadoCompra = CompraNegocios.getInstance().RegistrarCompraAndDetalle(oCompra, oCarrito);
@@ -547,14 +547,14 @@ namespace MelroNia
                             var fechaCreacion = fechaCompra.AddSeconds(-40);
                             var fechaExpiracion = fechaCreacion.AddHours(dias);
 
-                            string Password2 = "<PAYMENT_SERVICE_ACCESS_KEY>";
+                            string AccessKey = "<PAYMENT_SERVICE_ACCESS_KEY>";
                             string ServiceID = "<PAYMENT_SERVICE_ID>";
                             string SecretKey = "<PAYMENT_SERVICE_SECRET_KEY>";
                             string dateCreacion = Convert.ToString(fechaCreacion.ToString("yyyy-MM-ddTHH:mm:sszzz")).Replace("-03:00", "-05:00");
                             string dateExpiracion = Convert.ToString(fechaExpiracion.ToString("yyyy-MM-ddTHH:mm:sszzz")).Replace("-03:00", "-05:00");
                             decimal montoPE = TextoDecimal(Convert.ToString(Math.Round(montoA,2)));
 
-                            object token = CompraNegocios.getInstance().getTokenPE(Password2, ServiceID, SecretKey, dateCreacion);
+                            object token = CompraNegocios.getInstance().getTokenPE(AccessKey, ServiceID, SecretKey, dateCreacion);
 
                             Data oData = new Data
                             {
