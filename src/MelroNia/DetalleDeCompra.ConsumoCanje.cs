@@ -25,7 +25,7 @@ namespace MelroNia
 
             string CodigoP = "";
 
-            DateTime RepositorioHora = DateTime.Now.AddHours(-2);
+            DateTime FechaCompra = DateTime.Now.AddHours(-2);
 
             List<ProductoCarrito> CarritoProducto = null;
             List<ProductoCarrito> CarritoProductoPaquete2 = null;
@@ -150,7 +150,7 @@ namespace MelroNia
                 }
 
                 double MontoAPagar = 0;
-                double Descuetno50 = 0;
+                double MontoComision = 0;
                 double MontoComisionCDR = 0;
                 double Miscelaneo = 0;
                 double Descuento_CI = 0;
@@ -176,51 +176,51 @@ namespace MelroNia
                     {
                         if (dtsProducto.Linea == "02")
                         {
-                            Descuetno50 += (dtsProducto.SubTotalNeto) / 2;//aqui siempre pasan los cientes de preRegistro, si hay oferta o no, se multiplica 50%
+                            MontoComision += (dtsProducto.SubTotalNeto) / 2;//aqui siempre pasan los cientes de preRegistro, si hay oferta o no, se multiplica 50%
                         }
 
                         if (dtsProducto.Linea == "07" || dtsProducto.Linea == "09")
                         {
-                            Descuetno50 += (dtsProducto.SubTotalNeto * 0.25);
+                            MontoComision += (dtsProducto.SubTotalNeto * 0.25);
                         }
 
                         if (dtsProducto.Linea == "10")//paquete JABS BEBIDAS COMPLETAS
                         {
-                            Descuetno50 += (dtsProducto.SubTotalNeto * 0.15);
+                            MontoComision += (dtsProducto.SubTotalNeto * 0.15);
                         }
 
                         if (dtsProducto.Linea == "11")//PAQUETE ORGANIC NUTRIŤION
                         {
-                            Descuetno50 += dtsProducto.SubTotalNeto;
+                            MontoComision += dtsProducto.SubTotalNeto;
                         }
                         if (dtsProducto.Linea == "12")
                         {
-                            Descuetno50 += dtsProducto.SubTotalNeto / 2;
+                            MontoComision += dtsProducto.SubTotalNeto / 2;
                         }
                     }
                     else
                     {
                         if (dtsProducto.Linea == "02")
                         {
-                            Descuetno50 += dtsProducto.SubTotalNeto;//no es de preRegistro por ende no pasa por el if y se descuenta el total
+                            MontoComision += dtsProducto.SubTotalNeto;//no es de preRegistro por ende no pasa por el if y se descuenta el total
                         }
                         if (dtsProducto.Linea == "07" || dtsProducto.Linea == "09")
                         {
-                            Descuetno50 += (dtsProducto.SubTotalNeto / 2);
+                            MontoComision += (dtsProducto.SubTotalNeto / 2);
                         }
 
                         if (dtsProducto.Linea == "10")
                         {
-                            Descuetno50 += (dtsProducto.SubTotalNeto * 0.15);
+                            MontoComision += (dtsProducto.SubTotalNeto * 0.15);
                         }
 
                         if (dtsProducto.Linea == "11")//PAQUETE ORGANIC NUTRIŤION
                         {
-                            Descuetno50 += dtsProducto.SubTotalNeto;
+                            MontoComision += dtsProducto.SubTotalNeto;
                         }
                         if (dtsProducto.Linea == "12")
                         {
-                            Descuetno50 += dtsProducto.SubTotalNeto / 2;
+                            MontoComision += dtsProducto.SubTotalNeto / 2;
                         }
                     }
 
@@ -235,7 +235,7 @@ namespace MelroNia
 
                 if (TipoCliente == "03")
                 {
-                    MontoComisionCDR = (Descuetno50 / (1 - Descuento_CI / 2) * (Descuento_CI / 2));
+                    MontoComisionCDR = (MontoComision / (1 - Descuento_CI / 2) * (Descuento_CI / 2));
                 }
 
                 #endregion
@@ -290,18 +290,18 @@ namespace MelroNia
                 Compra.Corazones = Convert.ToDouble(HttpContext.Current.Session["SubTotalCorazones"]);
                 Compra.PuntosTotalPromo = Convert.ToDouble(HttpContext.Current.Session["SubTotalPuntosPromocion"]) + Miscelaneo;
                 Compra.MontoAPagar = MontoAPagar;//version 1.15.5
-                Compra.FechaPago = RepositorioHora; //version 1.15.8
-                Compra.FechaStock = RepositorioHora; //version 1.15.8
-                Compra.FechaExpiracionRecaudo = RepositorioHora.AddHours(horas);
+                Compra.FechaPago = FechaCompra; //version 1.15.8
+                Compra.FechaStock = FechaCompra; //version 1.15.8
+                Compra.FechaExpiracionRecaudo = FechaCompra.AddHours(horas);
                 Compra.Estado = cTipoPago != "01" ? TipoPedido : 1; //version 1.15.8
                 Compra.TipoPago = cTipoPago;
                 Compra.idTipoCompra = idTCompra;
                 Compra.TipoCompra = txTCompra;
                 Compra.DepositoTotal = 0;
                 Compra.DepositoFraccionado = 0;
-                Compra.FechaDeposito = RepositorioHora;
+                Compra.FechaDeposito = FechaCompra;
                 Compra.Despacho = cTienda;
-                Compra.montoComision = Descuetno50;
+                Compra.montoComision = MontoComision;
                 Compra.IdPromo = "";
                 Compra.cantPromo = 0;
                 Compra.cantRegalo = 0;
@@ -324,7 +324,7 @@ namespace MelroNia
                 Compra.Ruc = txRUCSocio;//version 1.15.3
                 Compra.PaqueteSocio = Paquete;
                 Compra.PaquetePosterior = PaqueteP;
-                Compra.IDP = Negocios.PeriodoLN.getInstance().ObtenerIdperiodoRango_Fecha(RepositorioHora);
+                Compra.IDP = Negocios.PeriodoLN.getInstance().ObtenerIdperiodoRango_Fecha(FechaCompra);
 
                 string CompraHecha = Negocios.CompraNegocios.getInstance().RegistrarCompraAndDetalle(Compra, CarritoProducto);
 
