@@ -329,8 +329,8 @@ namespace MelroNia
             int preregis = Convert.ToInt32(Session["PreRegistro"]);
 
             List<Packete> lstpacks = PacketeNegocios.getInstance().NewListPackages();
-            double sTipoCompraSelect_dou = Convert.ToDouble(System.Web.HttpContext.Current.Session["SubTotalPuntos"]);
-            UserDiscount getUserDiscount = PacketeNegocios.getInstance().GetUserDiscounts(sTipoCompraSelect_dou, idCliente);
+            double puntosCompra = Convert.ToDouble(System.Web.HttpContext.Current.Session["SubTotalPuntos"]);
+            UserDiscount getUserDiscount = PacketeNegocios.getInstance().GetUserDiscounts(puntosCompra, idCliente);
 
             // "Consumo" purchases match on the package name. Others match on a discount equal to
             // the user's, parsed with the invariant culture so "0.25" reads as 0.25 under any
