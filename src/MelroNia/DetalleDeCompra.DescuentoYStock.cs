@@ -24,13 +24,13 @@ namespace MelroNia
             DateTime fechaActual = DateTime.Now.AddHours(-2);
             List<Packete> packeteList = PacketeNegocios.getInstance().ListarPacketes_Calculo("", "");
             double valorVD = CompraNegocios.getInstance().MontoPorcentajeVD(fechaActual, idCliente, MontoTotalSoloProductosNormales);
-            string obtenerDescuentoMillonario = packeteList.Where(d => d._Packete == "Afiliación: Consultor MLM").Select(d => d.Descuento).SingleOrDefault();
+            string obtenerDescuentoConsultor = packeteList.Where(d => d._Packete == "Afiliación: Consultor MLM").Select(d => d.Descuento).SingleOrDefault();
             string obtenerDescuentoPacketeSocio = packeteList.Where(d => d.Codigo == patrocinadorPackete).Select(d => d.Descuento).SingleOrDefault();
             string currentPackage = packeteList.Where(d => d.Codigo == packeteSocio).Select(d => d.Descuento).SingleOrDefault();
             string ObtenerDescuentoBasico = packeteList.Where(d => d._Packete == "Afiliación: Básico").Select(d => d.Descuento).SingleOrDefault();
             string ObtenerDescuentoProfesional = packeteList.Where(d => d._Packete == "Afiliación: Profesional").Select(d => d.Descuento).SingleOrDefault();
             string ObtenerDescuentoEmpresarial = packeteList.Where(d => d._Packete == "Afiliación: Empresarial").Select(d => d.Descuento).SingleOrDefault();
-            string ObtenerDescuentoMillionaire = packeteList.Where(d => d._Packete == "Afiliación: Millonario").Select(d => d.Descuento).SingleOrDefault();
+            string ObtenerDescuentoMillonario = packeteList.Where(d => d._Packete == "Afiliación: Millonario").Select(d => d.Descuento).SingleOrDefault();
             string ObtenerDescuentoImperial = packeteList.Where(d => d._Packete == "Afiliación: Imperial").Select(d => d.Descuento).SingleOrDefault();
             UserDiscount getUserDiscount = PacketeNegocios.getInstance().GetUserDiscounts(pointsPurchase, idCliente);
             string codigoPacketeNetsShop = "0";
@@ -42,14 +42,14 @@ namespace MelroNia
                 {
                     if (tipCliente == "03")// Elite = descuento del 20% 
                     {
-                        var descuentoMillonario = Convert.ToDouble(obtenerDescuentoPacketeSocio, CultureInfo.InvariantCulture);
-                        HttpContext.Current.Session["descuentoCI"] = descuentoMillonario;
+                        var descuentoCI = Convert.ToDouble(obtenerDescuentoPacketeSocio, CultureInfo.InvariantCulture);
+                        HttpContext.Current.Session["descuentoCI"] = descuentoCI;
                         SubTotalNeto = (subTotal) * 0.80;
                     }
                     else if (tipCliente == "05")// Consultor
                     {
-                        var descuentoMillonario = Convert.ToDouble(obtenerDescuentoMillonario, CultureInfo.InvariantCulture);
-                        SubTotalNeto = (subTotal) * (1 - descuentoMillonario);
+                        var descuentoConsultor = Convert.ToDouble(obtenerDescuentoConsultor, CultureInfo.InvariantCulture);
+                        SubTotalNeto = (subTotal) * (1 - descuentoConsultor);
                     }
                     else if (tipCliente == "11")// Anfitrione
                     {
@@ -240,29 +240,29 @@ namespace MelroNia
             string tipoCliente = Convert.ToString(HttpContext.Current.Session["TipoCliente"]);
             double MontoAPagar = 0;
 
-            foreach (ProductoCarrito cantP in ListaPaquetes)
-                cantP.SubTotalNeto = 0;
+            foreach (ProductoCarrito paquete in ListaPaquetes)
+                paquete.SubTotalNeto = 0;
 
-            foreach (ProductoCarrito cant in Carrito)
+            foreach (ProductoCarrito producto in Carrito)
             {
-                cant.SubTotalNeto = ObtenerSubTotalNeto(sTipoCom, PacketeSocio, cant.SubTotal, tipoCliente, cant.Linea, 0, 0);
+                producto.SubTotalNeto = ObtenerSubTotalNeto(sTipoCom, PacketeSocio, producto.SubTotal, tipoCliente, producto.Linea, 0, 0);
 
-                foreach (ProductoCarrito perC in ListaPaquetes)
+                foreach (ProductoCarrito paquete in ListaPaquetes)
                 {
-                    if (cant.idPaquete != "0" && perC.idPaquete == cant.idPaquete)
+                    if (producto.idPaquete != "0" && paquete.idPaquete == producto.idPaquete)
                     {
-                        perC.SubTotalNeto += cant.SubTotalNeto;
+                        paquete.SubTotalNeto += producto.SubTotalNeto;
                     }
-                    else if (perC.idPaquete == "0" && cant.idPaquete == "0")
+                    else if (paquete.idPaquete == "0" && producto.idPaquete == "0")
                     {
-                        perC.SubTotalNeto = ObtenerSubTotalNeto(sTipoCom, PacketeSocio, perC.SubTotal, tipoCliente, perC.Linea, 0, 0);
+                        paquete.SubTotalNeto = ObtenerSubTotalNeto(sTipoCom, PacketeSocio, paquete.SubTotal, tipoCliente, paquete.Linea, 0, 0);
                     }
 
                     HttpContext.Current.Session["CarritoProductoPaquete2"] = ListaPaquetes;
                 }
 
                 HttpContext.Current.Session["CarritoProducto"] = Carrito;
-                MontoAPagar += cant.SubTotalNeto;
+                MontoAPagar += producto.SubTotalNeto;
             }
 
             HttpContext.Current.Session["MontoAPagar"] = MontoAPagar;
@@ -295,9 +295,9 @@ namespace MelroNia
             string cantS = "";
             string tiendaSeleccionada = HttpContext.Current.Session["comboTiendaSelect"].ToString();
             string puntoControl = listaCDRStock.Where(c => c.CDRPS.Trim() == tiendaSeleccionada.Trim()).Select(c => c.DNICDR.Trim()).FirstOrDefault();
-            bool alguienTieneStock = StockLN.getInstance().ObtenerControlStockXIDPP(idProdPais, puntoControl);
+            bool controlaStock = StockLN.getInstance().ObtenerControlStockXIDPP(idProdPais, puntoControl);
 
-            if (alguienTieneStock)
+            if (controlaStock)
             {
                 int cantidadOriginal = ListaCarrito.Where(c => c.IdProdPeruShop.Trim() == IDPS.Trim()).Select(c => c.Cantidad).FirstOrDefault();
                 int cantidadDB = StockLN.getInstance().CantidadStockCDR(puntoControl, IDPS, "01", idProdPais);

@@ -29,13 +29,13 @@ namespace MelroNia
         { 
             string tContador="";
 
-            int numeroDias = 0;
+            int idLimite = 0;
             string tipoPP = "";
             tipoPP = HttpContext.Current.Session["TipoPago"].ToString();
-            if (tipoPP == "04") { numeroDias = 2; } else { numeroDias = 1; }
+            if (tipoPP == "04") { idLimite = 2; } else { idLimite = 1; }
             List<Modelos.HoraCantidad> ListaStock_Horas;
             ListaStock_Horas = Negocios.CompraNegocios.getInstance().ObtenerHoraCompraStock(IDPPS);
-            List<Modelos.LimiteDias> objListaLimiteDias = Negocios.FechasLimiteLN.getInstance().ListaLimite(numeroDias);
+            List<Modelos.LimiteDias> objListaLimiteDias = Negocios.FechasLimiteLN.getInstance().ListaLimite(idLimite);
             int cantidadDiasHoras = objListaLimiteDias[0].numeroDias;
 
             if (ListaStock_Horas[0].fecha != "0")
@@ -67,23 +67,19 @@ namespace MelroNia
             var customCulture = (CultureInfo)System.Globalization.CultureInfo.InvariantCulture.Clone();
             customCulture.NumberFormat.NumberDecimalSeparator = ",";
             customCulture.NumberFormat.NumberGroupSeparator = ".";
-            decimal decValue = decimal.Parse(numero, customCulture);
-            return decValue;
+            return decimal.Parse(numero, customCulture);
         }
 
         [System.Web.Services.WebMethod]
         public static Modelos.ProductoV2.RetornarDatosInicio ObtenerRUC_Perfil()
         {
-            Modelos.ProductoV2.RetornarDatosInicio lista = null;
-
-            lista = new RetornarDatosInicio
+            return new RetornarDatosInicio
             {
                 RUC = HttpContext.Current.Session["RUCSocio"].ToString(),
                 montoTotalPagar = Math.Round(Convert.ToDouble(HttpContext.Current.Session["MontoAPagar"]), 2),
                 puntosTotal = Math.Round(Convert.ToDouble(HttpContext.Current.Session["SubTotalPuntos"]), 2),
                 PreRegistro = Convert.ToInt32(HttpContext.Current.Session["PreRegistro"])
             };
-            return lista;
         }
 
         private static bool ValidarPromocion()
@@ -136,7 +132,7 @@ namespace MelroNia
 
         private static Modelos.Cliente.RetornarDatosAfiliacion RegistrarAfiliacion(string txDocumento, string txFechaNac, string txCDRPreferido, string txCDRPremio, string txUsuario, string txClave, string txNombre, string txApellidoPat, string txApellidoMat, string txSexo, string txTDoc, string txCorreo, string txTelefono, string txCelular, string cPais, string cDepartamento, string cProvincia, string cDistrito, string txDireccion, string txReferencia, string txDetraccion, string txRUC, string txBanco, string txNumCuenta, string txInterbancaria, string cTCliente, string txUpline, string cTCompra)
         {
-            Modelos.Cliente.RetornarDatosAfiliacion lista = null;
+            Modelos.Cliente.RetornarDatosAfiliacion respuesta = null;
 
             DateTime fechaNac = Convert.ToDateTime(txFechaNac, CultureInfo.InvariantCulture);
             int cantidadDocumentos = Negocios.ClienteLN.getInstance().ValidarCantidadDocumento(txDocumento.Trim());
@@ -144,30 +140,30 @@ namespace MelroNia
             string idSocio = "";
             if (cantidadDocumentos > 0)
             {
-                lista = new Modelos.Cliente.RetornarDatosAfiliacion
+                respuesta = new Modelos.Cliente.RetornarDatosAfiliacion
                 {
                     Mensaje = "El DNI ya existe",
                     Estado = false
                 };
-                return lista;
+                return respuesta;
             }
             else if(fechaNac > DateTime.Now)
             {
-                lista = new Modelos.Cliente.RetornarDatosAfiliacion
+                respuesta = new Modelos.Cliente.RetornarDatosAfiliacion
                 {
                     Mensaje = "Tiene que escoger una fecha no mayor a la actual",
                     Estado = false
                 };
-                return lista;
+                return respuesta;
             }
             else if(fechaNac.AddYears(18) >= DateTime.Now)
             {
-                lista = new Modelos.Cliente.RetornarDatosAfiliacion
+                respuesta = new Modelos.Cliente.RetornarDatosAfiliacion
                 {
                     Mensaje = "Tiene que ser mayor de edad",
                     Estado = false
                 };
-                return lista;
+                return respuesta;
             }
             // Procedemos a registrar al cliente en la base de datos
             var StockCDR_lista = Negocios.StockLN.getInstance().ListarCDRStock();
@@ -235,37 +231,37 @@ namespace MelroNia
 
                 foreach (Modelos.Periodo periodito in lista_periodos)
                 {
-                    bool num = Negocios.PeriodoLN.getInstance().RegistroClientePeriodoMultiple(objCliente.numeroDoc, objCliente.factorComision, periodito.idPeriodo, objCliente.tipoCliente, objCliente.patrocinador);
-                    if (!num) throw new InvalidOperationException("Periodo " + periodito.idPeriodo);
+                    bool registrado = Negocios.PeriodoLN.getInstance().RegistroClientePeriodoMultiple(objCliente.numeroDoc, objCliente.factorComision, periodito.idPeriodo, objCliente.tipoCliente, objCliente.patrocinador);
+                    if (!registrado) throw new InvalidOperationException("Periodo " + periodito.idPeriodo);
                 }
 
                 foreach (Modelos.Periodo periodoc in lista_periodos_comision)
                 {
-                    bool num1 = Negocios.PeriodoLN.getInstance().RegistroClientePeriodoMultipleComision(objCliente.numeroDoc, objCliente.factorComision, patrocinador, periodoc.idPeriodoComision, objCliente.tipoCliente);
-                    bool num2 = Negocios.PeriodoLN.getInstance().RegistroCLientePeriodoMultipleComision_EEUU(objCliente.numeroDoc, objCliente.factorComision, patrocinador, periodoc.idPeriodoComision, objCliente.tipoCliente);
-                    bool num3 = Negocios.PeriodoLN.getInstance().RegistroSocioRetencionXPeriodo(objCliente.numeroDoc, periodoc.idPeriodoComision);
-                    if (!(num1 && num2 && num3)) throw new InvalidOperationException("Periodo de comisión " + periodoc.idPeriodoComision);
+                    bool registradoComision = Negocios.PeriodoLN.getInstance().RegistroClientePeriodoMultipleComision(objCliente.numeroDoc, objCliente.factorComision, patrocinador, periodoc.idPeriodoComision, objCliente.tipoCliente);
+                    bool registradoComisionEEUU = Negocios.PeriodoLN.getInstance().RegistroCLientePeriodoMultipleComision_EEUU(objCliente.numeroDoc, objCliente.factorComision, patrocinador, periodoc.idPeriodoComision, objCliente.tipoCliente);
+                    bool registradoRetencion = Negocios.PeriodoLN.getInstance().RegistroSocioRetencionXPeriodo(objCliente.numeroDoc, periodoc.idPeriodoComision);
+                    if (!(registradoComision && registradoComisionEEUU && registradoRetencion)) throw new InvalidOperationException("Periodo de comisión " + periodoc.idPeriodoComision);
                 }
 
-                lista = new Modelos.Cliente.RetornarDatosAfiliacion
+                respuesta = new Modelos.Cliente.RetornarDatosAfiliacion
                 {
                     Estado = true,
                     IdCliente = idSocio
                 };
 
-                return lista;
+                return respuesta;
             }
             catch (Exception)
             {
                 // The caller deletes the partner whose registration did not complete (IdCliente).
-                lista = new Modelos.Cliente.RetornarDatosAfiliacion
+                respuesta = new Modelos.Cliente.RetornarDatosAfiliacion
                 {
                     Mensaje = "Ocurrió un error en el registro del socio, porfavor vuelva a dar click en comprar",
                     Estado = false,
                     IdCliente = idSocio
                 };
 
-                return lista;
+                return respuesta;
             }
         }
         #endregion
