@@ -77,18 +77,18 @@ namespace MelroNia
             Session["PaginaAnterior"] = "Carrito";
             Session["mostrarCompraTerminada"] = 0;
             string idCliente = Convert.ToString(Session["IdCliente"]);
-            string val1 = "";
+            string mensajeValidacion = "";
 
-            val1 = ClienteLN.getInstance().ValidadCaducidadClave(idCliente);
-            if (val1 == "Clave Vencida")
+            mensajeValidacion = ClienteLN.getInstance().ValidadCaducidadClave(idCliente);
+            if (mensajeValidacion == "Clave Vencida")
             {
-                Session["clave_vencida"] = val1;
+                Session["clave_vencida"] = mensajeValidacion;
                 Response.Redirect("EditarPerfil.aspx");
             }
-            val1 = ClienteLN.getInstance().ValidadPreguntasSeguridadUsuario(idCliente);
-            if (val1 == "No Existe")
+            mensajeValidacion = ClienteLN.getInstance().ValidadPreguntasSeguridadUsuario(idCliente);
+            if (mensajeValidacion == "No Existe")
             {
-                Session["preguntas_seguridad"] = val1;
+                Session["preguntas_seguridad"] = mensajeValidacion;
                 Response.Redirect("EditarPerfil.aspx");
             }
         }
