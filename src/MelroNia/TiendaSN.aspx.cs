@@ -1198,30 +1198,30 @@ namespace MelroNia
 
 
 
-                                ProductoCarrito temp = new ProductoCarrito();
-                                temp.Codigo = codigo;
-                                temp.CodigoValidar = item.idProductoGeneral.Trim();
-                                temp.IdProdPeruShop = idPP;
-                                temp.NombreProducto = nombre;
-                                temp.PrecioUnitario = precio;
-                                temp.Foto = foto;
-                                temp.Corazones = corazones;
-                                temp.Puntos = puntos;
-                                temp.PuntosPromocion = puntosPromocion;
-                                temp.Cantidad = cantidadPaquete;
-                                temp.cantidadPeruShop = cantidadPaquete;
-                                temp.SubTotal = subTotal;
-                                temp.Linea = linea;
-                                temp.precioStr = montoSend2;
-                                temp.SubTotalNeto = numNeto;
-                                temp.montoSend = numNeto2;
-                                temp.SubTotalCorazones = subTotalCorazones;
-                                temp.SubTotalPuntos = subTotalPuntos;
-                                temp.SubTotalPuntosPromocion = subTotalPuntosPromo;
-                                temp.idPaquete = idPaquete;
-                                temp.Peso = listaProdFiltrado[0].Peso;
+                                ProductoCarrito productoCarrito = new ProductoCarrito();
+                                productoCarrito.Codigo = codigo;
+                                productoCarrito.CodigoValidar = item.idProductoGeneral.Trim();
+                                productoCarrito.IdProdPeruShop = idPP;
+                                productoCarrito.NombreProducto = nombre;
+                                productoCarrito.PrecioUnitario = precio;
+                                productoCarrito.Foto = foto;
+                                productoCarrito.Corazones = corazones;
+                                productoCarrito.Puntos = puntos;
+                                productoCarrito.PuntosPromocion = puntosPromocion;
+                                productoCarrito.Cantidad = cantidadPaquete;
+                                productoCarrito.cantidadPeruShop = cantidadPaquete;
+                                productoCarrito.SubTotal = subTotal;
+                                productoCarrito.Linea = linea;
+                                productoCarrito.precioStr = montoSend2;
+                                productoCarrito.SubTotalNeto = numNeto;
+                                productoCarrito.montoSend = numNeto2;
+                                productoCarrito.SubTotalCorazones = subTotalCorazones;
+                                productoCarrito.SubTotalPuntos = subTotalPuntos;
+                                productoCarrito.SubTotalPuntosPromocion = subTotalPuntosPromo;
+                                productoCarrito.idPaquete = idPaquete;
+                                productoCarrito.Peso = listaProdFiltrado[0].Peso;
 
-                                ((List<ProductoCarrito>)HttpContext.Current.Session["CarritoProducto"]).Add(temp);
+                                ((List<ProductoCarrito>)HttpContext.Current.Session["CarritoProducto"]).Add(productoCarrito);
 
                                 HttpContext.Current.Session["SubTotalCorazones"] = (double)HttpContext.Current.Session["SubTotalCorazones"] + subTotalCorazones;
                                 HttpContext.Current.Session["SubTotalPuntos"] = (double)HttpContext.Current.Session["SubTotalPuntos"] + subTotalPuntos;
@@ -1241,28 +1241,28 @@ namespace MelroNia
                                 if (i == listaProductoPaquete.Count)
                                 {
                                     listaProdFiltrado = ProductoNegocios.getInstance().ListarProductosByCodigo(codProductoCarrito);
-                                    ProductoCarrito temp2 = new ProductoCarrito();
-                                    temp2.Codigo = listaProdFiltrado[0].Codigo;
-                                    temp2.CodigoValidar = codProductoCarrito;
-                                    temp2.IdProdPeruShop = listaProdFiltrado[0].IdProdPeruShop;
-                                    temp2.NombreProducto = listaProdFiltrado[0].NombreProducto;
-                                    temp2.PrecioUnitario = listaProdFiltrado[0].PrecioUnitario;
-                                    temp2.Foto = listaProdFiltrado[0].Foto;
-                                    temp2.Puntos = listaProdFiltrado[0].Puntos;
-                                    temp2.PuntosPromocion = listaProdFiltrado[0].PuntosPromocion;
-                                    temp2.Cantidad = Convert.ToInt32(cantidadProductos);
-                                    temp2.cantidadPeruShop = Convert.ToInt32(cantidadProductos);
-                                    temp2.SubTotal = NsubTotal;
-                                    temp2.Linea = linea;
-                                    temp2.precioStr = montoSend2;
-                                    temp2.SubTotalNeto = NsubTotalNeto;
-                                    temp2.montoSend = montoSend;
-                                    temp2.SubTotalCorazones = NsubTotalCorazones;
-                                    temp2.SubTotalPuntos = NsubTotalPuntos;
-                                    temp2.SubTotalPuntosPromocion = NsubTotalPuntoPromo;
-                                    temp2.idPaquete = idPaquete;
+                                    ProductoCarrito productoCarritoPaquete = new ProductoCarrito();
+                                    productoCarritoPaquete.Codigo = listaProdFiltrado[0].Codigo;
+                                    productoCarritoPaquete.CodigoValidar = codProductoCarrito;
+                                    productoCarritoPaquete.IdProdPeruShop = listaProdFiltrado[0].IdProdPeruShop;
+                                    productoCarritoPaquete.NombreProducto = listaProdFiltrado[0].NombreProducto;
+                                    productoCarritoPaquete.PrecioUnitario = listaProdFiltrado[0].PrecioUnitario;
+                                    productoCarritoPaquete.Foto = listaProdFiltrado[0].Foto;
+                                    productoCarritoPaquete.Puntos = listaProdFiltrado[0].Puntos;
+                                    productoCarritoPaquete.PuntosPromocion = listaProdFiltrado[0].PuntosPromocion;
+                                    productoCarritoPaquete.Cantidad = Convert.ToInt32(cantidadProductos);
+                                    productoCarritoPaquete.cantidadPeruShop = Convert.ToInt32(cantidadProductos);
+                                    productoCarritoPaquete.SubTotal = NsubTotal;
+                                    productoCarritoPaquete.Linea = linea;
+                                    productoCarritoPaquete.precioStr = montoSend2;
+                                    productoCarritoPaquete.SubTotalNeto = NsubTotalNeto;
+                                    productoCarritoPaquete.montoSend = montoSend;
+                                    productoCarritoPaquete.SubTotalCorazones = NsubTotalCorazones;
+                                    productoCarritoPaquete.SubTotalPuntos = NsubTotalPuntos;
+                                    productoCarritoPaquete.SubTotalPuntosPromocion = NsubTotalPuntoPromo;
+                                    productoCarritoPaquete.idPaquete = idPaquete;
 
-                                    ((List<ProductoCarrito>)HttpContext.Current.Session["CarritoProductoPaquete2"]).Add(temp2);
+                                    ((List<ProductoCarrito>)HttpContext.Current.Session["CarritoProductoPaquete2"]).Add(productoCarritoPaquete);
                                 }
 
                             }
@@ -1434,56 +1434,56 @@ namespace MelroNia
                             double numNeto2 = ObtenerSubTotalNeto(TipoCompra, packeteSocio, subTotal2, tipoCliente, linea, pompProd);
                             string montoSend = Convert.ToString(numNeto2);
 
-                            ProductoCarrito temp = new ProductoCarrito();
-                            temp.Codigo = codigo;
-                            temp.CodigoValidar = codProductoCarrito;
-                            temp.IdProdPeruShop = idPP;
-                            temp.NombreProducto = nombre;
-                            temp.PrecioUnitario = Productoprecio;
-                            temp.Foto = foto;
-                            temp.Corazones = corazones;
-                            temp.Puntos = pPuntos;
-                            temp.PuntosPromocion = puntosPromocion;
-                            temp.Cantidad = int.Parse(cantidadProductos);
-                            temp.cantidadPeruShop = int.Parse(cantidadProductos);
-                            temp.SubTotal = subTotal;
-                            temp.Linea = linea;
-                            temp.precioStr = montoSend;
-                            temp.SubTotalNeto = numNeto;
-                            temp.montoSend = numNeto2;
-                            temp.SubTotalCorazones = subTotalCorazones;
-                            temp.SubTotalPuntos = pompProd;
-                            temp.SubTotalPuntosPromocion = subTotalPuntosPromo;
-                            temp.idPaquete = "0";
-                            temp.Peso = listaProdFiltrado[0].Peso;
+                            ProductoCarrito productoCarrito = new ProductoCarrito();
+                            productoCarrito.Codigo = codigo;
+                            productoCarrito.CodigoValidar = codProductoCarrito;
+                            productoCarrito.IdProdPeruShop = idPP;
+                            productoCarrito.NombreProducto = nombre;
+                            productoCarrito.PrecioUnitario = Productoprecio;
+                            productoCarrito.Foto = foto;
+                            productoCarrito.Corazones = corazones;
+                            productoCarrito.Puntos = pPuntos;
+                            productoCarrito.PuntosPromocion = puntosPromocion;
+                            productoCarrito.Cantidad = int.Parse(cantidadProductos);
+                            productoCarrito.cantidadPeruShop = int.Parse(cantidadProductos);
+                            productoCarrito.SubTotal = subTotal;
+                            productoCarrito.Linea = linea;
+                            productoCarrito.precioStr = montoSend;
+                            productoCarrito.SubTotalNeto = numNeto;
+                            productoCarrito.montoSend = numNeto2;
+                            productoCarrito.SubTotalCorazones = subTotalCorazones;
+                            productoCarrito.SubTotalPuntos = pompProd;
+                            productoCarrito.SubTotalPuntosPromocion = subTotalPuntosPromo;
+                            productoCarrito.idPaquete = "0";
+                            productoCarrito.Peso = listaProdFiltrado[0].Peso;
 
-                            ProductoCarrito temp2 = new ProductoCarrito();
-                            temp2.Codigo = codigo;
-                            temp2.CodigoValidar = codProductoCarrito;
-                            temp2.IdProdPeruShop = idPP;
-                            temp2.NombreProducto = nombre;
-                            temp2.PrecioUnitario = Productoprecio;
-                            temp2.Foto = foto;
-                            temp2.Corazones = corazones;
-                            temp2.Puntos = pPuntos;
-                            temp2.PuntosPromocion = puntosPromocion;
-                            temp2.Cantidad = int.Parse(cantidadProductos);
-                            temp2.cantidadPeruShop = int.Parse(cantidadProductos);
-                            temp2.SubTotal = subTotal;
-                            temp2.Linea = linea;
-                            temp2.precioStr = montoSend;
-                            temp2.SubTotalNeto = numNeto;
-                            temp2.montoSend = numNeto2;
-                            temp2.SubTotalCorazones = subTotalCorazones;
-                            temp2.SubTotalPuntos = pompProd;
-                            temp2.SubTotalPuntosPromocion = subTotalPuntosPromo;
-                            temp2.idPaquete = "0";
+                            ProductoCarrito productoCarritoPaquete = new ProductoCarrito();
+                            productoCarritoPaquete.Codigo = codigo;
+                            productoCarritoPaquete.CodigoValidar = codProductoCarrito;
+                            productoCarritoPaquete.IdProdPeruShop = idPP;
+                            productoCarritoPaquete.NombreProducto = nombre;
+                            productoCarritoPaquete.PrecioUnitario = Productoprecio;
+                            productoCarritoPaquete.Foto = foto;
+                            productoCarritoPaquete.Corazones = corazones;
+                            productoCarritoPaquete.Puntos = pPuntos;
+                            productoCarritoPaquete.PuntosPromocion = puntosPromocion;
+                            productoCarritoPaquete.Cantidad = int.Parse(cantidadProductos);
+                            productoCarritoPaquete.cantidadPeruShop = int.Parse(cantidadProductos);
+                            productoCarritoPaquete.SubTotal = subTotal;
+                            productoCarritoPaquete.Linea = linea;
+                            productoCarritoPaquete.precioStr = montoSend;
+                            productoCarritoPaquete.SubTotalNeto = numNeto;
+                            productoCarritoPaquete.montoSend = numNeto2;
+                            productoCarritoPaquete.SubTotalCorazones = subTotalCorazones;
+                            productoCarritoPaquete.SubTotalPuntos = pompProd;
+                            productoCarritoPaquete.SubTotalPuntosPromocion = subTotalPuntosPromo;
+                            productoCarritoPaquete.idPaquete = "0";
 
 
 
-                            ((List<ProductoCarrito>)HttpContext.Current.Session["CarritoProducto"]).Add(temp);
+                            ((List<ProductoCarrito>)HttpContext.Current.Session["CarritoProducto"]).Add(productoCarrito);
                             listaProdC = (List<ProductoCarrito>)HttpContext.Current.Session["CarritoProducto"];
-                            ((List<ProductoCarrito>)HttpContext.Current.Session["CarritoProductoPaquete2"]).Add(temp2);
+                            ((List<ProductoCarrito>)HttpContext.Current.Session["CarritoProductoPaquete2"]).Add(productoCarritoPaquete);
                             listaProdC2 = (List<ProductoCarrito>)HttpContext.Current.Session["CarritoProductoPaquete2"];
                             //Actualizamos el SubTotal
                             HttpContext.Current.Session["SubTotalPuntos"] = (double)HttpContext.Current.Session["SubTotalPuntos"] + pompProd;
