@@ -1024,12 +1024,12 @@ namespace MelroNia
                     listaProductoPaquete = PaqueteLN.getInstance().ListaPaqueteByCodigoPeru(idPaquete);
 
                     //Recorriendo conteniendo de la lista paquete
-                    foreach (PaqueteNatura item2 in listaProductoPaquete)
+                    foreach (PaqueteNatura componente in listaProductoPaquete)
                     {
                         //Obteniendo el ID de producto
-                        string IDPS = ideProductos.Where(c => c.IdProducto.Trim() == item2.idProductoGeneral.Trim()).Select(c => c.IdProductoPeruShop.Trim()).FirstOrDefault();
-                        string IDPP = ideProductos.Where(c => c.IdProducto.Trim() == item2.idProductoGeneral.Trim()).Select(c => c.ProductoPais.Trim()).FirstOrDefault();
-                        int cantidadAgreg = Convert.ToInt32(cantidadProductos) * item2.cantidadGeneral;
+                        string IDPS = ideProductos.Where(c => c.IdProducto.Trim() == componente.idProductoGeneral.Trim()).Select(c => c.IdProductoPeruShop.Trim()).FirstOrDefault();
+                        string IDPP = ideProductos.Where(c => c.IdProducto.Trim() == componente.idProductoGeneral.Trim()).Select(c => c.ProductoPais.Trim()).FirstOrDefault();
+                        int cantidadAgreg = Convert.ToInt32(cantidadProductos) * componente.cantidadGeneral;
                         estadoCarrilloN = VerificarSiHayStock3(IDPS, cantidadAgreg, IDPP);
                         if (stocksResp.Stock)
                         {
@@ -1060,21 +1060,21 @@ namespace MelroNia
                             double subTotalPuntosPromo = 0;
 
                             int i = 0;
-                            foreach (PaqueteNatura item2 in listaProductoPaquete)
+                            foreach (PaqueteNatura componente in listaProductoPaquete)
                             {
                                 double PuntosTotal = 0;
                                 double Subtotal = 0;
                                 double PuntosPromoTotal = 0;
                                 double pPunto = 0;
                                 double totalNeto = 0;
-                                int CantidadReal = Convert.ToInt32(cantidadProductos) * item2.cantidadGeneral;
+                                int CantidadReal = Convert.ToInt32(cantidadProductos) * componente.cantidadGeneral;
                                 i++;
 
                                 foreach (ProductoCarrito item in listaProdC)
                                 {
 
 
-                                    if (item.CodigoValidar == item2.idProductoGeneral && item.idPaquete == idPaquete)
+                                    if (item.CodigoValidar == componente.idProductoGeneral && item.idPaquete == idPaquete)
                                     {
 
                                         item.Cantidad = item.Cantidad + CantidadReal;
