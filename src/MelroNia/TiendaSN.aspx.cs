@@ -977,14 +977,14 @@ namespace MelroNia
                 int unidadesProdPromoBD = CompraNegocios.getInstance().UnidadesProductoPromoBD2(idCliente, productoxpais_promo, idproductoperu_promo);
                 int cantidadEnCarrito = listaProdC.Where(x => x.CodigoValidar == productoxpais_promo).Select(x => x.Cantidad).FirstOrDefault();
 
-                int cantidadAPromoMax3 = 1;
+                int cantidadAPromoMax1 = 1;
 
                 //Sumando las promociones Linea General y Familiar
                 int cantidadTotalEnCarrito = Convert.ToInt32(cantidadProductos) + cantidadEnCarrito;
                 int sumarComprasEPlusPlus = Convert.ToInt32(cantidadProductos) + cantidadEnCarrito + unidadesProdPromoBD;
 
                 //Validando la compra de productos Línea General y Línea Familiar
-                if (cantidadTotalEnCarrito > cantidadAPromoMax3 || sumarComprasEPlusPlus > 1)
+                if (cantidadTotalEnCarrito > cantidadAPromoMax1 || sumarComprasEPlusPlus > 1)
                 {
                     return new RetornarDatosCarrito()
                     {
@@ -1634,17 +1634,17 @@ namespace MelroNia
             if (listaH[0].fecha != "0")
             {
                 string cantidadTotal = CompraNegocios.getInstance().cantidadTotalStock(IDPPS);
-                DateTime O2 = Convert.ToDateTime(listaH[0].fecha);
-                DateTime O2m = O2.AddHours(contDias);
+                DateTime fechaReserva = Convert.ToDateTime(listaH[0].fecha);
+                DateTime fechaLiberacion = fechaReserva.AddHours(contDias);
                 DateTime now = DateTime.Now.AddHours(-2);
-                TimeSpan R = O2m - now;
-                if (R.Minutes < 0)
+                TimeSpan restante = fechaLiberacion - now;
+                if (restante.Minutes < 0)
                 {
                     HorasR = "0";
                 }
                 else
                 {
-                    HorasR = "Stock total separado (" + cantidadTotal + " unds). En caso de no finalizarse la compra, en " + Convert.ToString(R.Hours) + "h. y " + Convert.ToString(R.Minutes) + " m. se podrán habilitar " + listaH[0].cantidad + " unds";
+                    HorasR = "Stock total separado (" + cantidadTotal + " unds). En caso de no finalizarse la compra, en " + Convert.ToString(restante.Hours) + "h. y " + Convert.ToString(restante.Minutes) + " m. se podrán habilitar " + listaH[0].cantidad + " unds";
                 }
 
             }
