@@ -1768,7 +1768,7 @@ namespace MelroNia
             //Ayuda: Nuevo Descuento UserDiscount package
             UserDiscount getUserDiscount = PacketeNegocios.getInstance().GetUserDiscounts(miTotalPuntos, idCliente);
             string descuentoSegunTC = "0";
-            double arg = 0;
+            double subTotalNeto = 0;
 
             //Validaciones de combo
             if (tipoCompraSeleccionado == "07")
@@ -1779,16 +1779,16 @@ namespace MelroNia
                     {
                         double dsctoCI = Convert.ToDouble(packCodigoDesPaquete, System.Globalization.CultureInfo.InvariantCulture);
                         HttpContext.Current.Session["descuentoCI"] = dsctoCI;
-                        arg = subTotal * 0.80;
+                        subTotalNeto = subTotal * 0.80;
                     }
                     else if (tipCliente == "05")
                     {
                         double dscto = Convert.ToDouble(packDesTV, System.Globalization.CultureInfo.InvariantCulture);
-                        arg = subTotal * (1.0 - dscto);
+                        subTotalNeto = subTotal * (1.0 - dscto);
                     }
                     else if (tipCliente == "11")
                     {
-                        arg = subTotal * (1.0 - descTV);
+                        subTotalNeto = subTotal * (1.0 - descTV);
                     }
                     else
                     {
@@ -1800,24 +1800,24 @@ namespace MelroNia
                             HttpContext.Current.Session["RecalculatePrices"] = true;
                         }
 
-                        arg = subTotal * (1.0 - Convert.ToDouble(HttpContext.Current.Session["Discount"]));
+                        subTotalNeto = subTotal * (1.0 - Convert.ToDouble(HttpContext.Current.Session["Discount"]));
                     }
                 }
                 else if (lineaDelProducto == "03" | lineaDelProducto == "05" | lineaDelProducto == "09" | lineaDelProducto == "10" | lineaDelProducto == "11" | lineaDelProducto == "12")
                 {
-                    arg = subTotal;
+                    subTotalNeto = subTotal;
                 }
                 else if (tipCliente == "03")
                 {
-                    arg = subTotal * 0.925;
+                    subTotalNeto = subTotal * 0.925;
                 }
                 else if (tipCliente == "05")
                 {
-                    arg = subTotal * 0.90;
+                    subTotalNeto = subTotal * 0.90;
                 }
                 else
                 {
-                    arg = subTotal * 0.85;
+                    subTotalNeto = subTotal * 0.85;
                 }
             }
             else if (tipoCompraSeleccionado == "01" || tipoCompraSeleccionado == "02" || tipoCompraSeleccionado == "03" ||
@@ -1842,23 +1842,23 @@ namespace MelroNia
 
                 if (lineaDelProducto == "02" | lineaDelProducto == "06" | lineaDelProducto == "07" | lineaDelProducto == "08")
                 {
-                    arg = subTotal * (1.0 - Convert.ToDouble(HttpContext.Current.Session["Discount"])); ;
+                    subTotalNeto = subTotal * (1.0 - Convert.ToDouble(HttpContext.Current.Session["Discount"])); ;
                 }
                 else if (lineaDelProducto == "03" | lineaDelProducto == "05" | lineaDelProducto == "09" | lineaDelProducto == "10" | lineaDelProducto == "11" | lineaDelProducto == "12")
                 {
-                    arg = subTotal;
+                    subTotalNeto = subTotal;
                 }
                 else if (tipoCompraSeleccionado == "06")
                 {
-                    arg = subTotal * 0.925;
+                    subTotalNeto = subTotal * 0.925;
                 }
                 else if (tipoCompraSeleccionado == "05")
                 {
-                    arg = subTotal * 0.90;
+                    subTotalNeto = subTotal * 0.90;
                 }
                 else
                 {
-                    arg = subTotal * 0.85;
+                    subTotalNeto = subTotal * 0.85;
                 }
             }
             else if (tipoCompraSeleccionado == "08" || tipoCompraSeleccionado == "09" || tipoCompraSeleccionado == "10" ||
@@ -1869,35 +1869,35 @@ namespace MelroNia
             {
                 if (lineaDelProducto == "02" | lineaDelProducto == "06" | lineaDelProducto == "07" | lineaDelProducto == "08")
                 {
-                    arg = ObtenerSubTotalNetoLineaGeneral(packeteSocio, subTotal, tipoCompraSeleccionado);
+                    subTotalNeto = ObtenerSubTotalNetoLineaGeneral(packeteSocio, subTotal, tipoCompraSeleccionado);
                 }
                 else if (lineaDelProducto == "03" | lineaDelProducto == "05" | lineaDelProducto == "09" | lineaDelProducto == "10")
                 {
-                    arg = subTotal;
+                    subTotalNeto = subTotal;
                 }
                 else
                 {
-                    arg = subTotal * 0.85;
+                    subTotalNeto = subTotal * 0.85;
                 }
             }
             else
             {
                 if (lineaDelProducto == "02" | lineaDelProducto == "06" | lineaDelProducto == "07" | lineaDelProducto == "08")
                 {
-                    arg = ObtenerSubTotalNetoLineaGeneral(packeteSocio, subTotal, tipoCompraSeleccionado);
+                    subTotalNeto = ObtenerSubTotalNetoLineaGeneral(packeteSocio, subTotal, tipoCompraSeleccionado);
                 }
                 else if (lineaDelProducto == "03" | lineaDelProducto == "05" | lineaDelProducto == "09" | lineaDelProducto == "10")
                 {
-                    arg = subTotal;
+                    subTotalNeto = subTotal;
                 }
                 else
                 {
-                    arg = subTotal * 0.85;
+                    subTotalNeto = subTotal * 0.85;
                 }
             }
 
             //Devolver Subtotal
-            return arg;
+            return subTotalNeto;
         }
 
         private static double ObtenerSubTotalNetoLineaGeneral(string packeteSocio, double subTotal, string tipoCompraSeleccionado)
