@@ -188,7 +188,7 @@ namespace MelroNia
                 IDProducto = codProducto,
                 IDPS = IDPPS,
                 Imagen = imagen,
-                Cantidad = Convert.ToInt32(0),
+                Cantidad = 0,
                 IDProductoXPais = idProPais,
                 ControlStock = false,
                 ProdPromo = prod_promo,
