@@ -345,14 +345,14 @@ namespace MelroNia
             string baseDir = System.IO.Path.GetFullPath(HttpContext.Current.Server.MapPath("~/products/"))
                 .TrimEnd(System.IO.Path.DirectorySeparatorChar, System.IO.Path.AltDirectorySeparatorChar)
                 + System.IO.Path.DirectorySeparatorChar;
-            string relPath = System.IO.Path.GetFullPath(System.IO.Path.Combine(baseDir, imagen ?? ""));
-            if (!relPath.StartsWith(baseDir, StringComparison.OrdinalIgnoreCase))
+            string fullPath = System.IO.Path.GetFullPath(System.IO.Path.Combine(baseDir, imagen ?? ""));
+            if (!fullPath.StartsWith(baseDir, StringComparison.OrdinalIgnoreCase))
             {
                 return false;
             }
-            if (System.IO.File.Exists(relPath))
+            if (System.IO.File.Exists(fullPath))
             {
-                System.IO.File.Delete(relPath);
+                System.IO.File.Delete(fullPath);
                 return true;
             }
             else
