@@ -115,7 +115,7 @@ namespace MelroNia
                 bool ok2 = Convert.ToBoolean(HttpContext.Current.Session["ok2"]);
                 for (int j = 0; !ok2 && j < ListaRangos.Count(); ok2 = Convert.ToBoolean(HttpContext.Current.Session["ok2"]), j++)
                 {
-                    VQ = CalculoVQ(Convert.ToDouble(VPRActual), ListaRangos[j].PuntajeRango, ListaRangos[j].PP, ListaRangos[j].PML, PPSolicitado, Directos, VPActual);
+                    VQ = CalculoVQ(VPRActual, ListaRangos[j].PuntajeRango, ListaRangos[j].PP, ListaRangos[j].PML, PPSolicitado, Directos, VPActual);
                 }
 
                 // Guardar Calculo VQ
