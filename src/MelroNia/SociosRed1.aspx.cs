@@ -385,13 +385,13 @@ namespace MelroNia
 
                 foreach (Modelos.CombosProducto linea in lineas)
                 {
-                    Modelos.Cliente.CDR nw = new Modelos.Cliente.CDR
+                    Modelos.Cliente.CDR porcentajeLinea = new Modelos.Cliente.CDR
                     {
                         IdLinea = linea.idLinea,
                         CDRPS = numeroDocUd.Trim(),
                         Porcentaje = 0.00
                     };
-                    var regProcentaje = Negocios.CdrLN.getInstance().RegistroPorcentajeLineaCDR(nw);
+                    var regProcentaje = Negocios.CdrLN.getInstance().RegistroPorcentajeLineaCDR(porcentajeLinea);
                 }
             }
             return true;
@@ -475,10 +475,10 @@ namespace MelroNia
         public static string VALIDARPATROCINADOR(string patro)
         {
             if (!Autorizado()) return null;
-            var comoProvee = Negocios.ClienteLN.getInstance().ValidarPatrocinador(patro);
-            if (comoProvee.numeroDoc != "")
+            var patrocinador = Negocios.ClienteLN.getInstance().ValidarPatrocinador(patro);
+            if (patrocinador.numeroDoc != "")
             {
-                return comoProvee.numeroDoc.Trim();
+                return patrocinador.numeroDoc.Trim();
             }
             else
             {
