@@ -404,9 +404,9 @@ namespace MelroNia
         [System.Web.Services.WebMethod]
         public static List<Modelos.Pais> GetPais()
         {
-            var pais = Negocios.PaisLN.getInstance().ListarPais();
-            var pais1 = pais.Select(item => item);
-            return pais1.ToList();
+            var data = Negocios.PaisLN.getInstance().ListarPais();
+            var paises = data.Select(item => item);
+            return paises.ToList();
         }
 
         [System.Web.Services.WebMethod]
@@ -534,9 +534,9 @@ namespace MelroNia
         [System.Web.Services.WebMethod]
         public static List<Modelos.Packete> GetPackete()
         {
-            var paquete = Negocios.PacketeNegocios.getInstance().ListarPacketeGeneral();
-            var packete = paquete.Select(item => item);
-            return packete.ToList();
+            var data = Negocios.PacketeNegocios.getInstance().ListarPacketeGeneral();
+            var paquetes = data.Select(item => item);
+            return paquetes.ToList();
         }
         //OBTENER LISTA DE PAQUETES
 
