@@ -144,7 +144,7 @@ namespace MelroNia
             int index = cboSexo.SelectedIndex;
             string intValueSexo = index.ToString();
 
-            string t = cboTipoDoc.Items[cboTipoDoc.SelectedIndex].Value;
+            string valorTipoDoc = cboTipoDoc.Items[cboTipoDoc.SelectedIndex].Value;
             string tip = cboTipoCliente.SelectedItem.Value.ToString();
             string dep = cboDepartamento.SelectedValue.ToString();
             string pro = cboProvincia.SelectedValue.ToString();
@@ -177,7 +177,7 @@ namespace MelroNia
                 ClientScript.RegisterStartupScript(GetType(), "myalert", "FaltaApellido()", true);
                 return;
             }
-            if (t == "0")
+            if (valorTipoDoc == "0")
             {
                 ClientScript.RegisterStartupScript(GetType(), "myalert", "FaltaTipoDoc()", true);
                 return;
