@@ -1514,7 +1514,6 @@ namespace MelroNia
                     }
                 }
                 string FinalJson = JsonConvert.SerializeObject(listaIdPrducto);
-                string prdt = FinalJson;
                 var dni = comprobanteS == "Boleta" ? dniComprador : rucS;
                 var idruc = ObtenerIdRUC(dni, comprobanteS, nombreEnvia, direccionComprador, DireccionRUC);
                 var idpuntov = ObtenerIdPuntoVenta(local, comprobanteS);
@@ -1542,7 +1541,7 @@ namespace MelroNia
                 pars.Add("ubi", ubi);
                 pars.Add("ref", refe);
                 pars.Add("moneda", "PEN");
-                pars.Add("prod", prdt);
+                pars.Add("prod", FinalJson);
                 if (FormaPago != "01")
                 {
                     pars.Add("comprobante", tipo);
