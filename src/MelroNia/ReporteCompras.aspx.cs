@@ -414,15 +414,15 @@ namespace MelroNia
         private static bool RecuperarStock(string ticket)
         {
 
-            List<Compra> detalleCompra1 = CompraNegocios.getInstance().ListarProductosxTicket(ticket);
+            List<Compra> detalleCompra = CompraNegocios.getInstance().ListarProductosxTicket(ticket);
             List<StockCDR> listaCDRStock = StockLN.getInstance().ListarCDRStock();
 
 
-            foreach (var item in detalleCompra1)
+            foreach (var item in detalleCompra)
             {
-                string numDocT = listaCDRStock.Where(c => c.CDRPS.Trim() == item.Despacho.Trim()).Select(c => c.DNICDR.Trim()).FirstOrDefault();
+                string dniCDR = listaCDRStock.Where(c => c.CDRPS.Trim() == item.Despacho.Trim()).Select(c => c.DNICDR.Trim()).FirstOrDefault();
 
-                bool resultado = StockLN.getInstance().IncrementarStock(numDocT, item.IdProductoPais, item.Cantidad);
+                bool resultado = StockLN.getInstance().IncrementarStock(dniCDR, item.IdProductoPais, item.Cantidad);
             }
 
             return true;
