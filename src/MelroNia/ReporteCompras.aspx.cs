@@ -414,15 +414,15 @@ namespace MelroNia
         private static bool RecuperarStock(string ticket)
         {
 
-            List<Compra> detalleCompra1 = CompraNegocios.getInstance().ListarProductosxTicket(ticket);
+            List<Compra> detalleCompra = CompraNegocios.getInstance().ListarProductosxTicket(ticket);
             List<StockCDR> listaCDRStock = StockLN.getInstance().ListarCDRStock();
 
 
-            foreach (var item in detalleCompra1)
+            foreach (var item in detalleCompra)
             {
-                string numDocT = listaCDRStock.Where(c => c.CDRPS.Trim() == item.Despacho.Trim()).Select(c => c.DNICDR.Trim()).FirstOrDefault();
+                string dniCDR = listaCDRStock.Where(c => c.CDRPS.Trim() == item.Despacho.Trim()).Select(c => c.DNICDR.Trim()).FirstOrDefault();
 
-                bool resultado = StockLN.getInstance().IncrementarStock(numDocT, item.IdProductoPais, item.Cantidad);
+                bool resultado = StockLN.getInstance().IncrementarStock(dniCDR, item.IdProductoPais, item.Cantidad);
             }
 
             return true;
@@ -1514,7 +1514,6 @@ namespace MelroNia
                     }
                 }
                 string FinalJson = JsonConvert.SerializeObject(listaIdPrducto);
-                string prdt = FinalJson;
                 var dni = comprobanteS == "Boleta" ? dniComprador : rucS;
                 var idruc = ObtenerIdRUC(dni, comprobanteS, nombreEnvia, direccionComprador, DireccionRUC);
                 var idpuntov = ObtenerIdPuntoVenta(local, comprobanteS);
@@ -1542,7 +1541,7 @@ namespace MelroNia
                 pars.Add("ubi", ubi);
                 pars.Add("ref", refe);
                 pars.Add("moneda", "PEN");
-                pars.Add("prod", prdt);
+                pars.Add("prod", FinalJson);
                 if (FormaPago != "01")
                 {
                     pars.Add("comprobante", tipo);

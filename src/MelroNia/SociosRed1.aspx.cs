@@ -385,13 +385,13 @@ namespace MelroNia
 
                 foreach (Modelos.CombosProducto linea in lineas)
                 {
-                    Modelos.Cliente.CDR nw = new Modelos.Cliente.CDR
+                    Modelos.Cliente.CDR porcentajeLinea = new Modelos.Cliente.CDR
                     {
                         IdLinea = linea.idLinea,
                         CDRPS = numeroDocUd.Trim(),
                         Porcentaje = 0.00
                     };
-                    var regProcentaje = Negocios.CdrLN.getInstance().RegistroPorcentajeLineaCDR(nw);
+                    var regProcentaje = Negocios.CdrLN.getInstance().RegistroPorcentajeLineaCDR(porcentajeLinea);
                 }
             }
             return true;
@@ -404,9 +404,9 @@ namespace MelroNia
         [System.Web.Services.WebMethod]
         public static List<Modelos.Pais> GetPais()
         {
-            var pais = Negocios.PaisLN.getInstance().ListarPais();
-            var pais1 = pais.Select(item => item);
-            return pais1.ToList();
+            var data = Negocios.PaisLN.getInstance().ListarPais();
+            var paises = data.Select(item => item);
+            return paises.ToList();
         }
 
         [System.Web.Services.WebMethod]
@@ -475,10 +475,10 @@ namespace MelroNia
         public static string VALIDARPATROCINADOR(string patro)
         {
             if (!Autorizado()) return null;
-            var comoProvee = Negocios.ClienteLN.getInstance().ValidarPatrocinador(patro);
-            if (comoProvee.numeroDoc != "")
+            var patrocinador = Negocios.ClienteLN.getInstance().ValidarPatrocinador(patro);
+            if (patrocinador.numeroDoc != "")
             {
-                return comoProvee.numeroDoc.Trim();
+                return patrocinador.numeroDoc.Trim();
             }
             else
             {
@@ -534,9 +534,9 @@ namespace MelroNia
         [System.Web.Services.WebMethod]
         public static List<Modelos.Packete> GetPackete()
         {
-            var paquete = Negocios.PacketeNegocios.getInstance().ListarPacketeGeneral();
-            var packete = paquete.Select(item => item);
-            return packete.ToList();
+            var data = Negocios.PacketeNegocios.getInstance().ListarPacketeGeneral();
+            var paquetes = data.Select(item => item);
+            return paquetes.ToList();
         }
         //OBTENER LISTA DE PAQUETES
 

@@ -77,18 +77,18 @@ namespace MelroNia
             Session["PaginaAnterior"] = "Carrito";
             Session["mostrarCompraTerminada"] = 0;
             string idCliente = Convert.ToString(Session["IdCliente"]);
-            string val1 = "";
+            string mensajeValidacion = "";
 
-            val1 = ClienteLN.getInstance().ValidadCaducidadClave(idCliente);
-            if (val1 == "Clave Vencida")
+            mensajeValidacion = ClienteLN.getInstance().ValidadCaducidadClave(idCliente);
+            if (mensajeValidacion == "Clave Vencida")
             {
-                Session["clave_vencida"] = val1;
+                Session["clave_vencida"] = mensajeValidacion;
                 Response.Redirect("EditarPerfil.aspx");
             }
-            val1 = ClienteLN.getInstance().ValidadPreguntasSeguridadUsuario(idCliente);
-            if (val1 == "No Existe")
+            mensajeValidacion = ClienteLN.getInstance().ValidadPreguntasSeguridadUsuario(idCliente);
+            if (mensajeValidacion == "No Existe")
             {
-                Session["preguntas_seguridad"] = val1;
+                Session["preguntas_seguridad"] = mensajeValidacion;
                 Response.Redirect("EditarPerfil.aspx");
             }
         }
@@ -977,14 +977,14 @@ namespace MelroNia
                 int unidadesProdPromoBD = CompraNegocios.getInstance().UnidadesProductoPromoBD2(idCliente, productoxpais_promo, idproductoperu_promo);
                 int cantidadEnCarrito = listaProdC.Where(x => x.CodigoValidar == productoxpais_promo).Select(x => x.Cantidad).FirstOrDefault();
 
-                int cantidadAPromoMax3 = 1;
+                int cantidadAPromoMax1 = 1;
 
                 //Sumando las promociones Linea General y Familiar
                 int cantidadTotalEnCarrito = Convert.ToInt32(cantidadProductos) + cantidadEnCarrito;
                 int sumarComprasEPlusPlus = Convert.ToInt32(cantidadProductos) + cantidadEnCarrito + unidadesProdPromoBD;
 
                 //Validando la compra de productos Línea General y Línea Familiar
-                if (cantidadTotalEnCarrito > cantidadAPromoMax3 || sumarComprasEPlusPlus > 1)
+                if (cantidadTotalEnCarrito > cantidadAPromoMax1 || sumarComprasEPlusPlus > 1)
                 {
                     return new RetornarDatosCarrito()
                     {
@@ -1024,12 +1024,12 @@ namespace MelroNia
                     listaProductoPaquete = PaqueteLN.getInstance().ListaPaqueteByCodigoPeru(idPaquete);
 
                     //Recorriendo conteniendo de la lista paquete
-                    foreach (PaqueteNatura item2 in listaProductoPaquete)
+                    foreach (PaqueteNatura componente in listaProductoPaquete)
                     {
                         //Obteniendo el ID de producto
-                        string IDPS = ideProductos.Where(c => c.IdProducto.Trim() == item2.idProductoGeneral.Trim()).Select(c => c.IdProductoPeruShop.Trim()).FirstOrDefault();
-                        string IDPP = ideProductos.Where(c => c.IdProducto.Trim() == item2.idProductoGeneral.Trim()).Select(c => c.ProductoPais.Trim()).FirstOrDefault();
-                        int cantidadAgreg = Convert.ToInt32(cantidadProductos) * item2.cantidadGeneral;
+                        string IDPS = ideProductos.Where(c => c.IdProducto.Trim() == componente.idProductoGeneral.Trim()).Select(c => c.IdProductoPeruShop.Trim()).FirstOrDefault();
+                        string IDPP = ideProductos.Where(c => c.IdProducto.Trim() == componente.idProductoGeneral.Trim()).Select(c => c.ProductoPais.Trim()).FirstOrDefault();
+                        int cantidadAgreg = Convert.ToInt32(cantidadProductos) * componente.cantidadGeneral;
                         estadoCarrilloN = VerificarSiHayStock3(IDPS, cantidadAgreg, IDPP);
                         if (stocksResp.Stock)
                         {
@@ -1060,21 +1060,21 @@ namespace MelroNia
                             double subTotalPuntosPromo = 0;
 
                             int i = 0;
-                            foreach (PaqueteNatura item2 in listaProductoPaquete)
+                            foreach (PaqueteNatura componente in listaProductoPaquete)
                             {
                                 double PuntosTotal = 0;
                                 double Subtotal = 0;
                                 double PuntosPromoTotal = 0;
                                 double pPunto = 0;
                                 double totalNeto = 0;
-                                int CantidadReal = Convert.ToInt32(cantidadProductos) * item2.cantidadGeneral;
+                                int CantidadReal = Convert.ToInt32(cantidadProductos) * componente.cantidadGeneral;
                                 i++;
 
                                 foreach (ProductoCarrito item in listaProdC)
                                 {
 
 
-                                    if (item.CodigoValidar == item2.idProductoGeneral && item.idPaquete == idPaquete)
+                                    if (item.CodigoValidar == componente.idProductoGeneral && item.idPaquete == idPaquete)
                                     {
 
                                         item.Cantidad = item.Cantidad + CantidadReal;
@@ -1198,30 +1198,30 @@ namespace MelroNia
 
 
 
-                                ProductoCarrito temp = new ProductoCarrito();
-                                temp.Codigo = codigo;
-                                temp.CodigoValidar = item.idProductoGeneral.Trim();
-                                temp.IdProdPeruShop = idPP;
-                                temp.NombreProducto = nombre;
-                                temp.PrecioUnitario = precio;
-                                temp.Foto = foto;
-                                temp.Corazones = corazones;
-                                temp.Puntos = puntos;
-                                temp.PuntosPromocion = puntosPromocion;
-                                temp.Cantidad = cantidadPaquete;
-                                temp.cantidadPeruShop = cantidadPaquete;
-                                temp.SubTotal = subTotal;
-                                temp.Linea = linea;
-                                temp.precioStr = montoSend2;
-                                temp.SubTotalNeto = numNeto;
-                                temp.montoSend = numNeto2;
-                                temp.SubTotalCorazones = subTotalCorazones;
-                                temp.SubTotalPuntos = subTotalPuntos;
-                                temp.SubTotalPuntosPromocion = subTotalPuntosPromo;
-                                temp.idPaquete = idPaquete;
-                                temp.Peso = listaProdFiltrado[0].Peso;
+                                ProductoCarrito productoCarrito = new ProductoCarrito();
+                                productoCarrito.Codigo = codigo;
+                                productoCarrito.CodigoValidar = item.idProductoGeneral.Trim();
+                                productoCarrito.IdProdPeruShop = idPP;
+                                productoCarrito.NombreProducto = nombre;
+                                productoCarrito.PrecioUnitario = precio;
+                                productoCarrito.Foto = foto;
+                                productoCarrito.Corazones = corazones;
+                                productoCarrito.Puntos = puntos;
+                                productoCarrito.PuntosPromocion = puntosPromocion;
+                                productoCarrito.Cantidad = cantidadPaquete;
+                                productoCarrito.cantidadPeruShop = cantidadPaquete;
+                                productoCarrito.SubTotal = subTotal;
+                                productoCarrito.Linea = linea;
+                                productoCarrito.precioStr = montoSend2;
+                                productoCarrito.SubTotalNeto = numNeto;
+                                productoCarrito.montoSend = numNeto2;
+                                productoCarrito.SubTotalCorazones = subTotalCorazones;
+                                productoCarrito.SubTotalPuntos = subTotalPuntos;
+                                productoCarrito.SubTotalPuntosPromocion = subTotalPuntosPromo;
+                                productoCarrito.idPaquete = idPaquete;
+                                productoCarrito.Peso = listaProdFiltrado[0].Peso;
 
-                                ((List<ProductoCarrito>)HttpContext.Current.Session["CarritoProducto"]).Add(temp);
+                                ((List<ProductoCarrito>)HttpContext.Current.Session["CarritoProducto"]).Add(productoCarrito);
 
                                 HttpContext.Current.Session["SubTotalCorazones"] = (double)HttpContext.Current.Session["SubTotalCorazones"] + subTotalCorazones;
                                 HttpContext.Current.Session["SubTotalPuntos"] = (double)HttpContext.Current.Session["SubTotalPuntos"] + subTotalPuntos;
@@ -1241,28 +1241,28 @@ namespace MelroNia
                                 if (i == listaProductoPaquete.Count)
                                 {
                                     listaProdFiltrado = ProductoNegocios.getInstance().ListarProductosByCodigo(codProductoCarrito);
-                                    ProductoCarrito temp2 = new ProductoCarrito();
-                                    temp2.Codigo = listaProdFiltrado[0].Codigo;
-                                    temp2.CodigoValidar = codProductoCarrito;
-                                    temp2.IdProdPeruShop = listaProdFiltrado[0].IdProdPeruShop;
-                                    temp2.NombreProducto = listaProdFiltrado[0].NombreProducto;
-                                    temp2.PrecioUnitario = listaProdFiltrado[0].PrecioUnitario;
-                                    temp2.Foto = listaProdFiltrado[0].Foto;
-                                    temp2.Puntos = listaProdFiltrado[0].Puntos;
-                                    temp2.PuntosPromocion = listaProdFiltrado[0].PuntosPromocion;
-                                    temp2.Cantidad = Convert.ToInt32(cantidadProductos);
-                                    temp2.cantidadPeruShop = Convert.ToInt32(cantidadProductos);
-                                    temp2.SubTotal = NsubTotal;
-                                    temp2.Linea = linea;
-                                    temp2.precioStr = montoSend2;
-                                    temp2.SubTotalNeto = NsubTotalNeto;
-                                    temp2.montoSend = montoSend;
-                                    temp2.SubTotalCorazones = NsubTotalCorazones;
-                                    temp2.SubTotalPuntos = NsubTotalPuntos;
-                                    temp2.SubTotalPuntosPromocion = NsubTotalPuntoPromo;
-                                    temp2.idPaquete = idPaquete;
+                                    ProductoCarrito productoCarritoPaquete = new ProductoCarrito();
+                                    productoCarritoPaquete.Codigo = listaProdFiltrado[0].Codigo;
+                                    productoCarritoPaquete.CodigoValidar = codProductoCarrito;
+                                    productoCarritoPaquete.IdProdPeruShop = listaProdFiltrado[0].IdProdPeruShop;
+                                    productoCarritoPaquete.NombreProducto = listaProdFiltrado[0].NombreProducto;
+                                    productoCarritoPaquete.PrecioUnitario = listaProdFiltrado[0].PrecioUnitario;
+                                    productoCarritoPaquete.Foto = listaProdFiltrado[0].Foto;
+                                    productoCarritoPaquete.Puntos = listaProdFiltrado[0].Puntos;
+                                    productoCarritoPaquete.PuntosPromocion = listaProdFiltrado[0].PuntosPromocion;
+                                    productoCarritoPaquete.Cantidad = Convert.ToInt32(cantidadProductos);
+                                    productoCarritoPaquete.cantidadPeruShop = Convert.ToInt32(cantidadProductos);
+                                    productoCarritoPaquete.SubTotal = NsubTotal;
+                                    productoCarritoPaquete.Linea = linea;
+                                    productoCarritoPaquete.precioStr = montoSend2;
+                                    productoCarritoPaquete.SubTotalNeto = NsubTotalNeto;
+                                    productoCarritoPaquete.montoSend = montoSend;
+                                    productoCarritoPaquete.SubTotalCorazones = NsubTotalCorazones;
+                                    productoCarritoPaquete.SubTotalPuntos = NsubTotalPuntos;
+                                    productoCarritoPaquete.SubTotalPuntosPromocion = NsubTotalPuntoPromo;
+                                    productoCarritoPaquete.idPaquete = idPaquete;
 
-                                    ((List<ProductoCarrito>)HttpContext.Current.Session["CarritoProductoPaquete2"]).Add(temp2);
+                                    ((List<ProductoCarrito>)HttpContext.Current.Session["CarritoProductoPaquete2"]).Add(productoCarritoPaquete);
                                 }
 
                             }
@@ -1434,56 +1434,56 @@ namespace MelroNia
                             double numNeto2 = ObtenerSubTotalNeto(TipoCompra, packeteSocio, subTotal2, tipoCliente, linea, pompProd);
                             string montoSend = Convert.ToString(numNeto2);
 
-                            ProductoCarrito temp = new ProductoCarrito();
-                            temp.Codigo = codigo;
-                            temp.CodigoValidar = codProductoCarrito;
-                            temp.IdProdPeruShop = idPP;
-                            temp.NombreProducto = nombre;
-                            temp.PrecioUnitario = Productoprecio;
-                            temp.Foto = foto;
-                            temp.Corazones = corazones;
-                            temp.Puntos = pPuntos;
-                            temp.PuntosPromocion = puntosPromocion;
-                            temp.Cantidad = int.Parse(cantidadProductos);
-                            temp.cantidadPeruShop = int.Parse(cantidadProductos);
-                            temp.SubTotal = subTotal;
-                            temp.Linea = linea;
-                            temp.precioStr = montoSend;
-                            temp.SubTotalNeto = numNeto;
-                            temp.montoSend = numNeto2;
-                            temp.SubTotalCorazones = subTotalCorazones;
-                            temp.SubTotalPuntos = pompProd;
-                            temp.SubTotalPuntosPromocion = subTotalPuntosPromo;
-                            temp.idPaquete = "0";
-                            temp.Peso = listaProdFiltrado[0].Peso;
+                            ProductoCarrito productoCarrito = new ProductoCarrito();
+                            productoCarrito.Codigo = codigo;
+                            productoCarrito.CodigoValidar = codProductoCarrito;
+                            productoCarrito.IdProdPeruShop = idPP;
+                            productoCarrito.NombreProducto = nombre;
+                            productoCarrito.PrecioUnitario = Productoprecio;
+                            productoCarrito.Foto = foto;
+                            productoCarrito.Corazones = corazones;
+                            productoCarrito.Puntos = pPuntos;
+                            productoCarrito.PuntosPromocion = puntosPromocion;
+                            productoCarrito.Cantidad = int.Parse(cantidadProductos);
+                            productoCarrito.cantidadPeruShop = int.Parse(cantidadProductos);
+                            productoCarrito.SubTotal = subTotal;
+                            productoCarrito.Linea = linea;
+                            productoCarrito.precioStr = montoSend;
+                            productoCarrito.SubTotalNeto = numNeto;
+                            productoCarrito.montoSend = numNeto2;
+                            productoCarrito.SubTotalCorazones = subTotalCorazones;
+                            productoCarrito.SubTotalPuntos = pompProd;
+                            productoCarrito.SubTotalPuntosPromocion = subTotalPuntosPromo;
+                            productoCarrito.idPaquete = "0";
+                            productoCarrito.Peso = listaProdFiltrado[0].Peso;
 
-                            ProductoCarrito temp2 = new ProductoCarrito();
-                            temp2.Codigo = codigo;
-                            temp2.CodigoValidar = codProductoCarrito;
-                            temp2.IdProdPeruShop = idPP;
-                            temp2.NombreProducto = nombre;
-                            temp2.PrecioUnitario = Productoprecio;
-                            temp2.Foto = foto;
-                            temp2.Corazones = corazones;
-                            temp2.Puntos = pPuntos;
-                            temp2.PuntosPromocion = puntosPromocion;
-                            temp2.Cantidad = int.Parse(cantidadProductos);
-                            temp2.cantidadPeruShop = int.Parse(cantidadProductos);
-                            temp2.SubTotal = subTotal;
-                            temp2.Linea = linea;
-                            temp2.precioStr = montoSend;
-                            temp2.SubTotalNeto = numNeto;
-                            temp2.montoSend = numNeto2;
-                            temp2.SubTotalCorazones = subTotalCorazones;
-                            temp2.SubTotalPuntos = pompProd;
-                            temp2.SubTotalPuntosPromocion = subTotalPuntosPromo;
-                            temp2.idPaquete = "0";
+                            ProductoCarrito productoCarritoPaquete = new ProductoCarrito();
+                            productoCarritoPaquete.Codigo = codigo;
+                            productoCarritoPaquete.CodigoValidar = codProductoCarrito;
+                            productoCarritoPaquete.IdProdPeruShop = idPP;
+                            productoCarritoPaquete.NombreProducto = nombre;
+                            productoCarritoPaquete.PrecioUnitario = Productoprecio;
+                            productoCarritoPaquete.Foto = foto;
+                            productoCarritoPaquete.Corazones = corazones;
+                            productoCarritoPaquete.Puntos = pPuntos;
+                            productoCarritoPaquete.PuntosPromocion = puntosPromocion;
+                            productoCarritoPaquete.Cantidad = int.Parse(cantidadProductos);
+                            productoCarritoPaquete.cantidadPeruShop = int.Parse(cantidadProductos);
+                            productoCarritoPaquete.SubTotal = subTotal;
+                            productoCarritoPaquete.Linea = linea;
+                            productoCarritoPaquete.precioStr = montoSend;
+                            productoCarritoPaquete.SubTotalNeto = numNeto;
+                            productoCarritoPaquete.montoSend = numNeto2;
+                            productoCarritoPaquete.SubTotalCorazones = subTotalCorazones;
+                            productoCarritoPaquete.SubTotalPuntos = pompProd;
+                            productoCarritoPaquete.SubTotalPuntosPromocion = subTotalPuntosPromo;
+                            productoCarritoPaquete.idPaquete = "0";
 
 
 
-                            ((List<ProductoCarrito>)HttpContext.Current.Session["CarritoProducto"]).Add(temp);
+                            ((List<ProductoCarrito>)HttpContext.Current.Session["CarritoProducto"]).Add(productoCarrito);
                             listaProdC = (List<ProductoCarrito>)HttpContext.Current.Session["CarritoProducto"];
-                            ((List<ProductoCarrito>)HttpContext.Current.Session["CarritoProductoPaquete2"]).Add(temp2);
+                            ((List<ProductoCarrito>)HttpContext.Current.Session["CarritoProductoPaquete2"]).Add(productoCarritoPaquete);
                             listaProdC2 = (List<ProductoCarrito>)HttpContext.Current.Session["CarritoProductoPaquete2"];
                             //Actualizamos el SubTotal
                             HttpContext.Current.Session["SubTotalPuntos"] = (double)HttpContext.Current.Session["SubTotalPuntos"] + pompProd;
@@ -1634,17 +1634,17 @@ namespace MelroNia
             if (listaH[0].fecha != "0")
             {
                 string cantidadTotal = CompraNegocios.getInstance().cantidadTotalStock(IDPPS);
-                DateTime O2 = Convert.ToDateTime(listaH[0].fecha);
-                DateTime O2m = O2.AddHours(contDias);
+                DateTime fechaReserva = Convert.ToDateTime(listaH[0].fecha);
+                DateTime fechaLiberacion = fechaReserva.AddHours(contDias);
                 DateTime now = DateTime.Now.AddHours(-2);
-                TimeSpan R = O2m - now;
-                if (R.Minutes < 0)
+                TimeSpan restante = fechaLiberacion - now;
+                if (restante.Minutes < 0)
                 {
                     HorasR = "0";
                 }
                 else
                 {
-                    HorasR = "Stock total separado (" + cantidadTotal + " unds). En caso de no finalizarse la compra, en " + Convert.ToString(R.Hours) + "h. y " + Convert.ToString(R.Minutes) + " m. se podrán habilitar " + listaH[0].cantidad + " unds";
+                    HorasR = "Stock total separado (" + cantidadTotal + " unds). En caso de no finalizarse la compra, en " + Convert.ToString(restante.Hours) + "h. y " + Convert.ToString(restante.Minutes) + " m. se podrán habilitar " + listaH[0].cantidad + " unds";
                 }
 
             }
@@ -1768,7 +1768,7 @@ namespace MelroNia
             //Ayuda: Nuevo Descuento UserDiscount package
             UserDiscount getUserDiscount = PacketeNegocios.getInstance().GetUserDiscounts(miTotalPuntos, idCliente);
             string descuentoSegunTC = "0";
-            double arg = 0;
+            double subTotalNeto = 0;
 
             //Validaciones de combo
             if (tipoCompraSeleccionado == "07")
@@ -1779,16 +1779,16 @@ namespace MelroNia
                     {
                         double dsctoCI = Convert.ToDouble(packCodigoDesPaquete, System.Globalization.CultureInfo.InvariantCulture);
                         HttpContext.Current.Session["descuentoCI"] = dsctoCI;
-                        arg = subTotal * 0.80;
+                        subTotalNeto = subTotal * 0.80;
                     }
                     else if (tipCliente == "05")
                     {
                         double dscto = Convert.ToDouble(packDesTV, System.Globalization.CultureInfo.InvariantCulture);
-                        arg = subTotal * (1.0 - dscto);
+                        subTotalNeto = subTotal * (1.0 - dscto);
                     }
                     else if (tipCliente == "11")
                     {
-                        arg = subTotal * (1.0 - descTV);
+                        subTotalNeto = subTotal * (1.0 - descTV);
                     }
                     else
                     {
@@ -1800,24 +1800,24 @@ namespace MelroNia
                             HttpContext.Current.Session["RecalculatePrices"] = true;
                         }
 
-                        arg = subTotal * (1.0 - Convert.ToDouble(HttpContext.Current.Session["Discount"]));
+                        subTotalNeto = subTotal * (1.0 - Convert.ToDouble(HttpContext.Current.Session["Discount"]));
                     }
                 }
                 else if (lineaDelProducto == "03" | lineaDelProducto == "05" | lineaDelProducto == "09" | lineaDelProducto == "10" | lineaDelProducto == "11" | lineaDelProducto == "12")
                 {
-                    arg = subTotal;
+                    subTotalNeto = subTotal;
                 }
                 else if (tipCliente == "03")
                 {
-                    arg = subTotal * 0.925;
+                    subTotalNeto = subTotal * 0.925;
                 }
                 else if (tipCliente == "05")
                 {
-                    arg = subTotal * 0.90;
+                    subTotalNeto = subTotal * 0.90;
                 }
                 else
                 {
-                    arg = subTotal * 0.85;
+                    subTotalNeto = subTotal * 0.85;
                 }
             }
             else if (tipoCompraSeleccionado == "01" || tipoCompraSeleccionado == "02" || tipoCompraSeleccionado == "03" ||
@@ -1842,23 +1842,23 @@ namespace MelroNia
 
                 if (lineaDelProducto == "02" | lineaDelProducto == "06" | lineaDelProducto == "07" | lineaDelProducto == "08")
                 {
-                    arg = subTotal * (1.0 - Convert.ToDouble(HttpContext.Current.Session["Discount"])); ;
+                    subTotalNeto = subTotal * (1.0 - Convert.ToDouble(HttpContext.Current.Session["Discount"])); ;
                 }
                 else if (lineaDelProducto == "03" | lineaDelProducto == "05" | lineaDelProducto == "09" | lineaDelProducto == "10" | lineaDelProducto == "11" | lineaDelProducto == "12")
                 {
-                    arg = subTotal;
+                    subTotalNeto = subTotal;
                 }
                 else if (tipoCompraSeleccionado == "06")
                 {
-                    arg = subTotal * 0.925;
+                    subTotalNeto = subTotal * 0.925;
                 }
                 else if (tipoCompraSeleccionado == "05")
                 {
-                    arg = subTotal * 0.90;
+                    subTotalNeto = subTotal * 0.90;
                 }
                 else
                 {
-                    arg = subTotal * 0.85;
+                    subTotalNeto = subTotal * 0.85;
                 }
             }
             else if (tipoCompraSeleccionado == "08" || tipoCompraSeleccionado == "09" || tipoCompraSeleccionado == "10" ||
@@ -1869,35 +1869,35 @@ namespace MelroNia
             {
                 if (lineaDelProducto == "02" | lineaDelProducto == "06" | lineaDelProducto == "07" | lineaDelProducto == "08")
                 {
-                    arg = ObtenerSubTotalNetoLineaGeneral(packeteSocio, subTotal, tipoCompraSeleccionado);
+                    subTotalNeto = ObtenerSubTotalNetoLineaGeneral(packeteSocio, subTotal, tipoCompraSeleccionado);
                 }
                 else if (lineaDelProducto == "03" | lineaDelProducto == "05" | lineaDelProducto == "09" | lineaDelProducto == "10")
                 {
-                    arg = subTotal;
+                    subTotalNeto = subTotal;
                 }
                 else
                 {
-                    arg = subTotal * 0.85;
+                    subTotalNeto = subTotal * 0.85;
                 }
             }
             else
             {
                 if (lineaDelProducto == "02" | lineaDelProducto == "06" | lineaDelProducto == "07" | lineaDelProducto == "08")
                 {
-                    arg = ObtenerSubTotalNetoLineaGeneral(packeteSocio, subTotal, tipoCompraSeleccionado);
+                    subTotalNeto = ObtenerSubTotalNetoLineaGeneral(packeteSocio, subTotal, tipoCompraSeleccionado);
                 }
                 else if (lineaDelProducto == "03" | lineaDelProducto == "05" | lineaDelProducto == "09" | lineaDelProducto == "10")
                 {
-                    arg = subTotal;
+                    subTotalNeto = subTotal;
                 }
                 else
                 {
-                    arg = subTotal * 0.85;
+                    subTotalNeto = subTotal * 0.85;
                 }
             }
 
             //Devolver Subtotal
-            return arg;
+            return subTotalNeto;
         }
 
         private static double ObtenerSubTotalNetoLineaGeneral(string packeteSocio, double subTotal, string tipoCompraSeleccionado)
